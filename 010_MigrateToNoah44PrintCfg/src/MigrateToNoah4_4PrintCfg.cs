@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+
+using Privevex.Noah;
+using Privevex.Noah.BusinessAPI;
+
+using log4net;
+using log4net.Config;
+using System.ServiceProcess;
+
+using System.Windows.Media.Imaging;
+
+using System.Resources;
+using Privevex.Noah.InternalComponents;
+
+namespace MigrateToNoah4_4PrintCfg
+{
+    internal class MigrateToNoah4_4PrintCfg
+    {
+        static bool Logging = true;
+        static bool Quiet = false;
+
+        public static ILog Logger;
+
+        static void InitLogging()
+        {
+            XmlConfigurator.Configure();
+            Logger = LogManager.GetLogger("Migrator");
+
+            Logger.Info("started migrator " + DateTime.Now);
+        }
+
+        /// <summary>
+        /// The format is applied twice, once for the console and once for the log, so braces in
+        /// messages must be valid format placeholders for both.
+        /// </summary>
+        static void Log(string Format, params object[] oa)
+        {
+            if (!Quiet)
+            {
+                Console.WriteLine(Format, oa);
+            }
+            if (Logging)
+            {
+                try
+                {
+                    // Formatting or logging errors are swallowed so a log failure never stops the
+                    // console output or the run.
+                    Logger.Info(String.Format(Format, oa));
+                }
+                catch { };
+            }
+        }
+
+        static string GetConfigurationString(BusinessAPI bs, string scope, string property)
+        {
+            NoahConfigurationProperty prop;
+
+            NoahConfiguration NConf;
+            // "config.default" selects the global configuration; any other scope is taken as an
+            // integration name.
+            if (scope == "config.default")
+            {
+                NConf = bs.GetNoahConfiguration();
+            }
+            else
+            {
+                NConf = bs.GetIntegrationConfiguration(scope);
+            }
+
+            prop = NConf.GetPropertyByName(property);
+
+            if (prop != null)
+            {
+                // A property holding an empty string counts as unset and falls through to the
+                // level lookup.
+                if (prop.Value != String.Empty)
+                {
+                    return prop.Value;
+                }
+            }
+
+            // When the first lookup returns null, prop.Level is read on null and throws before the
+            // second lookup runs.
+            prop = NConf.GetPropertyByName(property, prop.Level);
+            if (prop != null)
+            {
+                return prop.Value;
+            }
+
+            return String.Empty;
+        }
+
+        public static void DeleteExistingConfiguration(BusinessAPI bs, string scope)
+        {
+            // The accessor is requested with ID -1 and cast to the concrete type, since the
+            // has/remove/commit calls used below are only reached through it.
+            ManufacturerDataAccessor mda = (ManufacturerDataAccessor)bs.VisitBrowser.GetManufacturerDataAccessor(-1);
+
+            if (scope == "config.default")
+            {
+                if (mda.HasManufacturerConfiguration("MDPRINTCONFIG"))
+                {
+                    Log("removing old configuration from global scope");
+                    PrintManufacturerDataAccess prda = new PrintManufacturerDataAccess(bs);
+                    mda.RemoveManufacturerConfiguration("MDPRINTCONFIG", prda);
+
+                    // Removal is only persisted after Commit; each scope commits right after its
+                    // own removal.
+                    mda.Commit();
+                }
+            }
+            else
+            {
+                if (mda.HasIntegrationConfiguration("MDPRINTCONFIG", scope))
+                {
+                    Log("removing old configuration from "+scope+" scope");
+                    PrintManufacturerDataAccess prda = new PrintManufacturerDataAccess(bs);
+                    mda.RemoveIntegrationConfiguration("MDPRINTCONFIG", scope,prda);
+                    mda.Commit();
+                }
+            }
+        }
+
+        public static BitmapImage ImageFromBuffer(byte[] bytes)
+        {
+            if (bytes != null)
+            {
+                MemoryStream stream = new MemoryStream(bytes);
+                BitmapImage image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                // OnLoad reads the whole stream during EndInit, so the image does not depend on
+                // the stream afterwards; Freeze then makes it usable from other threads.
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        private static void ServicesRunning()
+        {
+            ServiceController sc1 = new ServiceController("Privevex Business Server 4.4");
+            ServiceController sc2 = new ServiceController("Privevex LPS 4.4");
+
+            // Both services must be fully stopped; any other state, including pending ones, ends
+            // the process with exit code 0.
+            if (sc1.Status != ServiceControllerStatus.Stopped || sc2.Status != ServiceControllerStatus.Stopped)
+            {
+                Console.WriteLine("Stop Privevex Business Server 4.4 and Privevex LPS 4.4 services and try again");
+                Environment.Exit(0);
+            }
+        }
+
+        private static void Migrate()
+        {
+        }
+
+        static void Main(string[] args)
+        {
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i].ToLower() == "-q")
+                {
+                    Quiet = true;
+                }
+                if (args[i].ToLower() == "-nolog")
+                {
+                    Logging = false;
+                }
+            }
+
+            // Logging is initialised only after all switches are parsed, so "-nolog" anywhere in
+            // the arguments prevents log setup.
+            if (Logging)
+            {
+                InitLogging();
+            }
+
+            // Without "-q" only the usage text is printed; the migration runs only in quiet mode.
+            if (!Quiet)
+            {
+                Log("example usage:");
+                Log("%prog%");
+            }
+            else
+                Migrate();
+        }
+    }
+
+}

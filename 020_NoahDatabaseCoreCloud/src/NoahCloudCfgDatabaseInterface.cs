@@ -1,0 +1,180 @@
+using NoahDataInterfacesExt;
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Xml;
+using NoahGlobalObjects;
+using System.Threading.Tasks;
+using System.Runtime.CompilerServices;
+using NoahDataInterfaces;
+
+namespace NoahDatabaseCoreCloud
+{
+    /// <summary>
+    /// Public entry point over the access layer. Each async method moves the layer's blocking calls
+    /// onto the thread pool so callers can await them.
+    /// </summary>
+    public class NoahCloudCfgDatabaseInterface
+    {
+        #region private members
+
+        private NoahCloudCfgDatabaseAccesslayer _NoahCfgDatabaseAccesslayer;
+
+
+        #endregion private members
+
+        #region public methods
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NoahCloudCfgDatabaseInterface(NoahCloudCfgDatabaseAccesslayer cfgDatabaseAccesslayer)
+        {
+            this._NoahCfgDatabaseAccesslayer = cfgDatabaseAccesslayer;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void HandleNoahEngineDataObject(ref object noahEngineDataObject)
+        {
+            HandleNoahEngineDataObjectInner(ref noahEngineDataObject);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void HandleNoahEngineDataObjectInner(ref object noahEngineDataObject)
+        {
+            switch (noahEngineDataObject)
+            {
+                case INoahConfigurationData _:
+
+                    {
+                        INoahConfigurationData noahCfgData = (INoahConfigurationData)noahEngineDataObject;
+                        // Only configuration data objects are handled. They persist themselves
+                        // through this interface, and other types are ignored.
+                        noahCfgData.PersistObject(this);
+
+                        break;
+                    }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task DeleteConfigurationDataAsync(string dataType, int key1, int key2)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.DeleteConfigurationDataAsync(dataType, key1, key2); });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task DeleteConfigurationDatabyIdAsync(int id)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.DeleteConfigurationDatabyIdAsync(id); });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<CfgProperty[]> GetConfigurationDataAsync(string scope)
+        {
+            byte[] scopeValues;
+            // The continuation runs even if the fetch faults. In that case bytes.Result throws
+            // again, and the error surfaces when the task is awaited.
+            var task = Task.Run(() => { GetConfigurationData(scope, out scopeValues); return scopeValues; }).ContinueWith((bytes) =>
+           {
+               // A null result means no matching TOC was found, and the method then returns null
+               // rather than an empty array.
+               if (bytes.Result != null)
+               {
+                   CfgScopeValues values = new CfgScopeValues(scope);
+                   values.ReadFromCfgDatabase(bytes.Result);
+
+                   return values.Properties;
+               }
+
+               return null;
+           });
+
+            return await task;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void GetConfigurationData(string scope, out byte[] scopeValues)
+        {
+            scopeValues = null;
+            _NoahCfgDatabaseAccesslayer.GetConfigurationData(scope, out scopeValues);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetAllConfigurationDataByScope(string scope, out CfgScopeValues scopeValues)
+        {
+            scopeValues = null;
+            List<byte[]> _scopeValues;
+            List<int> ids;
+            List<DateTime> lastMods;
+
+            _NoahCfgDatabaseAccesslayer.GetAllConfigurationDataByScope(scope, out _scopeValues, out ids, out lastMods);
+
+            if (_scopeValues != null)
+            {
+                scopeValues = new CfgScopeValues(scope);
+
+                // Indexes ids and lastMods by the value index, so it relies on the three lists
+                // having equal length. If some values were skipped, the lists misalign or the
+                // index runs past the end.
+                for (int i = 0; i < _scopeValues.Count; i++)
+                {
+                    var values = new CfgScopeValues(scope);
+                    values.ReadFromCfgDatabase(_scopeValues[i]);
+
+                    /* Set the sql id and last modified for each CfgScopeValues. 
+                     * The sql id is used in the BildCfgDocument when saving the 
+                     * new configuration with a scope so it doesn't recreate a new entry in sql. */
+                    values.Id = ids[i];
+                    values.LastModified = lastMods[i];
+                    scopeValues.Add(values);
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetConfigurationData(string dataType, int key1, int key2, out byte[] data)
+        {
+            data = null;
+
+            _NoahCfgDatabaseAccesslayer.GetConfigurationData(dataType, key1, key2, out data);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task PutConfigurationDataAsync(string dataType, int key1, int key2, byte[] data)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.PutConfigurationDataAsync(dataType, key1, key2, data); });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task PutConfigurationdataByScopeAsync(string scope, byte[] scopeValues)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.PutConfigurationdataByScopeAsync(scope, scopeValues); });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task UpdateConfigurrationDataByIdAsync(int id, byte[] scopeValues)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.UpdateConfigurrationDataByIdAsync(id, scopeValues); });
+        }
+
+        #endregion public methods
+
+        #region track config changes
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task PutConfigurationDataAsync(string scope, string property, string value)
+        {
+            await Task.Run(() => { _NoahCfgDatabaseAccesslayer.PutConfigurationDataAsync(scope, property, value); });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private XmlDocument ByteToXMLDoc(byte[] ScopeValues)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            // Unlike the access layer's version, there is no fallback here, so malformed XML
+            // throws.
+            doc.LoadXml(Encoding.UTF8.GetString(ScopeValues));
+
+            return doc;
+        }
+        #endregion track config changes
+    }
+}

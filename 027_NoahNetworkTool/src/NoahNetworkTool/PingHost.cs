@@ -1,0 +1,11 @@
+using System.Net.NetworkInformation;
+
+using System.Net.Sockets;
+using PRIVEVEX.Noah.CommonUtil.Log4Net;
+
+namespace NoahNetworkTool
+{
+	partial class PingHost
+	{
+	}
+}

@@ -1,0 +1,15 @@
+using NoahGlobalObjects;
+
+namespace NoahServerCore
+{
+    /// <summary>
+    /// Builds an ActionCategory from a storage stream for the global objects collection.
+    /// </summary>
+    class CreateActionCategory : ICreateObjectFromStream<ActionCategory>
+    {
+        internal override ActionCategory Load(NoahCreateObjectFromStream stream)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using NoahGlobalObjects;
+
+namespace NoahServerCore
+{
+    /// <summary>
+    /// Builds a ModuleCategory from a storage stream for the global objects collection.
+    /// </summary>
+    class CreateModuleCategory : ICreateObjectFromStream<ModuleCategory>
+    {
+        internal override ModuleCategory Load(NoahCreateObjectFromStream stream)
+        {
+            return null;
+        }
+    }
+}

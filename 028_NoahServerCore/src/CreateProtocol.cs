@@ -1,0 +1,18 @@
+using NoahGlobalObjects;
+using CommonUtil;
+using CoreUtil;
+
+namespace NoahServerCore
+{
+    /// <summary>
+    /// Builds a Protocol from a storage stream; used through the
+    /// ICreateObjectFromStream&lt;Protocol&gt; base.
+    /// </summary>
+    class CreateProtocol : ICreateObjectFromStream<Protocol>
+    {
+        internal override Protocol Load(NoahCreateObjectFromStream stream)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using CoreUtil;
+using Microsoft.Owin.Hosting;
+using System.Threading;
+using log4net;
+using System.Runtime.CompilerServices;
+using NoahServerCore;
+using NoahServerLib;
+
+namespace NoahServerService
+{
+    /// <summary>
+    /// Hosts the server under the base class; the constructor sets the shared static address,
+    /// records the start time, gets a connector and starts a separate thread for the work.
+    /// </summary>
+    public class ServerHost : ServerHostBase
+    {
+        IServerConnector connector;
+
+        public static bool MutexAquired = false;
+        private static ushort portNumber;
+        private static string baseAddress;
+        private static IDisposable restAPIServer = null;
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        public ServerHost( IntPtr hService ) : base()
+        {
+            portNumber = ServerPrefs.ServerPortNumber;
+
+            baseAddress = NoahServerLib.ServerPrefs.HostProtocol + "://localhost:" + portNumber.ToString();
+            // This runs before the try block, so anything it throws reaches the caller rather than
+            // the handler below.
+            aquireMutexThread();
+
+            try
+            {
+                CoreUtil.ServerSettings.Instance.StartTime = DateTime.Now;
+
+                connector = ServerConnectorFactory.GetServerConnector();
+
+                if( NoahLogger.log.IsDebugEnabled )
+                    NoahLogger.log.DebugFormat("Winsock Server base address is {0}", baseAddress );
+
+                // Create a new thread for hosting Windsock on
+                Thread serverHostThread = new Thread( DoWork );
+                // The constructor returns without waiting on this thread, so the caller cannot
+                // tell from its return whether hosting started.
+                serverHostThread.Start();
+            }
+            catch( Exception ex )
+            {
+                // Exceptions from this block are only logged and written to the console and never
+                // rethrown, so a caller such as OnStart does not see them.
+                NoahLogger.log.DebugFormat( "connector.ListenWS() Exception caught: {0}", ex.ToString() );
+                Console.WriteLine( "connector.ListenWS() Exception caught:");
+                Console.WriteLine(ex.ToString());
+            }
+        }
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        private static void DoWork()
+        {
+        }
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        public override void Dispose()
+        {
+        }
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        private static void aquireMutexThread()
+        {
+        }
+    }
+}

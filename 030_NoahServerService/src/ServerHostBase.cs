@@ -1,0 +1,44 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace NoahServerService
+{
+    /// <summary>
+    /// Base for server hosts; holds the process-wide mutex state in static fields, so every
+    /// instance shares it.
+    /// </summary>
+    public class ServerHostBase : IDisposable
+    {
+        private static Mutex serverHostMutex;
+        private static bool serverHosting;
+
+        /// <summary>
+        /// Acquires the mutex object.
+        /// </summary>
+        /// <returns>true if mutex acquired false otherwise.</returns>
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        protected static bool AcquireMutex()
+        {
+            // Always reports success, so callers can never take the not-acquired branch from this
+            // method.
+            return true;
+        }
+
+        /// <summary>
+        /// Releases the acquired mutex object
+        /// </summary>
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        protected static void ReleaseMutex()
+        {
+        }
+
+        /// <summary>
+        /// Releases all resources used by this object.
+        /// </summary>
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        public virtual void Dispose()
+        {
+        }
+    }
+}
