@@ -1,4 +1,4 @@
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     /*CREATE TABLE ActionReference(
         ActionID        INT                ,

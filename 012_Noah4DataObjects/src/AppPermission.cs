@@ -1,6 +1,6 @@
 using System;
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     public class AppPermission
     {

@@ -1,6 +1,5 @@
-using Noah.Common.Data;
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     /*CREATE TABLE Category(
         id              INT                NOT NULL,

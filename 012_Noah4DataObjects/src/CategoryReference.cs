@@ -1,6 +1,5 @@
-using Noah.Common.Data;
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     /*CREATE TABLE CategoryReference(
         PatientId       INT                NOT NULL,

@@ -1,6 +1,7 @@
 using System;
+using Privevex.Noah.Public.Model;
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     // Represents a duplicate patient record that has been merged into a master patient
     public class MergeDuplicate

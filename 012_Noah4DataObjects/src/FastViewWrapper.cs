@@ -1,9 +1,8 @@
 using System;
 
-using Noah.Common.ExceptionHandling;
 
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     /// <summary>
     /// Base record for a quick-view document: the raw bytes in Data are read according to Format.

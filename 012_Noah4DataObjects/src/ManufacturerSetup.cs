@@ -1,7 +1,6 @@
-using Noah.Common.ExceptionHandling;
 
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     public class ManufacturerSetup
     {

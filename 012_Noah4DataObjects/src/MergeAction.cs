@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Noah4DataObjects
+namespace NoahDataObjects
 {
     /*    CREATE TABLE MergeAction(
             MergeDuplicateID                INT ,

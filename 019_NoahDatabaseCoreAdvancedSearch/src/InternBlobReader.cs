@@ -1,6 +1,5 @@
 namespace NoahDatabaseCore.AdvancedSearch
 {
-    using NoahSystemCS;
     using System.IO;
     using System.Text;
 
