@@ -73,7 +73,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
         }
         private void InitLogging()
         {
-
+            _log = LogManager.GetLogger(typeof(MainWindow));
         }
         private void GetRemoteServerLogFile()
         {
@@ -94,6 +94,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
 
         private void button4_Click(object sender, RoutedEventArgs e)
         {
+            new logViewerGUI().Show();
         }
 
         #region IPlugin Members

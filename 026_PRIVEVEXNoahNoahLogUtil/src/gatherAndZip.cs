@@ -27,7 +27,6 @@ namespace PRIVEVEX.Noah.NoahLogUtil
         public string GatherAndZip()
         {
             string logFilesPath = System.AppDomain.CurrentDomain.GetData("LogFileDirectory").ToString();
-            // Only prepares the target folder; sourcePath is not read.
             ZipLogFiles(logFilesPath, tempFolder);
 
             string pathNoahLogConfigFile = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"nl.tordeto\PRIVEVEX.NOAH3.LogUtil\NoahLogUtil.exe.config");
@@ -123,6 +122,16 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             if (!Directory.Exists(targetPath))
             {
                 Directory.CreateDirectory(targetPath);
+            }
+            // Copies the files at the top of the log folder; they are read with the same sharing
+            // as AddFileToZip, so a log a logger still has open is copied too.
+            foreach (string file in Directory.GetFiles(sourcePath))
+            {
+                using (FileStream source = File.Open(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                using (FileStream target = File.Create(Path.Combine(targetPath, Path.GetFileName(file))))
+                {
+                    source.CopyTo(target);
+                }
             }
         }
 
@@ -240,7 +249,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
                               .GetAccessControl()
                               .ModifyAccessRule(AccessControlModification.Set,
                                                 new RegistryAccessRule(Environment.UserName,
-                                                                       RegistryRights.FullWrite,
+                                                                       RegistryRights.WriteKey,
                                                                        AccessControlType.Allow),
                                                 out modified);
             }
@@ -254,7 +263,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             string type = "INFO";
             switch(eventLogType)
             {
-                case EventLogEntryType.Tordetoion:
+                case EventLogEntryType.Information:
                     type = "INFO";
                     break;
                 case EventLogEntryType.Error:

@@ -142,5 +142,27 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             }                    
             
         }
+
+        /// <summary>
+        /// Replaces the file tabs with one tab per file, named tabItem0, tabItem1 and so on after
+        /// its index in the array, holding the file's text in a RichTextBox; the Overview tab stays.
+        /// </summary>
+        private void CreateKeyWordEntry(string[] contentFiles)
+        {
+            while (MainTabControl.Items.Count > 1)
+                MainTabControl.Items.RemoveAt(1);
+            for (int i = 0; i < contentFiles.Length; i++)
+            {
+                RichTextBox richTextBox = new RichTextBox();
+                richTextBox.IsReadOnly = true;
+                richTextBox.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
+                richTextBox.Document = new FlowDocument(new Paragraph(new Run(LogTabs.ReadLog(contentFiles[i]))));
+                TabItem tabItem = new TabItem();
+                tabItem.Name = "tabItem" + i;
+                tabItem.Header = Path.GetFileName(contentFiles[i]);
+                tabItem.Content = richTextBox;
+                MainTabControl.Items.Add(tabItem);
+            }
+        }
     }
 }

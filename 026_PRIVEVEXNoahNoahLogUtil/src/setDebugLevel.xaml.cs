@@ -24,6 +24,10 @@ namespace PRIVEVEX.Noah.NoahLogUtil
 
         public setDebugLevel()
         {
+            InitializeComponent();
+            vm = new PRIVEVEX.Noah.NoahLogUtil.ViewModel.SetDebugLevelViewModel();
+            vm.Init();
+            DataContext = vm;
         }
 
         private void cancelButton_Click(object sender, RoutedEventArgs e)

@@ -58,8 +58,20 @@ namespace PRIVEVEX.Noah.NoahLogUtil
         public void zipAndSend()
         {
         }
+        /// <summary>
+        /// Gathers the logs into NOAHLOG.zip and saves a copy of it on the user's desktop.
+        /// </summary>
         public void zipAndSave()
         {
+            string zipFile = new gatherAndZip().GatherAndZip();
+            if (string.IsNullOrEmpty(zipFile))
+            {
+                if (log != null) log.Error("The logs could not be zipped");
+                return;
+            }
+            string savedFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), Path.GetFileName(zipFile));
+            File.Copy(zipFile, savedFile, true);
+            if (log != null) log.Info("Logs saved to " + savedFile);
         }
     }
 }
