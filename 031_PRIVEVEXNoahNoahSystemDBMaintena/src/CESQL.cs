@@ -1,17 +1,18 @@
 using CommonUtil;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
 
 namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
 {
     /// <summary>
-    /// SQL Server Compact implementation of ISQLAccess over a fixed .sdf file path.
+    /// SQL Server Compact implementation of ISQLAccess over the .sdf file that the SdfFilePath setting names.
     /// </summary>
     public class CESQL : ISQLAccess
     {
         private SqlCeConnection Connection = null;
-        private static string ConnectionString = @"Data Source=C:\ProgramData\Noah.4\ClientData\Noah.Database.sdf;Persist Security Info=False;";
+        private static string ConnectionString => @"Data Source=" + Properties.Settings.Default.SdfFilePath + ";Persist Security Info=False;";
 
         public void OpenConnection()
         {
@@ -47,7 +48,7 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
         /// <summary>
         /// Returns -1 on any failure instead of throwing, after rolling back and logging.
         /// </summary>
-        public int ExecuteNonQuery(string sql)
+        public int ExecuteNonQuery(string sql, params object[] values)
         {
             SqlCeTransaction transaction = null;
 
@@ -58,6 +59,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
                 transaction = this.Connection.BeginTransaction();                
                 SqlCeCommand command = new SqlCeCommand(s, this.Connection);
                 command.Transaction = transaction;
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
                 iRes = command.ExecuteNonQuery();
                 transaction.Commit();
             }
@@ -123,6 +126,43 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
             }
             return set;
         }
-        
+
+        /// <summary>
+        /// Opens its own connection when none is open, so it also works on a new instance.
+        /// </summary>
+        public bool TableExist(string table)
+        {
+            bool opened = this.Connection == null;
+            if (opened)
+                OpenConnection();
+            try
+            {
+                DataSet set = ExecuteSqlCeAdapter("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES");
+                return Repairers.Helper.NameExist(set.Tables[0].Rows, "TABLE_NAME", table);
+            }
+            finally
+            {
+                if (opened)
+                    CloseConnection();
+            }
+        }
+
+        public string GetValue(string column, string table)
+        {
+            object o = ExecuteScalar("SELECT [" + column + "] FROM [" + table + "]");
+            return o == null ? null : o.ToString();
+        }
+
+        public List<string> GetTableColumns(string table)
+        {
+            List<string> columns = new List<string>();
+            DataSet set = ExecuteSqlCeAdapter("SELECT TABLE_NAME, COLUMN_NAME FROM INFORMATION_SCHEMA.COLUMNS");
+            foreach (DataRow row in set.Tables[0].Rows)
+            {
+                if (row["TABLE_NAME"].ToString() == table)
+                    columns.Add(row["COLUMN_NAME"].ToString());
+            }
+            return columns;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using CommonUtil;
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Data;
@@ -115,7 +116,7 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
             return sSql;
         }
 
-        public int ExecuteNonQuery(string sql)
+        public int ExecuteNonQuery(string sql, params object[] values)
         {
             // Each statement runs in its own transaction and is committed on success, so every
             // call is atomic on its own.
@@ -128,6 +129,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
                 SqlCommand command = new SqlCommand(s, this.Connection);
                 command.Transaction = transaction;
                 command.CommandTimeout =  this.CommandTimeoutStd;
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
                 iRes = command.ExecuteNonQuery();
                 transaction.Commit();
             }
@@ -197,6 +200,24 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
                 new AppException("ExecuteSqlCeAdapter: " + ex.Message + "\r\nSql: >>>" + sql + "<<<");
             }
             return set;
+        }
+
+        public string GetValue(string column, string table)
+        {
+            object o = ExecuteScalar("SELECT [" + column + "] FROM [" + table + "]");
+            return o == null ? null : o.ToString();
+        }
+
+        public List<string> GetTableColumns(string table)
+        {
+            List<string> columns = new List<string>();
+            DataSet set = ExecuteSqlCeAdapter("SELECT TABLE_NAME, COLUMN_NAME FROM " + DatabaseName + ".INFORMATION_SCHEMA.COLUMNS");
+            foreach (DataRow row in set.Tables[0].Rows)
+            {
+                if (row["TABLE_NAME"].ToString() == table)
+                    columns.Add(row["COLUMN_NAME"].ToString());
+            }
+            return columns;
         }
 
     }

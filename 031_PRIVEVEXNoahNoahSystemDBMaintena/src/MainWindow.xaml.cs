@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using CommonUtil;
+using Util = PRIVEVEX.Noah.CommonUtil.Util;
 using SettingsCollection;
 using log4net;
 using System.Runtime.InteropServices;
@@ -387,14 +388,14 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
                     iProgress = 30;
                     ProgressBar.Dispatcher.Invoke((Action)(() => ProgressBar.Value = iProgress));
 
-                    Repairers.Action.RepairActions_Actiongroup_And_Files(this.SQLAccess, Actions, Errors);
+                    Repairers.Action.RepairActions_Actiongroup_And_Files(this.SQLAccess, Actions, Errors, _fastViewsFolderPath, _fastViewsFileExtension);
                 },
                 delegate()
                 {
                     iProgress = 40;
                     ProgressBar.Dispatcher.Invoke((Action)(() => ProgressBar.Value = iProgress));
 
-                    Repairers.Action.RepairActionGroups_And_Files(this.SQLAccess, Actions, Errors);
+                    Repairers.Action.RepairActionGroups_And_Files(this.SQLAccess, Actions, Errors, _fastViewsFolderPath, _fastViewsFileExtension);
                 },
                 delegate()
                 {
@@ -415,21 +416,21 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
                     iProgress = 70;
                     ProgressBar.Dispatcher.Invoke((Action)(() => ProgressBar.Value = iProgress));
 
-                    Repairers.Patient.CheckPatientFilePathRepair(this.SQLAccess, Actions, Errors);
+                    new Repairers.PatientRepairer(this.SQLAccess).Repair(ref Actions, ref Errors);
                 },
                 delegate()
                 {
                     iProgress = 80;
                     ProgressBar.Dispatcher.Invoke((Action)(() => ProgressBar.Value = iProgress));
 
-                    Repairers.Location.RepairLocationExtenssionRepair(this.SQLAccess, Actions, Errors);
+                    Repairers.Location.RepairLocationExtenssionRepair(this.SQLAccess, Actions, Errors, _fastViewsFolderPath, _fastViewsFileExtension);
                 },
                 delegate()
                 {
                     iProgress = 90;
                     ProgressBar.Dispatcher.Invoke((Action)(() => ProgressBar.Value = iProgress));
                     
-                    Repairers.User.Repair(this.SQLAccess, Actions, Errors);
+                    new Repairers.UserRepairer(this.SQLAccess).Repair(ref Actions, ref Errors);
                 },
                 delegate()
                 {

@@ -12,5 +12,17 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("C:\\ProgramData\\Noah.4\\ClientData\\Noah.Database.sdf")]
+        public string SdfFilePath {
+            get {
+                return ((string)(this["SdfFilePath"]));
+            }
+            set {
+                this["SdfFilePath"] = value;
+            }
+        }
     }
 }

@@ -1,6 +1,3 @@
-using PRIVEVEX.Common.Classes;
-using PRIVEVEX.Noah.NoahSystemDBMaintenance.Classes;
-using PRIVEVEX.Noah.NoahSystemDBMaintenance.DataAccess;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

@@ -1,7 +1,3 @@
-using PRIVEVEX.Common.Classes;
-using PRIVEVEX.Noah.NoahSystemDBMaintenance.Classes;
-using PRIVEVEX.Noah.NoahSystemDBMaintenance.DataAccess;
-
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 

@@ -56,9 +56,18 @@ namespace PRIVEVEX.Noah.CommonUtil
 			return new List<CActionConverter>();
 		}
 
+		/// <summary>
+		/// Drops the cached converters, loads them again with the XML map, and raises Updated.
+		/// </summary>
 		public static void ReloadActionConverterInfNET(object sender, EventArgs e)
 		{
+			lock (ActionConvert.ConvertDataLockObject)
+			{
+				ActionConvert.ActionConverters = null;
+				UpdateActionConverterInf(false);
+			}
 
+			Updated(null, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -71,7 +80,7 @@ namespace PRIVEVEX.Noah.CommonUtil
 			{
 				try
 				{
-					string path = "";
+					string path = ActionConverterHost.Instance.PlugInFolder;
 					CPlugInLoader<CActionConverter> converterLoader = new CPlugInLoader<CActionConverter>();
 					List<CActionConverter> converters = converterLoader.AssemblyLoader(path, false);
 
@@ -163,6 +172,7 @@ namespace PRIVEVEX.Noah.CommonUtil
 			foreach (CActionConverter actionConverter in ActionConvert.GetActionConverterInfNET(true))
 			{
 				if (actionConverter != null &&
+					actionConverter.ItemDataTypeCode == dataTypeCode &&
 					actionConverter.ItemConverterCodeFrom == fromFormat &&
 					actionConverter.ItemConverterCodeTo == toFormat)
 				{
@@ -295,7 +305,8 @@ namespace PRIVEVEX.Noah.CommonUtil
 				{
 					if (actionConverter != null)
 					{
-						if (actionConverter.ItemConverterCodeFrom == newFromFormat &&
+						if (actionConverter.ItemDataTypeCode == dataTypeCode &&
+								actionConverter.ItemConverterCodeFrom == newFromFormat &&
 								actionConverter.ItemConverterCodeTo == newToFormat)
 						{
 							// COM converters can need the data moved into the Noah layer before

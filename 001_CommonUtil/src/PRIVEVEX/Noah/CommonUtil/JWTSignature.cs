@@ -1,4 +1,3 @@
-using Privevex.Security.Cryptography;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 

@@ -1,4 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using Privevex.Log4Net;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Markup;
@@ -23,18 +27,25 @@ namespace PRIVEVEX.Noah.CommonUtil
         static string ErrorMessagesRes = "ErrorMessagesRes";
 
         /// <summary>
-        /// Returns 0 whatever Language is passed. Nothing is stored, so GetLanguage does not
-        /// reflect the value set here.
+        /// Language is a culture LCID; texts are looked up in it from now on. Returns the language
+        /// now in use.
         /// </summary>
         public static int SetLanguage(int Language)
         {
-            return 0;
+            lock (_locText)
+            {
+                _locText.ForceCulture = new CultureInfo(Language).Name;
+            }
+            return GetLanguage();
         }
 
         public static int GetLanguage()
         {
-            // Returns 0 regardless of any earlier SetLanguage call.
-            return 0;
+            // Until SetLanguage is called, the current UI culture.
+            lock (_locText)
+            {
+                return string.IsNullOrEmpty(_locText.ForceCulture) ? CultureInfo.CurrentUICulture.LCID : new CultureInfo(_locText.ForceCulture).LCID;
+            }
         }
 
         /// <summary>
@@ -44,9 +55,25 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static string Get(string ResNameResID)
         {
-            // Returns null for every ResNameResID, including null and empty, so callers that
-            // format or display the result must handle null.
-            return null;
+            // Null when the file has no such string, so callers that format or display the
+            // result must handle null.
+            return Resolve(ResourceName, ResNameResID);
+        }
+
+        /// <summary>
+        /// Looks the key up in the named resource file of this assembly, in the language set.
+        /// </summary>
+        static string Resolve(string resourceName, string key)
+        {
+            string text;
+            lock (_locText)
+            {
+                _locText.Assembly = typeof(Text).Assembly.GetName().Name;
+                _locText.Dict = resourceName;
+                _locText.Key = key;
+                _locText.ResolveLocalizedValue(out text);
+            }
+            return text;
         }
 
         #region Error
@@ -61,11 +88,21 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns>True if ok, False otherwise</returns>
         private static bool GetError2(string ResID, out int ErrorID, out string Titel, out string Msg)
         {
-            // Returns true while ErrorID is 0 and Titel and Msg are null, so a true result does
-            // not by itself mean a message was found.
+            // An entry holds the error number, the title and the text, separated by '|'.
             ErrorID = 0;
             Titel = null;
             Msg = null;
+
+            string entry = Resolve(ErrorMessagesRes, ResID);
+            if (entry == null)
+                return false;
+
+            string[] parts = entry.Split('|');
+            if (parts.Length != 3 || !int.TryParse(parts[0], out ErrorID))
+                return false;
+
+            Titel = parts[1];
+            Msg = parts[2];
             return true;
         }
 
@@ -78,11 +115,12 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="Msg"></param>
         private static void FatalError(string ResName, out int ErrorID, out string Titel, out string Msg)
         {
-            // Out parameters must be assigned on every path; here all three are reset to 0 or null
-            // and the method returns normally.
-            ErrorID = 0;
-            Titel = null;
-            Msg = null;
+            // The error is logged and reported as -1 with the resource name for title and text;
+            // the caller shuts the app down.
+            CLog.LogError("No error message " + ResName + " in " + ErrorMessagesRes);
+            ErrorID = -1;
+            Titel = ResName;
+            Msg = ResName;
         }
 
         /// <summary>
@@ -96,20 +134,18 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="Msg">The error message text description from the resource file.</param>
         public static void GetError(string ResID, out int ErrorID, out string Titel, out string Msg)
         {
-            // Any ResID, including null, gives ErrorID 0 and null Titel and Msg.
-            ErrorID = 0;
-            Titel = null;
-            Msg = null;
+            if (!GetError2(ResID, out ErrorID, out Titel, out Msg))
+                FatalError(ResID, out ErrorID, out Titel, out Msg);
         }
         #endregion
 
         #region Help and Documentation
         /// <summary>
-        /// fileName falls back to "NoahHelp" when omitted. The method returns null for any input.
+        /// fileName falls back to "NoahHelp" when omitted; the help file is a .chm file.
         /// </summary>
         static string BuildHelpFileName(string applicationDir, string fileName = "NoahHelp")
         {
-            return null;
+            return Path.ChangeExtension(Path.Combine(applicationDir, fileName), ".chm");
         }
 
         /// <summary>
@@ -120,8 +156,7 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static bool LoadHelpText(HelpTextID ht)
         {
-            // Returns true for every topic, so true does not confirm that a help file exists.
-            return true;
+            return LoadHelpText(ht, AppDomain.CurrentDomain.BaseDirectory);
         }
 
         /// <summary>
@@ -133,8 +168,7 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static bool LoadHelpText(HelpTextID ht, string LocationToNoahInst)
         {
-            // Returns true for any path, including null or empty.
-            return true;
+            return LoadHelpText(ht, LocationToNoahInst, "NoahHelp");
         }
 
         /// <summary>
@@ -153,8 +187,14 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static bool LoadHelpText(HelpTextID ht, string LocationToNoahInst, string helpFileName)
         {
-            // Returns true whatever helpFileName holds. The thread-dependent override in the
+            // False when there is no such help file. The thread-dependent override in the
             // summary does not happen in this body.
+            string helpFile = BuildHelpFileName(LocationToNoahInst, helpFileName);
+            if (!File.Exists(helpFile))
+                return false;
+
+            // The HTML Help viewer opens the file at the topic's map id.
+            Process.Start("hh.exe", "-mapid " + (int)ht + " \"" + helpFile + "\"");
             return true;
         }
         #endregion
@@ -191,6 +231,8 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="e"></param>
         public static void CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
+            DependencyObject element = sender as DependencyObject;
+            e.CanExecute = element != null && element.ReadLocalValue(TopicIDProperty) != DependencyProperty.UnsetValue;
         }
 
         /// <summary>
@@ -200,23 +242,24 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="e"></param>
         public static void Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            Text.LoadHelpText(GetTopicID((DependencyObject)sender));
         }
 
         /// <summary>
-        /// Returns default(HelpTextID) for any obj, including null. The XAML parser needs this
-        /// Get/Set pair named after "TopicID" to accept the attached property syntax.
+        /// default(HelpTextID) when obj has no topic. The XAML parser needs this Get/Set pair named
+        /// after "TopicID" to accept the attached property syntax.
         /// </summary>
         public static HelpTextID GetTopicID(DependencyObject obj)
         {
-            return default(HelpTextID);
+            return (HelpTextID)obj.GetValue(TopicIDProperty);
         }
 
         /// <summary>
-        /// Leaves obj unchanged. The name must stay SetTopicID to match the registered "TopicID"
-        /// property.
+        /// The name must stay SetTopicID to match the registered "TopicID" property.
         /// </summary>
         public static void SetTopicID(DependencyObject obj, HelpTextID value)
         {
+            obj.SetValue(TopicIDProperty, value);
         }
     }
 }

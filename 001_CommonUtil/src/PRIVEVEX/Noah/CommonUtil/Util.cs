@@ -39,6 +39,7 @@ namespace PRIVEVEX.Noah.CommonUtil
         public static extern short GetVersionEx(ref OSVERSIONINFO o);
 
 
+        public static readonly string ProductName = "Noah";
         public static readonly string HWVersionPrefix = "HW";
         public static readonly int HWVersion = 2;           
         /// <summary>
@@ -89,8 +90,8 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static string GetTempPathAllUsers()
         {
-            // Returns null.
-            return null;
+            // The machine's TEMP folder, or the process's where the machine names none.
+            return Environment.GetEnvironmentVariable("TEMP", EnvironmentVariableTarget.Machine) ?? System.IO.Path.GetTempPath();
         }
         /// <summary>
         /// The installer work file with full path
@@ -104,7 +105,7 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <returns></returns>
         public static string GetNoahDataPath()
         {
-            return null;
+            return NoahDataPath;
         }
 
         /// <summary>
@@ -117,7 +118,7 @@ namespace PRIVEVEX.Noah.CommonUtil
 
         public static string GetNoahDataPathLogs()
         {
-            return null;
+            return System.IO.Path.Combine(NoahDataPath, "Logs");
         }
 
         public static string GetNoahDataPathConfigFiles()
@@ -461,11 +462,34 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <summary>
         /// Removes all files and subdirectories in Noah log directory.
         /// </summary>
-        /// <param name="omitFiles">These files will not be removed.</param>
-        public static bool CleanLogDir(string[] omitFiles)
+        /// <param name="omitFiles">These files will not be removed: names that start with one of
+        /// them, case ignored. May be null.</param>
+        /// <returns>False when something could not be removed.</returns>
+        public static bool CleanLogDir(params string[] omitFiles)
         {
-            // Returns true without touching the log folder. omitFiles may be null.
-            return true;
+            try
+            {
+                DirectoryInfo logDir = new DirectoryInfo(GetNoahDataPathLogs());
+                if (!logDir.Exists)
+                    return true;
+
+                foreach (FileSystemInfo entry in logDir.GetFileSystemInfos())
+                {
+                    if (omitFiles != null && omitFiles.Any(o => entry.Name.StartsWith(o, StringComparison.OrdinalIgnoreCase)))
+                        continue;
+
+                    if (entry is DirectoryInfo)
+                        ((DirectoryInfo)entry).Delete(true);
+                    else
+                        entry.Delete();
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetLogger(typeof(Util)).Error("CleanLogDir", ex);
+                return false;
+            }
         }
 
         /// <summary>

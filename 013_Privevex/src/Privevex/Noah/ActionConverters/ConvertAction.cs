@@ -2,6 +2,7 @@ namespace Privevex.Noah.ActionConverters
 {
     using System;
 
+    using NoahDataInterfaces;
     using Privevex.Noah.ActionConverters.Impedance;
     using Privevex.Noah.ActionConverters.HearInstFit;
     using Privevex.Noah.ActionConverters.HearInstSelect;

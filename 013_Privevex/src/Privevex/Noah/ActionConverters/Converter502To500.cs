@@ -34,8 +34,8 @@ namespace Privevex.Noah.ActionConverters
             // Moves every element into the 5.0.0 default namespace first, so elements inserted
             // later inherit it through GetDefaultNamespace.
             var doc = XDocumentUtils.UpdateDefaultNamespace(XDocumentUtils.GetXDocument(publicData), "http://www.rkb.com/NOAH/Data/5.0.0");
-            Delete502Elements(doc);
             ComplexUpdates502Elements(doc);
+            Delete502Elements(doc);
             Update502EnumValues(doc);
             UpdateRootElementAttributes(doc);
             // Removes xsi:schemaLocation, matched by local name, because it points at the newer

@@ -23,6 +23,15 @@ namespace Privevex.Noah.ActionConverters.Impedance
         /// </summary>
         const short NoValue = -32767;
 
+        static readonly ILog log = LogManager.GetLogger(typeof(Impedance));
+
+        /// <summary>
+        /// The xsi namespace declared on the root of the XML written from format 100.
+        /// </summary>
+        const string xmlnsPrefix500 = "xsi";
+        const string xsins500 = "xmlns:" + xmlnsPrefix500;
+        const string xmlnsUrl500 = "http://www.w3.org/2001/XMLSchema-instance";
+
         public static short? DefaultArgumentUnitValue = (short)TUnit.CubicCentimetrer;
         public static short? DefaultGradientUnitValue = (short)TUnit.DekaPascal;
 
@@ -347,7 +356,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 {
                     return;
                 }
-                var nl = n.SelectNodes("CPoint", nsmgr);
+                var nl = n.SelectNodes("Point", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -379,14 +388,14 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 // DefaultArgumentUnitValue is static and shared, so every unit decoded here
                 // becomes the fallback for later units and later records. Decoding order therefore
                 // affects what missing units turn into.
-                ArgUnit1 = TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors, DefaultArgumentUnitValue);
+                ArgUnit1 = Utils.TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors, DefaultArgumentUnitValue);
                 if (ArgUnit1 != (TUnit)NoValue)
                 {
                     // The last recognised unit is remembered so that a following unreadable or
                     // missing unit falls back to it, not to the original default.
                     DefaultArgumentUnitValue = (short)ArgUnit1;
                 }
-                ArgUnit2 = TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors, DefaultArgumentUnitValue);
+                ArgUnit2 = Utils.TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors, DefaultArgumentUnitValue);
                 if (ArgUnit2 != (TUnit)NoValue)
                 {
                     DefaultArgumentUnitValue = (short)ArgUnit2;
@@ -443,8 +452,8 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     return;
                 }
 
-                Try2Parse(ArgUnit1, NoahXmlReader.getElementData(n, "Unit1", nsmgr), out ArgUnit1);
-                Try2Parse(ArgUnit2, NoahXmlReader.getElementData(n, "Unit2", nsmgr), out ArgUnit2);
+                Utils.Try2Parse(ArgUnit1, NoahXmlReader.getElementData(n, "Unit1", nsmgr), out ArgUnit1);
+                Utils.Try2Parse(ArgUnit2, NoahXmlReader.getElementData(n, "Unit2", nsmgr), out ArgUnit2);
             }
         }
 
@@ -544,7 +553,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 GradientVal.Decode(br);
                 // Unlike the compliance unit, the gradient unit has no remembered fallback; an
                 // unknown value stays NoValue and is written with DefaultGradientUnitValue.
-                GradientUnit = TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors);
+                GradientUnit = Utils.TryParseEnumWithDefault<TUnit>(br.ReadInt16(), (TUnit)NoValue, ref parseerrors);
             }
             internal void Encode(BlobWriter bw)
             {
@@ -588,8 +597,8 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     return;
                 }
 
-                GradientVal.Decode(n.SelectSingleNode("Compl", nsmgr), nsmgr);
-                Try2Parse(GradientUnit, NoahXmlReader.getElementData(n, "Unit", nsmgr), out GradientUnit);
+                GradientVal.Decode(n.SelectSingleNode("Gradient", nsmgr), nsmgr);
+                Utils.Try2Parse(GradientUnit, NoahXmlReader.getElementData(n, "Unit", nsmgr), out GradientUnit);
             }
         }
 
@@ -631,7 +640,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 Gradient.Decode(br);
                 Pressure = br.ReadInt16();
                 ResFreq = br.ReadInt16();
-                Result = TryParseEnumWithDefault<TTympResult>(br.ReadInt16(), (TTympResult)NoValue, ref parseerrors);
+                Result = Utils.TryParseEnumWithDefault<TTympResult>(br.ReadInt16(), (TTympResult)NoValue, ref parseerrors);
                 MeasCond.Decode(br);
             }
             internal void Encode(BlobWriter bw)
@@ -725,7 +734,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 Gradient.Decode(n.SelectSingleNode("Grad", nsmgr), nsmgr);
                 Pressure = NoahXmlReader.getShortElement(n, "Press", nsmgr, NoValue);
                 ResFreq = NoahXmlReader.getShortElement(n, "ResFreq", nsmgr, NoValue);
-                Try2Parse(Result, NoahXmlReader.getElementData(n, "Res", nsmgr), out Result);
+                Utils.Try2Parse(Result, NoahXmlReader.getElementData(n, "Res", nsmgr), out Result);
                 MeasCond.Decode(n.SelectSingleNode("MeasCond", nsmgr), nsmgr);
             }
         }
@@ -753,7 +762,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
             internal void Decode(BlobReader br)
             {
                 SweepSpeed = br.ReadInt16();
-                RecordMode = TryParseEnumWithDefault<TRecordMode>(br.ReadInt16(), (TRecordMode)NoValue, ref parseerrors);
+                RecordMode = Utils.TryParseEnumWithDefault<TRecordMode>(br.ReadInt16(), (TRecordMode)NoValue, ref parseerrors);
                 ProbeFreq = br.ReadInt16();
                 // A missing probe frequency decodes as 226, but _probeFreqFound stays false, so
                 // the default alone does not mark the test as holding data.
@@ -819,7 +828,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     return;
                 }
                 SweepSpeed = NoahXmlReader.getShortElement(n, "Sweep", nsmgr, NoValue);
-                Try2Parse(RecordMode, NoahXmlReader.getElementData(n, "Mode", nsmgr), out RecordMode);
+                Utils.Try2Parse(RecordMode, NoahXmlReader.getElementData(n, "Mode", nsmgr), out RecordMode);
                 ProbeFreq = NoahXmlReader.getShortElement(n, "PrbFreq", nsmgr, NoValue);
             }
         }
@@ -1191,7 +1200,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     return;
                 }
 
-                var nl = n.SelectNodes("PrsPoint", nsmgr);
+                var nl = n.SelectNodes("Point", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1258,8 +1267,8 @@ namespace Privevex.Noah.ActionConverters.Impedance
             internal void Decode(BlobReader br)
             {
                 SignalLevel = br.ReadInt16();
-                SignalType = TryParseEnumWithDefault<TSignalType>(br.ReadInt16(), (TSignalType)NoValue, ref parseerrors);
-                SignalOutput = TryParseEnumWithDefault<TSignalOutput>(br.ReadInt16(), (TSignalOutput)NoValue, ref parseerrors);
+                SignalType = Utils.TryParseEnumWithDefault<TSignalType>(br.ReadInt16(), (TSignalType)NoValue, ref parseerrors);
+                SignalOutput = Utils.TryParseEnumWithDefault<TSignalOutput>(br.ReadInt16(), (TSignalOutput)NoValue, ref parseerrors);
                 Frequency = br.ReadInt16();
                 Pressure = br.ReadInt16();
                 ProbeFreq = br.ReadInt16();
@@ -1273,7 +1282,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 {
                     _probeFreqFound = true;
                 }
-                TestType = TryParseEnumWithDefault<TRflxTestType>(br.ReadInt16(), (TRflxTestType)NoValue, ref parseerrors);
+                TestType = Utils.TryParseEnumWithDefault<TRflxTestType>(br.ReadInt16(), (TRflxTestType)NoValue, ref parseerrors);
                 CanalVol.Decode(br);
             }
             internal void Encode(BlobWriter bw)
@@ -1365,12 +1374,12 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     return;
                 }
                 SignalLevel = NoahXmlReader.getShortElement(n, "Signal", nsmgr, NoValue, 10);
-                Try2Parse(SignalType, NoahXmlReader.getElementData(n, "SigType", nsmgr), out SignalType);
-                Try2Parse(SignalOutput, NoahXmlReader.getElementData(n, "SigOut", nsmgr), out SignalOutput);
+                Utils.Try2Parse(SignalType, NoahXmlReader.getElementData(n, "SigType", nsmgr), out SignalType);
+                Utils.Try2Parse(SignalOutput, NoahXmlReader.getElementData(n, "SigOut", nsmgr), out SignalOutput);
                 Frequency = NoahXmlReader.getShortElement(n, "Freq", nsmgr, NoValue);
                 Pressure = NoahXmlReader.getShortElement(n, "Press", nsmgr, NoValue);
                 ProbeFreq = NoahXmlReader.getShortElement(n, "PrbFreq", nsmgr, NoValue);
-                Try2Parse(TestType, NoahXmlReader.getElementData(n, "Mode", nsmgr), out TestType);
+                Utils.Try2Parse(TestType, NoahXmlReader.getElementData(n, "Mode", nsmgr), out TestType);
                 CanalVol.Decode(n.SelectSingleNode("Compl", nsmgr), nsmgr);
             }
         }
@@ -1541,7 +1550,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 {
                     return;
                 }
-                var nl = n.SelectNodes("CPoint", nsmgr);
+                var nl = n.SelectNodes("Point", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1627,8 +1636,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 {
                     return;
                 }
-                // XML decode reads a Curve child, while Encode writes the curve as CCurve.
-                ReflexCrv.Decode(n.SelectSingleNode("Curve", nsmgr), nsmgr);
+                ReflexCrv.Decode(n.SelectSingleNode("CCurve", nsmgr), nsmgr);
                 Result = NoahXmlReader.getShortElement(n, "Res", nsmgr, NoValue);
                 ImpMeasCond.Decode(n.SelectSingleNode("MeasCond", nsmgr), nsmgr);
             }
@@ -1730,7 +1738,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 {
                     return;
                 }
-                var nl = srcnode.SelectNodes("Tymp", nsmgr);
+                var nl = srcnode.SelectNodes("Result", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1740,7 +1748,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     }
                 }
 
-                nl = srcnode.SelectNodes("Rflx", nsmgr);
+                nl = srcnode.SelectNodes("ReflexResult", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1750,7 +1758,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     }
                 }
 
-                nl = srcnode.SelectNodes("Int", nsmgr);
+                nl = srcnode.SelectNodes("Intact1000Hz", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1760,7 +1768,7 @@ namespace Privevex.Noah.ActionConverters.Impedance
                     }
                 }
 
-                nl = srcnode.SelectNodes("Perf", nsmgr);
+                nl = srcnode.SelectNodes("PerfTest", nsmgr);
                 if (nl != null)
                 {
                     int cnt = 0;
@@ -1963,12 +1971,12 @@ namespace Privevex.Noah.ActionConverters.Impedance
 
             if (Utils.IsOfDataFormat(fromFormat, 500) && toFormat == 501)
             {
-                return new Converter500To501().Convert(publicData);
+                return new global::NoahActionConverters.Impedance.Converter500To501().Convert(publicData);
             }
 
             if (Utils.IsOfDataFormat(fromFormat, 501) && toFormat == 500)
             {
-                return new Converter501To500().Convert(publicData);
+                return new global::NoahActionConverters.Impedance.Converter501To500().Convert(publicData);
             }
 
             // Format pairs not handled above return null instead of throwing.

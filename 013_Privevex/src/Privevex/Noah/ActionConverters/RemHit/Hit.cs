@@ -84,6 +84,7 @@ namespace Privevex.Noah.ActionConverters.RemHit
 
                     XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmldoc.NameTable);
                     nsmgr.AddNamespace("riZnAeYl8plt05DY3", "");
+                    nsmgr.AddNamespace("ns1", "");
 
                     XmlNode srcnode = xmldoc.SelectSingleNode(RemoteControlCommon.HIT_DATA_ROOT, nsmgr);
                     // A missing root is logged but not treated as an error; the output then
@@ -113,6 +114,7 @@ namespace Privevex.Noah.ActionConverters.RemHit
 
                     XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmldoc.NameTable);
                     nsmgr.AddNamespace("riZnAeYl8plt05DY3", "");
+                    nsmgr.AddNamespace("ns1", "");
 
                     XmlNode srcnode = xmldoc.SelectSingleNode(RemoteControlCommon.HIT_DATA_ROOT, nsmgr);
                     if (srcnode == null)

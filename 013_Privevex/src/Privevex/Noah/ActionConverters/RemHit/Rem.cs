@@ -110,6 +110,7 @@ namespace Privevex.Noah.ActionConverters.RemHit
 
                     XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmldoc.NameTable);
                     nsmgr.AddNamespace("HF6kHh8iMza", "");
+                    nsmgr.AddNamespace("ns1", "");
 
                     XmlNode srcnode = xmldoc.SelectSingleNode(RemoteControlCommon.REM_DATA_ROOT, nsmgr);
                     // A missing root is only logged; the binary output is then built from default
@@ -139,6 +140,7 @@ namespace Privevex.Noah.ActionConverters.RemHit
 
                     XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmldoc.NameTable);
                     nsmgr.AddNamespace("HF6kHh8iMza", "");
+                    nsmgr.AddNamespace("ns1", "");
 
                     XmlNode srcnode = xmldoc.SelectSingleNode(RemoteControlCommon.REM_DATA_ROOT, nsmgr);
                     if (srcnode == null)

@@ -91,5 +91,24 @@ namespace Privevex.Noah.ActionConverters.Utility
                 throw;
             }
         }
+
+        /// <summary>
+        /// A record string: its length in characters as Int32, then the characters in the writer's
+        /// encoding (UTF-8). A null string is written as an empty one.
+        /// </summary>
+        public void WriteRecString(string s)
+        {
+            s = s ?? string.Empty;
+            Write(s.Length);
+            Write(s.ToCharArray());
+        }
+
+        /// <summary>
+        /// A timestamp: the ticks of the DateTime as Int64.
+        /// </summary>
+        public void WriteTimestamp(DateTime value)
+        {
+            Write(value.Ticks);
+        }
     }
 }

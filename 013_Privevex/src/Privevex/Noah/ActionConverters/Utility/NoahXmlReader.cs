@@ -1,4 +1,3 @@
-using Privevex.noah.DataInterfaces;
 using log4net;
 using System;
 using System.Globalization;
@@ -489,8 +488,9 @@ namespace Privevex.Noah.ActionConverters.Utility
                 {
                     char[] trimchars = {' ', '\n', '\r'};
                     tmpData = tmpData.Trim(trimchars);
+                    // The writers give "yes" and "no" as well as "true" and "false".
                     if (tmpData.Length > 0)
-                        retval = Convert.ToBoolean(tmpData);
+                        retval = tmpData.Equals("yes", StringComparison.OrdinalIgnoreCase) || (!tmpData.Equals("no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(tmpData));
                 }
             }
             catch

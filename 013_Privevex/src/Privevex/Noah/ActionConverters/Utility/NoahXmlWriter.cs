@@ -1,4 +1,3 @@
-using Privevex.noah.DataInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
