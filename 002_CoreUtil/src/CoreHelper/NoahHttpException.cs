@@ -25,9 +25,9 @@ namespace CoreHelper
         {
             // These checks run after the base constructor call. A null response has already thrown
             // a NullReferenceException from response.Length before this line.
-            Contract.Requires<ArgumentNullException>(message != null);
-            Contract.Requires<ArgumentNullException>(response != null);
-            Contract.Requires<ArgumentNullException>(headers != null);
+            if (message == null) throw new ArgumentNullException("message");
+            if (response == null) throw new ArgumentNullException("response");
+            if (headers == null) throw new ArgumentNullException("headers");
 
             StatusCode = statusCode;
             Response = response;

@@ -120,8 +120,11 @@ namespace CoreHelper
         /// <returns>True for getting the connection status with all successful response. Else otherwise.</returns>
         public System.Boolean GetStatus(System.Int32 SerialNo)
         {
-            // This method always returns true and does not read SerialNo or any field.
-            return true;
+            // No licence web server is set (LicenseWEBServerURL is never assigned), so the serial
+            // No. has no record: the status becomes the empty record and the check fails.
+            this.SerialNoReq = SerialNo.ToString();
+            this.Status = -1;
+            return false;
         }
 
         /// <summary>

@@ -21,7 +21,8 @@ namespace CoreHelper
         private static readonly CommonUtil.ActionConverterHost ActionConverterHostInstance = CommonUtil.ActionConverterHost.Instance;
 
         /// <summary>
-        /// DataTypes is not read or written by any member of this class.
+        /// The data types and their format chains, set by SetDataTypes; Convert and
+        /// IsLegalDataType read them.
         /// </summary>
         private static System.Collections.Generic.List<PRIVEVEX.Noah.CommonUtil.CDataType> DataTypes;
 
@@ -29,7 +30,7 @@ namespace CoreHelper
         {
             // Each time ActionConvert raises Updated, its current converters are pushed into the
             // shared host. The host then stays in step with ActionConvert.
-            PRIVEVEX.Noah.CommonUtil.ActionConvert.Updated += (sender, args) => { ActionConverterHostInstance.AddBiDirectionalConverters(PRIVEVEX.Noah.CommonUtil.ActionConvert.Converters); };
+            PRIVEVEX.Noah.CommonUtil.ActionConvert.Updated += (sender, args) => { ActionConverterHostInstance.AddBiDirectionalConverters(PRIVEVEX.Noah.CommonUtil.ActionConvert.GetActionConverters(true)); };
         }
 
         public static System.Collections.Generic.List<PRIVEVEX.Noah.CommonUtil.CActionConverter> Converters
@@ -60,7 +61,7 @@ namespace CoreHelper
                     if (ActionConverterHostInstance.Converters == null)
                         throw new Exception("need to set the datatypes");
 
-                    output = ActionConvert.Convert(datatypecode, fromFmt, toFmt, data);
+                    output = ActionConvert.Convert(DataTypes, datatypecode, fromFmt, toFmt, data);
                 }
                 catch (Exception e)
                 {
@@ -91,8 +92,7 @@ namespace CoreHelper
         /// <param name="dataTypes">the datatypes</param>
         public static void SetDataTypes(System.Collections.Generic.List<global::PRIVEVEX.Noah.CommonUtil.CDataType> dataTypes)
         {
-            // The list is stored on ActionConvert itself; this class does not keep it.
-            ActionConvert.DataTypes = dataTypes;
+            DataTypes = dataTypes;
         }
 
         /// <summary>
@@ -103,7 +103,8 @@ namespace CoreHelper
         /// <returns>if it is</returns>
         public static bool IsLegalDataType(short code, short format)
         {
-            return ActionConvert.IsLegalDataType(code, format);
+            // Legal when the data type is known and the format is in its chain.
+            return DataTypes != null && DataTypes.Exists(dt => dt.Code == code && Array.IndexOf(dt.Formats, format) >= 0);
         }
     }
 }

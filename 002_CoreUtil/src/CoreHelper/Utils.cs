@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 using CommonUtil;
-using FileOperations;
 using System.Security.Permissions;
 using System.Drawing.Imaging;
 using System.Windows;

@@ -87,8 +87,7 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static AppPermission MakeAppPermission(int permissionID, string name, DataType type, bool required, bool def, bool readOnly, int minLength, int maxLength)
     {
-      // Returns the default value of AppPermission whatever the arguments are.
-      return default(AppPermission);
+      return AppPermission.MakeAppPermission(permissionID, name, type, required, def, readOnly, minLength, maxLength);
     }
 
     //=== method GetDefaultAppPermissions()
@@ -153,9 +152,8 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static int CmpPermissionID(AppPermission ap1, AppPermission ap2)
     {
-      // Always returns 0, so a sort that uses it treats every pair of permissions as equal. It
-      // gives no defined order by ID.
-      return 0;
+      // Orders permissions by ID, for List.Sort.
+      return ap1.PermissionID.CompareTo(ap2.PermissionID);
     }
 
     //=== method FormatAppPermission()

@@ -1,3 +1,7 @@
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+
 namespace CoreUtil
 {
   /// <summary>
@@ -156,6 +160,28 @@ namespace CoreUtil
                           bool requireExportPassword,
                           bool requireExportNote)
     {
+    }
+
+    /// <summary>
+    /// Writes the settings as XML to the file, replacing it.
+    /// </summary>
+    public void SaveAsXml(string fileName)
+    {
+      using (var stream = new FileStream(fileName, FileMode.Create))
+        new XmlSerializer(typeof(LoginSystemInf)).Serialize(stream, this);
+    }
+
+    /// <summary>
+    /// Reads the file written by SaveAsXml. A missing file gives the default settings; a file
+    /// that does not hold LoginSystemInf throws.
+    /// </summary>
+    public static object GetXmlSettingsAsObject(string fileName)
+    {
+      if (!File.Exists(fileName))
+        return new LoginSystemInf();
+      using (var stream = File.OpenRead(fileName))
+      using (XmlReader reader = XmlReader.Create(stream))
+        return CoreUtility._Deserialize(typeof(LoginSystemInf), reader);
     }
   }
 }

@@ -7,12 +7,18 @@ namespace CoreUtil
   public class ResourceUtility
   {
     /// <summary>
-    /// Returns null for any resource name and assembly.
+    /// The text of an embedded resource of the assembly, or null when it has no such resource.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static String GetFromResources(String resourceName, Assembly assem)
     {
-      return default(string);
+      using (System.IO.Stream stream = assem.GetManifestResourceStream(resourceName))
+      {
+        if (stream == null)
+          return null;
+        using (var reader = new System.IO.StreamReader(stream))
+          return reader.ReadToEnd();
+      }
     }
   }
 }

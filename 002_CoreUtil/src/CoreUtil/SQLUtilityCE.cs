@@ -1,6 +1,7 @@
 using System;
 
 using NoahDataObjects;
+using Privevex.Noah.Public.Model;
 
 namespace CoreUtil
 {
@@ -28,63 +29,73 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static Guid GetDataAsGuid(object o)
     {
-      // Returns Guid.Empty for any input, including null and DBNull.
-      return default(Guid);
+      // Null and DBNull give Guid.Empty; text is parsed.
+      if (o == null || o is DBNull)
+        return Guid.Empty;
+      if (o is Guid)
+        return (Guid)o;
+      return new Guid(o.ToString());
     }
 
     //=== method GetDataAsByteArray()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static byte[] GetDataAsByteArray(object o)
     {
-      // Returns null for any input.
-      return default(byte[]);
+      // Null and DBNull give null.
+      return o as byte[];
     }
 
     //=== method GetAppDataType()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static AppType GetAppDataType(object o)
     {
-      return default(AppType);
+      return (AppType)GetDataAsInt(o);
     }
 
     //=== method GetDataAsString()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static string GetDataAsString(object o)
     {
-      // Returns null for any input.
-      return default(string);
+      // Null and DBNull give null.
+      return GetDataAsString(o, null);
     }
 
     //=== method GetDataAsGUID()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static Guid GetDataAsGUID(object o)
     {
-      // Returns Guid.Empty, the same result as GetDataAsGuid.
-      return default(Guid);
+      // The same result as GetDataAsGuid.
+      return GetDataAsGuid(o);
     }
 
     //=== method GetDataAsNullableGUID()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static Guid? GetDataAsNullableGUID(object o)
     {
-      // Returns null, meaning no Guid, for any input.
-      return default(Guid?);
+      // Null and DBNull give null, meaning no Guid.
+      if (o == null || o is DBNull)
+        return null;
+      return GetDataAsGuid(o);
     }
 
     //=== static method GetDataAsString
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static string GetDataAsString(object o, string df)
     {
-      // Returns null and ignores df.
-      return default(string);
+      // Null and DBNull give df.
+      if (o == null || o is DBNull)
+        return df;
+      return o.ToString();
     }
 
     //=== static method GetDataAsInt
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static int GetDataAsInt(object o, int defaultValue)
     {
-      // Returns 0 and ignores defaultValue.
-      return 0;
+      // Null and DBNull give defaultValue.
+      if (o == null || o is DBNull)
+        return defaultValue;
+      return Convert.ToInt32(o);
     }
 
 
@@ -92,33 +103,36 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static int GetDataAsInt(object o)
     {
-      // Returns 0 for any input.
-      return 0;
+      // Null and DBNull give 0.
+      return GetDataAsInt(o, 0);
     }
 
     //=== method GetDataAsShort()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static short GetDataAsShort(object o, short defaultValue)
     {
-      // Returns 0 and ignores defaultValue.
-      return 0;
+      // Null and DBNull give defaultValue.
+      if (o == null || o is DBNull)
+        return defaultValue;
+      return Convert.ToInt16(o);
     }
 
     //=== method GetDataAsShort()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static short GetDataAsShort(object o)
     {
-      // Returns 0 for any input.
-      return 0;
+      // Null and DBNull give 0.
+      return GetDataAsShort(o, 0);
     }
 
     //=== static method GetDataAsDateTime
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static DateTime GetDataAsDateTime(object o, DateTime defaultValue)
     {
-      // Returns DateTime.MinValue, the year 1, and ignores defaultValue. That value lies below
-      // MinSqlDate, 1753-01-01, so it falls outside the supported range.
-      return default(DateTime);
+      // Null and DBNull give defaultValue.
+      if (o == null || o is DBNull)
+        return defaultValue;
+      return Convert.ToDateTime(o);
     }
 
 
@@ -126,16 +140,18 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static DateTime GetDataAsDateTime(object o)
     {
-      // Returns DateTime.MinValue, which is earlier than MinSqlDate.
-      return default(DateTime);
+      // Null and DBNull give DateTime.MinValue, which is earlier than MinSqlDate.
+      return GetDataAsDateTime(o, DateTime.MinValue);
     }
 
     //=== method GetDataAsBoolean()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static bool GetDataAsBoolean(object o)
     {
-      // Always returns true, even for null input.
-      return true;
+      // Null and DBNull give false.
+      if (o == null || o is DBNull)
+        return false;
+      return Convert.ToBoolean(o);
     }
     #endregion Get DataBase Data values methods
 
@@ -145,8 +161,10 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLData(byte[] bs)
     {
-      // Returns null whatever the bytes are.
-      return null;
+      // Null is stored as DBNull.
+      if (bs == null)
+        return DBNull.Value;
+      return bs;
     }
 
 
@@ -154,42 +172,54 @@ namespace CoreUtil
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLData(string s)
     {
-      // Returns null whatever the string is.
-      return null;
+      // Null is stored as DBNull.
+      if (s == null)
+        return DBNull.Value;
+      return s;
     }
 
     //=== method GetSQLData()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLData(DateTime dt)
     {
-      // Returns null for any date. The supported range is MinSqlDate, 1753-01-01 00:00:00.000, to
-      // MaxSqlDate. MaxSqlDate is 9999-12-31 00:00 minus 1 ms, which gives 9999-12-30
-      // 23:59:59.999, not the end of 31 December.
-      return null;
+      // A date outside the supported range is stored as DBNull. The range is MinSqlDate,
+      // 1753-01-01 00:00:00.000, to MaxSqlDate. MaxSqlDate is 9999-12-31 00:00 minus 1 ms, which
+      // gives 9999-12-30 23:59:59.999, not the end of 31 December.
+      if (dt < MinSqlDate || dt > MaxSqlDate)
+        return DBNull.Value;
+      return dt;
     }
 
     //=== method GetSQLDataNotNull()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLDataNotNull(DateTime dt)
     {
-      // Returns null for any date, despite its name.
-      return null;
+      // Never DBNull: a date outside the supported range is moved to its nearest end.
+      if (dt < MinSqlDate)
+        return MinSqlDate;
+      if (dt > MaxSqlDate)
+        return MaxSqlDate;
+      return dt;
     }
 
     //=== method GetSQLData()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLData(int? i)
     {
-      // Returns null whether i has a value or not.
-      return null;
+      // No value is stored as DBNull.
+      if (!i.HasValue)
+        return DBNull.Value;
+      return i.Value;
     }
 
     //=== method GetSQLData()
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public static object GetSQLData(Guid? guid)
     {
-      // Returns null whether guid has a value or not.
-      return null;
+      // No value is stored as DBNull.
+      if (!guid.HasValue)
+        return DBNull.Value;
+      return guid.Value;
     }
     #endregion Set DataBase Data values methods
 

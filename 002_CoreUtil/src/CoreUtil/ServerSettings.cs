@@ -73,19 +73,24 @@ namespace CoreUtil
 
         /// <summary>
         /// Loads all settings under the instance lock. Any exception from loading escapes the
-        /// constructor.
+        /// constructor; a missing settings file throws FileNotFoundException.
         /// </summary>
         private ServerSettings()
         {
+            settings = new Privevex.Utility.SettingsCollection();
+            settings.Load(Path.Combine(SettingsPath, SettingsFileName));
             lock (this)
                 LoadFromSettings();
         }
 
         /// <summary>
-        /// Always reports success and does nothing else.
+        /// Writes the settings held in memory back to the settings file and to the XML files beside
+        /// it. Always reports success: SaveToSettings swallows a failed write.
         /// </summary>
         public bool Backup()
         {
+            lock (this)
+                SaveToSettings();
             return true;
         }
 
@@ -178,6 +183,7 @@ namespace CoreUtil
             // still accepted and cast.
             this.EngineInstallationType = (InstallationType)getSettings(SettingsCollection.INSTALLATIONTYPE, (int)this.EngineInstallationType);
             this.LoginSystemInf = getLoginSystemInf();
+            this.MobileCnf = getMobileCnf();
             this.WMIServiceTimeout = getSettings(SettingsCollection.WMISERVICETIMEOUT, this.WMIServiceTimeout);
             this.XSDSchemaFilesVersion = getSettings(SettingsCollection.XSDSCHEMAFILESVERSION, this.XSDSchemaFilesVersion);
             this.StgPath = getSettings(SettingsCollection.STGFOLDERPATH, this.StgPath);
@@ -1008,6 +1014,11 @@ namespace CoreUtil
             get { return _Pre48LogFilesRemoved; }
             set { _Pre48LogFilesRemoved = value; }
         }
+
+        /// <summary>
+        /// When the server host started; it is not saved.
+        /// </summary>
+        public DateTime StartTime { get; set; }
 
         public int RestartMobileServicesRetryTime
         {

@@ -1,0 +1,9 @@
+namespace NoahDataObjects
+{
+    /// <summary>
+    /// An action together with the patient it belongs to.
+    /// </summary>
+    public class ActionEx
+    {
+    }
+}
