@@ -11,8 +11,8 @@ namespace NLWUpgrader
         private static bool       silent;
         /// <summary>
         /// A fresh GUID-named folder under the user's temp path means an earlier run's leftovers
-        /// are never reused. The stored path ends in a backslash because callers append file names
-        /// directly.
+        /// are never reused. The stored path ends in a directory separator because callers append
+        /// file names directly.
         /// </summary>
         private static void CreateUniqueTempDirectory()
         {
@@ -22,7 +22,7 @@ namespace NLWUpgrader
             // Create the directory.
             Directory.CreateDirectory(direName);
 
-            location = direName + "\\";
+            location = direName + Path.DirectorySeparatorChar;
         }
 
         /// <summary>

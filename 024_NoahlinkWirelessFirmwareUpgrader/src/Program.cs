@@ -21,7 +21,7 @@ namespace Noahlink_Wireless_Firmware_Upgrader
          /// </summary>
          private static  Mutex mutex = new System.Threading.Mutex(true, "{8EFBA737-C614-4D41-8DD8-BB404104A5BA}");
         public static string location;
-        private static bool silent = false;
+        internal static bool silent = false;
         public static string caption = "Noahlink Wireless Upgrader";
 
         public static string previousFWfileName = "NoahLinkII.2.23.upd";
@@ -49,6 +49,17 @@ namespace Noahlink_Wireless_Firmware_Upgrader
                     // names are appended directly.
                     int i = ExecutingAssembly.Location.IndexOf("NoahlinkWirelessFirmwareUpgrader.exe");
                     location = ExecutingAssembly.Location.Remove(i, ExecutingAssembly.Location.Length - i);
+                    string[] args = Environment.GetCommandLineArgs();
+                    // Silent mode needs exactly one argument, equal to "-s". Any other command
+                    // line opens the window.
+                    if (args.Length == 2)
+                    {
+                        if (args[1] == "-s")
+                        {
+                            log.DebugFormat("Program.Main: Running silent");
+                            silent = true;
+                        }
+                    }
                     // Listed here so the firmware images are unpacked and later deleted along with
                     // the libraries.
                     files.Add(previousFWfileName);
@@ -66,17 +77,6 @@ namespace Noahlink_Wireless_Firmware_Upgrader
                     Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
                     // Add the event handler for handling non-UI thread exceptions to the event. 
                     AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
-                    string[] args = Environment.GetCommandLineArgs();
-                    // Silent mode needs exactly one argument, equal to "-s". Any other command
-                    // line opens the window.
-                    if (args.Length == 2)
-                    {
-                        if (args[1] == "-s")
-                        {
-                            log.DebugFormat("Program.Main: Running silent");
-                            silent = true;
-                        }
-                    }
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
                     int exitcode = 0;

@@ -1,6 +1,7 @@
 // Stand-in for the NoahLINK Wireless device stack Nibelung.CPD: simulated devices only.
-// The devices are the lines "<serial> <firmware version>" of the text file named by the
-// environment variable NIBELUNG_CPD_DEVICES; no file, no devices. An update rewrites the line.
+// The devices are the lines "<serial> <firmware version> [<Nrf version>]" of the text file named by
+// the environment variable NIBELUNG_CPD_DEVICES; no file, no devices. Without a third field the Nrf
+// version is the firmware version. An update rewrites the line (both versions).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,7 @@ namespace Nibelung.CPD
         ulong SerialNumber { get; }
         Version FirmwareVersionNumber { get; }
         string FirmwareVersion { get; }
+        string NrfFirmwareVersion { get; }
         IFirmware Firmware { get; }
     }
 
@@ -49,8 +51,10 @@ namespace Nibelung.CPD
                 string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 ulong serial;
                 Version version;
-                if (parts.Length >= 2 && ulong.TryParse(parts[0], out serial) && Version.TryParse(parts[1], out version))
-                    devices.Add(new SimulatedDevice(file, serial, version));
+                Version nrf = null;
+                if (parts.Length >= 2 && ulong.TryParse(parts[0], out serial) && Version.TryParse(parts[1], out version)
+                    && (parts.Length < 3 || Version.TryParse(parts[2], out nrf)))
+                    devices.Add(new SimulatedDevice(file, serial, version, nrf));
             }
             return devices.ToArray();
         }
@@ -60,11 +64,15 @@ namespace Nibelung.CPD
     {
         private readonly string _file;
 
-        public SimulatedDevice(string file, ulong serial, Version version)
+        private bool _hasNrf;
+
+        public SimulatedDevice(string file, ulong serial, Version version, Version nrf = null)
         {
             _file = file;
             SerialNumber = serial;
             FirmwareVersionNumber = version;
+            _hasNrf = nrf != null;
+            NrfVersionNumber = nrf ?? version;
             Firmware = new Firmware(this);
         }
 
@@ -72,14 +80,17 @@ namespace Nibelung.CPD
         public ulong SerialNumber { get; private set; }
         public Version FirmwareVersionNumber { get; private set; }
         public string FirmwareVersion { get { return FirmwareVersionNumber.ToString(2); } }
+        public Version NrfVersionNumber { get; private set; }
+        public string NrfFirmwareVersion { get { return NrfVersionNumber.ToString(2); } }
         public IFirmware Firmware { get; private set; }
 
         internal void Flash(Version version)
         {
             FirmwareVersionNumber = version;
+            NrfVersionNumber = version;
             var lines = File.ReadAllLines(_file).Select(line =>
                 line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() == SerialNumber.ToString()
-                    ? SerialNumber + " " + version : line);
+                    ? SerialNumber + " " + version + (_hasNrf ? " " + version : "") : line);
             File.WriteAllLines(_file, lines.ToArray());
         }
 
