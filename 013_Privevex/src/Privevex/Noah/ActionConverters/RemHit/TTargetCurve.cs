@@ -90,14 +90,14 @@ namespace Privevex.Noah.ActionConverters.RemHit
 				if (HIType != THIType.Undefined)
 					stream.WriteElementString("HIType", HIType.ToString());
 				if (VentDiam != -32767)
-					stream.WriteElementString("VentDiam/10", VentDiam / 10.0, 1);
+					stream.WriteElementString("VentDiam", VentDiam / 10.0, 1);
 				if (VentLen != -32767)
-					stream.WriteElementString("VentLen/10", VentLen / 10.0, 1);
+					stream.WriteElementString("VentLen", VentLen / 10.0, 1);
 				if (ResGain != -32767)
-					stream.WriteElementString("ResGain/10", ResGain / 10.0, 1);
+					stream.WriteElementString("ResGain", ResGain / 10.0, 1);
 				stream.WriteElementString("CouplerType", CouplerType.ToString());
 				if (SignalLevel != -32767)
-					stream.WriteElementString("SignalLevel/10", SignalLevel / 10.0, 1);
+					stream.WriteElementString("SignalLevel", SignalLevel / 10.0, 1);
 				// Writes only the targets before the first unset TargetFreq.
 				for (int i = 0; i < Target.Length; i++)
 				{
@@ -126,8 +126,6 @@ namespace Privevex.Noah.ActionConverters.RemHit
 				// leaves the field as it was.
 				Utils.Try2Parse(FittingRule, NoahXmlReader.getElementData(n, "FittingRule", nsmgr), out FittingRule);
 				Utils.Try2Parse(HIType, NoahXmlReader.getElementData(n, "HIType", nsmgr), out HIType);
-				// The read name VentDiam differs from the written name VentDiam/10, so these
-				// fields may not round-trip through XML and can fall back to -32767.
 				VentDiam = NoahXmlReader.getShortElement(n, "VentDiam", nsmgr, -32767, 10);
 				VentLen = NoahXmlReader.getShortElement(n, "VentLen", nsmgr, -32767, 10);
 				ResGain = NoahXmlReader.getShortElement(n, "ResGain", nsmgr, -32767, 10);

@@ -449,9 +449,7 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit100
         {
             if (n==null) return;
             MeasCond.Decode(n.SelectSingleNode("MeasCondition", nsmgr), nsmgr);
-            // Reads "RECDCurvePoint" elements, while Encode writes "FrequencyPoint"; output from
-            // Encode therefore comes back here as an empty curve.
-            XmlNodeList nl =n.SelectNodes("RECDCurvePoint", nsmgr);
+            XmlNodeList nl =n.SelectNodes("FrequencyPoint", nsmgr);
             if (nl!=null)
                 {
                 int i = 0;
