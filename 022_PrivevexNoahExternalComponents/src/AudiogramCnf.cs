@@ -25,6 +25,8 @@ namespace Privevex.Noah.ExternalComponents
 
         public PrintCnfComboSelection(PatientObjectMemberName memberName, string alternativeText)
         {
+            MemberName = memberName;
+            AlternativeText = alternativeText;
         }
     }
 
@@ -49,6 +51,9 @@ namespace Privevex.Noah.ExternalComponents
         /// </summary>
         public AudiogramCnf(int lCID, AudiogramModuleCnf AM, AudiogramControlsCnf AC)
         {
+            LCID = lCID;
+            ModuleCnf = AM;
+            ControlsCnf = AC;
         }
     }
 
@@ -68,6 +73,8 @@ namespace Privevex.Noah.ExternalComponents
 
         public AudiogramCnfGlobal(int lCID, AudiogramPrintCnf PC)
         {
+            LCID = lCID;
+            PrintCnf = PC;
         }
     }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Media.Imaging;
 using System.Xml.Serialization;
 
@@ -24,6 +25,8 @@ namespace Privevex.Noah.ExternalComponents
 
         public PrintConfigurationComboSelection(PatientMemberName memberName, string alternativeText)
         {
+            MemberName = memberName;
+            AlternativeText = alternativeText;
         }
     }
 
@@ -45,6 +48,9 @@ namespace Privevex.Noah.ExternalComponents
 
         public PrintConfigurationGlobal(string patientNameLabel, string patientNameContent, PrintConfigurationComboSelection[] comboboxSelection)
         {
+            PatientNameLabel = patientNameLabel;
+            PatientNameContent = patientNameContent;
+            ComboboxSelection = comboboxSelection;
         }
     }
 
@@ -67,8 +73,28 @@ namespace Privevex.Noah.ExternalComponents
         {
         }
 
+        /// <summary>
+        /// The image as PNG bytes, the form the image fields are stored in; null for no image.
+        /// </summary>
+        internal static byte[] ToByteArray(BitmapSource image)
+        {
+            if (image == null)
+                return null;
+            PngBitmapEncoder encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            using (MemoryStream ms = new MemoryStream())
+            {
+                encoder.Save(ms);
+                return ms.ToArray();
+            }
+        }
+
         public PrintConfigurationComponent(string headLine1, string headLine2, BitmapImage userLogo)
         {
+            HeadLine1 = headLine1;
+            HeadLine2 = headLine2;
+            UserLogo = userLogo;
+            UserLogoBA = ToByteArray(userLogo);
         }
     }
 
@@ -90,6 +116,8 @@ namespace Privevex.Noah.ExternalComponents
 
         public PrintConfigurationUser(BitmapImage sigature)
         {
+            Signature = sigature;
+            SignatureBA = PrintConfigurationComponent.ToByteArray(sigature);
         }
     }
 }

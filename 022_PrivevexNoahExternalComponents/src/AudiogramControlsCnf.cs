@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Privevex.Noah.BusinessLogic.Print;
 
 
 namespace Privevex.Noah.ExternalComponents

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Xml.Serialization;
-using Privevex.Noah.BusinessLogic.Print;
-using Privevex.WpfHelpers;
 
 
 namespace Privevex.Noah.ExternalComponents

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Privevex.Noah.ExternalComponents.Properties;
-using Privevex.Noah.BusinessLogic.Print;
-using Privevex.WpfHelpers;
 
 
 namespace Privevex.Noah.ExternalComponents

@@ -9,7 +9,6 @@ using System.Resources;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Privevex.Noah.ClinicalPlatformService.V200;
-using Privevex.Noah.Services.Aop;
 using System.Linq.Expressions;
 using System.Windows.Media.Effects;
 
@@ -44,12 +43,12 @@ namespace Privevex.Noah.ExternalComponents
         string _Value12000;
         string _Value16000;
 
-        string localNR;
-        string localUNM;
+        string localNR = "NR";
+        string localUNM = "UNM";
 
         public ComplexTestType _complexTestType;
         public int _languageID;
-        TMeasCond _measCond;
+        Masking _measCond;
         TestDataTypeEnum _testDataType;
         bool IsMaskData;
         /// <summary>
@@ -63,6 +62,22 @@ namespace Privevex.Noah.ExternalComponents
         /// built.
         /// </summary>
         List<string> PropertiesMakedAsZero;
+
+        /// <summary>
+        /// Thresholds of the ear and condition chosen at construction; null when there are none.
+        /// </summary>
+        NoahObservableCollectionEx<TTonePoint> _ttoneThr;
+
+        /// <summary>
+        /// Threshold handed on for storage; slot 0 holds the level last converted.
+        /// </summary>
+        public double[] HIDQ_ThrObj = new double[1];
+
+        /// <summary>
+        /// Texts of a not measured and a no-response entry, for the static ValidateValue.
+        /// </summary>
+        static readonly string NoMeasurement = "-";
+        static readonly string NoResponseMeasurement = "NR";
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public AudiogramModuleTestDataControlViewModel()
@@ -79,7 +94,7 @@ namespace Privevex.Noah.ExternalComponents
 		/// AudioMeasurements[0] is read without a check.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public AudiogramModuleTestDataControlViewModel(TAudioSession200 tSession200, TMeasCond measCond, TestDataTypeEnum testDataType, ComplexTestType complexTestType, Ear ear, int languageid)
+		public AudiogramModuleTestDataControlViewModel(TAudioSession200 tSession200, Masking measCond, TestDataTypeEnum testDataType, ComplexTestType complexTestType, Ear ear, int languageid)
             : base()
         {
             _ttoneThr = null;
@@ -87,13 +102,13 @@ namespace Privevex.Noah.ExternalComponents
             {
                 // The ear is matched by its ToString text, so only the exact spellings "Left" and
                 // "Right" select a collection.
-                if (ear != null && ear.ToString() == "Left" && measCond == TMeasCond.ThreshNoMask)
+                if (ear != null && ear.ToString() == "Left" && measCond == Masking.Unmasked)
                     _ttoneThr = tSession200.AudioMeasurements[0].TonePointsHL.TLeft.ThreshNoMask;
-                else if (ear != null && ear.ToString() == "Left" && measCond == TMeasCond.ThreshMask)
+                else if (ear != null && ear.ToString() == "Left" && measCond == Masking.Masked)
                     _ttoneThr = tSession200.AudioMeasurements[0].TonePointsHL.TLeft.ThreshMask;
-                else if (ear != null && ear.ToString() == "Right" && measCond == TMeasCond.ThreshNoMask)
+                else if (ear != null && ear.ToString() == "Right" && measCond == Masking.Unmasked)
                     _ttoneThr = tSession200.AudioMeasurements[0].TonePointsHL.TRight.ThreshNoMask;
-                else if (ear != null && ear.ToString() == "Right" && measCond == TMeasCond.ThreshMask)
+                else if (ear != null && ear.ToString() == "Right" && measCond == Masking.Masked)
                     _ttoneThr = tSession200.AudioMeasurements[0].TonePointsHL.TRight.ThreshMask;
             }
             _StatusList = GetNewStatusList();
@@ -120,20 +135,20 @@ namespace Privevex.Noah.ExternalComponents
 
             switch(audiogramTestDataType)
             {
-                case AudiogramTestDataTypeIntern.TestDataRight:
-                     Value125 = FormatValue(ttoneThr[0].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[0].Status);
-                     Value250 = FormatValue(ttoneThr[1].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[1].Status);
-                     Value500 = FormatValue(ttoneThr[2].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[2].Status);
-                     Value750 = FormatValue(ttoneThr[3].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[3].Status);
-                     Value1000 = FormatValue(ttoneThr[4].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[4].Status);
-                     Value1500 = FormatValue(ttoneThr[5].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[5].Status);
-                     Value2000 = FormatValue(ttoneThr[6].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[6].Status);
-                     Value3000 = FormatValue(ttoneThr[7].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[7].Status);
-                     Value4000 = FormatValue(ttoneThr[8].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[8].Status);
-                     Value6000 = FormatValue(ttoneThr[9].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[9].Status);
-                     Value8000 = FormatValue(ttoneThr[10].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[10].Status);
-                     Value12000 = FormatValue(ttoneThr[11].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[11].Status);
-                     Value16000 = FormatValue(ttoneThr[12].Lvl.ToString(CultureInfo.CurrentCulture), ttoneThr[12].Status);
+                case AudiogramTestDataTypeIntern.StimuliData:
+                     Value125 = FormatValue(ttoneThr[0].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[0].Status);
+                     Value250 = FormatValue(ttoneThr[1].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[1].Status);
+                     Value500 = FormatValue(ttoneThr[2].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[2].Status);
+                     Value750 = FormatValue(ttoneThr[3].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[3].Status);
+                     Value1000 = FormatValue(ttoneThr[4].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[4].Status);
+                     Value1500 = FormatValue(ttoneThr[5].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[5].Status);
+                     Value2000 = FormatValue(ttoneThr[6].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[6].Status);
+                     Value3000 = FormatValue(ttoneThr[7].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[7].Status);
+                     Value4000 = FormatValue(ttoneThr[8].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[8].Status);
+                     Value6000 = FormatValue(ttoneThr[9].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[9].Status);
+                     Value8000 = FormatValue(ttoneThr[10].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[10].Status);
+                     Value12000 = FormatValue(ttoneThr[11].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[11].Status);
+                     Value16000 = FormatValue(ttoneThr[12].Intensity1.ToString(CultureInfo.CurrentCulture), ttoneThr[12].Status);
                     break;
 
             }
@@ -202,17 +217,17 @@ namespace Privevex.Noah.ExternalComponents
         {
             TPointStatus tStatus = GetPointStatus(value);
 
-            if (value != NoMeasure && value != NoResponse)
+            if (value != NoMeasure && value != localNR)
             {
-                AddStatusToList(valueName, TPointStatus.pstMeasured, value);
+                AddStatusToList(valueName, TPointStatus.Normal, value);
             }
             else if (value == NoMeasure)
             {
-                AddStatusToList(valueName, TPointStatus.pstNotMeasured, value);
+                AddStatusToList(valueName, TPointStatus.DidNotTest, value);
             }
             else
             {
-                AddStatusToList(valueName, TPointStatus.pstNoResponse, value);
+                AddStatusToList(valueName, TPointStatus.NoResponse, value);
             }
 
             return tStatus;
@@ -221,13 +236,13 @@ namespace Privevex.Noah.ExternalComponents
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private TPointStatus GetPointStatus(string value)
         {
-            if (value == NoResponse)
-                return TPointStatus.pstNoResponse;
+            if (value == localNR)
+                return TPointStatus.NoResponse;
             else if (value == NoMeasure)
-                return TPointStatus.pstNotMeasured;
-            else if (value == Unmeassurable)
-                return TPointStatus.pstUnmeasurable;
-            else return TPointStatus.pstMeasured;
+                return TPointStatus.DidNotTest;
+            else if (value == localUNM)
+                return TPointStatus.NotMeasurable;
+            else return TPointStatus.Normal;
         }
 
 		/// <summary>
@@ -238,11 +253,11 @@ namespace Privevex.Noah.ExternalComponents
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string FormatValue(string value, TPointStatus tPointStatus)
         {
-            if (tPointStatus == TPointStatus.pstNoResponse)
-                value = NoResponse;
-            else if (tPointStatus == TPointStatus.pstUnmeasurable)
-                value = Unmeassurable;
-            else if (tPointStatus == TPointStatus.pstNotMeasured && (value == string.Empty || Convert.ToDouble(value) == short.MinValue))
+            if (tPointStatus == TPointStatus.NoResponse)
+                value = localNR;
+            else if (tPointStatus == TPointStatus.NotMeasurable)
+                value = localUNM;
+            else if (tPointStatus == TPointStatus.DidNotTest && (value == string.Empty || Convert.ToDouble(value) == short.MinValue))
                 value = NoMeasure;
 
             return value;
@@ -274,7 +289,7 @@ namespace Privevex.Noah.ExternalComponents
                   // Only the 125 Hz getter converts the stored level for display through
                   // UnitConverter. The other frequencies show the raw Lvl.
                   UnitConverter unitConverter =  UnitConverter.GetUnitConverter(UnitType.HearingLevel, TestDataType);
-                  double levelValue = unitConverter.CalcToDoubleForDisplay(_ttoneThr[0].Lvl, TestDataType);
+                  double levelValue = unitConverter.CalcToDoubleForDisplay(_ttoneThr[0].Intensity1, TestDataType);
 
                     return FormatValue(levelValue.ToString(CultureInfo.CurrentCulture), _ttoneThr[0].Status);
                 }
@@ -307,7 +322,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value250"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[1].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[1].Status);
+                    return FormatValue(_ttoneThr[1].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[1].Status);
                 }
                 catch (Exception e)
                 {
@@ -336,7 +351,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value500"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[2].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[2].Status);
+                    return FormatValue(_ttoneThr[2].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[2].Status);
                 }
                 catch (Exception)
                 {
@@ -366,7 +381,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value750"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[3].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[3].Status);
+                    return FormatValue(_ttoneThr[3].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[3].Status);
                 }
                 catch (Exception)
                 {
@@ -395,7 +410,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value1000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[4].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[4].Status);
+                    return FormatValue(_ttoneThr[4].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[4].Status);
                 }
                 catch (Exception)
                 {
@@ -424,7 +439,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value1500"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[5].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[5].Status);
+                    return FormatValue(_ttoneThr[5].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[5].Status);
                 }
                 catch (Exception)
                 {
@@ -453,7 +468,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value2000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[6].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[6].Status);
+                    return FormatValue(_ttoneThr[6].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[6].Status);
                 }
                 catch (Exception)
                 {
@@ -482,7 +497,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value3000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[7].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[7].Status);
+                    return FormatValue(_ttoneThr[7].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[7].Status);
                 }
                 catch (Exception)
                 {
@@ -511,7 +526,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value4000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[8].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[8].Status);
+                    return FormatValue(_ttoneThr[8].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[8].Status);
                 }
                 catch (Exception)
                 {
@@ -540,7 +555,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value6000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[9].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[9].Status);
+                    return FormatValue(_ttoneThr[9].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[9].Status);
                 }
                 catch (Exception)
                 {
@@ -569,7 +584,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value8000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[10].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[10].Status);
+                    return FormatValue(_ttoneThr[10].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[10].Status);
                 }
                 catch (Exception)
                 {
@@ -598,7 +613,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value12000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[11].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[11].Status);
+                    return FormatValue(_ttoneThr[11].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[11].Status);
                 }
                 catch (Exception)
                 {
@@ -627,7 +642,7 @@ namespace Privevex.Noah.ExternalComponents
                     if (IsPropertityMaskedZero("Value16000"))
                         return NoMeasure;
 
-                    return FormatValue(_ttoneThr[12].Lvl.ToString(CultureInfo.CurrentCulture), _ttoneThr[12].Status);
+                    return FormatValue(_ttoneThr[12].Intensity1.ToString(CultureInfo.CurrentCulture), _ttoneThr[12].Status);
                 }
                 catch (Exception)
                 {
@@ -674,9 +689,8 @@ namespace Privevex.Noah.ExternalComponents
                     // short.MinValue.
                     tonePoints.Add(new TTonePoint
                     {
-                        Lvl = GetValueFromStatusList($"Value{freq}"),
-                        LvlSpecified = true,
-                        Freq = Convert.ToInt16(freq),
+                        Intensity1 = GetValueFromStatusList($"Value{freq}"),
+                        Freq1 = Convert.ToInt16(freq),
                         Status = GetPointStatus(property.GetValue(this, null).ToString())
                     });
 
@@ -685,7 +699,7 @@ namespace Privevex.Noah.ExternalComponents
                     // TestDataType property rather than from the testDataType argument.
                     switch (testDataType)
                     {
-                        case TestDataTypeEnum.Right_ThreshNoMask:
+                        case TestDataTypeEnum.StimulusRight:
 
                             UnitConverter unitConverter =  UnitConverter.GetUnitConverter(UnitType.ConductionLevel, TestDataType);
                             double levelValue = unitConverter.CalcToDoubleForStorage(GetValueFromStatusList($"Value{freq}"));
@@ -718,15 +732,14 @@ namespace Privevex.Noah.ExternalComponents
 
                     tonePoints.Add(new TTonePoint
                     {
-                        Lvl = GetValueFromStatusList($"Value{freq}"),
-                        LvlSpecified = true,
-                        Freq = Convert.ToInt16(freq),
+                        Intensity1 = GetValueFromStatusList($"Value{freq}"),
+                        Freq1 = Convert.ToInt16(freq),
                         Status = GetPointStatus(property.GetValue(this, null).ToString())
                     });
 
                     switch (testDataType)
                     {
-                        case TestDataTypeEnum.Right_ThreshNoMask:
+                        case TestDataTypeEnum.StimulusRight:
 
                             UnitConverter unitConverter = UnitConverter.GetUnitConverter(UnitType.ConductionLevel, TestDataType);
                             double levelValue = unitConverter.CalcToDoubleForStorage(GetValueFromStatusList($"Value{freq}"));
@@ -813,6 +826,20 @@ namespace Privevex.Noah.ExternalComponents
             {
                 throw;
             }
+        }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static bool IsDouble(string valueText)
+        {
+            double value;
+            return double.TryParse(valueText, NumberStyles.Float, CultureInfo.CurrentCulture, out value);
+        }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static bool IsInteger(string valueText)
+        {
+            int value;
+            return int.TryParse(valueText, NumberStyles.Integer, CultureInfo.CurrentCulture, out value);
         }
 
 		#endregion

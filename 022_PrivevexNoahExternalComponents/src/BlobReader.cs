@@ -49,6 +49,26 @@ namespace Privevex.Noah.ExternalComponents
         }
 
         /// <summary>
+        /// A record string as BlobWriter.WriteRecString writes it: an Int32 character count, then
+        /// the characters.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public string ReadRecString()
+        {
+            int len = ReadInt32();
+            return new string(ReadChars(len));
+        }
+
+        /// <summary>
+        /// A timestamp as BlobWriter.WriteTimestamp writes it: the ticks as Int64.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DateTime ReadTimestamp()
+        {
+            return new DateTime(ReadInt64());
+        }
+
+        /// <summary>
         /// Consumes 4 bytes and keeps the low 16 bits, so stored 0x00012345 yields 0x2345.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,7 +8,7 @@ namespace Privevex.Noah.ExternalComponents
         /// <summary>
         /// Pure tone is the starting test type until a saved or configured setting replaces it.
         /// </summary>
-        public SimpleTestType ActiveSimpleTestType = SimpleTestType.PURETONE;
+        public SimpleTestType ActiveSimpleTestType = SimpleTestType.THR;
         public bool IsPureToneDualViewSelected = false;
         public bool IsSpeechGraphViewSelected = false;
         public ComplexTestType ActiveMeasurementComplexTestType =ComplexTestType.PURETONE;

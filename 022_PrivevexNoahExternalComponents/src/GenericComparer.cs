@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Privevex.Noah.ExternalComponents
 {
@@ -22,12 +24,21 @@ namespace Privevex.Noah.ExternalComponents
             this.sortingOrder = sortingOrder;
         }
 
-        public string SortColumn { get { return null; } }
+        public string SortColumn { get { return sortColumn; } }
         public SortOrder SortingOrder { get { return sortingOrder; } }
 
         public int Compare(T x, T y)
         {
-            return 0;
+            // The values of the sort column are compared; null sorts first.
+            PropertyInfo property = typeof(T).GetProperty(sortColumn);
+            IComparable xValue = property.GetValue(x, null) as IComparable;
+            object yValue = property.GetValue(y, null);
+            int result;
+            if (xValue == null)
+                result = yValue == null ? 0 : -1;
+            else
+                result = yValue == null ? 1 : xValue.CompareTo(yValue);
+            return sortingOrder == SortOrder.Descending ? -result : result;
         }
     }
 }

@@ -120,7 +120,8 @@ namespace Privevex.Noah.ExternalComponents
 
         private string CreateResourceKey(string resourceId, int cultureId, System.Reflection.Assembly assembly)
         {
-            return null;
+            // Assembly, culture and resource id together, so the shared store keeps them apart.
+            return string.Format("{0}|{1}|{2}", assembly.FullName, cultureId, resourceId);
         }
 
         /// <summary>
@@ -141,6 +142,7 @@ namespace Privevex.Noah.ExternalComponents
         }
         internal void AddText(string resourceId, int cultureId, string value, System.Reflection.Assembly executingAssembly)
         {
+            _cache.Set(CreateResourceKey(resourceId, cultureId, executingAssembly), value, _cp);
         }
     }
 }

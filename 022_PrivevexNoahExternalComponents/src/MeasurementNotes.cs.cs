@@ -94,23 +94,54 @@ namespace Privevex.Noah.ExternalComponents
 
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteRecString(MakeModel);
+            bw.WriteRecString(SerialNo);
+            (DateOfLastCalibration ?? new TNOAHDateAndTime()).Encode(bw);
+            bw.WriteRecString(TestMethod);
+            bw.WriteRecString(TestReliability);
         }
 
         override public void Decode100(BlobReader br)
         {
+            MakeModel = br.ReadRecString();
+            SerialNo = br.ReadRecString();
+            DateOfLastCalibration = new TNOAHDateAndTime();
+            DateOfLastCalibration.Decode100(br);
+            TestMethod = br.ReadRecString();
+            TestReliability = br.ReadRecString();
         }
 
         override public void Encode100(BlobWriter bw)
         {
+            bw.WriteRecString(MakeModel);
+            bw.WriteRecString(SerialNo);
+            (DateOfLastCalibration ?? new TNOAHDateAndTime()).Encode100(bw);
+            bw.WriteRecString(TestMethod);
+            bw.WriteRecString(TestReliability);
         }
 
         override public bool Encode(NoahXmlWriter stream)
         {
-            return (true);
+            bool bHasData = !string.IsNullOrEmpty(MakeModel) || !string.IsNullOrEmpty(SerialNo)
+                || !string.IsNullOrEmpty(TestMethod) || !string.IsNullOrEmpty(TestReliability);
+            stream.WriteElementString("makemodel", MakeModel);
+            stream.WriteElementString("serialno", SerialNo);
+            Utility.ObjectEncode(DateOfLastCalibration, stream, "dateoflastcalibration", ref bHasData);
+            stream.WriteElementString("testmethod", TestMethod);
+            stream.WriteElementString("testreliability", TestReliability);
+            return bHasData;
         }
 
         override public void Decode(System.Xml.XmlNode srcnode, System.Xml.XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MakeModel = srcnode.SelectSingleNode("makemodel", nsmgr)?.InnerText;
+            SerialNo = srcnode.SelectSingleNode("serialno", nsmgr)?.InnerText;
+            DateOfLastCalibration = new TNOAHDateAndTime();
+            DateOfLastCalibration.Decode(srcnode.SelectSingleNode("dateoflastcalibration", nsmgr), nsmgr);
+            TestMethod = srcnode.SelectSingleNode("testmethod", nsmgr)?.InnerText;
+            TestReliability = srcnode.SelectSingleNode("testreliability", nsmgr)?.InnerText;
         }
     }
 }

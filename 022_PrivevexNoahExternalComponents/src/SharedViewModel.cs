@@ -4,15 +4,11 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Privevex.Noah.ClinicalPlatformService.V200;
 using System.Xml.Serialization;
-using Privevex.Noah.Core.Utilities;
-using Privevex.Noah.Services;
 
 using System.Resources;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Privevex.Noah.Services.Aop;
-using Privevex.Threading;
 using Privevex.Noah.DataManageService.V231;
 
 

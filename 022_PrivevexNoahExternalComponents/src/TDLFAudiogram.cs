@@ -16,15 +16,15 @@ namespace Privevex.Noah.ExternalComponents
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TDLFPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TDLFPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TDLFPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -32,11 +32,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TDLFAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TDLFAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TDLFPoint p in src.Curve)
+			{
+				var np = new TDLFPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,7 +75,7 @@ private set { }
 				// The point is decoded before this test, so its bytes are always consumed and the
 				// reader stays aligned. A point with both frequency and intensity zero is then
 				// dropped instead of stored.
-				if (P.Freq == 0 && P.Intensity == 0) continue;
+				if (P.Freq1 == 0 && P.Intensity1 == 0) continue;
 				Curve.Add(P);
 			}
 			Curve.Sort();
@@ -70,6 +88,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.WriteInt16((short)Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -87,7 +113,7 @@ private set { }
 			{
 				var P = new TDLFPoint();
 				P.Decode100( br );
-				if (P.Freq == 0 && P.Intensity == 0) continue;
+				if (P.Freq1 == 0 && P.Intensity1 == 0) continue;
 				Curve.Add(P);
 			}
 			Curve.Sort();
@@ -101,18 +127,40 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode,
 			XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TDLFPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}

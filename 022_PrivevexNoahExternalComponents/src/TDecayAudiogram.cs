@@ -17,8 +17,8 @@ namespace Privevex.Noah.ExternalComponents
 		public short Freq1
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Freq1; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Freq1 = value; }
 		}
 		#endregion
 
@@ -27,8 +27,8 @@ set { }
 		public short Intensity1
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity1; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity1 = value; }
 		}
 		#endregion
 
@@ -37,8 +37,8 @@ set { }
 		public short Freq2
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Freq2; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Freq2 = value; }
 		}
 		#endregion
 
@@ -47,8 +47,8 @@ set { }
 		public short Intensity2
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity2; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity2 = value; }
 		}
 		#endregion
 
@@ -57,8 +57,8 @@ set { }
 		public short StartTimeSec
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _StartTimeSec; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _StartTimeSec = value; }
 		}
 		#endregion
 
@@ -67,8 +67,8 @@ set { }
 		public short EndTimeSec
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _EndTimeSec; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _EndTimeSec = value; }
 		}
 		#endregion
 
@@ -78,16 +78,38 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetDefault()
 		{
+			Freq1 = Constants.UndefInt;
+			Intensity1 = Constants.UndefInt;
+			Freq2 = Constants.UndefInt;
+			Intensity2 = Constants.UndefInt;
+			StartTimeSec = Constants.UndefInt;
+			EndTimeSec = Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TDecayPoint src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TDecayPoint src )
 		{
+			Freq1 = src.Freq1;
+			Intensity1 = src.Intensity1;
+			Freq2 = src.Freq2;
+			Intensity2 = src.Intensity2;
+			StartTimeSec = src.StartTimeSec;
+			EndTimeSec = src.EndTimeSec;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -110,6 +132,12 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode(BlobWriter bw)
 		{
+			bw.WriteInt16(Freq1);
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Freq2);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(StartTimeSec);
+			bw.WriteInt16(EndTimeSec);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -133,23 +161,46 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100(BlobWriter bw)
 		{
+			bw.WriteInt16(Freq1);
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Freq2);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(StartTimeSec);
+			bw.WriteInt16(EndTimeSec);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			stream.WriteElementString("freq1", Freq1, true);
+			stream.WriteElementString("intensity1", Intensity1, true);
+			stream.WriteElementString("freq2", Freq2, true);
+			stream.WriteElementString("intensity2", Intensity2, true);
+			stream.WriteElementString("starttimesec", StartTimeSec, true);
+			stream.WriteElementString("endtimesec", EndTimeSec, true);
+			return Freq1 != Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			Freq1 = NoahXmlReader.getShortElement(srcnode, "freq1", nsmgr, Constants.UndefInt);
+			Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+			Freq2 = NoahXmlReader.getShortElement(srcnode, "freq2", nsmgr, Constants.UndefInt);
+			Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+			StartTimeSec = NoahXmlReader.getShortElement(srcnode, "starttimesec", nsmgr, Constants.UndefInt);
+			EndTimeSec = NoahXmlReader.getShortElement(srcnode, "endtimesec", nsmgr, Constants.UndefInt);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int CompareTo(TDecayPoint other)
 		{
-			return 0;
+			int result = Freq1.CompareTo(other.Freq1);
+			if (result == 0)
+				result = StartTimeSec.CompareTo(other.StartTimeSec);
+			return result;
 		}
 		#endregion
 	}
@@ -164,15 +215,15 @@ set { }
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TDecayPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TDecayPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TDecayPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -180,11 +231,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TDecayAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TDecayAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TDecayPoint p in src.Curve)
+			{
+				var np = new TDecayPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -217,6 +286,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.WriteInt16((short)Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -246,17 +323,39 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TDecayPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}

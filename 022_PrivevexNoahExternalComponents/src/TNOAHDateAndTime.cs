@@ -85,19 +85,29 @@ namespace Privevex.Noah.ExternalComponents
 
         override public void Decode100(BlobReader br)
         {
+            // The 100 layout holds the timestamp alone.
+            DateAndTime = br.ReadTimestamp();
         }
 
         override public void Encode100(BlobWriter bw)
         {
+            bw.WriteTimestamp(DateAndTime);
         }
 
         override public bool Encode(NoahXmlWriter stream)
         {
-            return (true);
+            // DateTime.MinValue means no date and writes nothing.
+            stream.WriteElementString("dateandtime", DateAndTime, bIncludeTime: true, evennull: false);
+            stream.WriteElementString("timedifferential", TimeDifferential);
+            return DateAndTime != DateTime.MinValue;
         }
 
         override public void Decode(System.Xml.XmlNode srcnode, System.Xml.XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            DateAndTime = NoahXmlReader.getDateElement(srcnode, "dateandtime", nsmgr);
+            TimeDifferential = srcnode.SelectSingleNode("timedifferential", nsmgr)?.InnerText;
         }
     }
 }

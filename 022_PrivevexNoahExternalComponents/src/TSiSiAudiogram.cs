@@ -17,8 +17,8 @@ namespace Privevex.Noah.ExternalComponents
 		public short Freq1
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Freq1; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Freq1 = value; }
 		}
 		#endregion
 
@@ -27,8 +27,8 @@ set { }
 		public short Intensity1
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity1; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity1 = value; }
 		}
 		#endregion
 
@@ -37,8 +37,8 @@ set { }
 		public short Freq2
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Freq2; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Freq2 = value; }
 		}
 		#endregion
 
@@ -47,8 +47,8 @@ set { }
 		public short Intensity2
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity2; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity2 = value; }
 		}
 		#endregion
 
@@ -57,8 +57,8 @@ set { }
 		public short ModSize
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _ModSize; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _ModSize = value; }
 		}
 		#endregion
 
@@ -67,8 +67,8 @@ set { }
 		public short NOFHits
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _NOFHits; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _NOFHits = value; }
 		}
 		#endregion
 
@@ -77,8 +77,8 @@ set { }
 		public short NOFIncrements
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _NOFIncrements; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _NOFIncrements = value; }
 		}
 		#endregion
 
@@ -88,16 +88,40 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetDefault()
 		{
+			Freq1 = Constants.UndefInt;
+			Intensity1 = Constants.UndefInt;
+			Freq2 = Constants.UndefInt;
+			Intensity2 = Constants.UndefInt;
+			ModSize = Constants.UndefInt;
+			NOFHits = Constants.UndefInt;
+			NOFIncrements = Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSiSiPoint src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSiSiPoint src )
 		{
+			Freq1 = src.Freq1;
+			Intensity1 = src.Intensity1;
+			Freq2 = src.Freq2;
+			Intensity2 = src.Intensity2;
+			ModSize = src.ModSize;
+			NOFHits = src.NOFHits;
+			NOFIncrements = src.NOFIncrements;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -121,6 +145,13 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode(BlobWriter bw)
 		{
+			bw.WriteInt16(Freq1);
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Freq2);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(ModSize);
+			bw.WriteInt16(NOFHits);
+			bw.WriteInt16(NOFIncrements);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -145,23 +176,49 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100(BlobWriter bw)
 		{
+			bw.WriteInt16(Freq1);
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Freq2);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(ModSize);
+			bw.WriteInt16(NOFHits);
+			bw.WriteInt16(NOFIncrements);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			stream.WriteElementString("freq1", Freq1, true);
+			stream.WriteElementString("intensity1", Intensity1, true);
+			stream.WriteElementString("freq2", Freq2, true);
+			stream.WriteElementString("intensity2", Intensity2, true);
+			stream.WriteElementString("modsize", ModSize, true);
+			stream.WriteElementString("nofhits", NOFHits, true);
+			stream.WriteElementString("nofincrements", NOFIncrements, true);
+			return Freq1 != Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			Freq1 = NoahXmlReader.getShortElement(srcnode, "freq1", nsmgr, Constants.UndefInt);
+			Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+			Freq2 = NoahXmlReader.getShortElement(srcnode, "freq2", nsmgr, Constants.UndefInt);
+			Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+			ModSize = NoahXmlReader.getShortElement(srcnode, "modsize", nsmgr, Constants.UndefInt);
+			NOFHits = NoahXmlReader.getShortElement(srcnode, "nofhits", nsmgr, Constants.UndefInt);
+			NOFIncrements = NoahXmlReader.getShortElement(srcnode, "nofincrements", nsmgr, Constants.UndefInt);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int CompareTo(TSiSiPoint other)
 		{
-			return 0;
+			int result = Freq1.CompareTo(other.Freq1);
+			if (result == 0)
+				result = Intensity1.CompareTo(other.Intensity1);
+			return result;
 		}
 		#endregion
 	}
@@ -176,15 +233,15 @@ set { }
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TSiSiPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TSiSiPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TSiSiPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -192,11 +249,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSiSiAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSiSiAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TSiSiPoint p in src.Curve)
+			{
+				var np = new TSiSiPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -232,6 +307,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.WriteInt16((short)Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -262,17 +345,39 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TSiSiPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}

@@ -17,8 +17,8 @@ namespace Privevex.Noah.ExternalComponents
 		public short Intensity1
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity1; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity1 = value; }
 		}
 		#endregion
 
@@ -27,8 +27,8 @@ set { }
 		public short Intensity2
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Intensity2; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Intensity2 = value; }
 		}
 		#endregion
 
@@ -37,8 +37,8 @@ set { }
 		public short ScorePct
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _ScorePct; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _ScorePct = value; }
 		}
 		#endregion
 
@@ -47,8 +47,8 @@ set { }
 		public short Words
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return 0; }[MethodImpl(MethodImplOptions.NoInlining)]
-set { }
+get { return _Words; }[MethodImpl(MethodImplOptions.NoInlining)]
+set { _Words = value; }
 		}
 		#endregion
 
@@ -58,16 +58,34 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetDefault()
 		{
+			Intensity1 = Constants.UndefInt;
+			Intensity2 = Constants.UndefInt;
+			ScorePct = Constants.UndefInt;
+			Words = Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSpeechPoint src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSpeechPoint src )
 		{
+			Intensity1 = src.Intensity1;
+			Intensity2 = src.Intensity2;
+			ScorePct = src.ScorePct;
+			Words = src.Words;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -88,6 +106,10 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode(BlobWriter bw)
 		{
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(ScorePct);
+			bw.WriteInt16(Words);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -109,23 +131,40 @@ set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100(BlobWriter bw)
 		{
+			bw.WriteInt16(Intensity1);
+			bw.WriteInt16(Intensity2);
+			bw.WriteInt16(ScorePct);
+			bw.WriteInt16(Words);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			stream.WriteElementString("intensity1", Intensity1, true);
+			stream.WriteElementString("intensity2", Intensity2, true);
+			stream.WriteElementString("scorepct", ScorePct, true);
+			stream.WriteElementString("words", Words, true);
+			return Intensity1 != Constants.UndefInt;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+			Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+			ScorePct = NoahXmlReader.getShortElement(srcnode, "scorepct", nsmgr, Constants.UndefInt);
+			Words = NoahXmlReader.getShortElement(srcnode, "words", nsmgr, Constants.UndefInt);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int CompareTo(TSpeechPoint other)
 		{
-			return 0;
+			int result = Intensity1.CompareTo(other.Intensity1);
+			if (result == 0)
+				result = ScorePct.CompareTo(other.ScorePct);
+			return result;
 		}
 		#endregion
 	}
@@ -140,15 +179,15 @@ set { }
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TSpeechPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TSpeechPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TSpeechPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -156,11 +195,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSpeechDLAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSpeechDLAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TSpeechPoint p in src.Curve)
+			{
+				var np = new TSpeechPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -196,6 +253,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -224,17 +289,39 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TSpeechPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}
@@ -249,15 +336,15 @@ private set { }
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TSpeechPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TSpeechPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TSpeechPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -265,11 +352,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSpeechSRTAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSpeechSRTAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TSpeechPoint p in src.Curve)
+			{
+				var np = new TSpeechPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -299,6 +404,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.WriteInt16((short)Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -329,17 +442,39 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TSpeechPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}
@@ -354,15 +489,15 @@ private set { }
 		public TMeasCond MeasCond
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_MeasCond ?? (m_MeasCond = new TMeasCond()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_MeasCond = value; }
 		}
 		NoahObservableCollectionEx<TSpeechPoint> m_Curve = null;
 		public NoahObservableCollectionEx<TSpeechPoint> Curve
 		{
 [MethodImpl(MethodImplOptions.NoInlining)]
-get { return null; }[MethodImpl(MethodImplOptions.NoInlining)]
-private set { }
+get { return m_Curve ?? (m_Curve = new NoahObservableCollectionEx<TSpeechPoint>()); }[MethodImpl(MethodImplOptions.NoInlining)]
+private set { m_Curve = value; }
 		}
 		#endregion
 
@@ -370,11 +505,29 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Assign( TSpeechMCLAudiogram src )
 		{
+			BeginEdit();
+			try
+			{
+				NotifyEnabled = false;
+				InternalAssign(src);
+			}
+			finally
+			{
+				EndEdit();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal void InternalAssign( TSpeechMCLAudiogram src )
 		{
+			MeasCond.InternalAssign(src.MeasCond);
+			Curve.Clear();
+			foreach (TSpeechPoint p in src.Curve)
+			{
+				var np = new TSpeechPoint();
+				np.InternalAssign(p);
+				Curve.Add(np);
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -403,6 +556,14 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode(bw);
+			bw.WriteInt16((short)Curve.Count);
+			foreach (var P in Curve)
+				P.Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -433,17 +594,39 @@ private set { }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
+			// Three 16-bit header values, skipped by Decode.
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			bw.WriteInt16(0);
+			MeasCond.Encode100(bw);
+			bw.Write(Curve.Count);
+			foreach (var P in Curve)
+				P.Encode100(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			return true;
+			bool bHasData = false;
+			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+			return bHasData;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
+			if (srcnode == null)
+				return;
+			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+			Curve.Clear();
+			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+			{
+				var P = new TSpeechPoint();
+				P.Decode(n, nsmgr);
+				Curve.Add(P);
+			}
+			Curve.Sort();
 		}
 		#endregion
 	}

@@ -29,7 +29,7 @@ namespace Privevex.Noah.ExternalComponents
         private short _Intensity1 = default(int);
         private short _Freq2 = default(int);
         private short _Intensity2 = default(int);
-        private TPointStatus _Status = TPointStatus.Unmeas;
+        private TPointStatus _Status = TPointStatus.DidNotTest;
 
 
         /// <summary>
@@ -48,6 +48,11 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetDefault()
         {
+            Freq1 = Constants.UndefInt;
+            Intensity1 = Constants.UndefInt;
+            Freq2 = Constants.UndefInt;
+            Intensity2 = Constants.UndefInt;
+            Status = TPointStatus.DidNotTest;
         }
 
         /// <summary>
@@ -57,11 +62,26 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TTonePoint src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TTonePoint src)
         {
+            Freq1 = src.Freq1;
+            Intensity1 = src.Intensity1;
+            Freq2 = src.Freq2;
+            Intensity2 = src.Intensity2;
+            Status = src.Status;
         }
 
         /// <summary>
@@ -72,21 +92,41 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16((short)Status);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16((short)Status);
         }
 
         /// <summary>
@@ -95,7 +135,14 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            stream.WriteElementString("freq1", Freq1, true);
+            stream.WriteElementString("intensity1", Intensity1, true);
+            stream.WriteElementString("freq2", Freq2, true);
+            stream.WriteElementString("intensity2", Intensity2, true);
+            if (Status != TPointStatus.Unknown)
+                stream.WriteElementString("status", Status.ToString());
+            // A point without a frequency carries nothing.
+            return Freq1 != Constants.UndefInt;
         }
 
         /// <summary>
@@ -105,6 +152,14 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            Freq1 = NoahXmlReader.getShortElement(srcnode, "freq1", nsmgr, Constants.UndefInt);
+            Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+            Freq2 = NoahXmlReader.getShortElement(srcnode, "freq2", nsmgr, Constants.UndefInt);
+            Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+            TPointStatus status;
+            Status = Status.Try2Parse(NoahXmlReader.getElementData(srcnode, "status", nsmgr), out status) ? status : TPointStatus.Unknown;
         }
 
         /// <summary>
@@ -115,7 +170,11 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CompareTo(TTonePoint other)
         {
-            return 0;
+            // Ordered by frequency, then by level.
+            int result = Freq1.CompareTo(other.Freq1);
+            if (result == 0)
+                result = Intensity1.CompareTo(other.Intensity1);
+            return result;
         }
 
     }
@@ -132,52 +191,126 @@ namespace Privevex.Noah.ExternalComponents
         /// The setter is private, so callers can change the conditions object they are given but
         /// cannot replace it.
         /// </summary>
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return cd; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cd = value; } }
 
         /// <summary>
         /// Callers can add, remove and reorder points, but only this class can swap in a different
         /// collection instance.
         /// </summary>
-        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return ce; } [MethodImpl(MethodImplOptions.NoInlining)]private set { ce = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TToneTHRAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TToneTHRAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TTonePoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
     /// <summary>
@@ -189,48 +322,122 @@ namespace Privevex.Noah.ExternalComponents
         private TMeasCond cf = new TMeasCond();
         private NoahObservableCollectionEx<TTonePoint> cg = new NoahObservableCollectionEx<TTonePoint>();
 
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return cf; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cf = value; } }
 
-        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return cg; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cg = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TToneMCLAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TToneMCLAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TTonePoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
 
@@ -242,18 +449,36 @@ namespace Privevex.Noah.ExternalComponents
         private TMeasCond ch = new TMeasCond();
         private NoahObservableCollectionEx<TTonePoint> ci = new NoahObservableCollectionEx<TTonePoint>();
 
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return ch; } [MethodImpl(MethodImplOptions.NoInlining)]private set { ch = value; } }
 
-        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return ci; } [MethodImpl(MethodImplOptions.NoInlining)]private set { ci = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TToneUCLAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TToneUCLAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         /// <summary>
         /// This overload takes an MCL audiogram. It is allowed because both types have the same
@@ -262,36 +487,100 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TToneMCLAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TTonePoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
 
@@ -304,48 +593,122 @@ namespace Privevex.Noah.ExternalComponents
         private TMeasCond cj = new TMeasCond();
         private NoahObservableCollectionEx<TTonePoint> ck = new NoahObservableCollectionEx<TTonePoint>();
 
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return cj; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cj = value; } }
 
-        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return ck; } [MethodImpl(MethodImplOptions.NoInlining)]private set { ck = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TABLBAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TABLBAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TTonePoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
 
@@ -358,48 +721,122 @@ namespace Privevex.Noah.ExternalComponents
         private TMeasCond cl = new TMeasCond();
         private NoahObservableCollectionEx<TTonePoint> cn = new NoahObservableCollectionEx<TTonePoint>();
 
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return cl; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cl = value; } }
 
-        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TTonePoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return cn; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cn = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TStengerAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TStengerAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TTonePoint p in src.Curve)
+            {
+                TTonePoint np = new TTonePoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TTonePoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TTonePoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
 
@@ -415,7 +852,7 @@ namespace Privevex.Noah.ExternalComponents
         private short _Freq2 = default(int);
         private short _Intensity2 = default(int);
         private short _ModSize = default(int);
-        private TPointStatus _Status = TPointStatus.Unmeas;
+        private TPointStatus _Status = TPointStatus.DidNotTest;
 
 
         public short Freq1 { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]set; }
@@ -434,47 +871,110 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetDefault()
         {
+            Freq1 = Constants.UndefInt;
+            Intensity1 = Constants.UndefInt;
+            Freq2 = Constants.UndefInt;
+            Intensity2 = Constants.UndefInt;
+            ModSize = Constants.UndefInt;
+            Status = TPointStatus.DidNotTest;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TDLIPoint src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TDLIPoint src)
         {
+            Freq1 = src.Freq1;
+            Intensity1 = src.Intensity1;
+            Freq2 = src.Freq2;
+            Intensity2 = src.Intensity2;
+            ModSize = src.ModSize;
+            Status = src.Status;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            ModSize = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16(ModSize);
+            bw.WriteInt16((short)Status);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            ModSize = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16(ModSize);
+            bw.WriteInt16((short)Status);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            stream.WriteElementString("freq1", Freq1, true);
+            stream.WriteElementString("intensity1", Intensity1, true);
+            stream.WriteElementString("freq2", Freq2, true);
+            stream.WriteElementString("intensity2", Intensity2, true);
+            stream.WriteElementString("modsize", ModSize, true);
+            if (Status != TPointStatus.Unknown)
+                stream.WriteElementString("status", Status.ToString());
+            // A point without a frequency carries nothing.
+            return Freq1 != Constants.UndefInt;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            Freq1 = NoahXmlReader.getShortElement(srcnode, "freq1", nsmgr, Constants.UndefInt);
+            Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+            Freq2 = NoahXmlReader.getShortElement(srcnode, "freq2", nsmgr, Constants.UndefInt);
+            Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+            ModSize = NoahXmlReader.getShortElement(srcnode, "modsize", nsmgr, Constants.UndefInt);
+            TPointStatus status;
+            Status = Status.Try2Parse(NoahXmlReader.getElementData(srcnode, "status", nsmgr), out status) ? status : TPointStatus.Unknown;
         }
 
         /// <summary>
@@ -485,7 +985,11 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CompareTo(TDLIPoint other)
         {
-            return 0;
+            // Ordered by frequency, then by level.
+            int result = Freq1.CompareTo(other.Freq1);
+            if (result == 0)
+                result = Intensity1.CompareTo(other.Intensity1);
+            return result;
         }
     }
 
@@ -497,48 +1001,122 @@ namespace Privevex.Noah.ExternalComponents
         {
         private TMeasCond co = new TMeasCond();
         private NoahObservableCollectionEx<TDLIPoint> cp = new NoahObservableCollectionEx<TDLIPoint>();
-        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public TMeasCond MeasCond { [MethodImpl(MethodImplOptions.NoInlining)]get { return co; } [MethodImpl(MethodImplOptions.NoInlining)]private set { co = value; } }
 
-        public NoahObservableCollectionEx<TDLIPoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]private set; }
+        public NoahObservableCollectionEx<TDLIPoint> Curve { [MethodImpl(MethodImplOptions.NoInlining)]get { return cp; } [MethodImpl(MethodImplOptions.NoInlining)]private set { cp = value; } }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TDLIAudiogram src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TDLIAudiogram src)
         {
+            MeasCond.InternalAssign(src.MeasCond);
+            Curve.Clear();
+            foreach (TDLIPoint p in src.Curve)
+            {
+                TDLIPoint np = new TDLIPoint();
+                np.InternalAssign(p);
+                Curve.Add(np);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode(br);
+            var PCount = br.ReadInt16();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TDLIPoint();
+                P.Decode(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode(bw);
+            bw.WriteInt16((short)Curve.Count);
+            foreach (var P in Curve)
+                P.Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            // Three 16-bit header values precede the measurement conditions; they are not kept.
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            MeasCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            Curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new TDLIPoint();
+                P.Decode100(br);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            MeasCond.Encode100(bw);
+            bw.Write(Curve.Count);
+            foreach (var P in Curve)
+                P.Encode100(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            bool bHasData = false;
+            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
+            return bHasData;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            Curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new TDLIPoint();
+                P.Decode(n, nsmgr);
+                Curve.Add(P);
+            }
+            Curve.Sort();
         }
     }
 
@@ -554,7 +1132,7 @@ namespace Privevex.Noah.ExternalComponents
         private short _Freq2 = default(int);
         private short _Intensity2 = default(int);
         private short _ModSize = default(int);
-        private TPointStatus _Status = TPointStatus.Unmeas;
+        private TPointStatus _Status = TPointStatus.DidNotTest;
 
 
         public short Freq1 { [MethodImpl(MethodImplOptions.NoInlining)]get; [MethodImpl(MethodImplOptions.NoInlining)]set; }
@@ -570,46 +1148,109 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetDefault()
         {
+            Freq1 = Constants.UndefInt;
+            Intensity1 = Constants.UndefInt;
+            Freq2 = Constants.UndefInt;
+            Intensity2 = Constants.UndefInt;
+            ModSize = Constants.UndefInt;
+            Status = TPointStatus.DidNotTest;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Assign(TDLFPoint src)
         {
+            BeginEdit();
+            try
+            {
+                NotifyEnabled = false;
+                InternalAssign(src);
+            }
+            finally
+            {
+                EndEdit();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void InternalAssign(TDLFPoint src)
         {
+            Freq1 = src.Freq1;
+            Intensity1 = src.Intensity1;
+            Freq2 = src.Freq2;
+            Intensity2 = src.Intensity2;
+            ModSize = src.ModSize;
+            Status = src.Status;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            ModSize = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16(ModSize);
+            bw.WriteInt16((short)Status);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
+            Freq1 = br.ReadInt16();
+            Intensity1 = br.ReadInt16();
+            Freq2 = br.ReadInt16();
+            Intensity2 = br.ReadInt16();
+            ModSize = br.ReadInt16();
+            Status = (TPointStatus)br.ReadInt16();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16(Freq1);
+            bw.WriteInt16(Intensity1);
+            bw.WriteInt16(Freq2);
+            bw.WriteInt16(Intensity2);
+            bw.WriteInt16(ModSize);
+            bw.WriteInt16((short)Status);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            return true;
+            stream.WriteElementString("freq1", Freq1, true);
+            stream.WriteElementString("intensity1", Intensity1, true);
+            stream.WriteElementString("freq2", Freq2, true);
+            stream.WriteElementString("intensity2", Intensity2, true);
+            stream.WriteElementString("modsize", ModSize, true);
+            if (Status != TPointStatus.Unknown)
+                stream.WriteElementString("status", Status.ToString());
+            // A point without a frequency carries nothing.
+            return Freq1 != Constants.UndefInt;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            Freq1 = NoahXmlReader.getShortElement(srcnode, "freq1", nsmgr, Constants.UndefInt);
+            Intensity1 = NoahXmlReader.getShortElement(srcnode, "intensity1", nsmgr, Constants.UndefInt);
+            Freq2 = NoahXmlReader.getShortElement(srcnode, "freq2", nsmgr, Constants.UndefInt);
+            Intensity2 = NoahXmlReader.getShortElement(srcnode, "intensity2", nsmgr, Constants.UndefInt);
+            ModSize = NoahXmlReader.getShortElement(srcnode, "modsize", nsmgr, Constants.UndefInt);
+            TPointStatus status;
+            Status = Status.Try2Parse(NoahXmlReader.getElementData(srcnode, "status", nsmgr), out status) ? status : TPointStatus.Unknown;
         }
 
         /// <summary>
@@ -619,7 +1260,11 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CompareTo(TDLFPoint other)
         {
-            return 0;
+            // Ordered by frequency, then by level.
+            int result = Freq1.CompareTo(other.Freq1);
+            if (result == 0)
+                result = Intensity1.CompareTo(other.Intensity1);
+            return result;
         }
     }
 }

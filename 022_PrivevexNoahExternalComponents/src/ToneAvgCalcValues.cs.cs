@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 using System.Xml.XPath;
 
@@ -42,6 +43,10 @@ namespace Privevex.Noah.ExternalComponents
 
         public void SetDefault()
         {
+            LeftEar1 = TToneAvg.Unknown;
+            LeftEar2 = TToneAvg.Unknown;
+            RightEar1 = TToneAvg.Unknown;
+            RightEar2 = TToneAvg.Unknown;
         }
 
         public void Assign(TToneAvgCalcValues src)
@@ -73,18 +78,34 @@ namespace Privevex.Noah.ExternalComponents
 
         public override void Decode(BlobReader br)
         {
+            LeftEar1 = (TToneAvg)(ushort)br.ReadInt16();
+            LeftEar2 = (TToneAvg)(ushort)br.ReadInt16();
+            RightEar1 = (TToneAvg)(ushort)br.ReadInt16();
+            RightEar2 = (TToneAvg)(ushort)br.ReadInt16();
         }
 
         public override void Encode(BlobWriter bw)
         {
+            bw.WriteInt16((short)LeftEar1);
+            bw.WriteInt16((short)LeftEar2);
+            bw.WriteInt16((short)RightEar1);
+            bw.WriteInt16((short)RightEar2);
         }
 
         override public void Decode100(BlobReader br)
         {
+            LeftEar1 = (TToneAvg)(ushort)br.ReadInt16();
+            LeftEar2 = (TToneAvg)(ushort)br.ReadInt16();
+            RightEar1 = (TToneAvg)(ushort)br.ReadInt16();
+            RightEar2 = (TToneAvg)(ushort)br.ReadInt16();
         }
 
         override public void Encode100(BlobWriter bw)
         {
+            bw.WriteInt16((short)LeftEar1);
+            bw.WriteInt16((short)LeftEar2);
+            bw.WriteInt16((short)RightEar1);
+            bw.WriteInt16((short)RightEar2);
         }
 
         /// <summary>
@@ -93,21 +114,49 @@ namespace Privevex.Noah.ExternalComponents
         /// </summary>
         private bool EnumFlagsToString(NoahXmlWriter stream, string elementname, TToneAvg v)
         {
-            return (true);
+            // One element per frequency in the average, holding the flag's name.
+            bool bHasData = false;
+            foreach (TToneAvg flag in Enum.GetValues(typeof(TToneAvg)))
+            {
+                if (flag != TToneAvg.Unknown && (v & flag) == flag)
+                {
+                    stream.WriteElementString(elementname, flag.ToString());
+                    bHasData = true;
+                }
+            }
+            return bHasData;
         }
 
         private TToneAvg ParseEnumFlags(XmlNodeList nl)
         {
-            return (new TToneAvg());
+            TToneAvg result = new TToneAvg();
+            foreach (XmlNode n in nl)
+            {
+                TToneAvg flag;
+                if (result.Try2Parse(n.InnerText.Trim(), out flag))
+                    result |= flag;
+            }
+            return result;
         }
 
         override public bool Encode(NoahXmlWriter stream)
         {
-            return (true);
+            bool bHasData = false;
+            bHasData |= EnumFlagsToString(stream, "leftear1", LeftEar1);
+            bHasData |= EnumFlagsToString(stream, "leftear2", LeftEar2);
+            bHasData |= EnumFlagsToString(stream, "rightear1", RightEar1);
+            bHasData |= EnumFlagsToString(stream, "rightear2", RightEar2);
+            return bHasData;
         }
 
         override public void Decode(System.Xml.XmlNode srcnode, System.Xml.XmlNamespaceManager nsmgr)
         {
+            if (srcnode == null)
+                return;
+            LeftEar1 = ParseEnumFlags(srcnode.SelectNodes("leftear1", nsmgr));
+            LeftEar2 = ParseEnumFlags(srcnode.SelectNodes("leftear2", nsmgr));
+            RightEar1 = ParseEnumFlags(srcnode.SelectNodes("rightear1", nsmgr));
+            RightEar2 = ParseEnumFlags(srcnode.SelectNodes("rightear2", nsmgr));
         }
     }
 }

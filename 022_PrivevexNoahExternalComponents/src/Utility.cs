@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using System.Globalization;
 using System.Reflection;
+using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Xml.XPath;
 
@@ -25,6 +27,7 @@ namespace Privevex.Noah.ExternalComponents
         /// class, not whichever assembly calls into it.
         /// </summary>
         private static Assembly _executingAssembly = Assembly.GetExecutingAssembly();
+        private static Cache<string> _textCache = new Cache<string>();
         /// <summary>
         /// Each of these public arrays lists the members that count as "no value set" for its enum:
         /// Unknown plus the enum's own "none" member. The arrays are public and writable, so any
@@ -59,7 +62,24 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public string GetText(string ResID, int LanguageID)
         {
-            return null;
+            // Texts are cached per language; a text the resources do not hold is shown as its id.
+            string text = _textCache.GetText(ResID, LanguageID, _executingAssembly);
+            if (text == null)
+            {
+                try
+                {
+                    // Language 0 (none chosen) reads the neutral texts.
+                    CultureInfo culture = LanguageID == 0 ? CultureInfo.InvariantCulture : new CultureInfo(LanguageID);
+                    text = Properties.Resources.ResourceManager.GetString(ResID, culture);
+                }
+                catch (MissingManifestResourceException)
+                {
+                    text = null;
+                }
+                text = text ?? ResID;
+                _textCache.AddText(ResID, LanguageID, text, _executingAssembly);
+            }
+            return text;
         }
         #endregion Localized Language texts
 
@@ -70,20 +90,21 @@ namespace Privevex.Noah.ExternalComponents
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return true;
+                return System.ComponentModel.LicenseManager.UsageMode == System.ComponentModel.LicenseUsageMode.Designtime;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public bool IsOfDataFormat(short datatype, short dt)
         {
-            return true;
+            // Format codes come in blocks of 100, e.g. 205 is of format 200.
+            return (datatype >= dt) && (datatype <= dt + 99);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static public short TruncDataFormatCode(short dt)
         {
-            return 0;
+            return Convert.ToInt16(Math.Floor((double)dt / 100) * 100);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -110,7 +131,8 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
         {
-            return null;
+            MemberExpression member = propertyExpression.Body as MemberExpression;
+            return member != null ? member.Member.Name : null;
         }
         #region TryParseToEnum
 
@@ -125,10 +147,7 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool TryParseEnum<TEnum>(short enumValue, out TEnum retVal)
         {
-            // The out parameter must be assigned before returning. Here it gets the zero member of
-            // TEnum.
-            retVal = default(TEnum);
-            return true;
+            return TryParseEnum((int)enumValue, out retVal);
         }
 
         /// <summary>
@@ -139,7 +158,12 @@ namespace Privevex.Noah.ExternalComponents
         public static bool TryParseEnum<TEnum>(this int enumValue, out TEnum retVal)
         {
             retVal = default(TEnum);
-            return true;
+            // IsDefined wants the value in the enum's underlying type.
+            object value = Convert.ChangeType(enumValue, Enum.GetUnderlyingType(typeof(TEnum)));
+            bool bIsDefined = Enum.IsDefined(typeof(TEnum), value);
+            if (bIsDefined)
+                retVal = (TEnum)Enum.ToObject(typeof(TEnum), value);
+            return bIsDefined;
         }
 
         /// <summary>
@@ -149,13 +173,26 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static TEnum TryParseEnumWithDefault<TEnum>(this short enumValue, TEnum defVal, ref List<string> errors)
         {
-            return default(TEnum);
+            TEnum retVal;
+            if (TryParseEnum(enumValue, out retVal))
+                return retVal;
+            // 0 and -32767 mean "not set" and are no error.
+            if (enumValue != 0 && enumValue != Constants.UndefInt && errors != null)
+                errors.Add(String.Format("TryParseEnumWithDefault of type {0} with value {1} failed", typeof(TEnum), enumValue));
+            return defVal;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool Try2Parse<T>(this Enum theEnum, string valueToParse, out T returnValue)
         {
             returnValue = default(T);
+            if (string.IsNullOrWhiteSpace(valueToParse))
+                return false;
+            Type enumType = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            // Member names only, matched exactly.
+            if (!Enum.IsDefined(enumType, valueToParse))
+                return false;
+            returnValue = (T)Enum.Parse(enumType, valueToParse);
             return true;
         }
 
@@ -170,12 +207,18 @@ namespace Privevex.Noah.ExternalComponents
         internal static void ArrayEncode<T>(T[] o, NoahXmlWriter stream, string ElementName, ref bool bHasData)
               where T : NoahObjectsCommon
         {
+            if (o == null)
+                return;
+            foreach (T item in o)
+                ObjectEncode(item, stream, ElementName, ref bHasData);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ArrayEncode<T>(T[] o, NoahXmlWriter stream, string ElementName)
               where T : NoahObjectsCommon
         {
+            bool bHasData = false;
+            ArrayEncode(o, stream, ElementName, ref bHasData);
         }
 
         /// <summary>
@@ -186,11 +229,34 @@ namespace Privevex.Noah.ExternalComponents
         internal static void ArrayEncode<T>(NoahObservableCollectionEx<T> o, NoahXmlWriter stream, string ElementName, ref bool bHasData)
             where T : NoahObjectsCommon, new()
         {
+            if (o == null)
+                return;
+            foreach (T item in o)
+                ObjectEncode(item, stream, ElementName, ref bHasData);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ArrayEncode<T>(NoahObservableCollectionEx<T> o, NoahXmlWriter stream, string ElementName)
            where T : NoahObjectsCommon, new()
         {
+            bool bHasData = false;
+            ArrayEncode(o, stream, ElementName, ref bHasData);
+        }
+        /// <summary>
+        /// Writes one record as the element ElementName; the element is kept only when the record
+        /// has data, which is added to bHasData.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void ObjectEncode<T>(T o, NoahXmlWriter stream, string ElementName, ref bool bHasData)
+            where T : NoahObjectsCommon
+        {
+            if (o == null)
+                return;
+            stream.Begin();
+            stream.WriteStartElement(ElementName);
+            bool bData = o.Encode(stream);
+            stream.WriteEndElement();
+            stream.EndBegin(bData);
+            bHasData |= bData;
         }
         #endregion ArrayEncode
 
@@ -202,7 +268,7 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsValueInArray<T>(this T val, T[] array)
         {
-            return true;
+            return Array.IndexOf(array, val) >= 0;
         }
 
         /// <summary>
@@ -212,64 +278,62 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TPointStatus val)
         {
-            return true;
+            return val.IsValueInArray(TPointStatusEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TSignalType val)
         {
-            return true;
+            return val.IsValueInArray(TSignalTypeEmpty);
         }
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TAUXParm val)
         {
-            return true;
+            return val.IsValueInArray(TAUXParmEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TSignalOutput val)
         {
-            return true;
+            return val.IsValueInArray(TSignalOutputEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TPresentType val)
         {
-
-            return true;
+            return val.IsValueInArray(TPresentTypeEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TTransType val)
         {
-            return true;
+            return val.IsValueInArray(TTransTypeEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TTransCalStand val)
         {
-            return true;
+            return val.IsValueInArray(TTransCalStandEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TdBWeighting val)
         {
-            return true;
+            return val.IsValueInArray(TdBWeightingEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this THICondition val)
         {
-
-            return true;
+            return val.IsValueInArray(THIConditionEmpty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEmptyValue(this TSpeechThresholdType val)
         {
-            return true;
+            return val.IsValueInArray(TSpeechThresholdTypeEmpty);
         }
         #endregion ContainsInArray
     }

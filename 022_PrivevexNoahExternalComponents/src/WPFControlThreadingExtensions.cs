@@ -15,6 +15,11 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void InvokeIfRequired(this Dispatcher disp, Action dotIt, DispatcherPriority priority)
         {
+            // Runs at once on the dispatcher's thread, else is marshalled to it.
+            if (disp.Thread != System.Threading.Thread.CurrentThread)
+                disp.Invoke(priority, dotIt);
+            else
+                dotIt.Invoke();
         }
     }
 }

@@ -30,7 +30,8 @@ namespace Privevex.Noah.ExternalComponents.Implementation
         // http://en.wikipedia.org/wiki/Port_(computer_networking)
         private bool IsValid(ushort value)
         {
-            return true;
+            // Port 0 is reserved and cannot be used.
+            return value != 0;
         }
     }
 }

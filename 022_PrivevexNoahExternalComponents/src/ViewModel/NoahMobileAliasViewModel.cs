@@ -18,7 +18,7 @@ namespace Privevex.Noah.ExternalComponents.ViewModel
 
             // The short codes are the texts offered in the picker and must be distinct, because
             // the selected text is mapped back to its key.
-            dataCenters = new Dictionary<NoahMobileCloudDataCenter, string>() { { NoahMobileCloudDataCenter.Europe, "EU" }, { NoahMobileCloudDataCenter.UnitedStates, "US" } };
+            dataCenters = new Dictionary<NoahMobileCloudDataCenter, string>() { { NoahMobileCloudDataCenter.Europe, "EU" }, { NoahMobileCloudDataCenter.America, "US" } };
 
             // A data centre that isn't in the dictionary makes construction throw
             // KeyNotFoundException.

@@ -4,7 +4,6 @@ using System.Runtime.Caching;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using static Privevex.Velnelin.ExternalComponents.BasisHardwareInterop.LibCommunicatorLMP2;
 using System.Windows.Documents;
 
 namespace Privevex.Velnelin.ExternalComponents

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace Privevex.Velnelin.ExternalComponents
 {
@@ -11,10 +12,20 @@ namespace Privevex.Velnelin.ExternalComponents
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-
-
-
-            return null;
+            // Audiogram colours: the right ear red, the left ear blue, both ears black.
+            if (!(value is Ear))
+                return Brushes.Transparent;
+            switch ((Ear)value)
+            {
+                case Ear.Right:
+                    return Brushes.Red;
+                case Ear.Left:
+                    return Brushes.Blue;
+                case Ear.Binaural:
+                    return Brushes.Black;
+                default:
+                    return Brushes.Transparent;
+            }
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -150,6 +150,19 @@ namespace Privevex.Velnelin.ExternalComponents
             }
         }
 
+        /// <summary>
+        /// Items of the audiometric menu; their fonts are re-applied when unsaved data changes.
+        /// </summary>
+        private System.Collections.IEnumerable _audiometricMenuData;
+        public System.Collections.IEnumerable AudiometricMenuData
+        {
+            get { return _audiometricMenuData; }
+            set
+            {
+                _audiometricMenuData = value;
+            }
+        }
+
         private bool _isPrintPrefChecked;
         public bool IsPrintPrefChecked
         {
