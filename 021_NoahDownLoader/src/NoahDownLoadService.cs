@@ -39,7 +39,7 @@ namespace NoahDownLoader
             InitializeComponent();
             if (log.IsDebugEnabled)
             {
-                log.DebugFormat("{0} - Version:{1}, Hiergeraten.", MethodBase.GetCurrentMethod().Name);
+                log.DebugFormat("{0} - Version:{1}, Hiergeraten.", MethodBase.GetCurrentMethod().Name, Assembly.GetExecutingAssembly().GetName().Version);
             }
             // Startup lines log process, machine, user and runtime details to help diagnose
             // problems on client sites.

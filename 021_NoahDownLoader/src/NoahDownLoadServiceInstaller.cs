@@ -40,7 +40,7 @@ namespace NoahDownLoader
             this.serviceInstaller.DisplayName = "一粟下载服务";
             // This name must match the name passed to OpenServiceA in the after-install handler
             // and the Win32_Service query, or those lookups miss the service.
-            this.serviceInstaller.ServiceName = "NoahDownLoader";
+            this.serviceInstaller.ServiceName = "NoahDownLoaderService";
             this.serviceInstaller.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
             // NoahDownLoader服务安装好以后进行如下设置
             this.serviceInstaller.AfterInstall += new System.Configuration.Install.InstallEventHandler(this.serviceInstaller1_AfterInstall);
@@ -96,7 +96,7 @@ namespace NoahDownLoader
                     throw new Exception("LockServiceDatabase failed");
 
                 }
-                hService = modAPI.OpenServiceA(hSCManager, "NoahDownLoader", modAPI.ACCESS_TYPE.SERVICE_ALL_ACCESS);
+                hService = modAPI.OpenServiceA(hSCManager, "NoahDownLoaderService", modAPI.ACCESS_TYPE.SERVICE_ALL_ACCESS);
                 if (hService < 1)
                 {
                     log4net.l.log.ErrorFormat("GetHandleToOurService failed hService={0}", hService.ToString());

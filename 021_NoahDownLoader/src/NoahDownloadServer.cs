@@ -11,19 +11,16 @@ using RemotingTwoWay.App.Globals;
 using System.Collections.Generic;
 using System.ServiceModel.Description;
 using System.Linq;
-using Noah.CCF;
-using NoahClientIF;
-using Noah.DataInterfaces;
-using Noah.Common;
 using System.Diagnostics;
 using System.Windows;
 using System.Web;
-using Noah.CCFAccess;
-using Noah.Data.Constants;
-using Noah.Common.Encrypt;
 using NoahDataObjects;
 using NoahDownLoaderCfgDb;
 using System.Management;
+using System.Collections;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Runtime.Serialization.Formatters;
 
 namespace NoahDownLoader
 {
@@ -169,17 +166,21 @@ namespace NoahDownLoader
        
 
         /// <summary>
-        /// Returns 0 whatever callback is passed.
+        /// Keeps the client's callback for the download reports.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CallServerMethod(ICallback Callback)
         {
+            _Callback = Callback;
             return 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NoahDownloadServer()
-        { }
+        {
+            UseAutoloop = Convert.ToBoolean(ConfigurationManager.AppSettings["UseAutoloop"]);
+            ReInitDownloadService();
+        }
 
         //---------------------------------------------------------------------------
         // \brief Write Event to Eventlog.
@@ -191,28 +192,62 @@ namespace NoahDownLoader
         
 
         /// <summary>
-        /// Always reports that the server is reachable.
+        /// Asks the update service whether it is alive.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool CanConnectToServer()
         {
-            return true;
+            try
+            {
+                return NoahWebUpdate.IsAlive();
+            }
+            catch (Exception ex)
+            {
+                log.WarnFormat("Update service not reachable: {0}", ex.Message);
+                // A failed call leaves the client faulted; the next try gets a new one.
+                ReInitDownloadService();
+                return false;
+            }
         }
 
         // Close Retry Timer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void KillTimer()
-        { }
+        {
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
+            }
+        }
 
         //Wekups the retry timer, each time we did not find any updates
         //After timeout, we will check for new updates
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void timer_Elapsed(object sender, ElapsedEventArgs e)
-        { }
+        {
+            try
+            {
+                if (CheckForNewUpdates() > 0 && DownloadRequest())
+                    return;
+            }
+            catch (Exception ex)
+            {
+                log.Error("Timed update check failed", ex);
+            }
+            if (RunService && !UseAutoloop)
+                StartRetryTimer();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartRetryTimer()
-        { }
+        {
+            KillTimer();
+            timer = new System.Timers.Timer(PauseTime.TotalMilliseconds);
+            timer.AutoReset = false;
+            timer.Elapsed += timer_Elapsed;
+            timer.Start();
+        }
 
 
         /// <summary>
@@ -220,7 +255,20 @@ namespace NoahDownLoader
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Start()
-        { }//of start
+        {
+            RunService = true;
+            SettingUpInterProcesscomm();
+            if (UseAutoloop)
+            {
+                AutoThread = new Thread(AutoMode);
+                AutoThread.IsBackground = true;
+                AutoThread.Start();
+            }
+            else
+            {
+                StartRetryTimer();
+            }
+        }//of start
 
 
         //---------------------------------------------------------------------------
@@ -230,6 +278,11 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StopLocalHttpServer()
         {
+            if (_HTTPServer != null)
+            {
+                _HTTPServer.Stop();
+                _HTTPServer = null;
+            }
             return true;
         }
 
@@ -240,7 +293,9 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool StartLocalHttpServer(String httpPath)
         {
-            return true;
+            StopLocalHttpServer();
+            _HTTPServer = new NoahDownLoadHttpServer(ConfigurationManager.AppSettings["LocalHttpPrefix"], httpPath);
+            return _HTTPServer.Start();
         }
 
         //---------------------------------------------------------------------------
@@ -249,6 +304,12 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ReInitDownloadService()
         {
+            ConfigurationManager.RefreshSection("appSettings");
+            DownloadDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["DownloadDir"]);
+            if (NoahWebUpdate != null)
+                NoahWebUpdate.Abort();
+            NoahWebUpdate = new ServiceReference2.NoahWebUpdateInterfaceClient(new BasicHttpBinding(), new EndpointAddress(ConfigurationManager.AppSettings["NoahWebUpdateUrl"]));
+            CreateDownloadDirectory();
             return true;
         }
 
@@ -259,25 +320,63 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DownloadSpecifBuild(string buildNumber, string remoteUrl, string program, ICallback callback)
         {
-            return true;
+            _Callback = callback;
+            if (!CanConnectToServer())
+                return false;
+            StartdownloadSpecific(buildNumber, remoteUrl, program);
+            return _NoahVersionData != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DownloadSpecifBuild(string buildNumber, ICallback Callback)
         {
-            return true;
+            _Callback = Callback;
+            if (!CanConnectToServer())
+                return false;
+            StartdownloadSpecific(buildNumber);
+            return _NoahVersionData != null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DownloadSpecifBuild(string buildNumber, string program, ICallback Callback)
         {
-            return true;
+            _Callback = Callback;
+            if (!CanConnectToServer())
+                return false;
+            StartdownloadSpecific(buildNumber, program);
+            return _NoahVersionData != null;
         }
 
 
+        /// <summary>
+        /// Downloads the files of the last received version into DownloadDir\product\build.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DownloadRequest()
         {
+            ServiceReference2.NoahVersionData noahVersionData = _NoahVersionData;
+            if (noahVersionData == null)
+                return false;
+            string buildDir = Path.Combine(DownloadDir, noahVersionData.ProductName, noahVersionData.BuildNumber);
+            noahBITSDownloader_HandleDownloadEvent(this, new TransferreArg(TransferreArg.TransEventTypes.Connecting, null, noahVersionData.BuildNumber));
+            try
+            {
+                Directory.CreateDirectory(buildDir);
+                using (System.Net.WebClient webClient = new System.Net.WebClient())
+                {
+                    foreach (string component in noahVersionData.Components)
+                    {
+                        webClient.DownloadFile(noahVersionData.RemoteUrl + "/" + component, Path.Combine(buildDir, component));
+                        noahBITSDownloader_HandleDownloadEvent(this, new TransferreArg(TransferreArg.TransEventTypes.FileTransFerredOk, null, component));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                noahBITSDownloader_HandleDownloadEvent(this, new TransferreArg(TransferreArg.TransEventTypes.ErrorInDownload, ex.Message, noahVersionData.BuildNumber));
+                return false;
+            }
+            noahBITSDownloader_HandleDownloadEvent(this, new TransferreArg(TransferreArg.TransEventTypes.DownLoadFinsihedOk, null, noahVersionData.BuildNumber));
             return true;
         }
 
@@ -285,44 +384,68 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsWebServiceRunning()
         {
-            return true;
+            return CanConnectToServer();
         }
 
         //---------------------------------------------------------------------------
         // \param none
-        // \return vergleichsWert
+        // \return vergleichsWert: the number of versions after the installed one, 0 for none
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CheckForNewUpdates()
         {
-            return 0;
+            if (!CanConnectToServer())
+                return 0;
+            ServiceReference2.NoahVersionData[] noahVersions = NoahWebUpdate.GetNewVersions(FormatExecutionEnvironment(GetExecutionEnviroment()));
+            log.InfoFormat("{0} new version(s) found", noahVersions.Length);
+            if (noahVersions.Length > 0)
+                _NoahVersionData = noahVersions[noahVersions.Length - 1];
+            return noahVersions.Length;
         }//of CheckForNewUpdates
 
+        /// <summary>
+        /// Switches between the daily loop and the retry timer; returns true when the loop is on.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ToggleOperationMode()
         {
-            return true;
+            UseAutoloop = !UseAutoloop;
+            if (UseAutoloop)
+            {
+                KillTimer();
+                if (AutoThread == null || !AutoThread.IsAlive)
+                {
+                    AutoThread = new Thread(AutoMode);
+                    AutoThread.IsBackground = true;
+                    AutoThread.Start();
+                }
+            }
+            else
+            {
+                StartRetryTimer();
+            }
+            return UseAutoloop;
         }//of ToggleOperationMode()
 
         /// <summary>
-        /// The getter always yields a zero time span and the setter ignores its value.
+        /// Interval of the retry timer.
         /// </summary>
         public TimeSpan PauseTime
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return default(TimeSpan); }
+            get { return TimeOut; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
+            set { TimeOut = value; }
         }//of PauseTime
 
         /// <summary>
-        /// The getter always yields true and the setter ignores its value.
+        /// False once the host stops the server; the loop and the timer end then.
         /// </summary>
         public bool RunService
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return true; }
+            get { return isStarted; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { }
+            set { isStarted = value; }
         }//of RunService
 
         /// <summary>
@@ -339,7 +462,7 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<ServiceReference2.NoahModule> GetNoahModules()
         {
-            return null;
+            return new List<ServiceReference2.NoahModule>(NoahWebUpdate.GetNoahModules());
         }//of GetNoahModules
 
         /// <summary>
@@ -357,7 +480,7 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool TestForLastIntervalTime()
         {
-            return true;
+            return DateTime.Now.TimeOfDay < new TimeSpan(0, 1, 0);
         }//of testForLastIntervalTime
 
         private Thread GetCurrentTread
@@ -380,7 +503,11 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ExecutionEnvironment GetExecutionEnviroment()
         {
-            return null;
+            NoahCfgDatabaseIF NoahCfgDatabase = new NoahCfgDatabaseIF();
+            ExecutionEnvironment environment = new ExecutionEnvironment();
+            environment.ModuleId = GetModuleIdFor(NoahCfgDatabase.GetValue("ProductName"));
+            environment.NoahVersion = GetCurrentNoahVersion(NoahCfgDatabase);
+            return environment;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -451,7 +578,7 @@ namespace NoahDownLoader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetCurrentNoahVersion(NoahCfgDatabaseIF NoahCfgDatabase)
         {
-            return null;
+            return NoahCfgDatabase.GetValue("NoahVersion");
         }
 
 
@@ -475,7 +602,23 @@ namespace NoahDownLoader
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void noahBITSDownloader_HandleDownloadEvent(object obj, TransferreArg arg)
-        { }
+        {
+            if (arg.EventType == TransferreArg.TransEventTypes.ErrorInDownload)
+                log.ErrorFormat("Download of {0} failed: {1}", arg.jobObject, arg.Error);
+            else
+                log.InfoFormat("{0}: {1}", arg.EventType, arg.jobObject);
+            if (_Callback != null)
+            {
+                try
+                {
+                    _Callback.HandleToClient(arg.EventType.ToString(), arg.Error ?? Convert.ToString(arg.jobObject));
+                }
+                catch (Exception ex)
+                {
+                    log.Warn("Client callback failed", ex);
+                }
+            }
+        }
 
 
         //<summary>
@@ -484,7 +627,24 @@ namespace NoahDownLoader
         //
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SettingUpInterProcesscomm()
-        { }
+        {
+            myProcessCom = new ProcessIPCCom();
+            BinaryServerFormatterSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
+            serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
+            IDictionary properties = new Hashtable();
+            properties["name"] = "NoahDownLoaderIpc";
+            properties["portName"] = "NoahDownLoader";
+            try
+            {
+                // Every local user may connect, whatever the group is called in the system's language.
+                properties["authorizedGroup"] = ProcessIPCCom.GetEveryoneSIDName();
+            }
+            catch (DllNotFoundException)
+            {
+                // advapi32 exists on Windows only; elsewhere the channel has no group to check.
+            }
+            ChannelServices.RegisterChannel(new IpcChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider), false);
+        }
 
         /// <summary>
         /// Nested helper that raises MessageRecived for each incoming message.
@@ -541,19 +701,43 @@ namespace NoahDownLoader
         //--------------------------------------------------------------------
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartdownloadSpecific(string buildNumber)
-        { }
+        {
+            StartdownloadSpecific(buildNumber, new NoahCfgDatabaseIF().GetValue("ProductName"));
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartdownloadSpecific(string buildNumber, string remoteUrl, string program)
-        { }
+        {
+            _NoahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
+            if (_NoahVersionData == null)
+            {
+                log.ErrorFormat("Build {0} of {1} is unknown to the update service", buildNumber, program);
+                return;
+            }
+            _NoahVersionData.RemoteUrl = remoteUrl;
+            new Thread(() => DownloadRequest()) { IsBackground = true }.Start();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void StartdownloadSpecific(string buildNumber, string program)
-        { }//of startDownloadSpecific(variant2) with program value
+        {
+            _NoahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
+            if (_NoahVersionData == null)
+            {
+                log.ErrorFormat("Build {0} of {1} is unknown to the update service", buildNumber, program);
+                return;
+            }
+            new Thread(() => DownloadRequest()) { IsBackground = true }.Start();
+        }//of startDownloadSpecific(variant2) with program value
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private String GetModuleIdFor(string program)
         {
+            foreach (ServiceReference2.NoahModule noahModule in GetNoahModules())
+            {
+                if (string.Equals(noahModule.Name, program, StringComparison.OrdinalIgnoreCase))
+                    return noahModule.ModuleId;
+            }
             return null;
         }//of GetModuleIdFor
 
@@ -567,7 +751,21 @@ namespace NoahDownLoader
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AutoMode()
-        { }//automode
+        {
+            while (RunService && UseAutoloop)
+            {
+                try
+                {
+                    if (TestForLastIntervalTime() && CheckForNewUpdates() > 0)
+                        DownloadRequest();
+                }
+                catch (Exception ex)
+                {
+                    log.Error("Daily update check failed", ex);
+                }
+                DoPause();
+            }
+        }//automode
 
         /// <summary>
         /// Second overload adds a scope string; both return true.
@@ -598,12 +796,18 @@ namespace NoahDownLoader
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DoPause()
-        { }//of DoPause()
+        {
+            // Sleeps to the next full minute, so the loop meets the one-minute interval once.
+            Thread.Sleep(TimeSpan.FromMinutes(1) - TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks % TimeSpan.TicksPerMinute));
+        }//of DoPause()
 
         //create download directory
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateDownloadDirectory()
-        { }//of CreateDownloadDirectory
+        {
+            directoryInfo = new DirectoryInfo(DownloadDir);
+            directoryInfo.Create();
+        }//of CreateDownloadDirectory
 
         /// <summary>
         /// Converts the local ExecutionEnvironment into the type generated for the update service
@@ -611,7 +815,12 @@ namespace NoahDownLoader
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ServiceReference2.ExecutionEnvironment FormatExecutionEnvironment(ExecutionEnvironment environment)
-        { return null; }
+        {
+            ServiceReference2.ExecutionEnvironment executionEnvironment = new ServiceReference2.ExecutionEnvironment();
+            executionEnvironment.ModuleId = environment.ModuleId;
+            executionEnvironment.NoahVersion = environment.NoahVersion;
+            return executionEnvironment;
+        }
 
     }//of Server
 }//of namespace NoahDownLoader

@@ -56,16 +56,26 @@ out int use);
         IpcChannel ipcCh = null;
 
         /// <summary>
-        /// Both lookups return null.
+        /// Account name of a string SID, in the language of the system, or null when it is unknown.
         /// </summary>
         public static string GetSIDName(string sid)
         {
-            return null;
+            IntPtr _sid = IntPtr.Zero;
+            if (!ConvertStringSidToSid(sid, ref _sid))
+                return null;
+            StringBuilder name = new StringBuilder(256);
+            StringBuilder domain = new StringBuilder(256);
+            int cbName = name.Capacity;
+            int cbDomain = domain.Capacity;
+            int use;
+            bool found = LookupAccountSid(null, _sid, name, ref cbName, domain, ref cbDomain, out use);
+            Marshal.FreeHGlobal(_sid);
+            return found ? name.ToString() : null;
         }
         public static string GetEveryoneSIDName()
         {
 
-            return null;
+            return GetSIDName("S-1-1-0");
         }
     }
 

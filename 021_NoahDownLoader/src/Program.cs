@@ -167,22 +167,22 @@ namespace NoahDownLoader
 
             #region Indexer
             /// <summary>
-            /// Always returns null, so every switch check in Main is false.
+            /// Value of a switch, or null when it was not given.
             /// </summary>
             public string this[string Param]
             {
                 get
                 {
-                    return null;
+                    return (Parameters[Param]);
                 }
             }
             #endregion
 
             #region Count
             /// <summary>
-            /// Always 0, so Main always takes the service branch.
+            /// Number of switches given; with none Main runs the service.
             /// </summary>
-            public int Count { get { return 0; } }
+            public int Count { get { return Parameters.Count; } }
             #endregion
         }
         #endregion Arguments class
@@ -197,14 +197,32 @@ namespace NoahDownLoader
                 System.Reflection.Assembly.GetExecutingAssembly().Location;
 
             /// <summary>
-            /// Returns true and changes nothing.
+            /// Runs the assembly's installers as installutil would; false when they fail.
             /// </summary>
             public static bool InstallMe()
             {
+                try
+                {
+                    System.Configuration.Install.ManagedInstallerClass.InstallHelper(new string[] { _exePath });
+                }
+                catch (Exception ex)
+                {
+                    log4net.l.log.Error("InstallMe failed", ex);
+                    return false;
+                }
                 return true;
             }
             public static bool UninstallMe()
             {
+                try
+                {
+                    System.Configuration.Install.ManagedInstallerClass.InstallHelper(new string[] { "/u", _exePath });
+                }
+                catch (Exception ex)
+                {
+                    log4net.l.log.Error("UninstallMe failed", ex);
+                    return false;
+                }
                 return true;
             }
         }

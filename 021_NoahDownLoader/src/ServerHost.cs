@@ -1,4 +1,7 @@
 using System;
+using System.Configuration;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
 using System.Threading;
 using log4net;
 
@@ -17,7 +20,21 @@ namespace NoahDownLoader
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ServerHost()
-        { }
+        {
+            // Only one host serves at a time.
+            NoahDownloadServer.MutexAquired = AcquireMutex();
+            if (!NoahDownloadServer.MutexAquired)
+            {
+                log4net.l.log.Error("NoahDownLoader server host is already running");
+                return;
+            }
+            noahDownloadServer = new NoahDownloadServer();
+            noahDownloadServer.PauseTime = GetTimeSpan(ConfigurationManager.AppSettings["PauseTime"], noahDownloadServer.PauseTime);
+            TwoWaysServerTerminal.StartListening(int.Parse(ConfigurationManager.AppSettings["RemotingPort"]), "NoahDownLoaderTcp", noahDownloadServer, "NoahDownloadServer");
+            noahDownloadServerThread = new Thread(noahDownloadServer.Start);
+            noahDownloadServerThread.IsBackground = true;
+            noahDownloadServerThread.Start();
+        }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void WriteEventToWindowsLog(string strMyApp, string strEvent)
@@ -29,7 +46,8 @@ namespace NoahDownLoader
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static TimeSpan GetTimeSpan(string timeOut, TimeSpan defaultTimeSpan)
         {
-            return default(TimeSpan);
+            TimeSpan timeSpan;
+            return TimeSpan.TryParse(timeOut, out timeSpan) ? timeSpan : defaultTimeSpan;
         }
 
         /// <summary>
@@ -37,7 +55,23 @@ namespace NoahDownLoader
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void StopService()
-        { }//of StopService
+        {
+            if (noahDownloadServer == null)
+                return;
+            noahDownloadServer.RunService = false;
+            noahDownloadServer.KillTimer();
+            noahDownloadServer.StopLocalHttpServer();
+            noahDownloadServerThread.Join();
+            RemotingServices.Disconnect(noahDownloadServer);
+            foreach (string channelName in new[] { "NoahDownLoaderTcp", "NoahDownLoaderIpc" })
+            {
+                IChannel channel = ChannelServices.GetChannel(channelName);
+                if (channel != null)
+                    ChannelServices.UnregisterChannel(channel);
+            }
+            noahDownloadServer = null;
+            Dispose();
+        }//of StopService
 
     }//of class ServerHost
 }//of namespace NoahDownLoader

@@ -23,16 +23,29 @@ namespace NoahDownLoader
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected static bool AcquireMutex()
         {
-            return true;
+            if (serverHostMutex == null)
+            {
+                serverHostMutex = new Mutex(false, "NoahDownLoaderServerHost");
+            }
+            serverHosting = serverHostMutex.WaitOne(0);
+            return serverHosting;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected static void ReleaseMutex()
-        { }
+        {
+            if (serverHosting)
+            {
+                serverHosting = false;
+                serverHostMutex.ReleaseMutex();
+            }
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual void Dispose()
-        { }
+        {
+            ReleaseMutex();
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ServerHostBase()

@@ -21,11 +21,11 @@ namespace NoahDownLoader
         private string errorType;
         private object _Job;
 
-        /// <summary>
-        /// Arguments are not stored, so the getters return default values.
-        /// </summary>
         public TransferreArg(TransEventTypes transEventTypes, string error, object job)
         {
+            TransEvent = transEventTypes;
+            errorType = error;
+            _Job = job;
         }
 
         public TransEventTypes EventType
@@ -34,9 +34,9 @@ namespace NoahDownLoader
             {
                 return TransEvent;
             }
-            // Setters discard the value.
             set
             {
+                TransEvent = value;
             }
         }
         public string Error
@@ -47,6 +47,7 @@ namespace NoahDownLoader
             }
             set
             {
+                errorType = value;
             }
         }
         public object jobObject
@@ -57,6 +58,7 @@ namespace NoahDownLoader
             }
             set
             {
+                _Job = value;
             }
         }
     }

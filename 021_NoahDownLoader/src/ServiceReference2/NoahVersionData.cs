@@ -44,14 +44,13 @@ namespace NoahDownLoader.ServiceReference2
         [global::System.ComponentModel.BrowsableAttribute(false)]
         public System.Runtime.Serialization.ExtensionDataObject ExtensionData
         {
-            // Returns null and the setter discards the value, so unknown members are lost on a
-            // round trip.
             get
             {
-                return default(System.Runtime.Serialization.ExtensionDataObject);
+                return this.extensionDataField;
             }
             set
             {
+                this.extensionDataField = value;
             }
         }
 
@@ -61,13 +60,17 @@ namespace NoahDownLoader.ServiceReference2
         [global::System.Runtime.Serialization.DataMemberAttribute()]
         public string BuildNumber
         {
-            // Returns null, and the setter never raises PropertyChanged.
             get
             {
-                return null;
+                return this.BuildNumberField;
             }
             set
             {
+                if ((object.ReferenceEquals(this.BuildNumberField, value) != true))
+                {
+                    this.BuildNumberField = value;
+                    this.RaisePropertyChanged("BuildNumber");
+                }
             }
         }
 
@@ -79,10 +82,15 @@ namespace NoahDownLoader.ServiceReference2
         {
             get
             {
-                return null;
+                return this.ComponentsField;
             }
             set
             {
+                if ((object.ReferenceEquals(this.ComponentsField, value) != true))
+                {
+                    this.ComponentsField = value;
+                    this.RaisePropertyChanged("Components");
+                }
             }
         }
 
@@ -94,10 +102,15 @@ namespace NoahDownLoader.ServiceReference2
         {
             get
             {
-                return null;
+                return this.FileNameField;
             }
             set
             {
+                if ((object.ReferenceEquals(this.FileNameField, value) != true))
+                {
+                    this.FileNameField = value;
+                    this.RaisePropertyChanged("FileName");
+                }
             }
         }
 
@@ -109,10 +122,15 @@ namespace NoahDownLoader.ServiceReference2
         {
             get
             {
-                return null;
+                return this.ProductNameField;
             }
             set
             {
+                if ((object.ReferenceEquals(this.ProductNameField, value) != true))
+                {
+                    this.ProductNameField = value;
+                    this.RaisePropertyChanged("ProductName");
+                }
             }
         }
 
@@ -124,21 +142,28 @@ namespace NoahDownLoader.ServiceReference2
         {
             get
             {
-                return null;
+                return this.RemoteUrlField;
             }
             set
             {
+                if ((object.ReferenceEquals(this.RemoteUrlField, value) != true))
+                {
+                    this.RemoteUrlField = value;
+                    this.RaisePropertyChanged("RemoteUrl");
+                }
             }
         }
 
-        /// <summary>
-        /// Never raised, because RaisePropertyChanged is empty.
-        /// </summary>
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
         /// <param name="propertyName">Name of the property that changed.</param>
         protected void RaisePropertyChanged(string propertyName)
         {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null))
+            {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
         }
     }
 }
