@@ -10,7 +10,6 @@ using Privevex.Noah.BusinessAPI;
 using BusinessSystemExternalControlsLibrary;
 using NoahDataInterfaces;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
 using BusinessSystemExternalControlsLibrary.Implementation;
 
 

@@ -9,7 +9,6 @@ using CommonUtil;
 using Privevex.Noah.BusinessAPI;
 using BusinessSystemExternalControlsLibrary;
 using NoahDataInterfaces;
-using Microsoft.Practices.Unity;
 using BusinessSystemExternalControlsLibrary.Implementation;
 
 namespace CommonControlsLibrary.ViewModel

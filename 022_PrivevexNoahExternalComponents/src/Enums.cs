@@ -82,7 +82,9 @@ namespace Privevex.Noah.ExternalComponents
         Salutation,
         SSNumber,
         Title,
-        WorkTelephone
+        WorkTelephone,
+        // The "no member" entry of the print field pickers; last, so no value above moves.
+        Selection
     }
 
     /// <summary>

@@ -91,11 +91,11 @@ namespace Privevex.Noah.InternalComponents
         }
 
         /// <summary>
-        /// Returns at once without creating a window, so no dialog appears and no result is
-        /// available.
+        /// Shows the dialog like ShowDialogAlwaysOnTop, for callers that need no result.
         /// </summary>
         public static void Show(string message, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
+            ShowDialogAlwaysOnTop(message, caption, button, icon);
         }
 
         /// <summary>
@@ -133,6 +133,8 @@ namespace Privevex.Noah.InternalComponents
             dlg.Caption = caption;
             dlg.MessageBoxButton = button;
             dlg.MessageBoxImage = icon;
+            dlg.imgIcon.Source = GetSystemImage(icon);
+            dlg.Topmost = true;
             // Blocks until the window closes; the result is read only after that.
             dlg.ShowDialog();
             return dlg.MessageBoxResult;
@@ -150,6 +152,7 @@ namespace Privevex.Noah.InternalComponents
             dlg.MessageBoxButton = button;
             dlg.MessageBoxImage = icon;
             dlg.LanguageID = languageID;
+            dlg.imgIcon.Source = GetSystemImage(icon);
             dlg.ShowDialog();
             return dlg.MessageBoxResult;
         }
@@ -163,15 +166,15 @@ namespace Privevex.Noah.InternalComponents
             switch (icon)
             {
                 case MessageBoxImage.Error:
-                    // Pack URI resolves the image from the Noah.InternalComponents assembly, so
+                    // Pack URI resolves the image from the Privevex.Noah.InternalComponents assembly, so
                     // the file must be built into it as a Resource.
-                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Noah.InternalComponents;Component/Images/EldeRix_Error-01.png", System.UriKind.Absolute)) as BitmapSource;
+                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Privevex.Noah.InternalComponents;Component/Images/EldeRix_Error-01.png", System.UriKind.Absolute)) as BitmapSource;
                 case MessageBoxImage.Information:
-                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Noah.InternalComponents;Component/Images/EldeRix_Info-01.png", System.UriKind.Absolute)) as BitmapSource;
+                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Privevex.Noah.InternalComponents;Component/Images/EldeRix_Info-01.png", System.UriKind.Absolute)) as BitmapSource;
                 case MessageBoxImage.Question:
-                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Noah.InternalComponents;Component/Images/EldeRix_Info-01.png", System.UriKind.Absolute)) as BitmapSource;
+                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Privevex.Noah.InternalComponents;Component/Images/EldeRix_Info-01.png", System.UriKind.Absolute)) as BitmapSource;
                 case MessageBoxImage.Warning:
-                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Noah.InternalComponents;Component/Images/EldeRix_Warning-01.png", System.UriKind.Absolute)) as BitmapSource;
+                    return new BitmapImage(new System.Uri(@"pack://application:,,,/Privevex.Noah.InternalComponents;Component/Images/EldeRix_Warning-01.png", System.UriKind.Absolute)) as BitmapSource;
                 default:
                     return null;
             }

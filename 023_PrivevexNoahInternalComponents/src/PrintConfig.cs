@@ -115,6 +115,20 @@ namespace Privevex.Noah.InternalComponents
         private bool resetButtonPressed;
         #endregion Variables
 
+        /// <summary>
+        /// Offers every member (and the empty Selection entry) to the field combo boxes, and the
+        /// name formats of the base.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public PrintConfig()
+        {
+            using (PerformanceLogging logger = new PerformanceLogging(MethodBase.GetCurrentMethod()))
+            {
+                _possibleComboSelections = PossiblePatientNames.Select((name, i) => new PatientMemberText((PatientMemberName)i)).ToList();
+                _possiblePatientNameFormatStrings = _PossiblePatientNameFormatStrings;
+            }
+        }
+
         #region Properties
 
         /// <summary>

@@ -18,6 +18,21 @@ namespace Privevex.Noah.InternalComponents
     {
         public event ControlsErrorEventHandler Error;
 
+        private static readonly InternalLocaleKeyToValueConverter staticLogger = new InternalLocaleKeyToValueConverter();
+
+        public PrintConfigureControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Any change the configuration reports leaves the control with unsaved changes.
+        /// </summary>
+        private void ConfigOnPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            IsDirty = true;
+        }
+
         
         /// <summary>
         /// Resource lookup goes through staticLogger, and the result is whatever that returns for

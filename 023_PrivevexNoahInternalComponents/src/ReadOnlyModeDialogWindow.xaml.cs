@@ -64,161 +64,181 @@ namespace Privevex.Noah.InternalComponents {
 
         public MessageBoxResult MessageBoxResult {
             get {
-                return MessageBoxResult.None;
+                return _result;
             }
             private set {
+                _result = value;
             }
         }
 
         public bool IsEditChecked {
             get {
-                return true;
+                return (bool)GetValue(IsEditCheckedProperty);
             }
             set {
+                SetValue(IsEditCheckedProperty, value);
             }
         }
 
         public bool IsCopyChecked {
             get {
-                return true;
+                return (bool)GetValue(IsCopyCheckedProperty);
             }
             set {
+                SetValue(IsCopyCheckedProperty, value);
             }
         }
 
         public bool IsNewChecked {
             get {
-                return true;
+                return (bool)GetValue(IsNewCheckedProperty);
             }
             set {
+                SetValue(IsNewCheckedProperty, value);
             }
         }
 
         public bool IsCancelChecked {
             get {
-                return true;
+                return (bool)GetValue(IsCancelCheckedProperty);
             }
             set {
+                SetValue(IsCancelCheckedProperty, value);
             }
         }
 
         public string Title {
             get {
-                return null;
+                return (string)GetValue(TitleProperty);
             }
             set {
+                SetValue(TitleProperty, value);
             }
         }
 
         public int LanguageID {
             get {
-                return 0;
+                return (int)GetValue(LanguageIDProperty);
             }
             set {
+                SetValue(LanguageIDProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationCancel {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationCancelProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationCancelProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationDescription {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationDescriptionProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationDescriptionProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionCopy {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionCopyProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionCopyProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionCopyToolTip {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionCopyToolTipProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionCopyToolTipProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionEdit {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionEditProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionEditProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionEditToolTip {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionEditToolTipProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionEditToolTipProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionNew {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionNewProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionNewProperty, value);
             }
         }
 
         public string ReadOnlyConfirmationOptionNewToolTip {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyConfirmationOptionNewToolTipProperty);
             }
             set {
+                SetValue(ReadOnlyConfirmationOptionNewToolTipProperty, value);
             }
         }
 
         public string ReadOnlyMode {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyModeProperty);
             }
             set {
+                SetValue(ReadOnlyModeProperty, value);
             }
         }
 
         public string ReadOnlyModeDescription {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyModeDescriptionProperty);
             }
             set {
+                SetValue(ReadOnlyModeDescriptionProperty, value);
             }
         }
 
         public string ReadOnlyModeOptionCancel {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyModeOptionCancelProperty);
             }
             set {
+                SetValue(ReadOnlyModeOptionCancelProperty, value);
             }
         }
 
         public string ReadOnlyModeOptionNo {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyModeOptionNoProperty);
             }
             set {
+                SetValue(ReadOnlyModeOptionNoProperty, value);
             }
         }
 
         public string ReadOnlyModeOptionYes {
             get {
-                return null;
+                return (string)GetValue(ReadOnlyModeOptionYesProperty);
             }
             set {
+                SetValue(ReadOnlyModeOptionYesProperty, value);
             }
         }
 
@@ -227,7 +247,16 @@ namespace Privevex.Noah.InternalComponents {
         /// of it expect yes/no/cancel style results.
         /// </summary>
         public static MessageBoxResult ShowDialog(int languageID) {
-            return MessageBoxResult.None;
+            ReadOnlyModeDialogWindow dlg = new ReadOnlyModeDialogWindow();
+            dlg.LanguageID = languageID;
+            // The texts of this variant are looked up by their property names in the language.
+            dlg.ReadOnlyMode = InternalLocaleKeyToValueConverter.GetText("ReadOnlyMode", languageID);
+            dlg.ReadOnlyModeDescription = InternalLocaleKeyToValueConverter.GetText("ReadOnlyModeDescription", languageID);
+            dlg.ReadOnlyModeOptionYes = InternalLocaleKeyToValueConverter.GetText("ReadOnlyModeOptionYes", languageID);
+            dlg.ReadOnlyModeOptionNo = InternalLocaleKeyToValueConverter.GetText("ReadOnlyModeOptionNo", languageID);
+            dlg.ReadOnlyModeOptionCancel = InternalLocaleKeyToValueConverter.GetText("ReadOnlyModeOptionCancel", languageID);
+            dlg.ShowDialog();
+            return dlg.MessageBoxResult;
         }
 
         /// <summary>
@@ -236,13 +265,39 @@ namespace Privevex.Noah.InternalComponents {
         /// language id.
         /// </summary>
         public static int ShowDialog(string ReadOnlyConfirmationDescription, string ReadOnlyConfirmationOptionEdit, string ReadOnlyConfirmationOptionEditToolTip, string ReadOnlyConfirmationOptionCopy, string ReadOnlyConfirmationOptionCopyToolTip, string ReadOnlyConfirmationOptionNew, string ReadOnlyConfirmationOptionNewToolTip, string ReadOnlyConfirmationCancel, string title, int langaugeId) {
-            return 0;
+            ReadOnlyModeDialogWindow dlg = new ReadOnlyModeDialogWindow();
+            dlg.ReadOnlyConfirmationDescription = ReadOnlyConfirmationDescription;
+            dlg.ReadOnlyConfirmationOptionEdit = ReadOnlyConfirmationOptionEdit;
+            dlg.ReadOnlyConfirmationOptionEditToolTip = ReadOnlyConfirmationOptionEditToolTip;
+            dlg.ReadOnlyConfirmationOptionCopy = ReadOnlyConfirmationOptionCopy;
+            dlg.ReadOnlyConfirmationOptionCopyToolTip = ReadOnlyConfirmationOptionCopyToolTip;
+            dlg.ReadOnlyConfirmationOptionNew = ReadOnlyConfirmationOptionNew;
+            dlg.ReadOnlyConfirmationOptionNewToolTip = ReadOnlyConfirmationOptionNewToolTip;
+            dlg.ReadOnlyConfirmationCancel = ReadOnlyConfirmationCancel;
+            dlg.Title = title;
+            dlg.LanguageID = langaugeId;
+            dlg.ShowDialog();
+            // In the order of the options: 0 edit, 1 copy, 2 new, 3 cancel (also when closed
+            // without a choice).
+            switch (dlg.MessageBoxResult) {
+                case MessageBoxResult.Yes:
+                    return 0;
+                case MessageBoxResult.No:
+                    return 1;
+                case MessageBoxResult.OK:
+                    return 2;
+                default:
+                    return 3;
+            }
         }
 
         /// <summary>
         /// Click handler wired from XAML. Its signature must keep the RoutedEventHandler shape.
         /// </summary>
         private void OnOkClicked(object sender, RoutedEventArgs e) {
+            // Edit (yes) answers Yes, copy (no) No, new OK; cancel, or no option, Cancel.
+            MessageBoxResult = IsEditChecked ? MessageBoxResult.Yes : IsCopyChecked ? MessageBoxResult.No : IsNewChecked ? MessageBoxResult.OK : MessageBoxResult.Cancel;
+            Close();
         }
     }
 }

@@ -3,6 +3,7 @@ namespace Privevex.Noah.InternalComponents {
     using System.CodeDom.Compiler;
     using System.Windows;
     using System.Windows.Input;
+    using Privevex.Noah.ExternalComponents;
 
     /// <summary>
     /// Interaction logic for SaveDescriptionWindow.xaml
@@ -44,76 +45,87 @@ namespace Privevex.Noah.InternalComponents {
 
         public ICommand OkCommand {
             get {
-                return null;
+                return _okCommand ?? (_okCommand = new RelayCommand<object>(OnOkCommand));
             }
         }
 
         public ICommand CancelCommand {
             get {
-                return null;
+                return _cancelButtonCommand ?? (_cancelButtonCommand = new RelayCommand<object>(OnCancelCommand));
             }
         }
 
         public ICommand DiscardCommand {
             get {
-                return null;
+                return _discardButtonCommand ?? (_discardButtonCommand = new RelayCommand<object>(OnDiscardCommand));
             }
         }
 
         public int LanguageID {
             get {
-                return 0;
+                return (int)GetValue(LanguageIDProperty);
             }
             set {
+                SetValue(LanguageIDProperty, value);
             }
         }
 
         public string Description {
             get {
-                return null;
+                return (string)GetValue(DescriptionProperty);
             }
             set {
+                SetValue(DescriptionProperty, value);
             }
         }
 
         public DateTime EvaluationDate {
             get {
-                return default(DateTime);
+                return (DateTime)GetValue(EvaluationDateProperty);
             }
             set {
+                SetValue(EvaluationDateProperty, value);
             }
         }
 
         public string CancelButtonText {
             get {
-                return null;
+                return (string)GetValue(CancelButtonTextProperty);
             }
             set {
+                SetValue(CancelButtonTextProperty, value);
             }
         }
 
         public string DiscardButtonText {
             get {
-                return null;
+                return (string)GetValue(DiscardButtonTextProperty);
             }
             set {
+                SetValue(DiscardButtonTextProperty, value);
             }
         }
 
         private void OnOkCommand(object obj) {
+            DialogResult = true;
         }
 
         private void OnCancelCommand(object obj) {
+            DialogResult = false;
         }
 
         private void OnDiscardCommand(object obj) {
+            // The caller tells discard from cancel by this flag; both close without saving.
+            DiscardButtonPressed = true;
+            DialogResult = false;
         }
 
         public bool DiscardButtonPressed {
             get {
-                return true;
+                return (bool)GetValue(DiscardButtonPressedProperty);
             }
             set {
+                SetValue(DiscardButtonPressedProperty, value);
             }
         }
     }

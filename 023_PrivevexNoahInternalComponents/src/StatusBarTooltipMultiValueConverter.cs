@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
@@ -9,8 +10,8 @@ using Privevex.Noah.ExternalComponents;
 namespace Privevex.Noah.InternalComponents
 {
     /// <summary>
-    /// Multi-binding converter for status bar tooltips; every values array, including an empty one,
-    /// yields null.
+    /// Multi-binding converter for status bar tooltips: values[0] is the language id, the parameter
+    /// the text key, and any further values fill the text's placeholders (e.g. the module name).
     /// </summary>
     public class StatusBarTooltipMultiValueConverter : IMultiValueConverter
     {
@@ -21,7 +22,10 @@ namespace Privevex.Noah.InternalComponents
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            return null;
+            if (values == null || values.Length == 0)
+                return null;
+            string text = InternalLocaleKeyToValueConverter.GetText(parameter as string, values[0] is int ? (int)values[0] : 0);
+            return text == null || values.Length == 1 ? text : string.Format(text, values.Skip(1).ToArray());
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace Privevex.Noah.InternalComponents
+{
+    /// <summary>
+    /// The component whose printout is being configured.
+    /// </summary>
+    public enum ComponentName
+    {
+        Audiogram
+    }
+}
