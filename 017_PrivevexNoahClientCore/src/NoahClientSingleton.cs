@@ -51,7 +51,15 @@ namespace Privevex.Noah.ClientCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ClientRoot GetClientRoot(NoahClient nc)
         {
-            return null;
+            // The first client creates the root; later ones share it.
+            lock (locker)
+            {
+                if (m_Root == null)
+                {
+                    m_Root = new ClientRoot(nc);
+                }
+            }
+            return m_Root;
         }
     }
 }

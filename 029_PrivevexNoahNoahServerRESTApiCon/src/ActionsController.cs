@@ -6,19 +6,14 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
-using Privevex.Noah.NoahDataInterfaces;
 using Privevex.Noah.NoahServerRESTApi.Model;
 using Privevex.Noah.NoahServerRESTModel;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
-using Privevex.Noah.NoahServerRESTModel.NoahUser;
 using Privevex.Noah.NoahServerRESTModel.Requests;
 using Privevex.Noah.NoahServerRESTModel.Responses;
-using NASL.Util;
-using NoahL;
 using log4net;
 using Swashbuckle.Swagger.Annotations;
 using Action = Privevex.Noah.NoahServerRESTModel.Action;
-using ActionsApi = Privevex.Noah.NoahDataInterfaces.Actions.Actions;
 using AppSettings = Privevex.Noah.NoahServerRESTApi.Options.AppSettings;
 
 namespace Privevex.Noah.NoahServerRESTApi.Controllers

@@ -7,26 +7,17 @@ using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Web;
 using AutoMapper;
-using Privevex.Noah.NoahDataInterfaces;
-using Privevex.Noah.NoahServerRESTApi.Infrastructure.Startup.Logging;
 using Privevex.Noah.NoahServerRESTApi.Options;
 using Privevex.Noah.NoahServerRESTApi.Model;
 using Privevex.Noah.NoahServerRESTModel;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
-using Privevex.Noah.NoahServerRESTModel.NoahUser;
 using Privevex.Noah.NoahServerRESTModel.Responses;
-using MenuSetObj = NASL.Template.MenuSetObj;
-using NASL.Util;
-using NoahL;
-using NoahLib;
 using AppSettings = Privevex.Noah.NoahServerRESTApi.Options.AppSettings;
 using Action = Privevex.Noah.NoahServerRESTModel.Action;
 using log4net;
 using Swashbuckle.Swagger.Annotations;
 using System.Web.Http;
 using System.Web.Http.Description;
-using Privevex.Noah.NoahServerRESTApi.Authentication;
-using Privevex.Noah.NoahServerRESTApi.Interfaces;
 
 namespace Privevex.Noah.NoahServerRESTApi.Controllers
 {
@@ -45,6 +36,9 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         /// concurrent writes.
         /// </summary>
         private static Dictionary<Guid, ClientData> clients = new Dictionary<Guid, ClientData>();
+        private static Dictionary<string, string> callContexts = new Dictionary<string, string>();
+        private static string staticCallContext;
+        private static readonly ILog log = LogManager.GetLogger(typeof(BaseController));
         /// <summary>
         /// Returns the shared instance itself, so changes made by a caller are seen by every
         /// request.
@@ -62,7 +56,16 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(string))]
         public HttpResponseMessage GetCallContext()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                string callContext;
+                lock (callContexts)
+                {
+                    if (!callContexts.TryGetValue(GetClientIP(), out callContext))
+                        callContext = staticCallContext;
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, callContext);
+            });
         }
 
 
@@ -72,7 +75,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutCallContext(string callContext)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                lock (callContexts)
+                    callContexts[GetClientIP()] = callContext;
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -85,7 +93,39 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutStaticCallContext([FromBody] string StaticCallContext)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                staticCallContext = StaticCallContext;
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
+        }
+
+        /// <summary>
+        /// Runs the action and logs what it throws; the exception filter then answers with the
+        /// error model.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected HttpResponseMessage TryHandle(Func<HttpResponseMessage> action)
+        {
+            try
+            {
+                return action();
+            }
+            catch (Exception ex)
+            {
+                log.Error(string.Format("{0} {1} failed", Request.Method, Request.RequestUri), ex);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Accepts the data processing agreement (empty guids revoke it); true when it failed.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected bool AcceptAgreementAction(Guid agreementId, Guid authorId)
+        {
+            // Stored by the server data manager of the server core, which this build lacks yet.
+            throw new NotImplementedException();
         }
         
         /// <summary>
@@ -95,6 +135,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal string GetClientIP(HttpRequestMessage request = null)
         {
+            request = request ?? Request;
+            object context;
+            if (request.Properties.TryGetValue("MS_HttpContext", out context))
+                return ((HttpContextBase)context).Request.UserHostAddress;
+            if (request.Properties.TryGetValue("MS_OwinEnvironment", out context))
+                return ((IDictionary<string, object>)context)["server.RemoteIpAddress"] as string;
             return null;
         }
     }

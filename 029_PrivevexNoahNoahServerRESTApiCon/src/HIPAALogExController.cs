@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
-using Privevex.Noah.NoahDataInterfaces;
 using Privevex.Noah.NoahServerRESTModel;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
 using Swashbuckle.Swagger.Annotations;

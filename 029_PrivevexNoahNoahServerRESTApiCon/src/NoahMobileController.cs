@@ -15,10 +15,7 @@ using Privevex.Noah.NoahServerRESTModel.Exceptions;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
 using Privevex.Noah.NoahServerRESTModel.Requests;
 using Privevex.Noah.NoahServerRESTModel.Responses;
-using Privevex.Noah.ServiceContracts;
-using Privevex.Noah.Transcriptor.interop.NoahErrorDef;
 using Common.MobileApp;
-using MDPCSAdapter;
 using Swashbuckle.Swagger.Annotations;
 
 namespace Privevex.Noah.NoahServerRESTApi.Controllers

@@ -1,17 +1,11 @@
 using AutoMapper;
 using CommonUtil;
-using Privevex.Noah.NoahEngine.NoahDataObject;
-using Privevex.Noah.NoahServerLib;
-using Privevex.Noah.NoahServerRESTApi.Extensions;
+using NoahServerLib;
 using Privevex.Noah.NoahServerRESTApi.Model;
-using Privevex.Noah.NoahServerRESTApi.Responses;
 using Privevex.Noah.NoahServerRESTModel;
-using Privevex.Noah.NoahServerRESTModel.CommitRequests;
-using Privevex.Noah.NoahServerRESTModel.DataObject;
 using Privevex.Noah.NoahServerRESTModel.Exceptions;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
 using Privevex.Noah.NoahServerRESTModel.Responses;
-using Privevex.Noah.NoahServiceInterface;
 using Swashbuckle.Swagger.Annotations;
 using System;
 using System.Collections.Generic;
@@ -20,7 +14,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
-using Constants = CommonUtil.Constants;
 using RestApiClientInfo = Privevex.Noah.NoahServerRESTModel.ConnectedClientInfo;
 
 namespace Privevex.Noah.NoahServerRESTApi.Controllers
@@ -68,7 +61,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetInitializedState()
         {
             // Both state routes are parameterless GETs, so they are distinguished only by path.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                CoreUtil.ServerImp.Instance != null ? "Initialized" : "NotInitialized"));
         }
 
         /// <summary>
@@ -188,7 +182,17 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetServerVersion()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                var version = new ServerVersion();
+                string noahVersion;
+                List<string> webAPIVersions, supportedWebAPIVersions;
+                PRIVEVEX.Noah.CommonUtil.Util.GetNoahAndWebAPIVersions(out noahVersion, out webAPIVersions, out supportedWebAPIVersions);
+                version.NoahVersion = noahVersion;
+                version.WebAPIVersions = webAPIVersions;
+                version.SupportedWebAPIVersions = supportedWebAPIVersions;
+                return Request.CreateResponse(HttpStatusCode.OK, version);
+            });
         }
 
         /// <summary>
@@ -209,7 +213,27 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetServerProperties()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                var settings = CoreUtil.ServerSettings.Instance;
+                var properties = new ServerProperties()
+                {
+                    MachineName = Environment.MachineName,
+                    StartTime = settings.StartTime,
+                    InstallationType = settings.EngineInstallationType.ToString(),
+                    RESTCommunication = settings.RESTCommunication,
+                    TCPPort = settings.TCPPort,
+                    SignalRTCPPort = settings.SignalRTCPPort,
+                    BroadCastEnabled = settings.BroadCastEnabled,
+                    BroadcastPort = settings.BroadcastPort,
+                    ClientTimeout = settings.ClientTimeout,
+                    PingTime = settings.PingTime,
+                    AllowCreateUserAtLogon = settings.AllowCreateUserAtLogon,
+                    HIPAALogEnabled = settings.HIPAALogEnabled,
+                    MobileAppEditPatientsEnabled = settings.MobileAppEditPatientsEnabled
+                };
+                return Request.CreateResponse(HttpStatusCode.OK, properties);
+            });
         }
 
         /// <summary>
@@ -306,7 +330,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetServerTime()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, DateTime.Now));
         }
 
 
@@ -370,7 +394,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetDatabaseInterfacePath()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                CoreUtil.ServerSettings.Instance.ManagedDatabaseInterface));
         }
 
         [Route("dataaccessnologin")]
@@ -389,7 +414,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage RESTCommEnabled()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                CoreUtil.ServerSettings.Instance.RESTCommunication));
         }
         #endregion
 

@@ -4,7 +4,6 @@ using Microsoft.Owin.Hosting;
 using System.Threading;
 using log4net;
 using System.Runtime.CompilerServices;
-using NoahServerCore;
 using NoahServerLib;
 
 namespace NoahServerService
@@ -21,6 +20,8 @@ namespace NoahServerService
         private static ushort portNumber;
         private static string baseAddress;
         private static IDisposable restAPIServer = null;
+        private static Thread mutexThread = null;
+        private static readonly ManualResetEvent mutexRelease = new ManualResetEvent( false );
 
         [MethodImpl( MethodImplOptions.NoInlining )]
         public ServerHost( IntPtr hService ) : base()
@@ -60,16 +61,73 @@ namespace NoahServerService
         [MethodImpl( MethodImplOptions.NoInlining )]
         private static void DoWork()
         {
+            try
+            {
+                restAPIServer = WebApp.Start<Startup>( baseAddress );
+                NoahLogger.log.InfoFormat( "REST API server listening on {0}", baseAddress );
+
+                // Returns when the connector is closed.
+                ServerConnectorFactory.GetServerConnector().ListenWS();
+            }
+            catch( Exception ex )
+            {
+                NoahLogger.log.ErrorFormat( "DoWork(): Exception caught: {0}", ex );
+                Console.WriteLine( "DoWork(): Exception caught:" );
+                Console.WriteLine( ex.ToString() );
+            }
         }
 
         [MethodImpl( MethodImplOptions.NoInlining )]
         public override void Dispose()
         {
+            try
+            {
+                if( restAPIServer != null )
+                    restAPIServer.Dispose();
+                restAPIServer = null;
+
+                if( connector != null )
+                    connector.Close();
+            }
+            catch( Exception ex )
+            {
+                NoahLogger.log.ErrorFormat( "ServerHost.Dispose(): Exception caught: {0}", ex );
+            }
+
+            // The mutex is released by the thread that holds it.
+            mutexRelease.Set();
+            if( mutexThread != null )
+                mutexThread.Join();
+            mutexThread = null;
         }
 
+        /// <summary>
+        /// Acquires the single-instance mutex on a thread of its own, which holds it until Dispose;
+        /// throws if another server holds it.
+        /// </summary>
         [MethodImpl( MethodImplOptions.NoInlining )]
         private static void aquireMutexThread()
         {
+            var mutexTaken = new ManualResetEvent( false );
+            mutexRelease.Reset();
+
+            Thread thread = new Thread( () =>
+            {
+                MutexAquired = AcquireMutex();
+                mutexTaken.Set();
+                if( MutexAquired )
+                {
+                    mutexRelease.WaitOne();
+                    ReleaseMutex();
+                }
+            } );
+            thread.IsBackground = true;
+            thread.Start();
+            mutexTaken.WaitOne();
+
+            if( !MutexAquired )
+                throw new ApplicationException( "ServerHost: another server holds the server host mutex." );
+            mutexThread = thread;
         }
     }
 }

@@ -20,9 +20,18 @@ namespace NoahServerService
         [MethodImpl( MethodImplOptions.NoInlining )]
         protected static bool AcquireMutex()
         {
-            // Always reports success, so callers can never take the not-acquired branch from this
-            // method.
-            return true;
+            if( serverHostMutex == null )
+                serverHostMutex = new Mutex( false, "Global\\" + NoahServerLib.ServerPrefs.ServerServiceName );
+            try
+            {
+                serverHosting = serverHostMutex.WaitOne( 0 );
+            }
+            catch( AbandonedMutexException )
+            {
+                // The last owner ended without releasing it: the mutex is ours now.
+                serverHosting = true;
+            }
+            return serverHosting;
         }
 
         /// <summary>
@@ -31,6 +40,11 @@ namespace NoahServerService
         [MethodImpl( MethodImplOptions.NoInlining )]
         protected static void ReleaseMutex()
         {
+            if( serverHosting )
+            {
+                serverHosting = false;
+                serverHostMutex.ReleaseMutex();
+            }
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Owin;
 using System.Web.Http;
 using System.ServiceProcess;
 using System.Runtime.CompilerServices;
+using Privevex.Noah.NoahServerRESTApi.Controllers;
 
 namespace NoahServerService
 {
@@ -15,6 +16,17 @@ namespace NoahServerService
         [MethodImpl( MethodImplOptions.NoInlining )]
         public void Configuration( IAppBuilder appBuilder )
         {
+            HttpConfiguration config = new HttpConfiguration();
+
+            // The controllers of the REST API carry their routes as attributes.
+            config.MapHttpAttributeRoutes();
+            // The models travel as JSON only.
+            config.Formatters.Remove( config.Formatters.XmlFormatter );
+            // Naming the filter also loads the controllers' assembly, where Web API looks for them.
+            config.Filters.Add( new NoahMobileExceptionFilter() );
+            config.EnsureInitialized();
+
+            appBuilder.UseWebApi( config );
         }
     }
 }

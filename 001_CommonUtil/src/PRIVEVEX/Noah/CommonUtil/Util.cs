@@ -310,9 +310,11 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="supportedWebAPIVersions">Web API versions supported by this version.</param>
         public static void GetNoahAndWebAPIVersions(out string noahVersion, out List<string> webAPIVersions, out List<string> supportedWebAPIVersions)
         {
-            // noahVersion is the empty string, not null. The lists are the static instances
-            // themselves, not copies.
-            noahVersion = "";
+            // The lists are the static instances themselves, not copies.
+            int major, minor, build, priv;
+            string patch;
+            GetNoahVersion(out major, out minor, out build, out priv, out patch);
+            noahVersion = new NoahVersion(major, minor, build, priv, patch).ToString();
             webAPIVersions = WebAPIVersions;
             supportedWebAPIVersions = NoahSupportedWEBAPIVersions;
         }
@@ -328,11 +330,12 @@ namespace PRIVEVEX.Noah.CommonUtil
         /// <param name="PatchVersion"></param>
         public static void GetNoahVersion(out int FileMajorPart, out int FileMinorPart, out int FileBuildPart, out int FilePrivatePart, out string PatchVersion)
         {
-            // All parts are 0 and PatchVersion is "", never null.
-            FileMajorPart = 0;
-            FileMinorPart = 0;
-            FileBuildPart = 0;
-            FilePrivatePart = 0;
+            // The file version of this assembly; nothing here names a patch, so PatchVersion is "".
+            var info = System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(Util).Assembly.Location);
+            FileMajorPart = info.FileMajorPart;
+            FileMinorPart = info.FileMinorPart;
+            FileBuildPart = info.FileBuildPart;
+            FilePrivatePart = info.FilePrivatePart;
             PatchVersion = "";
         }
 
@@ -366,6 +369,7 @@ namespace PRIVEVEX.Noah.CommonUtil
             /// <param name="patchVersion"></param>
             public NoahVersion(int fileMajorPart, int fileMinorPart, int fileBuildPart, int filePrivatePart, string patchVersion)
             {
+                SetVersionValues(fileMajorPart, fileMinorPart, fileBuildPart, filePrivatePart, patchVersion);
             }
 
             /// <summary>
@@ -378,6 +382,11 @@ namespace PRIVEVEX.Noah.CommonUtil
             /// <param name="patchVersion"></param>
             private void SetVersionValues(int fileMajorPart, int fileMinorPart, int fileBuildPart, int filePrivatePart, string patchVersion)
             {
+                FileMajorPart = fileMajorPart;
+                FileMinorPart = fileMinorPart;
+                FileBuildPart = fileBuildPart;
+                FilePrivatePart = filePrivatePart;
+                PatchVersion = patchVersion;
             }
 
             /// <summary>
@@ -386,9 +395,7 @@ namespace PRIVEVEX.Noah.CommonUtil
             /// <returns></returns>
             public override String ToString()
             {
-                // Returns null. Concatenating the result yields no text, and calling methods on it
-                // throws.
-                return null;
+                return string.Format("{0}.{1}.{2}.{3}", FileMajorPart, FileMinorPart, FileBuildPart, FilePrivatePart);
             }
 
             /// <summary>

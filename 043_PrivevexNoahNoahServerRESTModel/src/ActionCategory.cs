@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// A global object: action category.
+    /// </summary>
+    public class ActionCategory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// A history record of a dashboard alert.
+    /// </summary>
+    public class DashboardAlertHistoryRecord
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// The fast view of an action.
+    /// </summary>
+    public class FastView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// The licence state of the server.
+    /// </summary>
+    public class LicenseInfo
+    {
+    }
+}

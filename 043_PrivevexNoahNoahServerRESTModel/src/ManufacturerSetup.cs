@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// A setup item of a manufacturer.
+    /// </summary>
+    public class ManufacturerSetup
+    {
+    }
+}

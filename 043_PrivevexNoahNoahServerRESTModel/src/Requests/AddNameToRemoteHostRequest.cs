@@ -1,0 +1,7 @@
+namespace Privevex.Noah.NoahServerRESTModel.Requests
+{
+    public class AddNameToRemoteHostRequest
+    {
+        public string Hostname { get; set; }
+    }
+}

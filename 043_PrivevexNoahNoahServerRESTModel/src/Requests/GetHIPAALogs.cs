@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel.Requests
+{
+    /// <summary>
+    /// Body of a request.
+    /// </summary>
+    public class GetHIPAALogs
+    {
+    }
+}

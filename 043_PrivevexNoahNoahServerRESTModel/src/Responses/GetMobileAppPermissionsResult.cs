@@ -1,0 +1,7 @@
+namespace Privevex.Noah.NoahServerRESTModel.Responses
+{
+    public class GetMobileAppPermissionsResult
+    {
+        public int[] PermissionIds { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// A session of a patient.
+    /// </summary>
+    public class Session
+    {
+    }
+}

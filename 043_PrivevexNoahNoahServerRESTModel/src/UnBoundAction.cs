@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTModel
+{
+    /// <summary>
+    /// An action not bound to a session.
+    /// </summary>
+    public class UnBoundAction
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
+{
+    /// <summary>
+    /// The accept state of one app.
+    /// </summary>
+    public class AppAcceptState
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.DataRequirements
+{
+    /// <summary>
+    /// A data parameter a mobile app requires.
+    /// </summary>
+    public class AppDataRequirements
+    {
+    }
+}

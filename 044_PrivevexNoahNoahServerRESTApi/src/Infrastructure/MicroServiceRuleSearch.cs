@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
+{
+    /// <summary>
+    /// A checked search over the micro service rules.
+    /// </summary>
+    public class MicroServiceRuleSearch
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Privevex.Noah.NoahServerRESTApi.Options
+{
+    /// <summary>
+    /// Settings of the REST API.
+    /// </summary>
+    public class AppSettings
+    {
+    }
+}

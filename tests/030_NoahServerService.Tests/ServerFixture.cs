@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using NoahServerLib;
+using NoahServerService;
+using Privevex.Utility;
+
+[assembly: Xunit.CollectionBehavior( DisableTestParallelization = true )]
+
+namespace NoahServerService.Tests
+{
+    /// <summary>
+    /// The server's settings file (http) in a fresh working directory, a free port set in
+    /// ServerPrefs, and the host started on them as Service.Main starts it.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        readonly string oldDirectory = Environment.CurrentDirectory;
+        public readonly string Dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
+        public readonly ushort Port = FreePort();
+        public readonly HttpClient Client;
+        readonly ServerHost host;
+
+        public ServerFixture()
+        {
+            WriteSettings( Dir, null, SettingsCollection.RESTCOMMUNICATION, true, SettingsCollection.MANAGEDDATABASEINTERFACE, "/opt/noah/db.dll" );
+            Environment.CurrentDirectory = Dir;
+            ServerPrefs.ServerPortNumber = Port;
+
+            host = new ServerHost( IntPtr.Zero );
+            Client = new HttpClient { BaseAddress = new Uri( "http://localhost:" + Port + "/" ) };
+            WaitUntilServing( Port );
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+            Client.Dispose();
+            Environment.CurrentDirectory = oldDirectory;
+            Directory.Delete( Dir, true );
+        }
+
+        public static void WriteSettings( string dir, ushort? port, params object[] keysAndValues )
+        {
+            Directory.CreateDirectory( dir );
+            var settings = new SettingsCollection();
+            settings.Write( ServerPrefs.HOSTPROTOCOL, "http" );
+            if( port != null )
+                settings.Write( ServerPrefs.SERVERPORTNUMBER, port.Value );
+            for( int i = 0; i < keysAndValues.Length; i += 2 )
+                settings.Write( (string)keysAndValues[i], keysAndValues[i + 1] );
+            settings.Save( Path.Combine( dir, SettingsCollection.SERVER_9_100_SETTINGS_FILENAME ) );
+        }
+
+        public static ushort FreePort()
+        {
+            var listener = new TcpListener( IPAddress.Loopback, 0 );
+            listener.Start();
+            ushort port = (ushort)( (IPEndPoint)listener.LocalEndpoint ).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public static bool PortInUse( ushort port )
+        {
+            try
+            {
+                var listener = new TcpListener( IPAddress.Loopback, port );
+                listener.Start();
+                listener.Stop();
+                return false;
+            }
+            catch( SocketException )
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The host starts serving on a thread of its own: waits (at most 20 s) for any answer.
+        /// </summary>
+        public static void WaitUntilServing( ushort port )
+        {
+            using( var client = new HttpClient() )
+            {
+                for( int i = 0; i < 200; i++ )
+                {
+                    try
+                    {
+                        client.GetAsync( "http://localhost:" + port + "/" ).Result.Dispose();
+                        return;
+                    }
+                    catch( AggregateException )
+                    {
+                        Thread.Sleep( 100 );
+                    }
+                }
+            }
+            throw new TimeoutException( "The server did not answer on port " + port );
+        }
+    }
+}
