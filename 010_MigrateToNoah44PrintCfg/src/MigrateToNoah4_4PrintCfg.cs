@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 using Privevex.Noah;
 using Privevex.Noah.BusinessAPI;
@@ -157,8 +159,46 @@ namespace MigrateToNoah4_4PrintCfg
             }
         }
 
+        /// <summary>
+        /// The connection the business API's requests travel to the Noah server over.
+        /// </summary>
+        internal static NoahDataWrapperHandler Server;
+
         private static void Migrate()
         {
+            ServicesRunning();
+            Migrate(new BusinessAPI(Server));
+        }
+
+        /// <summary>
+        /// Moves the print configuration of the global scope and of each integration from the
+        /// configuration into every manufacturer's data, replacing what that scope held there. A
+        /// scope whose configuration has no value is left as it is.
+        /// </summary>
+        internal static void Migrate(BusinessAPI bs)
+        {
+            List<string> scopes = new List<string> { "config.default" };
+            scopes.AddRange(bs.GetIntegrationNames());
+
+            PrintManufacturerDataAccess prda = new PrintManufacturerDataAccess(bs);
+            foreach (string scope in scopes)
+            {
+                string cfg = GetConfigurationString(bs, scope, "MDPRINTCONFIG");
+                if (cfg == String.Empty)
+                {
+                    Log("no print configuration in {0} scope", scope);
+                    continue;
+                }
+
+                DeleteExistingConfiguration(bs, scope);
+
+                string key = scope == "config.default" ? "MDPRINTCONFIG" : ManufacturerDataAccessor.IntegrationKey("MDPRINTCONFIG", scope);
+                foreach (Manufacturer m in bs.VisitBrowser.GetManufacturers())
+                {
+                    prda.PutData(m.ID, key, Encoding.UTF8.GetBytes(cfg));
+                }
+                Log("migrated print configuration of {0} scope", scope);
+            }
         }
 
         static void Main(string[] args)

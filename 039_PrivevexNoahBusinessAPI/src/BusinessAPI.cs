@@ -40,5 +40,49 @@ namespace Privevex.Noah.BusinessAPI
             log.DebugFormat("HandleNoahDataWrapper: {0}", noahDataWrapper);
             _server(ref noahDataWrapper);
         }
+
+        /// <summary>
+        /// Sends one command with its arguments and returns the server's answer.
+        /// </summary>
+        internal object Request(string command, params object[] arguments)
+        {
+            object o = new NoahDataWrapper { Command = command, Arguments = arguments };
+            HandleNoahDataWrapper(ref o);
+            return o;
+        }
+
+        public VisitBrowser VisitBrowser
+        {
+            get { return new VisitBrowser(this); }
+        }
+
+        /// <summary>
+        /// The global configuration.
+        /// </summary>
+        public NoahConfiguration GetNoahConfiguration()
+        {
+            return (NoahConfiguration)Request("GetNoahConfiguration");
+        }
+
+        /// <summary>
+        /// The configuration of one integration, over the global one it inherits.
+        /// </summary>
+        public NoahConfiguration GetIntegrationConfiguration(string integrationName)
+        {
+            return (NoahConfiguration)Request("GetIntegrationConfiguration", integrationName);
+        }
+
+        public string[] GetIntegrationNames()
+        {
+            return (string[])Request("GetIntegrationNames");
+        }
+
+        /// <summary>
+        /// The name of the user logged in on this connection.
+        /// </summary>
+        public string GetUserName()
+        {
+            return (string)Request("GetUserName");
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using log4net;
 using log4net.Config;
-using NOAHClientIF;
 
 namespace NoahNetworkTool
 {

@@ -78,12 +78,12 @@ namespace NoahNetworkTool
 				{
 					break;
 				}
-				// Register mode turns off the test. Only "--install" or "-i" reach the
-				// registration branch below, and only "--install" calls Install.
+				// Register mode turns off the test. The argument after it says what to do:
+				// "--install" registers, "--uninstall" unregisters ("-i" calls neither).
 				if (argv[i].ToLower() == "--register" || argv[i].ToLower() == "-r")
 				{
 					runTest = false;
-					registerOption = argv[i].ToLower();
+					registerOption = i + 1 < argv.Length ? argv[++i].ToLower() : null;
 					exeDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				}
 				else if (argv[i].StartsWith("--npr"))
@@ -138,7 +138,7 @@ namespace NoahNetworkTool
 			{
 				if (!runTest)
 				{
-					if (registerOption == "--install" || registerOption == "-i")
+					if (registerOption == "--install" || registerOption == "-i" || registerOption == "--uninstall")
 					{
 						RegisterApp registerApp = new RegisterApp();
 						try
@@ -197,6 +197,61 @@ namespace NoahNetworkTool
 				return 4;
 			}
 			return (int)exitCode;
+		}
+
+		/// <summary>
+		/// Prints the options.
+		/// </summary>
+		static void Usage()
+		{
+			Console.WriteLine("NoahNetworkTool [--server <name>] [--port <port>] [--npr<N>] [-q] [--quiet]");
+			Console.WriteLine("NoahNetworkTool --register --install | --uninstall");
+			Console.WriteLine();
+			Console.WriteLine("  (none)           ping the Noah server, then test the connection to it");
+			Console.WriteLine("  -q               test only the connection to the Noah server");
+			Console.WriteLine("  --server <name>  the server to test instead of the one Noah is set to");
+			Console.WriteLine("  --port <port>    the server's port instead of the one Noah is set to");
+			Console.WriteLine("  --npr<N>         number of the reason the test was started (logged)");
+			Console.WriteLine("  --quiet          print nothing; the exit code tells the result");
+			Console.WriteLine("  --register --install    register the tool as a Noah utility");
+			Console.WriteLine("  --register --uninstall  remove the registration");
+			Console.WriteLine("  -h, -?, --help   this text");
+			Console.WriteLine();
+			Console.WriteLine("Exit codes: 0 ok, 1 ping failed, 2 Noah server not reached, 3 option error, 4 internal error");
+		}
+
+		/// <summary>
+		/// Configures logging from the program's configuration file.
+		/// </summary>
+		static void LoadConfigFile()
+		{
+			try
+			{
+				Log4NetConfig.Configure(ConfigFile.GetProgramConfigFile());
+			}
+			catch (Exception ex)
+			{
+				Console.Error.WriteLine(ex.Message);
+			}
+		}
+
+		/// <summary>
+		/// An option at index i needs a value after it; prints and logs message (with the
+		/// option as {0}) when there is none.
+		/// </summary>
+		static ExitCode CheckArg(int i, string[] argv, string message, bool quiet)
+		{
+			if (i + 1 < argv.Length)
+			{
+				return ExitCode.Ok;
+			}
+			message = string.Format(message, argv[i]);
+			if (!quiet)
+			{
+				Console.WriteLine(message);
+			}
+			log4net.l.log.Error(message);
+			return ExitCode.OptionError;
 		}
 	}
 }
