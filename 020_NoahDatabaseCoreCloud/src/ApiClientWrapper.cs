@@ -4,6 +4,7 @@ using Noah.Cloud.App.Public.Model.AdvancedSearch;
 using Noah.Cloud.Common.Public.Model;
 using Polly;
 using Polly.Extensions.Http;
+using Microsoft.Extensions.Http;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -27,6 +28,12 @@ namespace NoahDatabaseCoreCloud
         /// with hyphens, for example 00000000-0000-0000-0000-000000000000 has 36 characters.
         /// </summary>
         private string tenantId;
+
+        /// <summary>
+        /// The underlying client, for the calls the wrapper does not forward (the users cache
+        /// pages through the users with it).
+        /// </summary>
+        internal NoahCloudAppApiClient ApiClient => client;
 
         /// <summary>
         /// NoInlining keeps this constructor as its own frame in stack traces. Every member below
@@ -57,7 +64,7 @@ namespace NoahDatabaseCoreCloud
             // Refresh-token sign-in. It takes no client secret, and clientScope comes before
             // refreshToken here, unlike the secret-then-scope order of the other constructor. Keep
             // that order when editing either call.
-            client = new DefaultNoahCloudAppApiClient(baseUrl, tokenEndpointUrl, clientId, clientScope, refreshToken, new PolicyHttpMessageHandler[0]);
+            client = DefaultNoahCloudAppApiClient.FromRefreshToken(baseUrl, tokenEndpointUrl, clientId, clientScope, refreshToken, new PolicyHttpMessageHandler[0]);
             LogVersionInfoAsync();
         }
 
@@ -632,6 +639,14 @@ namespace NoahDatabaseCoreCloud
             TADProxy.WriteDebugFile(nameof(PatientIdentificationsLegacyGetPagedAsync));
 
             return await client.PatientIdentificationsLegacyGetPagedAsync(legacyId, skip, take);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<FastViewConfiguration> FastViewConfigurationGetByTypeIdAsync(int fastViewTypeId)
+        {
+            TADProxy.WriteDebugFile(nameof(FastViewConfigurationGetByTypeIdAsync));
+
+            return await client.FastViewConfigurationGetByTypeIdAsync(fastViewTypeId);
         }
 
     }

@@ -119,31 +119,6 @@ namespace NoahDatabaseCoreCloud
 
         #endregion
 
-        #region IDisposable
-
-        /// <summary>
-        /// Dispose of any database connections and release memory.
-        /// </summary>
-        public void Dispose()
-        {
-            Dispose(true);
-
-            // Finalization is suppressed after disposing, as the standard dispose pattern
-            // requires.
-            GC.SuppressFinalize(this);
-        }
-
-
-        /// <summary>
-        /// Subclasses override this to release resources; this base version only logs.
-        /// </summary>
-        protected virtual void Dispose(bool disposing)
-        {
-            // do nothing for now.
-            log.Debug("called with disposing parameter: " + disposing);
-        }
-
-        #endregion
 
         private bool IsColumnIncluded(DataTablesPostModel.ColumnData a)
         {

@@ -5,9 +5,6 @@ using System.ServiceModel.Description;
 using System.ServiceProcess;
 using System.Xml;
 using log4net;
-using NoahBiometric;
-using NoahSystem.noah_forensics;
-using NoahSystem.noah_forensics.binaryformat;
 using NOAHBSIntegServerDBCore;
 
 namespace NoahWebIntegration
@@ -195,12 +192,13 @@ namespace NoahWebIntegration
                     // HTTP GET metadata needs an HTTP base address. Here that is the one added
                     // from NoahWebServicePort above.
                     smd.HttpGetEnabled = true;
-                    smd.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
+                    // Set through reflection: Mono's MetadataExporter has no PolicyVersion.
+                    smd.MetadataExporter.GetType().GetProperty("PolicyVersion")?.SetValue(smd.MetadataExporter, PolicyVersion.Policy15, null);
 
                     serviceHost.Description.Behaviors.Add(smd);
                     serviceHost.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexHttpBinding(), "mex");
 
-                    log4net.l.log.DebugFormat("GetProperties: NoahWebServicePort :{0}");
+                    log4net.l.log.DebugFormat("GetProperties: NoahWebServicePort :{0}", _settings.NoahWebServicePort);
 
                     // Handlers are attached before Open, so no request can reach NOAHBSWeb before
                     // its events are forwarded to this host's subscribers.
@@ -311,12 +309,13 @@ namespace NoahWebIntegration
                 if (smd == null)
                     smd = new ServiceMetadataBehavior();
                 smd.HttpGetEnabled = true;
-                smd.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
+                // Set through reflection: Mono's MetadataExporter has no PolicyVersion.
+                smd.MetadataExporter.GetType().GetProperty("PolicyVersion")?.SetValue(smd.MetadataExporter, PolicyVersion.Policy15, null);
                 patientRecordTransferHost.Description.Behaviors.Add(smd);
                 patientRecordTransferHost.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexHttpBinding(), "mex");
 
                 if (log4net.l.log.IsDebugEnabled)
-                    log4net.l.log.DebugFormat("GetProperties: NoahWebServicePort :{0}");
+                    log4net.l.log.DebugFormat("GetProperties: NoahWebServicePort :{0}", _settings.NoahWebServicePort);
 
                 _noahPatientRecordTransfer.delPatientRecordRecived += _noahPatientRecordTransfer_PatientRecordRecived;
                 _noahPatientRecordTransfer.delPatientRecordTransfer += _noahPatientRecordTransfer_PatientRecordTranfered;
@@ -392,7 +391,8 @@ namespace NoahWebIntegration
                         }
                         , endpointAddr);
                 case BindingTypes.BasicHttpContextBinding:
-                    return new ServiceEndpoint(new ContractDescription(configEndPoints.Contract.ToString())
+                    // Built in a lambda of its own: Mono has no BasicHttpContextBinding, and only this case may need it.
+                    return new Func<ServiceEndpoint>(() => new ServiceEndpoint(new ContractDescription(configEndPoints.Contract.ToString())
                         , new BasicHttpContextBinding
                         {
                             AllowCookies = cfgbinding.UseCookies,
@@ -411,7 +411,7 @@ namespace NoahWebIntegration
                             HostNameComparisonMode = cfgbinding.HostNameComparisonMode,
                             MessageEncoding = cfgbinding.MessageEncoding
                         }
-                        , endpointAddr);
+                        , endpointAddr))();
                 case BindingTypes.WS2007HttpBinding:
                     return new ServiceEndpoint(new ContractDescription(configEndPoints.Contract.ToString())
                         , new WS2007HttpBinding
@@ -474,7 +474,8 @@ namespace NoahWebIntegration
                         }
                         , endpointAddr);
                 case BindingTypes.WSHttpContextBinding:
-                    return new ServiceEndpoint(new ContractDescription(configEndPoints.Contract.ToString())
+                    // Built in a lambda of its own: Mono has no WSHttpContextBinding, and only this case may need it.
+                    return new Func<ServiceEndpoint>(() => new ServiceEndpoint(new ContractDescription(configEndPoints.Contract.ToString())
                         , new WSHttpContextBinding
                         {
                             AllowCookies = cfgbinding.UseCookies,
@@ -492,7 +493,7 @@ namespace NoahWebIntegration
                             HostNameComparisonMode = cfgbinding.HostNameComparisonMode,
                             MessageEncoding = cfgbinding.MessageEncoding
                         }
-                        , endpointAddr);
+                        , endpointAddr))();
                 // NetTcpBinding takes no cookie, proxy or message-encoding settings, so those
                 // configuration values are ignored here.
                 case BindingTypes.netTcpBinding:
@@ -605,6 +606,11 @@ namespace NoahWebIntegration
             {
                 serviceHost.Close();
             }
+            // The configuration-file host and the patient record host stop with the service too.
+            if (noahServiceHost != null)
+                noahServiceHost.Close();
+            if (patientRecordTransferHost != null)
+                patientRecordTransferHost.Close();
         }
 
         #region Some methods

@@ -184,7 +184,9 @@ namespace NoahWebIntegration
                 externalReader.MoveToContent();
                 try
                 {
-                    while (externalReader.ReadToNextSibling("noah:patient"))
+                    // ReadOuterXml leaves the reader on the next patient already; from the root
+                    // (first pass) or another element the next patient is read to.
+                    while (externalReader.Name == "noah:patient" || externalReader.ReadToFollowing("noah:patient"))
                     // Do not descend into child elements (saves time).
                     {
                         // read a Paitent at each loop

@@ -11,6 +11,8 @@ using Privevex.Noah.BusinessAPI;
 using log4net;
 using NoahDataObjects;
 using NoahSystemCS_SharedLib;
+using Noah4PatientDirectory = NoahWebIntegration.Noah4PatientDirectory;
+using User = Privevex.Noah.BusinessAPI.User;
 
 namespace PatientManagerServer.ImportExport
 {

@@ -84,5 +84,21 @@ namespace Privevex.Noah.BusinessAPI
         {
             return (string)Request("GetUserName");
         }
+
+        /// <summary>
+        /// The user logged in on this connection.
+        /// </summary>
+        public User CurrentUser
+        {
+            get { return (User)Request("GetCurrentUser"); }
+        }
+
+        /// <summary>
+        /// The patient of that GUID, whatever patient groups it is in.
+        /// </summary>
+        public PatientData GetPatient(System.Guid patientGuid)
+        {
+            return (PatientData)Request("GetPatient", patientGuid);
+        }
     }
 }

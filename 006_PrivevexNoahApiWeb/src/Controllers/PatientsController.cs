@@ -1,6 +1,7 @@
 using Privevex.Noah.Interface;
 using Privevex.Noah.Public.Model;
 using Privevex.Noah.Common;
+using Privevex.Noah.Api.Web.Helper;
 using System;
 using System.Collections.Generic;
 using System.Web.Http;
@@ -24,6 +25,7 @@ namespace Privevex.Noah.Api.Web.Controllers
         private readonly IBusinessManager businessManager;
         public PatientsController(IBusinessManager businessManager)
         {
+            this.businessManager = businessManager;
         }
 
         #region New Patient
@@ -34,7 +36,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         {
             // The Patient body is read from the request body, because Web API binds complex-typed
             // parameters from the body by default.
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(NewPatient));
+            return businessManager.NewPatient(context, patient);
         }
         #endregion
 
@@ -44,7 +47,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [HttpPut]
         public Patient PutPatient(Patient patient)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(PutPatient));
+            return businessManager.UpdatePatient(context, patient);
         }
         #endregion
 
@@ -59,7 +63,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients")]
         public IEnumerable<Patient> GetPatients()
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetPatients));
+            return businessManager.GetPatients(context);
         }
 
         /// <summary>
@@ -71,7 +76,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public PatientSearch GetPatients(string searchtext)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetPatients));
+            return businessManager.GetPatients(context, searchtext);
         }
 
         /// <summary>
@@ -83,7 +89,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients")]
         public PatientSearch GetPatients(string searchtext, int page, int pageSize)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetPatients));
+            return businessManager.GetPatients(context, searchtext, page, pageSize);
         }
 
         /// <summary>
@@ -94,7 +101,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/updates")]
         public PatientSearch GetUpdatedPatients(UpdatedPatientsSearchFilter filter)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetUpdatedPatients));
+            return businessManager.GetUpdatedPatients(context, filter);
         }
         #endregion
 
@@ -109,7 +117,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientId}/identification")]
         public string PutPatientIdentification(int patientId, [FromBody] string identification)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(PutPatientIdentification));
+            return businessManager.AddPatientIdentification(context, patientId, identification);
         }
 
         /// <summary>
@@ -121,7 +130,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientId}/identification")]
         public string DeletePatientIdentification(int patientId, string identification)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(DeletePatientIdentification));
+            return businessManager.DeletePatientIdentification(context, patientId, identification);
         }
 
         /// <summary>
@@ -133,7 +143,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/identification")]
         public PatientSearch GetPatientsFromIdentification(string identification, int page, int pageSize)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetPatientsFromIdentification));
+            return businessManager.GetPatientsFromIdentification(context, identification, page, pageSize);
         }
         #endregion
 
@@ -144,7 +155,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}")]
         public Patient GetPatient(int patientid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetPatient));
+            return businessManager.GetPatient(context, patientid);
         }
 
         #endregion
@@ -155,7 +167,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions")]
         public IEnumerable<Session> GetSessions(int patientid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetSessions));
+            return businessManager.GetSessions(context, patientid);
         }
 
         [FctVersion(Version = "1.0")]
@@ -163,7 +176,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}")]
         public Session GetSession(int patientid, int sessionid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetSession));
+            return businessManager.GetSession(context, patientid, sessionid);
         }
 
         [FctVersion(Version = "1.0")]
@@ -171,7 +185,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}/actions")]
         public IEnumerable<Action> GetActions(int patientid, int sessionid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetActions));
+            return businessManager.GetActions(context, patientid, sessionid);
         }
 
         /// <summary>
@@ -183,7 +198,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}/actions/{actionid}")]
         public Action GetAction(int patientid, int sessionid, int actionid, int? format = null)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetAction));
+            return businessManager.GetAction(context, patientid, sessionid, actionid, format);
         }
 
         /// <summary>
@@ -195,7 +211,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid:int}/actions")]
         public Action NewAction(int patientId, Action action)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(NewAction));
+            return businessManager.NewAction(context, patientId, action, null);
         }
 
         /// <summary>
@@ -207,7 +224,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid:int}/actions")]
         public Action NewAction(int patientId, Action action, string createDate)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(NewAction));
+            return businessManager.NewAction(context, patientId, action, createDate);
         }
 
         /// <summary>
@@ -218,7 +236,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/byguid/{patientguid}/actions")]
         public Action NewAction(Guid patientGuid, Action action)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(NewAction));
+            return businessManager.NewAction(context, patientGuid, action);
         }
 
         [FctVersion(Version = "1.0")]
@@ -226,7 +245,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}/actions/{actionid}")]
         public Action PutAction(int patientId, int sessionId, int actionId, Action action)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(PutAction));
+            return businessManager.UpdateAction(context, patientId, sessionId, actionId, action);
         }
 
         /// <summary>
@@ -237,7 +257,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/actions/filter")]
         public IEnumerable<Action> GetFilteredActionsForPatient(int patientid, ActionFilter filter)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetFilteredActionsForPatient));
+            return businessManager.GetFilteredActions(context, patientid, filter);
         }
 
         [FctVersion(Version = "1.0")]
@@ -245,7 +266,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/actions")]
         public IEnumerable<Action> GetActionsForPatient(int patientid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetActionsForPatient));
+            return businessManager.GetActionsForPatient(context, patientid);
         }
 
         [FctVersion(Version = "1.0")]
@@ -253,7 +275,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/actions/updates")]
         public ActionSearch GetUpdatedActions(UpdatedActionsSearchFilter filter)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetUpdatedActions));
+            return businessManager.GetUpdatedActions(context, filter);
         }
 
         [FctVersion(Version = "1.6")]
@@ -261,7 +284,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}/actions/{actionid}/fastview")]
         public FastView GetFastView(int patientid, int sessionid, int actionid)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(GetFastView));
+            return businessManager.GetFastView(context, patientid, sessionid, actionid);
         }
 
         [FctVersion(Version = "1.6")]
@@ -269,7 +293,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/{patientid}/sessions/{sessionid}/actions/{actionid}/fastview")]
         public FastView PutFastView(int patientId, int sessionId, int actionId, FastView fastView)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(PutFastView));
+            return businessManager.UpdateFastView(context, patientId, sessionId, actionId, fastView);
         }
 
         #endregion
@@ -287,7 +312,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/byguid/{patientguid}/notifications")]
         public NotificationResponse NewNotification(Guid patientGuid, Notification notification)
         {
-            return null;
+            var context = VersionAndContextHelper.CheckVersionGetContext(Request, User.Identity.Name, nameof(NewNotification));
+            return businessManager.NewNotification(context, patientGuid, notification);
         }
 
         /// <summary>
@@ -299,7 +325,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [Route("api/patients/notifications/categories")]
         public IEnumerable<string> GetNotificationCategories()
         {
-            return null;
+            VersionAndContextHelper.CheckVersion(Request, nameof(GetNotificationCategories));
+            return businessManager.GetNotificationCategories();
         }
 
         #endregion

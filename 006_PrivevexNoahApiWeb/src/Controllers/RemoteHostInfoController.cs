@@ -1,4 +1,5 @@
 using Privevex.Noah.Interface;
+using System.Net;
 using System.Net.Http;
 using System.Web.Http;
 using Privevex.Noah.Common;
@@ -19,6 +20,7 @@ namespace Privevex.Noah.Api.Web.Controllers
 
         public RemoteHostInfoController(IBusinessManager businessManager)
         {
+            _businessManager = businessManager;
         }
 
         /// <summary>
@@ -29,7 +31,7 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public LocalRemoteHostInfo Get(System.Guid id)
         {
-            return null; 
+            return _businessManager.GetLocalRemoteHostInfo(id);
         }
 
         /// <summary>
@@ -38,7 +40,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public HttpResponseMessage Post(LocalRemoteHostInfo remoteHostInfo)
         {
-            return null;
+            _businessManager.AddLocalRemoteHostInfo(remoteHostInfo);
+            return Request.CreateResponse(HttpStatusCode.OK);
         }
 
         /// <summary>
@@ -47,7 +50,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public HttpResponseMessage Put(LocalRemoteHostInfo remoteHostInfo)
         {
-            return null;
+            _businessManager.AddLocalRemoteHostInfo(remoteHostInfo);
+            return Request.CreateResponse(HttpStatusCode.OK);
         }
     }
 }

@@ -7,7 +7,6 @@ using Privevex.Noah.Common;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity.Owin;
-using Microsoft.Owin.Security;
 using Privevex.Noah.Interface;
 using System.Security.Principal;
 

@@ -5,6 +5,15 @@ using System.Security.Claims;
 
 namespace Privevex.Noah.Api.Web.Models
 {
+    public class ExternalLoginViewModel
+    {
+        public string Name { get; set; }
+
+        public string Url { get; set; }
+
+        public string State { get; set; }
+    }
+
     public class ManageInfoViewModel
     {
         public string LocalLoginProvider { get; set; }

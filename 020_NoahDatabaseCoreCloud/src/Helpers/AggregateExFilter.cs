@@ -15,16 +15,16 @@ namespace NoahDatabaseCoreCloud.Helpers
         /// </summary>
         internal static Exception NoahHttpExFilter(Exception ex)
         {
-            return null;
+            return FindException<NoahHttpException>(ex);
         }
 
         internal static Exception KeyNotFoundExFilter(Exception ex)
         {
-            return null;
+            return FindException<System.Collections.Generic.KeyNotFoundException>(ex);
         }
         internal static Exception DuplicateNameExFilter(Exception ex)
         {
-            return null;
+            return FindException<System.Data.DuplicateNameException>(ex);
         }
     }
 }

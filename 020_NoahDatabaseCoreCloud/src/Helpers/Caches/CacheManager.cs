@@ -33,15 +33,15 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 			cache = new MemoryCache ( "NoahDalCache" );
 
 			_fastViewsEnabled = new FastViewsEnabled ( cache );
-			_manufacturerCodes = new ManufacturerCodes ( cache );
-			_patientLegacyIds = new PatientLegacyIds ( cache );
-			_sessionLegacyIds = new SessionLegacyIds ( cache );
-			_actionLegacyIds = new ActionLegacyIds ( cache );
-			_users = new Users ( cache );
-			_patientsSearch = new PatientsSearch ( cache );
+			_manufacturerCodes = new ManufacturerCodes ( );
+			_patientLegacyIds = new PatientLegacyIds ( );
+			_sessionLegacyIds = new SessionLegacyIds ( );
+			_actionLegacyIds = new ActionLegacyIds ( );
+			_users = new Users ( );
+			_patientsSearch = new PatientsSearch ( );
 			_deletedPatients = new DeletedPatients ( cache );
 			_eventOriginCache = new EventOriginCache ( cache );
-			_currentPatientCache = new CurrentPatientCache ( cache );
+			_currentPatientCache = new CurrentPatientCache ( );
 		}
 
 		/// <summary>

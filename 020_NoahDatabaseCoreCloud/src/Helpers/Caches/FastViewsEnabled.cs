@@ -48,7 +48,7 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 
 			// The service is asked only on a miss. Concurrent misses each ask, and the last Set
 			// wins.
-			bool isFastView = ( bool ) await dataManager.FastViewConfiguration.IsFastViewEnabled ( 34, dataManager.DataManagerHeader, dataManager.ServicesHeader );
+			bool isFastView = await dataManager.IsFastViewEnabledAsync ( 34 );
 			cache.Set ( new FastViewConfiguration
 			{
 				FastViewTypeId = 34

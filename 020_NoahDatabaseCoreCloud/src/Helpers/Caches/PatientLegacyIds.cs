@@ -25,7 +25,7 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 
             // A patient not found is cached as ExportHelper.EmptyGuid, so that legacy id is not
             // looked up again until Clear.
-            Patient patient = await client?.GetPatientByLegacyIdAsync(legacyId);
+            Patient patient = await client?.PatientsGetByLegacyIdAsync(legacyId);
             guid = patient is null ? ExportHelper.EmptyGuid : patient.Guid;
 
             SetValues(guid, legacyId);

@@ -9,7 +9,9 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
     /// </summary>
     class UserCacheItem
     {
-        public UserAccount SrcUser;
+        public UserAccount UserAccount;
         public DateTime ExpiresAt;
+        public DateTime Created;
+        public bool Expired;
     }
 }

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Privevex.Noah.Api.Web.WebApiApplication" Language="C#" %>

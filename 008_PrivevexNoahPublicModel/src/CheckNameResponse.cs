@@ -1,0 +1,7 @@
+namespace Privevex.Noah.Public.Model
+{
+    public class CheckNameResponse
+    {
+        public bool NameAvailable { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Privevex.Noah.Public.Model
+{
+    public class UpdatedPatientsSearchFilter
+    {
+        public DateTime UpdatedSince { get; set; }
+
+        public int Page { get; set; }
+
+        public int PageSize { get; set; }
+    }
+}

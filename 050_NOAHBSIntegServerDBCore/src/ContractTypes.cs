@@ -1,0 +1,11 @@
+namespace NOAHBSIntegServerDBCore
+{
+    /// <summary>
+    /// The service contract an endpoint serves.
+    /// </summary>
+    public enum ContractTypes
+    {
+        INoahBusinessIntegrationWebInterface,
+        INoahBusinessPatientRecordTransferInteface
+    }
+}

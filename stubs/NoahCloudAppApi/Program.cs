@@ -1,0 +1,33 @@
+// Stand-in for the maker's cloud app REST API: the console that runs it.
+// Usage: NoahCloudAppApi.exe [--prefix http://127.0.0.1:18443/] [--client id:secret:userName]...
+//        [--manufacturer code:name]... [--fastview typeId:true|false]...
+using System;
+
+namespace NoahCloudAppApi
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string prefix = "http://127.0.0.1:18443/";
+            var server = new CloudApiServer();
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                string[] v = args[i + 1].Split(':');
+                switch (args[i])
+                {
+                    case "--prefix": prefix = args[i + 1]; break;
+                    case "--client": server.AddClient(v[0], v[1], v.Length > 2 ? v[2] : v[0]); break;
+                    case "--manufacturer": server.AddManufacturer(int.Parse(v[0]), v[1]); break;
+                    case "--fastview": server.SetFastView(int.Parse(v[0]), bool.Parse(v[1])); break;
+                    default: Console.WriteLine("Unknown option " + args[i]); return 1;
+                }
+            }
+            server.Start(prefix);
+            Console.WriteLine("Cloud API on {0}, token endpoint {0}connect/token. Enter ends it.", prefix);
+            Console.ReadLine();
+            server.Dispose();
+            return 0;
+        }
+    }
+}
