@@ -9,7 +9,7 @@ namespace NoahServerCore
     {
         internal override ActionCategory Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            return new ActionCategory { Code = stream.GetInt16(), Name = stream.GetString() };
         }
     }
 }

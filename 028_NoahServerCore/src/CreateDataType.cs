@@ -9,7 +9,11 @@ namespace NoahServerCore
     {
         internal override DataType Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            var dataType = new DataType { Code = stream.GetInt16(), Name = stream.GetString() };
+            dataType.Formats = new short[stream.GetUInt16()];
+            for (int i = 0; i < dataType.Formats.Length; i++)
+                dataType.Formats[i] = stream.GetInt16();
+            return dataType;
         }
     }
 }

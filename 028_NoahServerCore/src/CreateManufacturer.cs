@@ -9,7 +9,7 @@ namespace NoahServerCore
     {
         internal override Manufacturer Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            return new Manufacturer { Id = stream.GetInt32(), Name = stream.GetString() };
         }
     }
 }

@@ -9,7 +9,7 @@ namespace NoahServerCore
     {
         internal override ModuleCategory Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            return new ModuleCategory { Code = stream.GetInt16(), Name = stream.GetString() };
         }
     }
 }

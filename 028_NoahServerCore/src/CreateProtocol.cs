@@ -12,7 +12,7 @@ namespace NoahServerCore
     {
         internal override Protocol Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            return new Protocol { Code = stream.GetInt16(), Name = stream.GetString() };
         }
     }
 }

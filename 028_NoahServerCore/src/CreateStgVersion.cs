@@ -11,7 +11,7 @@ namespace NoahServerCore
     {
         internal override StgVersion Load(NoahCreateObjectFromStream stream)
         {
-            return null;
+            return new StgVersion { Version = stream.GetInt32() };
         }
     }
 }

@@ -9,6 +9,11 @@ namespace NoahServerCore
     /// </summary>
     class GOCollection
     {
+        /// <summary>
+        /// The stream of each collection's storage: the count (Int32), then the records.
+        /// </summary>
+        internal const string StreamName = "Contents";
+
         IStorage m_pStg = null;
         Int64 m_lCount;
         IStream pStr = null;
@@ -23,6 +28,9 @@ namespace NoahServerCore
 
         internal void Initialize(IStorage pStg)
         {
+            this.m_pStg = pStg;
+            pStg.OpenStream(StreamName, IntPtr.Zero, CompoundFileStorage.STGM_READ | CompoundFileStorage.STGM_SHARE_EXCLUSIVE, 0, out this.pStr);
+            this.m_lCount = new NoahCreateObjectFromStream(this.pStr).GetInt32();
         }
 
         /// <summary>
@@ -31,6 +39,9 @@ namespace NoahServerCore
         /// </summary>
         internal void GetElements<T>(IList<T> objs, ICreateObjectFromStream<T> factory) where T : new()
         {
+            var stream = new NoahCreateObjectFromStream(this.pStr);
+            for (Int64 i = 0; i < this.m_lCount; i++)
+                objs.Add(factory.Load(stream));
         }
     }
 }

@@ -15,17 +15,32 @@ namespace NoahServerCore
     /// </summary>
     public class GlobalObjectsManagerIF : ManagerIF, IGlobalObjectsManager
     {
+        INoahClient noahClient;
+        GlobalObjectsManager globalobjectsmanager;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public GlobalObjectsManagerIF(INoahClient noahClient, GlobalObjectsManager globalobjectsmanager)
-        { }
+        {
+            this.noahClient = noahClient;
+            this.globalobjectsmanager = globalobjectsmanager;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose()
-        { }
+        { InternalDispose(true); }
 
+        /// <summary>
+        /// Lets go of the manager; the server disposes the manager itself.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void InternalDispose(bool disposing)
-        { }
+        {
+            if (disposing)
+            {
+                noahClient = null;
+                globalobjectsmanager = null;
+            }
+        }
 
         /// <summary>
         /// A null lease means .NET Remoting never expires this object by lifetime. It stays
@@ -40,7 +55,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (0); }
+            { return (globalobjectsmanager.GlobobVersion); }
         }
 
         // ActionCategories
@@ -48,7 +63,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalobjectsmanager.ActionCategories); }
         }
 
         // DataTypes
@@ -56,7 +71,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalobjectsmanager.DataTypes); }
         }
 
         // Manufacturers
@@ -64,7 +79,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalobjectsmanager.Manufacturers); }
         }
 
         // ModuleCategories
@@ -72,7 +87,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalobjectsmanager.ModuleCategories); }
         }
 
         // Protocols
@@ -80,7 +95,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalobjectsmanager.Protocols); }
         }
 
         /// <summary>
@@ -89,11 +104,11 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PutNewStorage(FileStream stgFileStream)
-        { }
+        { globalobjectsmanager.PutNewStorage(stgFileStream); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetCurrentStorageVersion()
-        { return (0); }
+        { return (globalobjectsmanager.GetCurrentStorageVersion()); }
 
         /// <summary>
         /// Reads the version from a supplied storage stream. It can be compared with
@@ -101,6 +116,6 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetNewStorageVersion(FileStream stgFileStream)
-        { return (0); }
+        { return (globalobjectsmanager.GetNewStorageVersion(stgFileStream)); }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using NoahServerLib;
 using System.ServiceModel.Channels;
 
@@ -8,12 +9,32 @@ namespace NoahServerCore
     /// </summary>
     public class NotificationManager
     {
+        readonly ConnectionManager connectionManager;
+
+        public NotificationManager(ConnectionManager connectionManager)
+        {
+            this.connectionManager = connectionManager;
+        }
+
+        /// <summary>
+        /// A client that cannot be reached is logged and left to its ping timeout.
+        /// </summary>
         public void Notify(INoahClient noahClient, NotifyEventArgs args)
         {
+            try
+            {
+                noahClient.Notify(args);
+            }
+            catch (Exception ex)
+            {
+                NoahLogger.log.ErrorFormat("NotificationManager.Notify({0}): {1}", args.EventType, ex.Message);
+            }
         }
 
         public void NotifyAllClients(NotifyEventArgs args)
         {
+            foreach (INoahClient noahClient in connectionManager.NoahClients)
+                Notify(noahClient, args);
         }
     }
 }

@@ -10,9 +10,15 @@ namespace NoahServerCore
     /// </summary>
     public class NotificationManagerIF : ManagerIF, INotificationManager
     {
+        readonly INoahClient nc;
+        readonly NotificationManager nm;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NotificationManagerIF(INoahClient nc, NotificationManager nm)
-        { }
+        {
+            this.nc = nc;
+            this.nm = nm;
+        }
 
         /// <summary>
         /// Returning null gives this facade an unlimited remoting lifetime.
@@ -21,8 +27,11 @@ namespace NoahServerCore
         public override object InitializeLifetimeService()
         { return (null); }
 
+        /// <summary>
+        /// A client's event goes to every connected client.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Notify(NotifyEventArgs args)
-        { }
+        { nm.NotifyAllClients(args); }
     }
 }

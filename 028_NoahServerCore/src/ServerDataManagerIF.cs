@@ -12,9 +12,15 @@ namespace NoahServerCore
     /// </summary>
     public class ServerDataManagerIF : ManagerIF, IServerDataManager
     {
+        readonly INoahClient noahClient;
+        readonly ServerDataManager sdm;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ServerDataManagerIF(INoahClient noahClient, ServerDataManager sdm)
-        { }
+        {
+            this.noahClient = noahClient;
+            this.sdm = sdm;
+        }
 
         /// <summary>
         /// Returning null gives this facade an unlimited remoting lifetime, so it stays reachable
@@ -26,23 +32,23 @@ namespace NoahServerCore
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MobileCnf GetMobileCnf()
-        { return (null); }
+        { return (sdm.GetMobileCnf()); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DataProcessingAgreement GetAgreement(DataProcessingAgreement agreement)
-        { return (null); }
+        { return (sdm.GetAgreement(agreement)); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AcceptAgreement(AcceptDataProcessingAgreement acceptedAgreement)
-        { return true; }
+        { return sdm.AcceptAgreement(acceptedAgreement); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool RevokeAgreement()
-        { return true; }
+        { return sdm.RevokeAgreement(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PutServiceAppDataRequirements(int moduleId, AppDataRequirements appDataRequirements)
-        { }
+        { sdm.PutServiceAppDataRequirements(moduleId, appDataRequirements); }
 
         /// <summary>
         /// The private helpers below are reachable only through the public members of this class.
@@ -61,22 +67,22 @@ namespace NoahServerCore
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsHostNameAvailable(string hostName)
-        { return true; }
+        { return sdm.IsHostNameAvailable(hostName); }
 
         /// <summary>
         /// Host names are added, deleted and listed per customer name.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddNameToRemoteHost(string customerName)
-        { }
+        { sdm.AddNameToRemoteHost(customerName); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DeleteNameForRemoteHost(string customerName)
-        { }
+        { sdm.DeleteNameForRemoteHost(customerName); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerable<string> GetNamesForRemoteHost()
-        { return (null); }
+        { return (sdm.GetNamesForRemoteHost()); }
 
         /// <summary>
         /// Returns an IEnumerable of names, so callers should enumerate the result once and copy it
@@ -84,11 +90,11 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerable<string> ClaimRemoteHostNames(string ownershipKey)
-        { return (null); }
+        { return (sdm.ClaimRemoteHostNames(ownershipKey)); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ChangeEmail(string email)
-        { }
+        { sdm.ChangeEmail(email); }
 
         /// <summary>
         /// Public entry point for storing the mobile configuration. It sits next to the private
@@ -96,6 +102,6 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PutMobileCnf(MobileCnf mobileCnf)
-        { }
+        { sdm.PutMobileCnf(mobileCnf); }
     }
 }

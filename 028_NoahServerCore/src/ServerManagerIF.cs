@@ -12,9 +12,42 @@ namespace NoahServerCore
     // serving other server managers
     public class ServerManagerIF : ManagerIF, IServerManager
     {
+        private static readonly ILog log = LogManager.GetLogger(typeof(ServerManagerIF));
+
+        private readonly ConnectionManager connectionManager = new ConnectionManager();
+        private readonly LockPatientManager lockPatientManager = new LockPatientManager();
+        private readonly NotificationManager notificationManager;
+        private readonly GlobalObjectsManager globalObjectsManager;
+        private readonly ServerDataManager serverDataManager = new ServerDataManager();
+        private readonly LicenseManager licenseManager = new LicenseManager();
+        private readonly GlobalObjectsManagerIF globalObjectsManagerIF;
+        private readonly ServerDataManagerIF serverDataManagerIF;
+        private readonly NotificationManagerIF notificationManagerIF;
+        private readonly CResult startupResult = new CResult();
+        private ServerIsClosingHandler serverIsClosing;
+
+        /// <summary>
+        /// Creates the server's managers; what fails to start is kept for GetStartupResult.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ServerManagerIF()
-        { }
+        {
+            notificationManager = new NotificationManager(connectionManager);
+            globalObjectsManager = new GlobalObjectsManager(notificationManager);
+            try
+            {
+                globalObjectsManager.Initialize();
+            }
+            catch (Exception ex)
+            {
+                log.Error("ServerManagerIF(): the global objects storage could not be read", ex);
+                startupResult.Succeeded = false;
+                startupResult.Message = "Global objects storage: " + ex.Message;
+            }
+            globalObjectsManagerIF = new GlobalObjectsManagerIF(null, globalObjectsManager);
+            serverDataManagerIF = new ServerDataManagerIF(null, serverDataManager);
+            notificationManagerIF = new NotificationManagerIF(null, notificationManager);
+        }
 
         /// <summary>
         /// The custom add and remove accessors control how handlers for the closing event are kept.
@@ -23,10 +56,10 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             add
-            { }
+            { lock (this) serverIsClosing += value; }
             [MethodImpl(MethodImplOptions.NoInlining)]
             remove
-            { }
+            { lock (this) serverIsClosing -= value; }
         }
 
         /// <summary>
@@ -44,42 +77,42 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (globalObjectsManagerIF); }
         }
 
         public ILockPatientManager LockPatientManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (lockPatientManager); }
         }
 
         public IServerDataManager ServerDataManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (serverDataManagerIF); }
         }
 
         public IConnectionManager ConnectionManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (connectionManager); }
         }
 
         public INotificationManager NotificationManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (notificationManagerIF); }
         }
 
         public INoahLicenseManager LicenseManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (licenseManager); }
         }
 
         public INoahServerSideManager NoahServerSideManager
@@ -103,11 +136,57 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void DisconnectObject(MarshalByRefObject obj)
-        { }
+        {
+            try
+            {
+                RemotingServices.Disconnect(obj);
+            }
+            catch (Exception ex)
+            {
+                log.Debug("ServerManagerIF.DisconnectObject(): " + ex.Message);
+            }
+        }
 
+        /// <summary>
+        /// Tells the clients that the server is closing, then takes the managers off remoting and
+        /// disposes them.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose()
-        { }
+        {
+            ServerIsClosingHandler handlers;
+            lock (this)
+                handlers = serverIsClosing;
+            if (handlers != null)
+            {
+                foreach (ServerIsClosingHandler handler in handlers.GetInvocationList())
+                {
+                    try
+                    {
+                        handler();
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Debug("ServerManagerIF.Dispose(): ServerIsClosing: " + ex.Message);
+                    }
+                }
+            }
+
+            foreach (MarshalByRefObject obj in new MarshalByRefObject[] { globalObjectsManagerIF, serverDataManagerIF, notificationManagerIF, connectionManager, lockPatientManager, licenseManager, this })
+                DisconnectObject(obj);
+            globalObjectsManagerIF.Dispose();
+            globalObjectsManager.Dispose();
+            serverDataManager.Dispose();
+        }
+
+        /// <summary>
+        /// Records a failure of the server's start after the managers were created.
+        /// </summary>
+        internal void StartupFailed(string message)
+        {
+            startupResult.Succeeded = false;
+            startupResult.Message = startupResult.Message.Length == 0 ? message : startupResult.Message + "; " + message;
+        }
 
         /// <summary>
         /// The out parameter is always assigned a fresh CResult, so callers never receive an
@@ -116,7 +195,7 @@ namespace NoahServerCore
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetStartupResult(out CResult result)
         {
-            result = new CResult();
+            result = new CResult { Succeeded = startupResult.Succeeded, Message = startupResult.Message };
         }
     }
 }

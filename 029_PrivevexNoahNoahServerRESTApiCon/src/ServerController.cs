@@ -9,9 +9,12 @@ using Privevex.Noah.NoahServerRESTModel.Responses;
 using Swashbuckle.Swagger.Annotations;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography.X509Certificates;
 using System.Web.Http;
 using System.Web.Http.Description;
 using RestApiClientInfo = Privevex.Noah.NoahServerRESTModel.ConnectedClientInfo;
@@ -34,6 +37,33 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         private string folderPath;
 
         /// <summary>
+        /// The server's global objects and clients as the REST models carry them.
+        /// </summary>
+        private static readonly IMapper mapper = new MapperConfiguration(cfg =>
+        {
+            cfg.CreateMap<NoahGlobalObjects.ActionCategory, ActionCategory>();
+            cfg.CreateMap<NoahGlobalObjects.ModuleCategory, ModuleCategory>();
+            cfg.CreateMap<NoahGlobalObjects.Protocol, Protocol>();
+            cfg.CreateMap<NoahGlobalObjects.DataType, DataType>();
+            cfg.CreateMap<NoahServerLib.ConnectedClientInfo, RestApiClientInfo>();
+        }).CreateMapper();
+
+        /// <summary>
+        /// The managers of the server core that the server started.
+        /// </summary>
+        private static IServerManager ServerManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+                if (core == null)
+                    throw new InvalidOperationException("The server core is not initialized.");
+                return core.ServerManager;
+            }
+        }
+
+        /// <summary>
         /// Represents SERVER-ROOT-CERTIFICATE-PUBLIC-KEY REST API method which gets the root certificate public key.
         /// </summary>        
         /// <returns>String of base64-encoded root certificate public key.</returns>
@@ -46,7 +76,13 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The ResponseType records the base64 string shape for Swagger, because the raw
             // HttpResponseMessage carries no type.
-            return null;
+            return TryHandle(() =>
+            {
+                folderPath = Path.GetFullPath(CoreUtil.ServerSettings.Instance.SettingsPath);
+                rootCertFilename = Path.Combine(folderPath, PrivateCAFiles.RootFilename);
+                using (var rootCertificate = new X509Certificate2(rootCertFilename))
+                    return Request.CreateResponse(HttpStatusCode.OK, Convert.ToBase64String(rootCertificate.GetPublicKey()));
+            });
         }
 
 
@@ -74,7 +110,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetStartupResult()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                CResult result;
+                ServerManager.GetStartupResult(out result);
+                return Request.CreateResponse(HttpStatusCode.OK, result.ToString());
+            });
         }
 
         /// <summary>
@@ -86,7 +127,16 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetLicenseInfo()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                INoahLicenseManager licenseManager = ServerManager.LicenseManager;
+                return Request.CreateResponse(HttpStatusCode.OK, new Privevex.Noah.NoahServerRESTModel.LicenseInfo
+                {
+                    Status = licenseManager.LicenseStatus,
+                    IsLicensed = licenseManager.IsLicensed,
+                    ExpireDate = licenseManager.ExpireDate
+                });
+            });
         }
 
         /// <summary>
@@ -99,7 +149,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage PostObtainLicense()
         {
             // This POST takes no body and no query parameters.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, ServerManager.LicenseManager.ObtainLicense()));
         }
 
         /// <summary>
@@ -113,7 +163,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // locked is a required query value with no default, while lockReason is read from the
             // body. GET and POST share the "locked" route and are told apart by verb.
-            return null;
+            return TryHandle(() =>
+            {
+                ServerManager.LockPatientManager.LockServer(locked, lockReason);
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -126,7 +180,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetIsServerLocked()
         {
             // This returns GetServerLockResponse rather than the bool that the POST takes.
-            return null;
+            return TryHandle(() =>
+            {
+                ILockPatientManager lockPatientManager = ServerManager.LockPatientManager;
+                return Request.CreateResponse(HttpStatusCode.OK, new GetServerLockResponse { Locked = lockPatientManager.IsServerLocked, LockReason = lockPatientManager.ServerLockReason });
+            });
         }
 
 
@@ -151,7 +209,25 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutConnect(string clientIP, string computerName, int userId, string userName, bool enableUserLimit, int remoteProcessId, Guid connectionGuid, string clientVersion)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                bool connected = ServerManager.ConnectionManager.Connect(new NoahServerLib.ConnectedClientInfo
+                {
+                    ConnectionGuid = connectionGuid,
+                    ClientIP = clientIP,
+                    ComputerName = computerName,
+                    UserId = userId,
+                    UserName = userName,
+                    RemoteProcessId = remoteProcessId,
+                    ClientVersion = clientVersion
+                }, null);
+                if (connected)
+                {
+                    lock (Clients)
+                        Clients[connectionGuid] = new ClientData { ConnectionGuid = connectionGuid, ClientIP = GetClientIP() };
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, connected);
+            });
         }
         
         /// <summary>
@@ -163,7 +239,21 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutDisconnect()
         {
-            return null;
+            // The caller's connections are the ones it connected from its address.
+            return TryHandle(() =>
+            {
+                string callerIP = GetClientIP();
+                bool disconnected = false;
+                lock (Clients)
+                {
+                    foreach (ClientData clientData in Clients.Values.Where(c => c.ClientIP == callerIP).ToList())
+                    {
+                        disconnected |= ServerManager.ConnectionManager.Disconnect(clientData.ConnectionGuid);
+                        Clients.Remove(clientData.ConnectionGuid);
+                    }
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, disconnected);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -204,7 +294,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutPing(Guid connectionGuid)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, ServerManager.ConnectionManager.Ping(connectionGuid)));
         }
 
         [Route("properties")]
@@ -283,7 +373,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetActionCategories()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, mapper.Map<List<ActionCategory>>(ServerManager.GlobalObjectsManager.ActionCategories)));
         }
 
         [Route("module-categories")]
@@ -292,7 +382,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetModuleCategories()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, mapper.Map<List<ModuleCategory>>(ServerManager.GlobalObjectsManager.ModuleCategories)));
         }
 
         [Route("protocols")]
@@ -301,7 +391,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetProtocols()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, mapper.Map<List<Protocol>>(ServerManager.GlobalObjectsManager.Protocols)));
         }
 
         [Route("data-types")]
@@ -310,7 +400,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetDataTypes()
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, mapper.Map<List<DataType>>(ServerManager.GlobalObjectsManager.DataTypes)));
         }
 
         [Route("globob-version")]
@@ -321,7 +411,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The route is spelled "globob", matching the action name. Clients must use that exact
             // segment.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, ServerManager.GlobalObjectsManager.GlobobVersion));
         }
 
         [Route("server-time")]
@@ -342,7 +432,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The count route is matched as a literal before the longer "connected-clients" path
             // could interfere, since both segments are fixed.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, ServerManager.ConnectionManager.ConnectedClients.Length));
         }
 
         [Route("connected-clients")]
@@ -353,7 +443,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The list is typed as NoahServerRESTModel.ConnectedClientInfo through the
             // RestApiClientInfo alias.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, mapper.Map<RestApiClientInfo[]>(ServerManager.ConnectionManager.ConnectedClients)));
         }
 
         [Route("update-global-objects-storage")]
@@ -362,8 +452,22 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PostGlobalObjectsStorage([FromBody] string file)
         {
-            // The file content arrives as a string body.
-            return null;
+            // The file content arrives as a string body: the storage file in base64.
+            return TryHandle(() =>
+            {
+                string stgFileName = Path.GetTempFileName();
+                try
+                {
+                    File.WriteAllBytes(stgFileName, Convert.FromBase64String(file));
+                    using (var stgFileStream = new FileStream(stgFileName, FileMode.Open, FileAccess.Read))
+                        ServerManager.GlobalObjectsManager.PutNewStorage(stgFileStream);
+                }
+                finally
+                {
+                    File.Delete(stgFileName);
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [Route("send-event-to-all")]
@@ -373,7 +477,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage SendEventAllClients([FromUri] EventType eventType, string param4)
         {
             // eventType is bound from the URI, and param4 is a required query string value.
-            return null;
+            return TryHandle(() =>
+            {
+                ServerManager.NotificationManager.Notify(new NotifyEventArgs((int)eventType, param4));
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
 

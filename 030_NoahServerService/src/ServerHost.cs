@@ -15,6 +15,7 @@ namespace NoahServerService
     public class ServerHost : ServerHostBase
     {
         IServerConnector connector;
+        NoahServerCore.ServerCore serverCore;
 
         public static bool MutexAquired = false;
         private static ushort portNumber;
@@ -36,6 +37,9 @@ namespace NoahServerService
             try
             {
                 CoreUtil.ServerSettings.Instance.StartTime = DateTime.Now;
+
+                // The server core's managers, which the REST API and the remoting clients use.
+                serverCore = NoahServerCore.ServerCore.Start();
 
                 connector = ServerConnectorFactory.GetServerConnector();
 
@@ -88,6 +92,10 @@ namespace NoahServerService
 
                 if( connector != null )
                     connector.Close();
+
+                if( serverCore != null )
+                    serverCore.Dispose();
+                serverCore = null;
             }
             catch( Exception ex )
             {

@@ -5,5 +5,6 @@ namespace NoahServerLib
     /// </summary>
     public interface INoahClient
     {
+        void Notify( NotifyEventArgs args );
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,22 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class ConnectedClientInfo
     {
+        public Guid ConnectionGuid { get; set; }
+
+        public string ClientIP { get; set; }
+
+        public string ComputerName { get; set; }
+
+        public int UserId { get; set; }
+
+        public string UserName { get; set; }
+
+        public int RemoteProcessId { get; set; }
+
+        public string ClientVersion { get; set; }
+
+        public DateTime ConnectTime { get; set; }
+
+        public DateTime LastPing { get; set; }
     }
 }

@@ -5,5 +5,10 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class DataType
     {
+        public short Code { get; set; }
+
+        public string Name { get; set; }
+
+        public short[] Formats { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class LicenseInfo
     {
+        public int Status { get; set; }
+
+        public bool IsLicensed { get; set; }
+
+        public DateTime? ExpireDate { get; set; }
     }
 }

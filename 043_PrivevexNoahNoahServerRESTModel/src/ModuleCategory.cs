@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class ModuleCategory
     {
+        public short Code { get; set; }
+
+        public string Name { get; set; }
     }
 }

@@ -19,6 +19,7 @@ namespace NoahServerService.Tests
             string dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
             ushort port = ServerFixture.FreePort();
             ServerFixture.WriteSettings( dir, port );
+            ServerFixture.CopyStorage( dir );
             var startInfo = new ProcessStartInfo( "mono", "\"" + Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe" ) + "\" console" )
             {
                 WorkingDirectory = dir,

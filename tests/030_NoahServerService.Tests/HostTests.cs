@@ -69,8 +69,8 @@ namespace NoahServerService.Tests
             Assert.True( (bool)Json( HttpMethod.Get, "api/server/restcommenabled" ) );
             Assert.Equal( "/opt/noah/db.dll", (string)Json( HttpMethod.Get, "api/server/database-interface-path" ) );
 
-            // No server core has been set up (issue 8).
-            Assert.Equal( "NotInitialized", (string)Json( HttpMethod.Get, "api/server/initialized-state" ) );
+            // The host started the server core.
+            Assert.Equal( "Initialized", (string)Json( HttpMethod.Get, "api/server/initialized-state" ) );
         }
 
         [Fact]
@@ -101,7 +101,7 @@ namespace NoahServerService.Tests
             Assert.False( ServerHost.MutexAquired );
 
             // The first host goes on serving.
-            Assert.Equal( "NotInitialized", (string)Json( HttpMethod.Get, "api/server/initialized-state" ) );
+            Assert.Equal( "Initialized", (string)Json( HttpMethod.Get, "api/server/initialized-state" ) );
         }
     }
 }

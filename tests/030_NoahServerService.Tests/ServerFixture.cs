@@ -27,6 +27,7 @@ namespace NoahServerService.Tests
         public ServerFixture()
         {
             WriteSettings( Dir, null, SettingsCollection.RESTCOMMUNICATION, true, SettingsCollection.MANAGEDDATABASEINTERFACE, "/opt/noah/db.dll" );
+            CopyStorage( Dir );
             Environment.CurrentDirectory = Dir;
             ServerPrefs.ServerPortNumber = Port;
 
@@ -53,6 +54,14 @@ namespace NoahServerService.Tests
             for( int i = 0; i < keysAndValues.Length; i += 2 )
                 settings.Write( (string)keysAndValues[i], keysAndValues[i + 1] );
             settings.Save( Path.Combine( dir, SettingsCollection.SERVER_9_100_SETTINGS_FILENAME ) );
+        }
+
+        /// <summary>
+        /// The global objects storage the server ships, into the server's working directory.
+        /// </summary>
+        public static void CopyStorage( string dir )
+        {
+            File.Copy( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "GlobalObjects.stg" ), Path.Combine( dir, "GlobalObjects.stg" ) );
         }
 
         public static ushort FreePort()

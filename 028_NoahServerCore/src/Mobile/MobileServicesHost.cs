@@ -3,26 +3,17 @@ using System.IO;
 using System.Threading;
 using System.Collections.Generic;
 using System.ServiceModel;
-using NoahServerLib.Service;
 using NoahDataInterfaces;
 using NoahDataObjects;
-using CoreUtil.LoggingUtility;
-using NoahServerCore.Utility;
 using System.Reflection;
 using Action = System.Action;
-using NoahServerPublic.CHL;
 using NoahServerCloudProvisioning;
 using DiagnosticsDefinitions;
 using NoahServerPublic.Model;
 using System.ServiceModel.Web;
 using System.ServiceModel.Description;
-using DiagnosticTracing;
 using System.Collections;
-using NoahServerPublic.CHL.CustomMessageEncoding.GZip;
-using NoahServerPublic.CHL.CostumeChannel;
-using NoahServerPublic.CHL.CustomMessageEncoding.Binary;
 using Microsoft.ServiceBus;
-using Microsoft.ServiceBus.Description;
 using Microsoft.ServiceBus.Messaging;
 
 namespace NoahServerCore.Mobile

@@ -1,6 +1,5 @@
 using System.ServiceModel;
 
-using CoreUtil.LoggingUtility;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using NoahServerPublic.Model;
-using CoreUtil.LoggingUtility;
 using System.Xml.Schema;
 
 namespace NoahServerCore.Mobile

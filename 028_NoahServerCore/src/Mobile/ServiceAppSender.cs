@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using CoreUtil.LoggingUtility;
 using NoahServerPublic.Model;
 using Microsoft.ServiceBus;
 using System.Collections.Generic;

@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTModel.Responses
     /// </summary>
     public class GetServerLockResponse
     {
+        public bool Locked { get; set; }
+
+        public string LockReason { get; set; }
     }
 }

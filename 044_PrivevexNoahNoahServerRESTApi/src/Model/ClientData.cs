@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTApi.Model
 {
     /// <summary>
@@ -5,5 +7,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Model
     /// </summary>
     public class ClientData
     {
+        public Guid ConnectionGuid { get; set; }
+
+        /// <summary>
+        /// The address the client called from.
+        /// </summary>
+        public string ClientIP { get; set; }
     }
 }

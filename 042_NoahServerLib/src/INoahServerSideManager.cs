@@ -1,0 +1,9 @@
+namespace NoahServerLib
+{
+    /// <summary>
+    /// The manager that serves other server managers.
+    /// </summary>
+    public interface INoahServerSideManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NoahServerPublic.Model
+{
+  /// <summary>
+  /// A session as the mobile services carry it.
+  /// </summary>
+  public class NoahSessionModel
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace NoahServerPublic.Model
+{
+  /// <summary>
+  /// A user as the mobile services carry it.
+  /// </summary>
+  public class NoahUserModel
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace NoahServerPublic.Model
+{
+  /// <summary>
+  /// A patient demographic field that a mobile app may read or write.
+  /// </summary>
+  public class PatientDemographicFielsPermission
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace NoahServerPublic.Model
+{
+  /// <summary>
+  /// The identifiers of the patient an action belongs to.
+  /// </summary>
+  public class PatientIdentifierModel
+  {
+  }
+}
