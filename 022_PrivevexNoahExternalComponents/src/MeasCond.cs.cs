@@ -393,41 +393,8 @@ namespace Privevex.Noah.ExternalComponents
         /// </summary>
         public override void Decode(BlobReader br)
         {
-            StimulusSignalType = (TSignalType)br.ReadInt16();
-            MaskingSignalType = (TSignalType)br.ReadInt16();
-            StimulusWarbleModulation = br.ReadInt16();
-            MaskingWarbleModulation = br.ReadInt16();
-            StimulusWarbleModulationSize = br.ReadInt16();
-            MaskingWarbleModulationSize = br.ReadInt16();
-            StimulusAuxiliary = (TAUXParm)br.ReadInt16();
-            MaskingAuxiliary = (TAUXParm)br.ReadInt16();
-            StimulusSignalOutput = (TSignalOutput)br.ReadInt16();
-            MaskingSignalOutput = (TSignalOutput)br.ReadInt16();
-            StimulusPresentationType = (TPresentType)br.ReadInt16();
-            MaskingPresentationType = (TPresentType)br.ReadInt16();
-            StimulusPulseModulation = br.ReadInt16();
-            MaskingPulseModulation = br.ReadInt16();
-            StimulusPulseCycle = br.ReadInt16();
-            MaskingPulseCycle = br.ReadInt16();
-            StimulusAmplitudeModulation = br.ReadInt16();
-            MaskingAmplitudeModulation = br.ReadInt16();
-            StimulusFrequencyModulation = br.ReadInt16();
-            MaskingFrequencyModulation = br.ReadInt16();
-            StimulusOnTime = br.ReadInt16();
-            MaskingOnTime = br.ReadInt16();
-            StimulusOffTime = br.ReadInt16();
-            MaskingOffTime = br.ReadInt16();
-            StimulusSiSiParameter = br.ReadInt16();
-            MaskingSiSiParameter = br.ReadInt16();
-            StimulusTransducerType = (TTransType)br.ReadInt16();
-            MaskingTransducerType = (TTransType)br.ReadInt16();
-            StimulusTransducerCalibrationStandard = (TTransCalStand)br.ReadInt16();
-            MaskingTransducerCalibrationStandard = (TTransCalStand)br.ReadInt16();
-            StimulusdBWeighting = (TdBWeighting)br.ReadInt16();
-            MaskingdBWeighting = (TdBWeighting)br.ReadInt16();
-            HearingInstrument_1_Condition = (THICondition)br.ReadInt16();
-            HearingInstrument_2_Condition = (THICondition)br.ReadInt16();
-            SpeechThresholdType = (TSpeechThresholdType)br.ReadInt16();
+            // The settings as the 100 layout holds them, then the description texts.
+            Decode100(br);
             TransducerDescription = br.ReadRecString();
             HearingInstrumentDescription = br.ReadRecString();
             AuxiliaryParameterDescription = br.ReadRecString();
@@ -436,41 +403,7 @@ namespace Privevex.Noah.ExternalComponents
 
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16((short)StimulusSignalType);
-            bw.WriteInt16((short)MaskingSignalType);
-            bw.WriteInt16(StimulusWarbleModulation);
-            bw.WriteInt16(MaskingWarbleModulation);
-            bw.WriteInt16(StimulusWarbleModulationSize);
-            bw.WriteInt16(MaskingWarbleModulationSize);
-            bw.WriteInt16((short)StimulusAuxiliary);
-            bw.WriteInt16((short)MaskingAuxiliary);
-            bw.WriteInt16((short)StimulusSignalOutput);
-            bw.WriteInt16((short)MaskingSignalOutput);
-            bw.WriteInt16((short)StimulusPresentationType);
-            bw.WriteInt16((short)MaskingPresentationType);
-            bw.WriteInt16(StimulusPulseModulation);
-            bw.WriteInt16(MaskingPulseModulation);
-            bw.WriteInt16(StimulusPulseCycle);
-            bw.WriteInt16(MaskingPulseCycle);
-            bw.WriteInt16(StimulusAmplitudeModulation);
-            bw.WriteInt16(MaskingAmplitudeModulation);
-            bw.WriteInt16(StimulusFrequencyModulation);
-            bw.WriteInt16(MaskingFrequencyModulation);
-            bw.WriteInt16(StimulusOnTime);
-            bw.WriteInt16(MaskingOnTime);
-            bw.WriteInt16(StimulusOffTime);
-            bw.WriteInt16(MaskingOffTime);
-            bw.WriteInt16(StimulusSiSiParameter);
-            bw.WriteInt16(MaskingSiSiParameter);
-            bw.WriteInt16((short)StimulusTransducerType);
-            bw.WriteInt16((short)MaskingTransducerType);
-            bw.WriteInt16((short)StimulusTransducerCalibrationStandard);
-            bw.WriteInt16((short)MaskingTransducerCalibrationStandard);
-            bw.WriteInt16((short)StimulusdBWeighting);
-            bw.WriteInt16((short)MaskingdBWeighting);
-            bw.WriteInt16((short)HearingInstrument_1_Condition);
-            bw.WriteInt16((short)HearingInstrument_2_Condition);
-            bw.WriteInt16((short)SpeechThresholdType);
+            Encode100(bw);
             bw.WriteRecString(TransducerDescription);
             bw.WriteRecString(HearingInstrumentDescription);
             bw.WriteRecString(AuxiliaryParameterDescription);

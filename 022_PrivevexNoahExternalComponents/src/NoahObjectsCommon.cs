@@ -85,6 +85,106 @@ namespace Privevex.Noah.ExternalComponents
     }
 
     /// <summary>
+    /// The coding that the audiogram records made of measurement conditions and a curve of points
+    /// share. Binary: three 16-bit header values (written as 0, skipped on reading), the
+    /// conditions, the point count (16 bits, 32 in the 100 layout) and the points. XML: a
+    /// "meascond" element and one "point" element a point. A decoded curve is sorted.
+    /// </summary>
+    internal static class CurveRecord
+    {
+        internal static void Decode<T>(BlobReader br, TMeasCond measCond, NoahObservableCollectionEx<T> curve)
+            where T : NoahObjectsCommon, new()
+        {
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            measCond.Decode(br);
+            var PCount = br.ReadInt16();
+            curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new T();
+                P.Decode(br);
+                curve.Add(P);
+            }
+            curve.Sort();
+        }
+
+        internal static void Decode100<T>(BlobReader br, TMeasCond measCond, NoahObservableCollectionEx<T> curve)
+            where T : NoahObjectsCommon, new()
+        {
+            br.ReadInt16();
+            br.ReadInt16();
+            br.ReadInt16();
+            measCond.Decode100(br);
+            var PCount = br.ReadInt32();
+            curve.Clear();
+            for (int i = 0; i < PCount; i++)
+            {
+                var P = new T();
+                P.Decode100(br);
+                curve.Add(P);
+            }
+            curve.Sort();
+        }
+
+        /// <summary>
+        /// wideCount writes the count as 32 bits, for the records whose older layout reads it so.
+        /// </summary>
+        internal static void Encode<T>(BlobWriter bw, TMeasCond measCond, NoahObservableCollectionEx<T> curve, bool wideCount = false)
+            where T : NoahObjectsCommon, new()
+        {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            measCond.Encode(bw);
+            if (wideCount)
+                bw.Write(curve.Count);
+            else
+                bw.WriteInt16((short)curve.Count);
+            foreach (var P in curve)
+                P.Encode(bw);
+        }
+
+        internal static void Encode100<T>(BlobWriter bw, TMeasCond measCond, NoahObservableCollectionEx<T> curve)
+            where T : NoahObjectsCommon, new()
+        {
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            bw.WriteInt16(0);
+            measCond.Encode100(bw);
+            bw.Write(curve.Count);
+            foreach (var P in curve)
+                P.Encode100(bw);
+        }
+
+        internal static bool Encode<T>(NoahXmlWriter stream, TMeasCond measCond, NoahObservableCollectionEx<T> curve)
+            where T : NoahObjectsCommon, new()
+        {
+            bool bHasData = false;
+            Utility.ObjectEncode(measCond, stream, "meascond", ref bHasData);
+            Utility.ArrayEncode(curve, stream, "point", ref bHasData);
+            return bHasData;
+        }
+
+        internal static void Decode<T>(XmlNode srcnode, XmlNamespaceManager nsmgr, TMeasCond measCond, NoahObservableCollectionEx<T> curve)
+            where T : NoahObjectsCommon, new()
+        {
+            if (srcnode == null)
+                return;
+            measCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
+            curve.Clear();
+            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
+            {
+                var P = new T();
+                P.Decode(n, nsmgr);
+                curve.Add(P);
+            }
+            curve.Sort();
+        }
+    }
+
+    /// <summary>
     /// One transaction of a record: the log lines written while it runs.
     /// </summary>
     public class NoahTransaction

@@ -176,13 +176,7 @@ set { _NOFIncrements = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100(BlobWriter bw)
 		{
-			bw.WriteInt16(Freq1);
-			bw.WriteInt16(Intensity1);
-			bw.WriteInt16(Freq2);
-			bw.WriteInt16(Intensity2);
-			bw.WriteInt16(ModSize);
-			bw.WriteInt16(NOFHits);
-			bw.WriteInt16(NOFIncrements);
+			Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -307,14 +301,7 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode(bw);
-			bw.WriteInt16((short)Curve.Count);
-			foreach (var P in Curve)
-				P.Encode(bw);
+			CurveRecord.Encode(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -345,39 +332,19 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode100(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode100(bw);
+			CurveRecord.Encode100(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			bool bHasData = false;
-			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-			return bHasData;
+			return CurveRecord.Encode(stream, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
-			if (srcnode == null)
-				return;
-			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-			Curve.Clear();
-			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-			{
-				var P = new TSiSiPoint();
-				P.Decode(n, nsmgr);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
 		}
 		#endregion
 	}

@@ -131,10 +131,7 @@ set { _Words = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100(BlobWriter bw)
 		{
-			bw.WriteInt16(Intensity1);
-			bw.WriteInt16(Intensity2);
-			bw.WriteInt16(ScorePct);
-			bw.WriteInt16(Words);
+			Encode(bw);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -253,14 +250,7 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode(bw);
+			CurveRecord.Encode(bw, MeasCond, Curve, wideCount: true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -289,39 +279,19 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode100(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode100(bw);
+			CurveRecord.Encode100(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			bool bHasData = false;
-			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-			return bHasData;
+			return CurveRecord.Encode(stream, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
-			if (srcnode == null)
-				return;
-			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-			Curve.Clear();
-			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-			{
-				var P = new TSpeechPoint();
-				P.Decode(n, nsmgr);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
 		}
 		#endregion
 	}
@@ -404,14 +374,7 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode(bw);
-			bw.WriteInt16((short)Curve.Count);
-			foreach (var P in Curve)
-				P.Encode(bw);
+			CurveRecord.Encode(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -442,39 +405,19 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode100(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode100(bw);
+			CurveRecord.Encode100(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			bool bHasData = false;
-			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-			return bHasData;
+			return CurveRecord.Encode(stream, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
-			if (srcnode == null)
-				return;
-			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-			Curve.Clear();
-			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-			{
-				var P = new TSpeechPoint();
-				P.Decode(n, nsmgr);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
 		}
 		#endregion
 	}
@@ -556,14 +499,7 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode(bw);
-			bw.WriteInt16((short)Curve.Count);
-			foreach (var P in Curve)
-				P.Encode(bw);
+			CurveRecord.Encode(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -594,39 +530,19 @@ private set { m_Curve = value; }
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Encode100( BlobWriter bw )
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode100(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode100(bw);
+			CurveRecord.Encode100(bw, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			bool bHasData = false;
-			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-			return bHasData;
+			return CurveRecord.Encode(stream, MeasCond, Curve);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Decode( XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
-			if (srcnode == null)
-				return;
-			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-			Curve.Clear();
-			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-			{
-				var P = new TSpeechPoint();
-				P.Decode(n, nsmgr);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
 		}
 		#endregion
 	}

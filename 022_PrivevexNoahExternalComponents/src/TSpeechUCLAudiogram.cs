@@ -51,83 +51,32 @@ namespace Privevex.Noah.ExternalComponents
 
 		public override void Decode(BlobReader br)
 		{
-			br.ReadInt16();
-			br.ReadInt16();
-			br.ReadInt16();
-			MeasCond.Decode(br);
-			var PCount = br.ReadInt16();
-			Curve.Clear();
-			for (int i = 0; i < PCount; i++)
-			{
-				var P = new TSpeechPoint();
-				P.Decode(br);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(br, MeasCond, Curve);
 		}
 
 		public override void Encode(BlobWriter bw)
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode(bw);
-			bw.WriteInt16((short)Curve.Count);
-			foreach (var P in Curve)
-				P.Encode(bw);
+			CurveRecord.Encode(bw, MeasCond, Curve);
 		}
 
 		public override void Decode100(BlobReader br)
 		{
-			br.ReadInt16();
-			br.ReadInt16();
-			br.ReadInt16();
-			MeasCond.Decode100(br);
-			var PCount = br.ReadInt32();
-			Curve.Clear();
-			for (int i = 0; i < PCount; i++)
-			{
-				var P = new TSpeechPoint();
-				P.Decode100(br);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode100(br, MeasCond, Curve);
 		}
 
 		public override void Encode100(BlobWriter bw)
 		{
-			// Three 16-bit header values, skipped by Decode.
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			bw.WriteInt16(0);
-			MeasCond.Encode100(bw);
-			bw.Write(Curve.Count);
-			foreach (var P in Curve)
-				P.Encode100(bw);
+			CurveRecord.Encode100(bw, MeasCond, Curve);
 		}
 
 		public override bool Encode(NoahXmlWriter stream)
 		{
-			bool bHasData = false;
-			Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-			Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-			return bHasData;
+			return CurveRecord.Encode(stream, MeasCond, Curve);
 		}
 
 		public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
 		{
-			if (srcnode == null)
-				return;
-			MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-			Curve.Clear();
-			foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-			{
-				var P = new TSpeechPoint();
-				P.Decode(n, nsmgr);
-				Curve.Add(P);
-			}
-			Curve.Sort();
+			CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
 		}
 	}
 }

@@ -112,21 +112,13 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            Freq1 = br.ReadInt16();
-            Intensity1 = br.ReadInt16();
-            Freq2 = br.ReadInt16();
-            Intensity2 = br.ReadInt16();
-            Status = (TPointStatus)br.ReadInt16();
+            Decode(br);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(Freq1);
-            bw.WriteInt16(Intensity1);
-            bw.WriteInt16(Freq2);
-            bw.WriteInt16(Intensity2);
-            bw.WriteInt16((short)Status);
+            Encode(bw);
         }
 
         /// <summary>
@@ -229,88 +221,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TTonePoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
     /// <summary>
@@ -356,88 +297,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TTonePoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
 
@@ -499,88 +389,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TTonePoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
 
@@ -627,88 +466,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TTonePoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
 
@@ -755,88 +543,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TTonePoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TTonePoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
 
@@ -930,23 +667,13 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            Freq1 = br.ReadInt16();
-            Intensity1 = br.ReadInt16();
-            Freq2 = br.ReadInt16();
-            Intensity2 = br.ReadInt16();
-            ModSize = br.ReadInt16();
-            Status = (TPointStatus)br.ReadInt16();
+            Decode(br);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(Freq1);
-            bw.WriteInt16(Intensity1);
-            bw.WriteInt16(Freq2);
-            bw.WriteInt16(Intensity2);
-            bw.WriteInt16(ModSize);
-            bw.WriteInt16((short)Status);
+            Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1035,88 +762,37 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode(br);
-            var PCount = br.ReadInt16();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TDLIPoint();
-                P.Decode(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode(bw);
-            bw.WriteInt16((short)Curve.Count);
-            foreach (var P in Curve)
-                P.Encode(bw);
+            CurveRecord.Encode(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            // Three 16-bit header values precede the measurement conditions; they are not kept.
-            br.ReadInt16();
-            br.ReadInt16();
-            br.ReadInt16();
-            MeasCond.Decode100(br);
-            var PCount = br.ReadInt32();
-            Curve.Clear();
-            for (int i = 0; i < PCount; i++)
-            {
-                var P = new TDLIPoint();
-                P.Decode100(br);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode100(br, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            bw.WriteInt16(0);
-            MeasCond.Encode100(bw);
-            bw.Write(Curve.Count);
-            foreach (var P in Curve)
-                P.Encode100(bw);
+            CurveRecord.Encode100(bw, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Encode(NoahXmlWriter stream)
         {
-            bool bHasData = false;
-            Utility.ObjectEncode(MeasCond, stream, "meascond", ref bHasData);
-            Utility.ArrayEncode(Curve, stream, "point", ref bHasData);
-            return bHasData;
+            return CurveRecord.Encode(stream, MeasCond, Curve);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode(XmlNode srcnode, XmlNamespaceManager nsmgr)
         {
-            if (srcnode == null)
-                return;
-            MeasCond.Decode(srcnode.SelectSingleNode("meascond", nsmgr), nsmgr);
-            Curve.Clear();
-            foreach (XmlNode n in srcnode.SelectNodes("point", nsmgr))
-            {
-                var P = new TDLIPoint();
-                P.Decode(n, nsmgr);
-                Curve.Add(P);
-            }
-            Curve.Sort();
+            CurveRecord.Decode(srcnode, nsmgr, MeasCond, Curve);
         }
     }
 
@@ -1206,23 +882,13 @@ namespace Privevex.Noah.ExternalComponents
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Decode100(BlobReader br)
         {
-            Freq1 = br.ReadInt16();
-            Intensity1 = br.ReadInt16();
-            Freq2 = br.ReadInt16();
-            Intensity2 = br.ReadInt16();
-            ModSize = br.ReadInt16();
-            Status = (TPointStatus)br.ReadInt16();
+            Decode(br);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16(Freq1);
-            bw.WriteInt16(Intensity1);
-            bw.WriteInt16(Freq2);
-            bw.WriteInt16(Intensity2);
-            bw.WriteInt16(ModSize);
-            bw.WriteInt16((short)Status);
+            Encode(bw);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

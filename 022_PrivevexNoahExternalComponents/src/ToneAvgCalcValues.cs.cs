@@ -94,18 +94,12 @@ namespace Privevex.Noah.ExternalComponents
 
         override public void Decode100(BlobReader br)
         {
-            LeftEar1 = (TToneAvg)(ushort)br.ReadInt16();
-            LeftEar2 = (TToneAvg)(ushort)br.ReadInt16();
-            RightEar1 = (TToneAvg)(ushort)br.ReadInt16();
-            RightEar2 = (TToneAvg)(ushort)br.ReadInt16();
+            Decode(br);
         }
 
         override public void Encode100(BlobWriter bw)
         {
-            bw.WriteInt16((short)LeftEar1);
-            bw.WriteInt16((short)LeftEar2);
-            bw.WriteInt16((short)RightEar1);
-            bw.WriteInt16((short)RightEar2);
+            Encode(bw);
         }
 
         /// <summary>

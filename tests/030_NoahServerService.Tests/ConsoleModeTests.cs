@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using Xunit;
@@ -16,47 +14,20 @@ namespace NoahServerService.Tests
         [Fact]
         public void ConsoleModeServesUntilEnter()
         {
-            string dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
-            ushort port = ServerFixture.FreePort();
-            ServerFixture.WriteSettings( dir, port );
-            ServerFixture.CopyStorage( dir );
-            var startInfo = new ProcessStartInfo( "mono", "\"" + Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe" ) + "\" console" )
+            ServerFixture.RunConsoleServer( ( server, port ) =>
             {
-                WorkingDirectory = dir,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            try
-            {
-                using( Process server = Process.Start( startInfo ) )
-                {
-                    try
-                    {
-                        ServerFixture.WaitUntilServing( port );
-                        using( var client = new HttpClient() )
-                        using( HttpResponseMessage response = client.GetAsync( "http://localhost:" + port + "/api/server/initialized-state" ).Result )
-                            Assert.Equal( HttpStatusCode.OK, response.StatusCode );
+                using( var client = new HttpClient() )
+                using( HttpResponseMessage response = client.GetAsync( "http://localhost:" + port + "/api/server/initialized-state" ).Result )
+                    Assert.Equal( HttpStatusCode.OK, response.StatusCode );
 
-                        server.StandardInput.WriteLine();
-                        Assert.True( server.WaitForExit( 20000 ) );
-                        string output = server.StandardOutput.ReadToEnd();
-                        Assert.Contains( "Starting as console server app.", output );
-                        // The log, to the console by NoahServerService.exe.config.
-                        Assert.Contains( "REST API server listening on http://localhost:" + port, output );
-                        Assert.False( ServerFixture.PortInUse( port ) );
-                    }
-                    finally
-                    {
-                        if( !server.HasExited )
-                            server.Kill();
-                    }
-                }
-            }
-            finally
-            {
-                Directory.Delete( dir, true );
-            }
+                server.StandardInput.WriteLine();
+                Assert.True( server.WaitForExit( 20000 ) );
+                string output = server.StandardOutput.ReadToEnd();
+                Assert.Contains( "Starting as console server app.", output );
+                // The log, to the console by NoahServerService.exe.config.
+                Assert.Contains( "REST API server listening on http://localhost:" + port, output );
+                Assert.False( ServerFixture.PortInUse( port ) );
+            } );
         }
 
         /// <summary>

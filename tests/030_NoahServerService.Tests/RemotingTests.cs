@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -30,54 +28,27 @@ namespace NoahServerService.Tests
         [Fact]
         public void ClientInAnotherProcessGetsTheManagersAndTheEvents()
         {
-            string dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
-            ushort port = ServerFixture.FreePort();
-            ServerFixture.WriteSettings( dir, port );
-            ServerFixture.CopyStorage( dir );
-            var startInfo = new ProcessStartInfo( "mono", "\"" + Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe" ) + "\" console" )
+            ServerFixture.RunConsoleServer( ( server, port ) =>
             {
-                WorkingDirectory = dir,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            try
-            {
-                using( Process server = Process.Start( startInfo ) )
-                {
-                    try
-                    {
-                        ServerFixture.WaitUntilServing( port );
-                        IServerManager serverManager = RemotingClient.ServerManager;
-                        Assert.Equal( 1, serverManager.GlobalObjectsManager.GlobobVersion );
-                        Assert.Equal( "Wireless", serverManager.GlobalObjectsManager.Protocols[2].Name );
+                IServerManager serverManager = RemotingClient.ServerManager;
+                Assert.Equal( 1, serverManager.GlobalObjectsManager.GlobobVersion );
+                Assert.Equal( "Wireless", serverManager.GlobalObjectsManager.Protocols[2].Name );
 
-                        var client = new Client();
-                        var info = new ConnectedClientInfo { ConnectionGuid = Guid.NewGuid(), ComputerName = "remote" };
-                        Assert.True( serverManager.ConnectionManager.Connect( info, client ) );
-                        using( var http = new HttpClient() )
-                        using( HttpResponseMessage response = http.PostAsync( "http://localhost:" + port + "/api/server/send-event-to-all?eventType=5&param4=hello", new ByteArrayContent( new byte[0] ) ).Result )
-                            Assert.Equal( HttpStatusCode.OK, response.StatusCode );
+                var client = new Client();
+                var info = new ConnectedClientInfo { ConnectionGuid = Guid.NewGuid(), ComputerName = "remote" };
+                Assert.True( serverManager.ConnectionManager.Connect( info, client ) );
+                using( var http = new HttpClient() )
+                using( HttpResponseMessage response = http.PostAsync( "http://localhost:" + port + "/api/server/send-event-to-all?eventType=5&param4=hello", new ByteArrayContent( new byte[0] ) ).Result )
+                    Assert.Equal( HttpStatusCode.OK, response.StatusCode );
 
-                        Assert.True( client.Notified.WaitOne( 10000 ) );
-                        Assert.Equal( 5, client.Received.EventType );
-                        Assert.Equal( "hello", client.Received.Param4 );
-                        Assert.True( serverManager.ConnectionManager.Disconnect( info.ConnectionGuid ) );
+                Assert.True( client.Notified.WaitOne( 10000 ) );
+                Assert.Equal( 5, client.Received.EventType );
+                Assert.Equal( "hello", client.Received.Param4 );
+                Assert.True( serverManager.ConnectionManager.Disconnect( info.ConnectionGuid ) );
 
-                        server.StandardInput.WriteLine();
-                        Assert.True( server.WaitForExit( 20000 ) );
-                    }
-                    finally
-                    {
-                        if( !server.HasExited )
-                            server.Kill();
-                    }
-                }
-            }
-            finally
-            {
-                Directory.Delete( dir, true );
-            }
+                server.StandardInput.WriteLine();
+                Assert.True( server.WaitForExit( 20000 ) );
+            } );
         }
     }
 }

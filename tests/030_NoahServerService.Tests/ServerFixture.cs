@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -85,6 +86,46 @@ namespace NoahServerService.Tests
             catch( SocketException )
             {
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// `mono NoahServerService.exe console` in a fresh folder with the server's settings on a
+        /// free port: test runs once it serves, with the process and the port; then the process is
+        /// killed if it still runs and the folder deleted.
+        /// </summary>
+        public static void RunConsoleServer( Action<Process, ushort> test )
+        {
+            string dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
+            ushort port = FreePort();
+            WriteSettings( dir, port );
+            CopyStorage( dir );
+            var startInfo = new ProcessStartInfo( "mono", "\"" + Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe" ) + "\" console" )
+            {
+                WorkingDirectory = dir,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            try
+            {
+                using( Process server = Process.Start( startInfo ) )
+                {
+                    try
+                    {
+                        WaitUntilServing( port );
+                        test( server, port );
+                    }
+                    finally
+                    {
+                        if( !server.HasExited )
+                            server.Kill();
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete( dir, true );
             }
         }
 
