@@ -59,11 +59,20 @@ namespace NoahServerCore
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void PutMobileCnfEx(MobileCnf mobileCnf)
-        { }
+        {
+            // A new host name must be free; the one already configured stays.
+            if (mobileCnf != null && !string.IsNullOrEmpty(mobileCnf.HostName)
+                && !string.Equals(sdm.GetMobileCnf().HostName, mobileCnf.HostName, System.StringComparison.OrdinalIgnoreCase))
+                VerifyNameAvailable(mobileCnf.HostName);
+            sdm.PutMobileCnf(mobileCnf);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void VerifyNameAvailable(string hostName)
-        { }
+        {
+            if (!sdm.IsHostNameAvailable(hostName))
+                throw new System.ArgumentException("The host name is not available: " + hostName);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsHostNameAvailable(string hostName)
@@ -102,6 +111,6 @@ namespace NoahServerCore
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PutMobileCnf(MobileCnf mobileCnf)
-        { sdm.PutMobileCnf(mobileCnf); }
+        { PutMobileCnfEx(mobileCnf); }
     }
 }

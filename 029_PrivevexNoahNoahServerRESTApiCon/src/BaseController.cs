@@ -124,8 +124,15 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected bool AcceptAgreementAction(Guid agreementId, Guid authorId)
         {
-            // Stored by the server data manager of the server core, which this build lacks yet.
-            throw new NotImplementedException();
+            // Stored by the server data manager of the server core.
+            NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+            if (core == null)
+                throw new InvalidOperationException("The server core is not initialized.");
+            NoahServerLib.IServerDataManager serverDataManager = core.ServerManager.ServerDataManager;
+            bool succeeded = agreementId == Guid.Empty && authorId == Guid.Empty
+                ? serverDataManager.RevokeAgreement()
+                : serverDataManager.AcceptAgreement(new NoahServerLib.AcceptDataProcessingAgreement { AgreementId = agreementId, AuthorId = authorId });
+            return !succeeded;
         }
         
         /// <summary>

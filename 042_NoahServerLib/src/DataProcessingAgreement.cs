@@ -8,6 +8,11 @@ namespace NoahServerLib
     [Serializable]
     public class DataProcessingAgreement
     {
+        public Guid AgreementId { get; set; }
+
+        public Guid AuthorId { get; set; }
+
+        public DateTime AcceptedUtc { get; set; }
     }
 
     /// <summary>
@@ -16,6 +21,9 @@ namespace NoahServerLib
     [Serializable]
     public class AcceptDataProcessingAgreement
     {
+        public Guid AgreementId { get; set; }
+
+        public Guid AuthorId { get; set; }
     }
 
     /// <summary>
@@ -24,5 +32,11 @@ namespace NoahServerLib
     [Serializable]
     public class AppDataRequirements
     {
+        /// <summary>
+        /// The data parameter, and whether the app requires it.
+        /// </summary>
+        public string Name { get; set; }
+
+        public bool Required { get; set; }
     }
 }

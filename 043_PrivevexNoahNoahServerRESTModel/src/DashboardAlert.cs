@@ -15,9 +15,20 @@ namespace Privevex.Noah.NoahServerRESTModel
         public DashboardAlert(NoahMicroServiceRule rule)
         {
             AlertId = rule.Task.Guid;
+            Name = rule.Task.Name;
+            Category = rule.Task.Category;
+            Outdated = rule.Task.Outdated;
         }
 
         public Guid AlertId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Category { get; set; }
+
+        public bool Outdated { get; set; }
+
+        public List<DashboardAlertHistoryRecord> History { get; set; }
 
         public List<string> SubscriberUrls { get; set; }
     }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class DashboardAlertHistoryRecord
     {
+        public Guid AlertId { get; set; }
+
+        public DateTime RaisedUtc { get; set; }
+
+        public string Message { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +8,12 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class DashboardAlertRuleSearch
     {
+        public List<Guid> AlertIds { get; set; }
+
+        public string Category { get; set; }
+
+        public string SubscriberUrl { get; set; }
+
+        public bool IncludeOutdated { get; set; }
     }
 }

@@ -15,6 +15,15 @@ namespace Privevex.Noah.NoahServerRESTModel
     public class NoahMicroServiceTask
     {
         public Guid Guid { get; set; }
+
+        public string Name { get; set; }
+
+        public string Category { get; set; }
+
+        /// <summary>
+        /// Set instead of removing a rule that already has history records.
+        /// </summary>
+        public bool Outdated { get; set; }
     }
 
     public class NoahMicroServiceSubscriber

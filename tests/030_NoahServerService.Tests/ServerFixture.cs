@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -25,9 +26,16 @@ namespace NoahServerService.Tests
         public readonly HttpClient Client;
         readonly ServerHost host;
 
-        public ServerFixture()
+        public ServerFixture() : this( new object[0] )
         {
-            WriteSettings( Dir, null, SettingsCollection.RESTCOMMUNICATION, true, SettingsCollection.MANAGEDDATABASEINTERFACE, "/opt/noah/db.dll" );
+        }
+
+        /// <summary>
+        /// The settings file also holds these keys and values.
+        /// </summary>
+        protected ServerFixture( params object[] keysAndValues )
+        {
+            WriteSettings( Dir, null, new object[] { SettingsCollection.RESTCOMMUNICATION, true, SettingsCollection.MANAGEDDATABASEINTERFACE, "/opt/noah/db.dll" }.Concat( keysAndValues ).ToArray() );
             CopyStorage( Dir );
             Environment.CurrentDirectory = Dir;
             ServerPrefs.ServerPortNumber = Port;

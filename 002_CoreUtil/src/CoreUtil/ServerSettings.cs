@@ -510,7 +510,7 @@ namespace CoreUtil
                 // The result is not used. The call only has to succeed: if deserializing throws,
                 // the catch skips the save and the file stays untouched. This check runs for the
                 // MobileCnf file as well, against the LoginSystemInf type.
-                var nmc = CoreUtil.CoreUtility._Deserialize(typeof(LoginSystemInf), reader) as LoginSystemInf;
+                using (reader) { var nmc = CoreUtil.CoreUtility._Deserialize(typeof(LoginSystemInf), reader) as LoginSystemInf; }
                 reader.Close();
                 doc.Save(filepath);
                 doc = null;

@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTModel.Responses
     /// </summary>
     public class GetMobileServiceStatesResponse
     {
+        public bool RunInternetService { get; set; }
+
+        public bool RunLocalService { get; set; }
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Privevex.Noah.NoahServerRESTApi.Options;
 using Privevex.Noah.NoahServerRESTModel;
 
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
@@ -29,19 +32,46 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Stores a rule row (the rule and one subscriber) in the micro services; a rule without
+        /// an id gets a new one.
+        /// </summary>
         public void CreateMicroServiceRule(NoahMicroServiceRule rule)
         {
-            throw new NotImplementedException();
+            if (rule.Task.Guid == Guid.Empty)
+                rule.Task.Guid = Guid.NewGuid();
+            using (var service = new ServiceClient(AppSettings.MicroServicesAddress))
+                service.Send(HttpMethod.Post, "rules", rule);
         }
 
+        /// <summary>
+        /// Changes the rule in every row of its id; the service refuses an id it does not know.
+        /// </summary>
         public void UpdateMicroServiceRule(NoahMicroServiceRule rule)
         {
-            throw new NotImplementedException();
+            using (var service = new ServiceClient(AppSettings.MicroServicesAddress))
+                service.Send(HttpMethod.Put, "rules", rule);
         }
 
+        /// <summary>
+        /// A rule with history records is kept and marked outdated; one without is removed.
+        /// </summary>
         public void RemoveMicroServiceRule(Guid alertGuid)
         {
-            throw new NotImplementedException();
+            var history = new NoahMicroServiceRulesManager().GetDashboardAlertHistory(new List<Guid> { alertGuid });
+            using (var service = new ServiceClient(AppSettings.MicroServicesAddress))
+            {
+                if (history.Count == 0)
+                {
+                    service.Send(HttpMethod.Delete, "rules/" + alertGuid, null);
+                    return;
+                }
+                NoahMicroServiceRule rule = service.Get<List<NoahMicroServiceRule>>("rules").FirstOrDefault(r => r.Task.Guid == alertGuid);
+                if (rule == null)
+                    throw new InvalidOperationException("No dashboard alert " + alertGuid);
+                rule.Task.Outdated = true;
+                service.Send(HttpMethod.Put, "rules", rule);
+            }
         }
     }
 }

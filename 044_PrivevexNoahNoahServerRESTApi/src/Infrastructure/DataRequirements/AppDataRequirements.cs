@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.DataRequirements
     /// </summary>
     public class AppDataRequirements
     {
+        public string Name { get; set; }
+
+        public bool Required { get; set; }
     }
 }
