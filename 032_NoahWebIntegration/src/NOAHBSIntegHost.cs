@@ -70,7 +70,7 @@ namespace NoahWebIntegration
             InitializeComponent();
             try
             {
-                _noahBSIntegMain = new NOAHBSIntegMain();
+                _noahBSIntegMain = new NOAHBSIntegMain(this);
             }
             catch (Exception e)
             {
@@ -138,6 +138,14 @@ namespace NoahWebIntegration
         {
             try
             {
+                // Started by the service manager, nothing has set the settings: they are read from
+                // the settings file, as Main's console mode reads them.
+                if (_settings == null)
+                {
+                    WebIntegrationSettings.UpdateWebConfigSettings();
+                    _settings = WebIntegrationSettings.WebConfigSettings;
+                    _patientRecordTransferSettings = _settings.PatientRecordTransfer;
+                }
                 List<Uri> baseAddresses = new List<Uri>();
                 string localMachineAddress;
                 string fullyQualifiedAddress = "http://{0}:{1}/NoahWebIntegration";
