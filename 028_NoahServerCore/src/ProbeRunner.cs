@@ -8,10 +8,11 @@ namespace NoahServerCore
     /// </summary>
     class ProbeRunner<T>
     {
-        private readonly List<IProbe<T>> _probes;
+        private readonly List<IProbe<T>> _probes = new List<IProbe<T>>();
 
         public void AddProbe(IProbe<T> probe)
         {
+            _probes.Add(probe);
         }
 
         /// <summary>
@@ -19,7 +20,10 @@ namespace NoahServerCore
         /// </summary>
         public List<T> RunProbes()
         {
-            return null;
+            var results = new List<T>();
+            foreach (IProbe<T> probe in _probes)
+                results.Add(probe.Run());
+            return results;
         }
     }
 }

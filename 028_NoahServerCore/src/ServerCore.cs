@@ -62,6 +62,7 @@ namespace NoahServerCore
                 core.CloseChannel();
             }
             Instance = core;
+            core.InitializeMobile();
             return core;
         }
 
@@ -94,6 +95,7 @@ namespace NoahServerCore
         {
             if (Instance == this)
                 Instance = null;
+            mobileServicesLocalHost.Stop();
             ServerManager.Dispose();
             CloseChannel();
         }

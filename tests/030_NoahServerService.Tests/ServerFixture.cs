@@ -100,14 +100,17 @@ namespace NoahServerService.Tests
         /// <summary>
         /// `mono NoahServerService.exe console` in a fresh folder with the server's settings on a
         /// free port: test runs once it serves, with the process and the port; then the process is
-        /// killed if it still runs and the folder deleted.
+        /// killed if it still runs and the folder deleted. prepare gets the folder before the start;
+        /// the settings file also holds keysAndValues.
         /// </summary>
-        public static void RunConsoleServer( Action<Process, ushort> test )
+        public static void RunConsoleServer( Action<Process, ushort> test, Action<string> prepare = null, params object[] keysAndValues )
         {
             string dir = Path.Combine( Path.GetTempPath(), "NoahServerServiceTests", Guid.NewGuid().ToString() );
             ushort port = FreePort();
-            WriteSettings( dir, port );
+            WriteSettings( dir, port, keysAndValues );
             CopyStorage( dir );
+            if( prepare != null )
+                prepare( dir );
             var startInfo = new ProcessStartInfo( "mono", "\"" + Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "NoahServerService.exe" ) + "\" console" )
             {
                 WorkingDirectory = dir,

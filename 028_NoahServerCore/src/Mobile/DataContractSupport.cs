@@ -8,7 +8,9 @@ namespace NoahServerCore.Mobile
   {
     private static bool IsFieldInList(List<PatientDemographicFielsPermission> fields, string fieldname)
     {
-	    return true;
+      if (fields == null)
+        return true;
+      return fields.Exists(f => string.Equals(f.FieldName, fieldname, StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>
@@ -17,7 +19,8 @@ namespace NoahServerCore.Mobile
     /// <param name="p">release 4 patient</param>
     internal static NoahPatientModel CreateFromNoah4Patient(NoahDataObjects.Patient p, List<PatientDemographicFielsPermission> fields)
     {
-	    return null;
+      // 012's Patient holds no field yet: the fields join here with the server's data manager.
+      return p == null ? null : new NoahPatientModel();
     }
 
     /// <summary>
@@ -27,7 +30,9 @@ namespace NoahServerCore.Mobile
     /// <param name="updatesrc">optional noah4 source patient</param>
     internal static NoahDataObjects.Patient CreateFromNoahPatientModel(NoahPatientModel p, NoahDataObjects.Patient updatesrc, List<PatientDemographicFielsPermission> fields)
     {
-	    return null;
+      if (p == null)
+        return null;
+      return updatesrc ?? new NoahDataObjects.Patient();
     }
 
     /// <summary>
@@ -35,7 +40,9 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahUserModel CreateFromNoah4User(NoahDataObjects.User src)
     {
-	    return null;
+      if (src == null)
+        return null;
+      return new NoahUserModel { Id = src.UserId, IsAdmin = src.IsAdmin != 0 };
     }
 
     /// <summary>
@@ -43,7 +50,9 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahSessionModel CreateFromNoah4Session(NoahDataObjects.Session src)
     {
-	    return null;
+      if (src == null)
+        return null;
+      return new NoahSessionModel { Id = src.m_intN_SessionID, PatientId = src.m_intN_PatientID };
     }
 
     /// <summary>
@@ -51,7 +60,15 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahActionModel CreateFromNoah4Action(NoahDataObjects.Action src, PatientIdentifierModel pim)
     {
-	    return null;
+      if (src == null)
+        return null;
+      var model = new NoahActionModel();
+      if (pim != null)
+      {
+        model.PatientId = pim.PatientId;
+        model.PatientGuid = pim.PatientGuid;
+      }
+      return model;
     }
 
     /// <summary>
@@ -59,7 +76,16 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahFastViewModel CreateFromNoah4FastView(NoahDataObjects.FastView src)
     {
-	    return null;
+      if (src == null)
+        return null;
+      return new NoahFastViewModel
+      {
+        CreateDate = MobileUtility.NoahMobileDateTime2String(src.CreateDate),
+        LastModifiedDate = MobileUtility.NoahMobileDateTime2String(src.LastModifiedDate),
+        Format = (int)src.Format,
+        Version = src.Version,
+        Data = MobileUtility.CopyBytes(src.Data)
+      };
     }
 
     /// <summary>
@@ -67,7 +93,7 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahDataObjects.Action CreateFromNoahActionModel(NoahActionModel src)
     {
-	    return null;
+      return src == null ? null : new NoahDataObjects.Action();
     }
 
     /// <summary>
@@ -75,7 +101,16 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahDataObjects.FastView CreateFromNoahFastViewModel(NoahFastViewModel src)
     {
-	    return null;
+      if (src == null)
+        return null;
+      return new NoahDataObjects.FastView
+      {
+        CreateDate = MobileUtility.NoahMobileParse2DateTimeNullable(src.CreateDate) ?? DateTime.MinValue,
+        LastModifiedDate = MobileUtility.NoahMobileParse2DateTimeNullable(src.LastModifiedDate) ?? DateTime.MinValue,
+        Format = (NoahDataObjects.FastView.DataFormat)src.Format,
+        Version = src.Version,
+        Data = MobileUtility.CopyBytes(src.Data)
+      };
     }
   }
 }

@@ -5,5 +5,6 @@ namespace NoahServerCore.Mobile
   /// </summary>
   interface IProbe<T>
   {
+    T Run();
   }
 }

@@ -54,23 +54,79 @@ namespace NoahServerCore.Mobile
     /// </summary>
     private MobileConfig()
     {
+      _httpsPorts = new List<int>();
     }
 
+    /// <summary>
+    /// Whether a service app user is connected: the inactivity timer runs (started at its connect,
+    /// restarted at each call) and has not elapsed. Without a time to live (ServiceAppUserTTLMinutes
+    /// 0) a user stays connected.
+    /// </summary>
+    internal bool IsActive
+    {
+      get
+      {
+        lock (InactivityTimerLock)
+          return CoreUtil.ServerSettings.Instance.ServiceAppUserTTLMinutes <= 0 || _InActivityTimer != null;
+      }
+    }
+
+    /// <summary>
+    /// A service app user connected: the timer (re)starts with the user's time to live
+    /// (ServiceAppUserTTLMinutes; none when 0).
+    /// </summary>
     public void StartInActivityTimer()
     {
+      lock (InactivityTimerLock)
+      {
+        InActivityTime = CoreUtil.ServerSettings.Instance.ServiceAppUserTTLMinutes * 60000.0;
+        if (InActivityTime <= 0)
+          return;
+        if (_InActivityTimer == null)
+        {
+          _InActivityTimer = new System.Timers.Timer { AutoReset = false };
+          _InActivityTimer.Elapsed += InActivityTimer_Elapsed;
+        }
+        _InActivityTimer.Interval = InActivityTime;
+        StartInActivityTime2();
+      }
     }
 
+    /// <summary>
+    /// Called at the entry of each call of a connected user: restarts the running timer, at most
+    /// once a second.
+    /// </summary>
     public void StartInActivityTimerFctEntry()
     {
+      lock (InactivityTimerLock)
+      {
+        if (_InActivityTimer == null || (DateTime.UtcNow - LastCallOfStartActivityTimer).TotalMilliseconds < 1000)
+          return;
+        StartInActivityTime2();
+      }
     }
 
     private void StartInActivityTime2()
     {
+      _InActivityTimer.Stop();
+      _InActivityTimer.Start();
+      LastCallOfStartActivityTimer = DateTime.UtcNow;
     }
 
 
+    /// <summary>
+    /// The user made no call for its time to live: it is no longer connected.
+    /// </summary>
     private static void InActivityTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
+      lock (InactivityTimerLock)
+      {
+        if (_InActivityTimer == null || _InActivityTimer != sender)
+          return;
+        _InActivityTimer.Dispose();
+        _InActivityTimer = null;
+      }
+      NoahServerLib.NoahLogger.log.InfoFormat("MobileConfig: no call of the service app user for {0} ms, it is disconnected", InActivityTime);
     }
   }
 }

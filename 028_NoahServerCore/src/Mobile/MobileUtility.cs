@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using NoahServerPublic.Model;
 
 namespace NoahServerCore.Mobile
@@ -10,7 +11,7 @@ namespace NoahServerCore.Mobile
   {
     internal static string HandleEmptyValue(string src)
     {
-	    return null;
+      return string.IsNullOrEmpty(src) ? string.Empty : src;
     }
 
     /// <summary>
@@ -19,7 +20,7 @@ namespace NoahServerCore.Mobile
     /// <param name="d">datetime value</param>
     internal static string NoahMobileDateTime2String(DateTime d)
     {
-	    return null;
+      return d.ToString("o", CultureInfo.InvariantCulture);
     }
 
     /// <summary>
@@ -29,7 +30,9 @@ namespace NoahServerCore.Mobile
     /// <param name="s">string with date and time</param>
     internal static DateTime? NoahMobileParse2DateTimeNullable(string s)
     {
-	    return null;
+      if (string.IsNullOrEmpty(s))
+        return null;
+      return DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
     }
 
     /// <summary>
@@ -38,7 +41,7 @@ namespace NoahServerCore.Mobile
     /// </summary>
     internal static byte[] CopyBytes(byte[] Src)
     {
-	    return null;
+      return Src == null ? null : (byte[])Src.Clone();
     }
 
     /// <summary>
@@ -50,12 +53,14 @@ namespace NoahServerCore.Mobile
     /// <returns>value as of int</returns>
     internal static int ToInt(int? field)
     {
-	    return 0;
+      return field ?? -1;
     }
 
     internal static short ToShortActivePatient(bool? field)
     {
-	    return 0;
+      if (field == null)
+        return -1;
+      return (short)(field.Value ? 1 : 0);
     }
 
     /// <summary>
@@ -65,7 +70,9 @@ namespace NoahServerCore.Mobile
     /// </summary>
     internal static int? ToNullableInt(int value)
     {
-	    return null;
+      if (value == -1)
+        return null;
+      return value;
     }
 
     /// <summary>
@@ -73,7 +80,9 @@ namespace NoahServerCore.Mobile
     /// </summary>
     internal static bool? ToNullableBool(short value)
     {
-	    return null;
+      if (value == -1)
+        return null;
+      return value != 0;
     }
 
     /// <summary>
@@ -85,7 +94,7 @@ namespace NoahServerCore.Mobile
     /// <returns>value as of int</returns>
     internal static short ToShort(short? field)
     {
-	    return 0;
+      return field ?? -1;
     }
   }
 }

@@ -11,7 +11,7 @@ namespace NoahServerCore.Mobile
   {
     public Assembly GetAssembly(string assemblyPath)
     {
-      return null;
+      return Assembly.LoadFrom(assemblyPath);
     }
   }
 }

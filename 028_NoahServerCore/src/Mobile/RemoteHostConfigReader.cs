@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml.Serialization;
 using NoahServerPublic.Model;
 using System.Xml.Schema;
@@ -12,20 +13,27 @@ namespace NoahServerCore.Mobile
   {
     private void Save(RemoteHostConfig hostConfig, string filePath)
     {
+      using (var stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+        new XmlSerializer(typeof(RemoteHostConfig)).Serialize(stream, hostConfig);
     }
 
     private RemoteHostConfig Get(string filePath)
     {
-	    return null;
+      using (var stream = File.OpenRead(filePath))
+        return (RemoteHostConfig)new XmlSerializer(typeof(RemoteHostConfig)).Deserialize(stream);
     }
 
     public void SaveRemoteHostConfig(RemoteHostConfig hostConfig, string filePath)
     {
+      Save(hostConfig, filePath);
     }
 
     public RemoteHostConfig GetRemoteHostConfig(string filePath)
     {
-	    return null;
+      // No file yet: the host has no configuration.
+      if (!File.Exists(filePath))
+        return null;
+      return Get(filePath);
     }
   }
 }

@@ -5,5 +5,8 @@ namespace NoahServerPublic.Model
   /// </summary>
   public class NoahSessionModel
   {
+    public int Id { get; set; }
+
+    public int PatientId { get; set; }
   }
 }

@@ -5,5 +5,8 @@ namespace NoahServerPublic.Model
   /// </summary>
   public class NoahUserModel
   {
+    public int Id { get; set; }
+
+    public bool IsAdmin { get; set; }
   }
 }

@@ -5,5 +5,6 @@ namespace NoahServerPublic.Model
   /// </summary>
   public class PatientDemographicFielsPermission
   {
+    public string FieldName { get; set; }
   }
 }

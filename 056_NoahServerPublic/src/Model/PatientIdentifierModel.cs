@@ -1,3 +1,5 @@
+using System;
+
 namespace NoahServerPublic.Model
 {
   /// <summary>
@@ -5,5 +7,8 @@ namespace NoahServerPublic.Model
   /// </summary>
   public class PatientIdentifierModel
   {
+    public int PatientId { get; set; }
+
+    public Guid PatientGuid { get; set; }
   }
 }

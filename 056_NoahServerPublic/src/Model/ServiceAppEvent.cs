@@ -1,3 +1,5 @@
+using System;
+
 namespace NoahServerPublic.Model
 {
   /// <summary>
@@ -5,5 +7,14 @@ namespace NoahServerPublic.Model
   /// </summary>
   public class ServiceAppEvent
   {
+    public Guid EventId { get; set; }
+
+    public string EventType { get; set; }
+
+    public int ModuleId { get; set; }
+
+    public DateTime TimeStampUtc { get; set; }
+
+    public string Data { get; set; }
   }
 }
