@@ -228,8 +228,8 @@ namespace NoahDownLoader
         {
             try
             {
-                if (CheckForNewUpdates() > 0 && DownloadRequest())
-                    return;
+                if (CheckForNewUpdates() > 0)
+                    DownloadRequest();
             }
             catch (Exception ex)
             {
@@ -323,8 +323,7 @@ namespace NoahDownLoader
             _Callback = callback;
             if (!CanConnectToServer())
                 return false;
-            StartdownloadSpecific(buildNumber, remoteUrl, program);
-            return _NoahVersionData != null;
+            return StartdownloadSpecific(buildNumber, remoteUrl, program);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -333,8 +332,7 @@ namespace NoahDownLoader
             _Callback = Callback;
             if (!CanConnectToServer())
                 return false;
-            StartdownloadSpecific(buildNumber);
-            return _NoahVersionData != null;
+            return StartdownloadSpecific(buildNumber);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -343,8 +341,7 @@ namespace NoahDownLoader
             _Callback = Callback;
             if (!CanConnectToServer())
                 return false;
-            StartdownloadSpecific(buildNumber, program);
-            return _NoahVersionData != null;
+            return StartdownloadSpecific(buildNumber, program);
         }
 
 
@@ -700,34 +697,39 @@ namespace NoahDownLoader
         //domestrated the download specify, how many options was set (case1..3)
         //--------------------------------------------------------------------
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void StartdownloadSpecific(string buildNumber)
+        private bool StartdownloadSpecific(string buildNumber)
         {
-            StartdownloadSpecific(buildNumber, new NoahCfgDatabaseIF().GetValue("ProductName"));
+            return StartdownloadSpecific(buildNumber, new NoahCfgDatabaseIF().GetValue("ProductName"));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void StartdownloadSpecific(string buildNumber, string remoteUrl, string program)
+        private bool StartdownloadSpecific(string buildNumber, string remoteUrl, string program)
         {
-            _NoahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
-            if (_NoahVersionData == null)
+            // An unknown build leaves the update found before in place.
+            ServiceReference2.NoahVersionData noahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
+            if (noahVersionData == null)
             {
                 log.ErrorFormat("Build {0} of {1} is unknown to the update service", buildNumber, program);
-                return;
+                return false;
             }
+            _NoahVersionData = noahVersionData;
             _NoahVersionData.RemoteUrl = remoteUrl;
             new Thread(() => DownloadRequest()) { IsBackground = true }.Start();
+            return true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void StartdownloadSpecific(string buildNumber, string program)
+        private bool StartdownloadSpecific(string buildNumber, string program)
         {
-            _NoahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
-            if (_NoahVersionData == null)
+            ServiceReference2.NoahVersionData noahVersionData = NoahWebUpdate.GetBuild(GetModuleIdFor(program), buildNumber);
+            if (noahVersionData == null)
             {
                 log.ErrorFormat("Build {0} of {1} is unknown to the update service", buildNumber, program);
-                return;
+                return false;
             }
+            _NoahVersionData = noahVersionData;
             new Thread(() => DownloadRequest()) { IsBackground = true }.Start();
+            return true;
         }//of startDownloadSpecific(variant2) with program value
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -164,7 +164,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             try
             {
                 byte[] buffer = new byte[4096];
-                string fileRelativePath = (relativePath.Length >1 ?relativePath:String.Empty) + relativePath+Path.GetFileName(file);
+                string fileRelativePath = (relativePath.Length >1 ?relativePath:String.Empty) + Path.GetFileName(file);
                 ZipEntry entry = new ZipEntry(fileRelativePath);
                 entry.DateTime = DateTime.Now;
 

@@ -33,7 +33,7 @@ namespace CommonUtil.Tests
             byte[] xml501 = ActionConvert.Convert(DataTypes, Impedance, 100, 501, record);
 
             Assert.Contains("<Press>1</Press>", Encoding.UTF8.GetString(xml500));
-            Assert.Contains("Version=\"501\"", Encoding.UTF8.GetString(xml501));
+            Assert.Contains("<Press>1</Press>", Encoding.UTF8.GetString(xml501));
             Assert.Equal(ActionConvert.Convert(DataTypes, Impedance, 500, 501, xml500), xml501);
         }
 

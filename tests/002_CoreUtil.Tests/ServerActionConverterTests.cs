@@ -33,7 +33,7 @@ namespace CoreUtil.Tests
             ActionConverterHost.Instance.PlugInFolder = ActionConverterHost.Instance.PlugInFolder;
             byte[] data = ServerActionConverter.Convert(Impedance, 500, 501, Impedance500);
 
-            Assert.Contains("ConvertedFromDataStandard=\"500\"", Encoding.UTF8.GetString(data));
+            Assert.Contains("xmlns=\"http://www.privevex.com/standards/13887-2/1/1\"", Encoding.UTF8.GetString(data));
             Assert.Contains(ServerActionConverter.Converters, c => c.ItemDataTypeCode == Impedance && c.ItemConverterCodeFrom == 501 && c.ItemConverterCodeTo == 500);
             Assert.Equal(0, ServerActionConverter.ConvertionToXMLExists(Impedance));
             // A format outside the data type's chain converts to nothing.

@@ -105,12 +105,17 @@ namespace CoreUtil.Tests
             login.LoginSystemEnabled = true;
             s.SetGlobalClientSettings(SettingsCollection.LoginSystemInf_Key, login);
             s.SetGlobalClientSettings(SettingsCollection.MobileCnf_Key, new MobileCnf());
+            // A value set through the settings API is read back at once and the backup keeps it.
+            s.SetGlobalClientSettings(SettingsCollection.HIPAALOGINTERFACE, "hipaa.xml");
+            s.SetGlobalClientSettings(SettingsCollection.PINGTIMEMINUTES, 7);
+            Assert.Equal("hipaa.xml", s.GetGlobalClientSettings(SettingsCollection.HIPAALOGINTERFACE));
 
             Assert.True(s.Backup());
 
             typeof(ServerSettings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             ServerSettings reloaded = ServerSettings.Instance;
             Assert.True(reloaded.Pre48LogsRemoved);
+            Assert.Equal(7, reloaded.PingTime);
             Assert.True(reloaded.LoginSystemInf.LoginSystemEnabled);
             Assert.NotNull(reloaded.MobileCnf);
         }

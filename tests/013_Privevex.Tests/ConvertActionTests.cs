@@ -146,40 +146,37 @@ namespace Privevex.Noah.ActionConverters.Tests
         }
 
         [Fact]
-        public void Impedance500To501RunsTheImpedanceConverter()
+        public void Impedance500To501MovesTheRecordIntoThe501Namespace()
         {
-            XNamespace ns = "http://www.privevex.com/standards/13887-2/";
-            var doc = new XDocument(new XElement(ns + "ImpedanceRoot", new XAttribute("Version", "500"),
-                new XElement(ns + "TypeITestData",
-                    new XElement(ns + "TympanicPeakPressure", "-20"),
-                    new XElement(ns + "ShapeOfTympanogram", "A"))));
+            var xml500 = converter.ConvertData(15, 100, 500, Blob(ImpedanceRecord().Encode));
 
-            var result = Xml(converter.ConvertData(15, 500, 501, Encoding.UTF8.GetBytes(doc.ToString())));
+            var result = Xml(converter.ConvertData(15, 500, 501, xml500));
 
-            XNamespace ns501 = "http://www.privevex.com/standards/13887-2/501";
-            Assert.Equal(ns501 + "PRIVEVEX_DataStandardVersion", result.Root.Name);
-            Assert.Equal("500", (string)result.Root.Attribute("ConvertedFromDataStandard"));
-            var typeI = result.Root.Element(ns501 + "TypeITestData");
-            Assert.Equal("-20", (string)typeI.Element(ns501 + "TympanicPeakPressure"));
-            Assert.Equal("A", (string)typeI.Element(ns501 + "ShapeOfTympanogram"));
+            XNamespace ns501 = "http://www.privevex.com/standards/13887-2/1/1";
+            Assert.Equal(ns501 + "Imp100", result.Root.Name);
+            Assert.Equal("-15", (string)result.Root.Element(ns501 + "Result").Element(ns501 + "Press"));
         }
 
         [Fact]
-        public void Impedance501To500MapsTheTympanometryResult()
+        public void Impedance501To500DropsThe501ElementsAndTakesTheWorstProbe()
         {
-            XNamespace ns = "http://www.privevex.com/standards/13887-2/501";
-            var doc = new XDocument(new XElement(ns + "PRIVEVEX_DataStandardVersion", new XAttribute("Version", "501"),
-                new XElement(ns + "AdmittanceCurve",
-                    new XElement(ns + "PressureReference", "Ambient"),
-                    new XElement(ns + "TympanometryResult", "A"))));
+            XNamespace ns = "http://www.privevex.com/standards/13887-2/1/1";
+            var doc = new XDocument(new XElement(ns + "Imp100", new XAttribute("Version", "501"),
+                new XElement(ns + "Test",
+                    new XElement(ns + "PROBELocationValue", "Left"),
+                    new XElement(ns + "WorstProbe", new XElement(ns + "WP", "Right")),
+                    new XElement(ns + "Level", "3"),
+                    new XElement(ns + "LFSIPassFailResult", "Other"))));
 
             var result = Xml(converter.ConvertData(16, 501, 500, Encoding.UTF8.GetBytes(doc.ToString())));
 
-            XNamespace ns500 = "http://www.privevex.com/standards/13887-2/";
-            Assert.Equal(ns500 + "ImpedanceRoot", result.Root.Name);
-            var tymp = result.Root.Element(ns500 + "Result");
-            Assert.Equal("A", (string)tymp.Element(ns500 + "TympanometryClassification"));
-            Assert.Equal("Ambient", (string)tymp.Element(ns500 + "PressureReference"));
+            XNamespace ns500 = "http://www.privevex.com/standards/13887-2/1";
+            var test = result.Root.Element(ns500 + "Test");
+            Assert.Equal("500", (string)result.Root.Attribute("Version"));
+            Assert.Equal("Right", (string)test.Element(ns500 + "PROBELocationValue"));
+            Assert.Null(test.Element(ns500 + "WorstProbe"));
+            Assert.Null(test.Element(ns500 + "Level"));
+            Assert.Equal("None", (string)test.Element(ns500 + "LFSIPassFailResult"));
         }
 
         private static R100.RemData100 Rem100Record()

@@ -64,11 +64,13 @@ namespace NoahDownLoader.Tests
         [Fact]
         public void DownloadSpecifBuild_RefusesBuildsAndProgramsTheServiceDoesNotKnow()
         {
-            StartServer();
+            StartServer().CheckForNewUpdates();
 
             Assert.False(server.DownloadSpecifBuild("4.4.9999", callback));
             Assert.False(server.DownloadSpecifBuild("1.2.0", "NoSuchProgram", callback));
             Assert.Empty(callback.Events);
+            // The update found before is still the one to download.
+            Assert.True(server.DownloadRequest());
         }
 
         [Fact]

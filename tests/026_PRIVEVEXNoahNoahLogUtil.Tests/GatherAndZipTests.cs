@@ -34,6 +34,9 @@ namespace PRIVEVEX.Noah.NoahLogUtil.Tests
             string zip = Path.Combine(_dir, "NOAHLOG.zip");
 
             Step("ZipLogFiles", logs, gathered);
+            // A file of a subfolder keeps its folder once in its name.
+            Directory.CreateDirectory(Path.Combine(gathered, "sub"));
+            File.WriteAllText(Path.Combine(gathered, "sub", "Debug.log"), "debug");
             using (ZipOutputStream zipOutputStream = new ZipOutputStream(File.Create(zip)))
                 Step("ZipFolder", gathered, gathered, zipOutputStream);
 
@@ -41,7 +44,8 @@ namespace PRIVEVEX.Noah.NoahLogUtil.Tests
             {
                 var entries = zipFile.Cast<ZipEntry>().ToDictionary(e => e.Name,
                     e => new StreamReader(zipFile.GetInputStream(e)).ReadToEnd());
-                Assert.Equal(2, entries.Count);
+                Assert.Equal(3, entries.Count);
+                Assert.Equal("debug", entries["sub/Debug.log"]);
                 Assert.Equal("server started", entries["Server.log"]);
                 Assert.Equal("client started", entries["Client.log"]);
             }

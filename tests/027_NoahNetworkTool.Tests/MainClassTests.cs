@@ -87,13 +87,15 @@ namespace NoahNetworkTool.Tests
             Assert.Contains("--register --install", output);
         }
 
-        [Fact]
-        public void RegisterAndUnregister_WriteAndRemoveTheUtility()
+        [Theory]
+        [InlineData("--install")]
+        [InlineData("-i")]
+        public void RegisterAndUnregister_WriteAndRemoveTheUtility(string install)
         {
             string key = NoahClientConnect.UtilitiesRegistryKey + "\\NoahNetworkTool";
             string output;
 
-            Assert.Equal(0, Run(out output, "--register", "--install"));
+            Assert.Equal(0, Run(out output, "--register", install));
             using (RegistryKey utility = Registry.LocalMachine.OpenSubKey(key))
             {
                 Assert.Equal("--npr1", utility.GetValue("CmdLineArgs"));

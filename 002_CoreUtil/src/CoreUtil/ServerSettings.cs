@@ -703,7 +703,14 @@ namespace CoreUtil
                     else if (Key == SettingsCollection.MobileCnf_Key)
                         this.MobileCnf = o as MobileCnf;
                     else
+                    {
+                        // What is held in memory is saved first and the properties are read
+                        // again after the set, so they hold the new value at once, nothing held
+                        // is lost, and a following Backup keeps the value.
+                        SaveToSettings();
                         setSettings(Key, o);
+                        LoadFromSettings();
+                    }
                     // This runs after every key, so the XML files are tidied and the store
                     // reloaded even for plain values.
                     UpdateSettings();

@@ -79,7 +79,7 @@ namespace NoahNetworkTool
 					break;
 				}
 				// Register mode turns off the test. The argument after it says what to do:
-				// "--install" registers, "--uninstall" unregisters ("-i" calls neither).
+				// "--install" (or "-i") registers, "--uninstall" unregisters.
 				if (argv[i].ToLower() == "--register" || argv[i].ToLower() == "-r")
 				{
 					runTest = false;
@@ -144,7 +144,7 @@ namespace NoahNetworkTool
 						try
 						{
 							registerApp.Connect();
-							if (registerOption == "--install")
+							if (registerOption == "--install" || registerOption == "-i")
 							{
 								registerApp.Install(exeDirectory);
 							}

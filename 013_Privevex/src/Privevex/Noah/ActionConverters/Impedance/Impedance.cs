@@ -1969,14 +1969,16 @@ namespace Privevex.Noah.ActionConverters.Impedance
                 }
             }
 
+            // These names bind to Privevex.Noah.ActionConverters' converters (the enclosing namespace
+            // comes before the using directives), which carry the Imp100 document written above.
             if (Utils.IsOfDataFormat(fromFormat, 500) && toFormat == 501)
             {
-                return new global::NoahActionConverters.Impedance.Converter500To501().Convert(publicData);
+                return new Converter500To501().Convert(publicData);
             }
 
             if (Utils.IsOfDataFormat(fromFormat, 501) && toFormat == 500)
             {
-                return new global::NoahActionConverters.Impedance.Converter501To500().Convert(publicData);
+                return new Converter501To500().Convert(publicData);
             }
 
             // Format pairs not handled above return null instead of throwing.
