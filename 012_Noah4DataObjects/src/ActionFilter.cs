@@ -5,5 +5,9 @@ namespace NoahDataObjects
     /// </summary>
     public class ActionFilter
     {
+        /// <summary>
+        /// The data types of the actions wanted; empty or null for all.
+        /// </summary>
+        public int[] DataTypes { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace NoahDataObjects
     /// <summary>
     /// Base record for a quick-view document: the raw bytes in Data are read according to Format.
     /// </summary>
+    [Serializable]
     public class FastView
     {
         DateTime _createDate;

@@ -1,3 +1,5 @@
+using System;
+
 namespace NoahDataObjects
 {
     /// <summary>
@@ -29,5 +31,19 @@ namespace NoahDataObjects
         public const string colEMAIL = "EMAIL";
         public const string colCREATION_DATE_TIME = "CREATION_DATE_TIME";
         public const string colSYNC_COUNTER = "SYNC_COUNTER";
+
+        public int m_intN_PatientID;
+        public Guid PatientGuid { get; set; }
+        public string PatientNo { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public DateTime? DateOfBirth { get; set; }
+        public int Sex { get; set; }
+        public DateTime CreateDate { get; set; }
+
+        /// <summary>
+        /// Not 0 for a test patient.
+        /// </summary>
+        public int TestPatient { get; set; }
     }
 }

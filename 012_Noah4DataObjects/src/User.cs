@@ -6,6 +6,8 @@ namespace NoahDataObjects
     public class User
     {
         public int UserId { get; set; }
+        public System.Guid UserGuid { get; set; }
+        public string UserName { get; set; }
         public int IsAdmin { get; set; }
     }
 }

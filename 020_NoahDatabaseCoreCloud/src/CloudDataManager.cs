@@ -100,6 +100,14 @@ namespace NoahDatabaseCoreCloud
             this.idpServerName = idpServerName;
             this.idpPortNo = idpPortNo;
 
+            searchColumns = new[] { "PatientNo", "FirstName", "LastName" };
+            patientsColumnsMap = new SortedDictionary<string, string>
+            {
+                [NoahDataObjects.Patient.colUSER_DEFINED_ID] = "PatientNo",
+                [NoahDataObjects.Patient.colFIRST_NAME] = "FirstName",
+                [NoahDataObjects.Patient.colLAST_NAME] = "LastName"
+            };
+
             categoryLock = new object();
             activityLogLock = new object();
             genericPatientMetadataLock = new object();
@@ -144,13 +152,17 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Patient> GetPatientAsync(int patientID)
         {
-            return null;
+            if (cache.DeletedPatients.Get(patientID) != null)
+            {
+                return null;
+            }
+            return ToPatient(await client.PatientsGetByLegacyIdAsync(patientID));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Patient> GetPatientAsync(Guid patientguid)
         {
-            return null;
+            return ToPatient(await client.PatientsGetByIdAsync(patientguid));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -313,13 +325,13 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Action> GetActionAsync(int id)
         {
-            return null;
+            return ToAction(await Task.Run(() => GetAction(id)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Action> GetActionAsync(Guid actionGuid)
         {
-            return null;
+            return ToAction(await client.ApiClient.ActionGetByIdOnlyAsync(actionGuid));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<bool> DoesPatientExistsAsync(int patientID)
@@ -333,10 +345,18 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void GetPatientsSetup(int moduleId, out int[] patientIds, out int[] moduleIds, out List<byte[]> setups)
         {
-
-            patientIds = null;
-            moduleIds = null;
-            setups = null;
+            // The setups of all patients for the modules of the module's group (the company's modules).
+            var all = new List<PatientSetup>();
+            PagedCollectionOfPatientSetup page;
+            do
+            {
+                page = client.PatientSetupsByModuleGroupGetPagedAsync(moduleId, all.Count, defaultFetchPerCall).Result;
+                all.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            patientIds = all.Select(x => x.PatientLegacyId).ToArray();
+            moduleIds = all.Select(x => x.ModuleId).ToArray();
+            setups = all.Select(x => x.Data).ToList();
         }
 
         /// <summary>
@@ -349,8 +369,28 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void GetPatientsSetup(int patientId, int moduleId, out int[] moduleIds, out List<byte[]> setups)
         {
-            moduleIds = null;
-            setups = null;
+            // A module id of 0 or less asks for the setups of every module of the patient.
+            var all = new List<PatientSetup>();
+            if (moduleId > 0)
+            {
+                PatientSetup setup = client.PatientSetupsGetByLegacyIdAndModuleIdAsync(patientId, moduleId).Result;
+                if (setup != null)
+                {
+                    all.Add(setup);
+                }
+            }
+            else
+            {
+                PagedCollectionOfPatientSetup page;
+                do
+                {
+                    page = client.PatientSetupsLegacyGetPagedAsync(patientId, all.Count, defaultFetchPerCall).Result;
+                    all.AddRange(page.Items);
+                }
+                while (page.Items.Count == defaultFetchPerCall);
+            }
+            moduleIds = all.Select(x => x.ModuleId).ToArray();
+            setups = all.Select(x => x.Data).ToList();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<byte[]> GetPatientSetupAsync(int patientID, int lModuleID)
@@ -380,13 +420,29 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<byte[]> GetUserSetupAsync(int lUserID, int lModuleID)
         {
-            return null;
+            UserMetadata setup = await client.UserMetadatasLegacyGetByContextAndNameAsync(lUserID, UserSetupsContext, lModuleID.ToString());
+            return setup == null ? null : Convert.FromBase64String(setup.Value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task PutUserSetupAsync(int userID, int moduleID, byte[] setupData)
         {
-
+            string correlationId = Guid.NewGuid().ToString();
+            string value = Convert.ToBase64String(setupData ?? new byte[0]);
+            UserMetadata existing = await client.UserMetadatasLegacyGetByContextAndNameAsync(userID, UserSetupsContext, moduleID.ToString());
+            if (existing != null)
+            {
+                await client.UserMetadataPutUpdateAsync(existing.UserGuid, existing.Id, new UpdateUserMetadataRequest { Value = value }, correlationId);
+            }
+            else
+            {
+                UserAccount user = await cache.Users.GetSrcUserByLegacyIdAsync(userID, mapper, client);
+                if (user == null)
+                {
+                    throw new interop.NoahErrorDef.NoahException(interop.NoahErrorDef.ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
+                }
+                await client.UserMetadataPostCreateAsync(user.Guid, new CreateUserMetadataRequest { Context = UserSetupsContext, Name = moduleID.ToString(), Value = value }, correlationId);
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Session> GetSessionAsync(int sessionID)
@@ -397,7 +453,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Session> GetSessionAsync(Guid sessionGuid)
         {
-            return null;
+            return ToSession(await client.ApiClient.PatientSessionsGetByIdOnlyAsync(sessionGuid));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -445,7 +501,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Action[]> GetActionsForSessionAsync(int sessionID)
         {
-            return null;
+            return (await Task.Run(() => GetActionsForSession(sessionID))).Select(ToAction).ToArray();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void GetActionData(int lActionID, out byte[] publicData, out byte[] privateData)
@@ -512,12 +568,70 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void PutAction(ref NoahDataObjects.Action refAction, byte[] publicData, byte[] privateData, bool modifyFastView, NoahDataObjects.FastView fastView, bool modifyActionRefs, int[] actionReferenceIds)
         {
+            Guid correlationId = Guid.NewGuid();
+            Noah.Cloud.App.Public.Model.Action existing = refAction.ActionID > 0 ? GetAction(refAction.ActionID, true) : null;
+            Noah.Cloud.App.Public.Model.Action stored;
+            if (existing != null)
+            {
+                stored = UpdateAction(refAction.ActionID, new UpdateActionLegacyRequest
+                {
+                    ModuleId = refAction.ModuleID,
+                    DataTypeCode = refAction.DataType,
+                    DataFmtStd = refAction.DataFmtStd,
+                    Description = refAction.Description,
+                    PublicData = publicData,
+                    PrivateData = privateData,
+                    References = modifyActionRefs ? actionReferenceIds : existing.References
+                }, existing.ETag, correlationId);
+            }
+            else
+            {
+                stored = CreateAction(new CreateActionLegacyRequest
+                {
+                    LegacyId = refAction.ActionID > 0 ? (int?)refAction.ActionID : null,
+                    SessionLegacyId = refAction.SessionID,
+                    ModuleId = refAction.ModuleID,
+                    DataTypeCode = refAction.DataType,
+                    DataFmtStd = refAction.DataFmtStd,
+                    Description = refAction.Description,
+                    ActionDate = refAction.ActionDate == DateTime.MinValue ? DateTime.Now : refAction.ActionDate,
+                    PublicData = publicData,
+                    PrivateData = privateData,
+                    References = modifyActionRefs ? actionReferenceIds : null
+                }, correlationId);
+            }
+            refAction.ActionID = stored.LegacyId;
+            refAction.ActionGuid = stored.Guid;
+            refAction.LastModifiedDate = stored.LastModifiedDate;
 
+            if (modifyFastView)
+            {
+                if (fastView == null)
+                {
+                    if (GetActionPreview(stored.LegacyId, true) != null)
+                    {
+                        RemoveFastViewAsync(stored.LegacyId).Wait();
+                    }
+                }
+                else if (GetActionPreview(stored.LegacyId, true) != null)
+                {
+                    client.ApiClient.ActionPreviewPutUpdateLegacyAsync(stored.LegacyId, new UpdatePreviewLegacyRequest { Format = (int)fastView.Format, Version = fastView.Version, Data = fastView.Data }, correlationId.ToString()).Wait();
+                    cache.CurrentPatientCache.RemoveActionPreview(stored.LegacyId);
+                }
+                else
+                {
+                    client.ActionPreviewPostCreateAsync(stored.Guid, new CreatePreviewRequest { Format = (int)fastView.Format, Version = fastView.Version, Data = fastView.Data }, correlationId.ToString()).Wait();
+                }
+            }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task DeleteUserSetupAsync(int lUserID, int lModuleID)
         {
-
+            UserMetadata existing = await client.UserMetadatasLegacyGetByContextAndNameAsync(lUserID, UserSetupsContext, lModuleID.ToString());
+            if (existing != null)
+            {
+                await client.UserMetadataDeleteByIdAsync(existing.UserGuid, existing.Id, Guid.NewGuid().ToString());
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -553,7 +667,15 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.Action[]> GetActionCollectionAsync(int moduleID)
         {
-            return null;
+            var actions = new List<Noah.Cloud.App.Public.Model.Action>();
+            PagedCollectionOfAction page;
+            do
+            {
+                page = await client.ApiClient.ActionsForModuleGetPagedAsync(moduleID, actions.Count, defaultFetchPerCall);
+                actions.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            return actions.Select(ToAction).ToArray();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -702,8 +824,31 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int> UpdatePatientIdBackEndSystemPatientIdAsync(int patientid, string besPid)
         {
-            return 0;
+            // The business system's patient id is kept in the patient's metadata; the patient's id
+            // when it is set, 0 when there is no such patient.
+            Noah.Cloud.App.Public.Model.Patient patient = await client.PatientsGetByLegacyIdAsync(patientid);
+            if (patient == null)
+            {
+                return 0;
+            }
+            string correlationId = Guid.NewGuid().ToString();
+            PatientMetadata existing = await client.ApiClient.PatientMetadatasLegacyGetByContextAndNameAsync(patientid, BackEndSystemContext, BackEndSystemPatientIdName);
+            if (existing != null)
+            {
+                await client.ApiClient.PatientMetadatasPutUpdateAsync(patient.Guid, existing.Id, new UpdatePatientMetadataRequest { Value = besPid }, correlationId);
+            }
+            else
+            {
+                await client.ApiClient.PatientMetadatasPostCreateAsync(patient.Guid, new CreatePatientMetadataRequest { Context = BackEndSystemContext, Name = BackEndSystemPatientIdName, Value = besPid }, correlationId);
+            }
+            return patientid;
         }
+
+        /// <summary>
+        /// The patient metadata the business system's patient id is kept under.
+        /// </summary>
+        const string BackEndSystemContext = "WSI";
+        const string BackEndSystemPatientIdName = "BackEndSystemPatientId";
 
         /// <summary>
         /// The user is passed by ref, so values filled in here are written back into the caller's
@@ -797,14 +942,24 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahSystemCS_SharedLib.Noah4UserRole> GetNoah4UserRoleAsync(int roleId)
         {
-            return null;
+            // The cloud's roles are its Noah roles: the role id is the NoahRoleId.
+            UserRole role = await client.UserRoleGetByNoahRoleIdAsync((NoahRoleId)roleId);
+            return role == null ? null : new Noah4UserRole { ID = role.LegacyId, RoleGUID = role.Guid, Name = role.Name, Rights = (int)role.NoahRoleId };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahSystemCS_SharedLib.Noah4UserRole[]> GetNoah4UserRolesAsync()
         {
-
-            return null;
+            var roles = new List<Noah4UserRole>();
+            foreach (NoahRoleId roleId in Enum.GetValues(typeof(NoahRoleId)))
+            {
+                Noah4UserRole role = await GetNoah4UserRoleAsync((int)roleId);
+                if (role != null)
+                {
+                    roles.Add(role);
+                }
+            }
+            return roles.ToArray();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -844,7 +999,13 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int> GetNoah4PatientsCountAsync(NoahSystemCS_SharedLib.Noah4GetPatients noah4getpatients)
         {
-            return 0;
+            if (noah4getpatients == null || string.IsNullOrEmpty(noah4getpatients.SearchText))
+            {
+                return await GetNoah4PatientsCount();
+            }
+            int? total = null;
+            await Task.Run(() => GetNoah4Patients(new Noah4GetPatients { SearchText = noah4getpatients.SearchText, SearchColumns = noah4getpatients.SearchColumns, Take = 1 }, ref total));
+            return total ?? 0;
         }
         /// <summary>
         /// QueryTotalNoOfPatients is a nullable passed by ref. Callers pass a variable that may
@@ -853,8 +1014,8 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal NoahSystemCS_SharedLib.Noah4Patient[] GetNoah4Patients(NoahSystemCS_SharedLib.Noah4GetPatients noah4getpatients, ref int? QueryTotalNoOfPatients)
         {
-
-            return null;
+            bool searchSpecifiedColumns = noah4getpatients.SearchColumns != null && noah4getpatients.SearchColumns.Length > 0;
+            return GetNoah4PatientsPrivate(GetJsonQueryPaged(noah4getpatients), ref QueryTotalNoOfPatients, searchSpecifiedColumns);
         }
 
         /// <summary>
@@ -864,8 +1025,9 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         async Task<int> GetNoah4PatientsCount()
         {
-
-            return 0;
+            int? total = null;
+            await Task.Run(() => GetNoah4PatientsPrivate(new Noah4GetPatients { Take = 1 }, ref total, false));
+            return total ?? 0;
         }
 
         /// <summary>
@@ -875,8 +1037,10 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         NoahSystemCS_SharedLib.Noah4Patient[] GetNoah4PatientsPrivate(NoahSystemCS_SharedLib.Noah4GetPatients noah4getpatients, ref int? QueryTotalNoOfPatients, bool searchSpecifiedColumns)
         {
-
-            return null;
+            DataTablesPostModel query = CreateQueryPostModel(noah4getpatients, ref QueryTotalNoOfPatients, searchSpecifiedColumns);
+            PagedCollectionOfPatient patients = client.PatientsPostSearchAsync(searchSpecifiedColumns ? 1 : 0, Newtonsoft.Json.JsonConvert.SerializeObject(query), Guid.NewGuid().ToString()).Result;
+            QueryTotalNoOfPatients = patients.Total;
+            return patients.Items.Select(ToNoah4Patient).ToArray();
         }
         /// <summary>
         /// Takes the same nullable ref total as the patient queries, so the count can be read or
@@ -885,15 +1049,33 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         DataTablesPostModel CreateQueryPostModel(NoahSystemCS_SharedLib.Noah4GetPatients noah4Getpatients, ref int? queryTotalNoOfPatients, bool searchSpecifiedColumns)
         {
-
-            return null;
+            // The named columns (patient column names, col*) are searched, else the default ones;
+            // the page is the query's.
+            IEnumerable<string> columns = searchSpecifiedColumns
+                ? noah4Getpatients.SearchColumns.Select(c => patientsColumnsMap.TryGetValue(c, out string cloudColumn) ? cloudColumn : c)
+                : searchColumns;
+            var query = new DataTablesPostModel
+            {
+                draw = 1,
+                start = noah4Getpatients.Skip,
+                length = noah4Getpatients.Take,
+                search = new DataTablesPostModel.SearchData { value = noah4Getpatients.SearchText ?? "" }
+            };
+            query.columns.AddRange(columns.Select(c => new DataTablesPostModel.ColumnData { data = c, name = c, searchable = true }));
+            return query;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         NoahSystemCS_SharedLib.Noah4GetPatients GetJsonQueryPaged(NoahSystemCS_SharedLib.Noah4GetPatients noah4Getpatients)
         {
-
-            return null;
+            // A query without a page size asks for one page of the default size.
+            return new Noah4GetPatients
+            {
+                SearchText = noah4Getpatients.SearchText,
+                SearchColumns = noah4Getpatients.SearchColumns,
+                Skip = Math.Max(0, noah4Getpatients.Skip),
+                Take = noah4Getpatients.Take > 0 ? noah4Getpatients.Take : defaultFetchPerCall
+            };
         }
         #endregion
 
@@ -925,6 +1107,7 @@ namespace NoahDatabaseCoreCloud
             currentUserId = self.LegacyId;
             tenantId = self.TenantId;
             cache.Users.SetValues(self);
+            PermissionsHelper.CurrentUser = ToUser(self);
             authenticated = true;
         }
 
@@ -957,12 +1140,43 @@ namespace NoahDatabaseCoreCloud
 
         static NoahDataObjects.Session ToSession(Noah.Cloud.App.Public.Model.Session session)
         {
-            return session == null ? null : new NoahDataObjects.Session { m_intN_SessionID = session.LegacyId, m_intN_PatientID = session.PatientLegacyId };
+            return session == null ? null : new NoahDataObjects.Session { m_intN_SessionID = session.LegacyId, m_intN_PatientID = session.PatientLegacyId, SessionGuid = session.Guid, CreateDate = session.CreateDate };
+        }
+
+        static NoahDataObjects.Patient ToPatient(Noah.Cloud.App.Public.Model.Patient patient)
+        {
+            return patient == null ? null : new NoahDataObjects.Patient
+            {
+                m_intN_PatientID = patient.LegacyId,
+                PatientGuid = patient.Guid,
+                PatientNo = patient.PatientNo,
+                FirstName = patient.FirstName,
+                LastName = patient.LastName,
+                DateOfBirth = patient.DateOfBirth,
+                Sex = patient.Gender,
+                CreateDate = patient.CreateDate
+            };
+        }
+
+        static NoahDataObjects.Action ToAction(Noah.Cloud.App.Public.Model.Action action)
+        {
+            return action == null ? null : new NoahDataObjects.Action
+            {
+                ActionID = action.LegacyId,
+                ActionGuid = action.Guid,
+                SessionID = action.SessionId,
+                ModuleID = action.ModuleId,
+                DataType = action.DataTypeCode,
+                DataFmtStd = action.DataFmtStd,
+                Description = action.Description,
+                ActionDate = action.ActionDate,
+                LastModifiedDate = action.LastModifiedDate
+            };
         }
 
         static NoahDataObjects.User ToUser(UserAccount user)
         {
-            return user == null ? null : new NoahDataObjects.User { UserId = user.LegacyId, IsAdmin = user.NoahRoleId == NoahRoleId.Administrator ? 1 : 0 };
+            return user == null ? null : new NoahDataObjects.User { UserId = user.LegacyId, UserGuid = user.Guid, UserName = user.UserName, IsAdmin = user.NoahRoleId == NoahRoleId.Administrator ? 1 : 0 };
         }
 
         static Noah4User ToNoah4User(UserAccount user)
@@ -993,6 +1207,550 @@ namespace NoahDatabaseCoreCloud
                 CreateDate = patient.CreateDate,
                 ActivePatient = (short)(patient.Active ? 1 : 0)
             };
+        }
+
+        #endregion
+
+        #region data manager members of NoahDatabaseCoreCloud
+
+        /// <summary>
+        /// The user metadata context the module setups of a user are kept under (name: module id).
+        /// </summary>
+        const string UserSetupsContext = "ModuleSetups";
+
+        /// <summary>
+        /// The tenant metadata contexts of the preferences and the global client settings.
+        /// </summary>
+        const string PreferencesContext = "Preferences";
+        const string ClientSettingsContext = "ClientSettings";
+
+        internal readonly int LoginBulittInUserAll = 1;
+        internal readonly int LoginUserNoah = 2;
+        internal readonly int LoginUserGalsaza = 4;
+
+        Helpers.CloudLog.CloudLogSession cloudLogSession;
+
+        NoahCloudCfgDatabaseInterface dataCfgManager;
+
+        /// <summary>
+        /// The manager of the session that the server's log names.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CloudDataManager(string apiHostname, int apiPort, string bpiToken, string idpServerName, int idpPortNo, Helpers.CloudLog.CloudLogSession cloudLogSession)
+            : this(apiHostname, apiPort, bpiToken, idpServerName, idpPortNo)
+        {
+            this.cloudLogSession = cloudLogSession;
+        }
+
+        /// <summary>
+        /// The configuration database over this manager.
+        /// </summary>
+        internal NoahCloudCfgDatabaseInterface DataCfgManager
+        {
+            get
+            {
+                if (dataCfgManager == null)
+                {
+                    dataCfgManager = new NoahCloudCfgDatabaseInterface(new NoahCloudCfgDatabaseAccesslayer(this));
+                }
+                return dataCfgManager;
+            }
+        }
+
+        /// <summary>
+        /// Checks that the manager is signed in: whether it is, its tenant and the signed-in user.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal Tuple<bool, Guid, NoahDataObjects.User> CheckLogin()
+        {
+            if (!authenticated)
+            {
+                throw new interop.NoahErrorDef.NoahException(interop.NoahErrorDef.ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+            return Tuple.Create(authenticated, tenantId, GetUserAsync(currentUserId).Result);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.User> GetUserAsync(string userName)
+        {
+            UserAccount[] users = await cache.Users.GetSrcUsersAsync(mapper, client);
+            return ToUser(users.FirstOrDefault(u => string.Equals(u.UserName, userName, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahServerLib.PatientSetup[]> GetPatientsSetupAsyncPrivate(int patientId, int moduleId)
+        {
+            return await Task.Run(() =>
+            {
+                GetPatientsSetup(patientId, moduleId, out int[] moduleIds, out List<byte[]> setups);
+                return moduleIds.Select((m, i) => new NoahServerLib.PatientSetup { PatientID = patientId, ModuleID = m, Data = setups[i] }).ToArray();
+            });
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahServerLib.PatientSetup[]> GetPatientSetupForCompanyModulesAsyncPrivate(int moduleId)
+        {
+            return await Task.Run(() =>
+            {
+                GetPatientsSetup(moduleId, out int[] patientIds, out int[] moduleIds, out List<byte[]> setups);
+                return moduleIds.Select((m, i) => new NoahServerLib.PatientSetup { PatientID = patientIds[i], ModuleID = m, Data = setups[i] }).ToArray();
+            });
+        }
+
+        /// <summary>
+        /// Puts the session; a new one gets its id and Guid.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal void PutSessionPrivate(NoahDataObjects.Session session)
+        {
+            if (session.CreateDate == DateTime.MinValue)
+            {
+                session.CreateDate = DateTime.Now;
+            }
+            session.m_intN_SessionID = PutSessionAsync(session.m_intN_SessionID, session.m_intN_PatientID, session.CreateDate).Result;
+            session.SessionGuid = client.PatientSessionsGetByLegacySessionIdOnlyAsync(session.m_intN_SessionID).Result.Guid;
+        }
+
+        /// <summary>
+        /// The actions of a patient whose data type the filter names (all with no data types).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.Action[]> GetActionsAsyncPrivate(int patientId, NoahDataObjects.ActionFilter filter)
+        {
+            var actions = new List<Noah.Cloud.App.Public.Model.Action>();
+            PagedCollectionOfAction page;
+            do
+            {
+                page = await client.ActionsForLegacyPatientAndDataTypesGetPagedAsync(patientId, actions.Count, defaultFetchPerCall, filter?.DataTypes);
+                actions.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            return actions.Select(ToAction).ToArray();
+        }
+
+        /// <summary>
+        /// A manufacturer id is usable when the cloud knows the manufacturer.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<bool> HasAccessToManIDAsync(int manufacturerId)
+        {
+            return await client.ManufacturersGetByCodeAsync(manufacturerId) != null;
+        }
+
+        /// <summary>
+        /// The patients of the list the user may read; none at all is an error (NOAH_ERROR_NO_PATIENTS).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<int[]> RemoveDeniedPatientsFromArrayAsync(int[] patientIds, bool isAllowedForOtherUsersPatients)
+        {
+            if (patientIds == null || patientIds.Length == 0)
+            {
+                throw new interop.NoahErrorDef.NoahException(interop.NoahErrorDef.ENOAHErrorCode.NOAH_ERROR_NO_PATIENTS);
+            }
+            var allowed = new List<int>();
+            foreach (int patientId in patientIds)
+            {
+                if (await PatientHelpersCloud.HasAccessToPatientAsync(this, patientId, isAllowedForOtherUsersPatients, false))
+                {
+                    allowed.Add(patientId);
+                }
+            }
+            return allowed.ToArray();
+        }
+
+        /// <summary>
+        /// Creates the patient when the cloud does not have its id yet, else updates it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.Patient> PutPatientPrivate(NoahDataObjects.Patient patient)
+        {
+            string correlationId = Guid.NewGuid().ToString();
+            Noah.Cloud.App.Public.Model.Patient existing = patient.m_intN_PatientID > 0 ? await client.PatientsGetByLegacyIdAsync(patient.m_intN_PatientID) : null;
+            Noah.Cloud.App.Public.Model.Patient stored;
+            if (existing != null)
+            {
+                stored = await client.PatientsPutUpdateLegacyAsync(patient.m_intN_PatientID, new UpdatePatientLegacyRequest
+                {
+                    PatientNo = patient.PatientNo,
+                    FirstName = patient.FirstName,
+                    LastName = patient.LastName,
+                    DateOfBirth = patient.DateOfBirth,
+                    Gender = patient.Sex
+                }, existing.ETag, correlationId);
+                cache.EventOriginCache.InsertOrUpdate(EventOriginsCacheKey.PatientUpdated, stored.Guid);
+                if (cache.CurrentPatientCache.CurrentPatientId == stored.LegacyId)
+                {
+                    cache.CurrentPatientCache.Clear();
+                }
+            }
+            else
+            {
+                stored = await client.PatientsPostCreateAsync(new CreatePatientRequest
+                {
+                    LegacyId = patient.m_intN_PatientID > 0 ? (int?)patient.m_intN_PatientID : null,
+                    PatientNo = patient.PatientNo,
+                    FirstName = patient.FirstName,
+                    LastName = patient.LastName,
+                    DateOfBirth = patient.DateOfBirth,
+                    Gender = patient.Sex
+                }, correlationId);
+                cache.EventOriginCache.InsertOrUpdate(EventOriginsCacheKey.PatientCreated, stored.Guid);
+            }
+            cache.PatientLegacyIds.SetValues(stored.Guid, stored.LegacyId);
+            return ToPatient(stored);
+        }
+
+        /// <summary>
+        /// Checks a user's login against the cloud; userid is set only when it is right.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool ValidateLogin_(Guid tenantId, string username, byte[] password, NoahServerProxy.NoahDataObjectWrapper.UserPasswordTypes passwordType, out int userid)
+        {
+            userid = 0;
+            bool valid = client.ApiClient.UserAccountsPostValidateLoginAsync(new ValidateLoginRequest { TenantId = tenantId, UserName = username, PasswordHash = password }, Guid.NewGuid().ToString()).Result;
+            if (valid)
+            {
+                userid = GetUserAsync(username).Result?.UserId ?? 0;
+            }
+            return valid;
+        }
+
+        /// <summary>
+        /// What a client may read before it signs in: the users (a Noah4User array) to pick from.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<object> DataAccessNoLogin(object request)
+        {
+            if (request is Noah4User[] || request is Noah4User)
+            {
+                return await GetUsersAsync();
+            }
+            return null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.ManufacturerSetup[]> GetManufacturerSetupAsyncPrivate(int manufacturerId, string[] keys)
+        {
+            var page = await client.ApiClient.ManufacturerSetupsGetPagedAsync(manufacturerId, keys, 0, defaultFetchPerCall);
+            return page.Items.Select(m => new NoahDataObjects.ManufacturerSetup { ManufacturerID = m.ManufacturerCode, Key = m.Key, SetupData = m.Data }).ToArray();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<string[]> GetManufacturerSetupKeysAsyncPrivate(int manufacturerId)
+        {
+            return (await GetManufacturerSetupAsyncPrivate(manufacturerId, null)).Select(m => m.Key).ToArray();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task PutManufacturerSetupAsyncPrivate(NoahDataObjects.ManufacturerSetup[] setupData)
+        {
+            foreach (var setup in setupData)
+            {
+                await client.ApiClient.ManufacturerSetupsPutAsync(setup.ManufacturerID, new CreateManufacturerSetupRequest { Key = setup.Key, Data = setup.SetupData }, Guid.NewGuid().ToString());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task PutAppPermissionsAsyncPrivate(NoahDataObjects.AppPermission[] appPermissions)
+        {
+            foreach (var p in appPermissions)
+            {
+                await client.ApiClient.AppPermissionsPutLegacyAsync(p.PermissionID, new Noah.Cloud.App.Public.Model.AppPermission
+                {
+                    LegacyId = p.PermissionID,
+                    Name = p.Name,
+                    DataType = (int)p.Type,
+                    Required = p.Required,
+                    Default = p.Default,
+                    ReadOnly = p.ReadOnly,
+                    MinLength = p.MinLength,
+                    MaxLength = p.MaxLength
+                }, Guid.NewGuid().ToString());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.AppPermission[]> GetAppPermissionsAsyncPrivate()
+        {
+            var page = await client.ApiClient.AppPermissionsGetPagedAsync(0, defaultFetchPerCall);
+            return page.Items.Select(p => NoahDataObjects.AppPermission.MakeAppPermission(p.LegacyId, p.Name, (NoahDataObjects.DataType)p.DataType, p.Required, p.Default, p.ReadOnly, p.MinLength, p.MaxLength)).ToArray();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task DelAppPermissionsAsyncPrivate(NoahDataObjects.AppPermission[] appPermissions)
+        {
+            foreach (var p in appPermissions)
+            {
+                await client.ApiClient.AppPermissionDeleteByLegacyIdAsync(p.PermissionID, Guid.NewGuid().ToString());
+            }
+        }
+
+        /// <summary>
+        /// The cloud signs users in through its identity provider (the Noah login type), with
+        /// no built-in users.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal Task<int> GetLoginSystemAsync()
+        {
+            return Task.FromResult((int)LoginSystemInf.Noah3LoginType.External);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal Task<int> GetLoginSystemBuiltInUsersAsync()
+        {
+            return Task.FromResult(0);
+        }
+
+        /// <summary>
+        /// Makes sure the client's event subscription exists, and returns its id.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<Guid> EnsureEventSubscrSetUpAsync()
+        {
+            var subscriptions = await client.ApiClient.EventSubscriptionsGetAsync();
+            var existing = subscriptions?.FirstOrDefault(e => e.Name == defaultEventSubscrName);
+            if (existing != null)
+            {
+                return existing.Id;
+            }
+            var created = await client.ApiClient.EventSubscriptionsPostCreateAsync(new Noah.Cloud.App.Public.Model.Events.CreateEventSubscriptionRequest { Name = defaultEventSubscrName }, Guid.NewGuid().ToString());
+            return created.Id;
+        }
+
+        /// <summary>
+        /// Forgets the sign-in: the caches go, and the next call must connect again.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal Task InvalidateAuthentication()
+        {
+            authenticated = false;
+            cache.Clear();
+            return Task.CompletedTask;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task LogOffOnThisDevice()
+        {
+            await client.ApiClient.LogOffOnThisDeviceAsync();
+            await InvalidateAuthentication();
+        }
+
+        internal FastViewsEnabled FastViewsEnabledCache => cache.FastViewsEnabled;
+
+        internal EventOriginCache EventOriginsCache => cache.EventOriginCache;
+
+        internal Users UsersCache => cache.Users;
+
+        internal void PatientLegacyIdsCacheRemove(int patientId) => cache.PatientLegacyIds.RemoveValuesByLegacyId(patientId);
+
+        internal void SessionLegacyIdsCacheRemove(int sessionId) => cache.SessionLegacyIds.RemoveValuesByLegacyId(sessionId);
+
+        internal void ActionLegacyIdsCacheRemove(int actionId) => cache.ActionLegacyIds.RemoveValuesByLegacyId(actionId);
+
+        internal void UsersCacheRemove(Guid userGuid) => cache.Users.RemoveValuesByGuid(userGuid);
+
+        /// <summary>
+        /// The patient changed elsewhere: the cached copy goes.
+        /// </summary>
+        internal void UpdateCachedPatient(int patientId)
+        {
+            if (cache.CurrentPatientCache.CurrentPatientId == patientId)
+            {
+                cache.CurrentPatientCache.Clear();
+            }
+        }
+
+        internal void UpdateCachedAction(int actionId)
+        {
+            cache.CurrentPatientCache.RemoveAction(actionId);
+            cache.CurrentPatientCache.RemoveActionPreview(actionId);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<Metadata> GetTenantMetadataAsync(Guid metadataGuid)
+        {
+            return await client.ApiClient.MetadataGetByIdAsync(metadataGuid);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahGlobalObjects.Manufacturer> GetManufacturerAsync(Guid manufacturerGuid)
+        {
+            var manufacturer = await client.ManufacturersGetByIdAsync(manufacturerGuid);
+            return manufacturer == null ? null : new NoahGlobalObjects.Manufacturer { Id = manufacturer.Code, Name = manufacturer.Name };
+        }
+
+        /// <summary>
+        /// A global list of the cloud (action categories, data types, manufacturers, module
+        /// categories, protocols).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<List<GlobalListItem>> GetGlobalListAsync(string list)
+        {
+            var items = new List<GlobalListItem>();
+            PagedCollectionOfGlobalListItem page;
+            do
+            {
+                page = await client.ApiClient.GlobalListGetPagedAsync(list, items.Count, defaultFetchPerCall);
+                items.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            return items;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<List<NoahGlobalObjects.Manufacturer>> GetManufacturersAsync()
+        {
+            return (await GetGlobalListAsync("manufacturers")).Select(m => new NoahGlobalObjects.Manufacturer { Id = m.Code, Name = m.Name }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahGlobalFiles> GetLatestNoahGlobalFileAsync(NoahGlobalFilesType fileType)
+        {
+            var file = await client.ApiClient.NoahGlobalFileGetLatestAsync((int)fileType);
+            return file == null ? null : new NoahGlobalFiles { FileType = fileType, Version = file.Version, Data = file.Data };
+        }
+
+        /// <summary>
+        /// A tenant metadata entry of a context, or null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        async Task<Metadata> GetTenantSettingAsync(string context, string name)
+        {
+            return await client.MetadataGetByContextAndNameAsync(context, name);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        async Task PutTenantSettingAsync(string context, string name, string value)
+        {
+            string correlationId = Guid.NewGuid().ToString();
+            Metadata existing = await GetTenantSettingAsync(context, name);
+            if (existing != null)
+            {
+                await client.MetadataPutUpdateAsync(existing.Id, new UpdateMetadataRequest { Value = value }, correlationId);
+            }
+            else
+            {
+                await client.MetadataPostCreateAsync(new CreateMetadataRequest { Context = context, Name = name, Value = value }, correlationId);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task SetGlobalClientSettingsAsync(string key, object o)
+        {
+            await PutTenantSettingAsync(ClientSettingsContext, key, ObjectSerializer.ObjectToString(o));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<object> GetGlobalClientSettingsAsync(string key)
+        {
+            Metadata setting = await GetTenantSettingAsync(ClientSettingsContext, key);
+            return setting == null ? null : ObjectSerializer.StringToObject(setting.Value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task RemoveGlobalClientSettingsAsync(string key)
+        {
+            Metadata setting = await GetTenantSettingAsync(ClientSettingsContext, key);
+            if (setting != null)
+            {
+                await client.MetadataDeleteByIdAsync(setting.Id, Guid.NewGuid().ToString());
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<int> GetGlobobVersionAsync()
+        {
+            return await client.ApiClient.NoahGlobalSettingsVersionGetAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<CloudVersionInfo> GetCloudVersionInfoAsync()
+        {
+            CloudVersionInfo ret = new CloudVersionInfo();
+            var info = await client.ApiClient.VersionGetAsync();
+            ret.Name = info.Name;
+            ret.SoftwareRevision = info.SoftwareRevision;
+            return ret;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<DatabaseBlobs> GetMaxBlobSizesAsync()
+        {
+            DatabaseBlobs ret = new DatabaseBlobs();
+            var limits = await client.ApiClient.NoahBlobSizeLimitsGetAsync();
+            // If the service returns no configuration, the caller gets a DatabaseBlobs with its
+            // default values rather than null.
+            if (null != limits)
+            {
+                ret.MaxSize = limits.Size;
+                ret.MaxCountPerMonth = limits.TransfersPerMonth;
+            }
+            return ret;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<List<PortalInfo>> GetPortalInfosAsync()
+        {
+            var portals = await client.ApiClient.PortalsGetAsync();
+            return (portals ?? new List<Portal>()).Select(p => new PortalInfo { Name = p.Name, Url = p.Url }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task HIPAALogAddRecAsync(NoahDataInterfaces.HIPAALogRec hlr)
+        {
+            await client.ApiClient.ActivityLogsPostCreateAsync(new ActivityLogRecord { Time = hlr.Time, UserLegacyId = hlr.UserId, PatientLegacyId = hlr.PatientId, Event = hlr.Event }, Guid.NewGuid().ToString());
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataInterfaces.HIPAALogCapabilities> HIPAALogGetCapabiltiesAsync()
+        {
+            return (NoahDataInterfaces.HIPAALogCapabilities)await client.ApiClient.ActivityLogCapabilitiesGetAsync();
+        }
+
+        #endregion
+
+        #region configuration records
+
+        static Model.DTOs.Entry ToEntry(ConfigurationEntry entry)
+        {
+            return entry == null ? null : new Model.DTOs.Entry { id = entry.Id, key = entry.Key, objectType = entry.ObjectType, objectValue = entry.ObjectValue, dateSaved = entry.DateSaved };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<List<Model.DTOs.Entry>> GetCloudDataConfigurationsByScopeAsync(string search)
+        {
+            var page = await client.ApiClient.ConfigurationsGetPagedAsync(search, 0, defaultFetchPerCall);
+            return page.Items.Select(ToEntry).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<Model.DTOs.Entry> GetCloudDataConfigurationByScopeAsync(string search)
+        {
+            return (await GetCloudDataConfigurationsByScopeAsync(search)).FirstOrDefault();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<Model.DTOs.Entry> GetCloudDataConfigurationByKeyAsync(string search)
+        {
+            return (await GetCloudDataConfigurationsByScopeAsync(search)).FirstOrDefault();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<Model.DTOs.Entry> GetCloudDataConfigurationByIdAsync(string id)
+        {
+            return (await GetCloudDataConfigurationsByScopeAsync("id:" + id)).FirstOrDefault();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task DeleteConfigurationByKeyAsync(string key)
+        {
+            await client.ApiClient.ConfigurationsDeleteByKeyAsync(key, Guid.NewGuid().ToString());
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task CreateConfigurationRecordAsync(string key, Dictionary<string, object> records)
+        {
+            await client.ApiClient.ConfigurationsPostCreateAsync(new CreateConfigurationRequest { Key = key, ObjectValue = records }, Guid.NewGuid().ToString());
         }
 
         #endregion

@@ -95,7 +95,7 @@ namespace NoahDatabaseCoreCloud
             {
                 LogManager.GetLogger(typeof(NoahCloudCfgDatabaseAccesslayer)).DebugFormat("Returned manufacturers from cloud Count={0}", manufacturers.Count);
 
-                foreach (Manufacturer manufacturer in manufacturers)
+                foreach (NoahGlobalObjects.Manufacturer manufacturer in manufacturers)
                 {
                     LogManager.GetLogger(typeof(NoahCloudCfgDatabaseAccesslayer)).DebugFormat("Cloud Manufacturer={0}", manufacturer.Name);
                 }
@@ -134,6 +134,8 @@ namespace NoahDatabaseCoreCloud
         {
             this.m_DataManager = m_DataManager;
         }
+
+        internal CloudDataManager DataManager => m_DataManager;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void DeleteConfigurationDataAsync(string dataType, int key1, int key2)

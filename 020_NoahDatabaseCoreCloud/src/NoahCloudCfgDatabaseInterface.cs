@@ -1,6 +1,7 @@
 using NoahDataInterfacesExt;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using NoahGlobalObjects;
@@ -14,7 +15,7 @@ namespace NoahDatabaseCoreCloud
     /// Public entry point over the access layer. Each async method moves the layer's blocking calls
     /// onto the thread pool so callers can await them.
     /// </summary>
-    public class NoahCloudCfgDatabaseInterface
+    public class NoahCloudCfgDatabaseInterface : IDisposable
     {
         #region private members
 
@@ -28,6 +29,96 @@ namespace NoahDatabaseCoreCloud
         public NoahCloudCfgDatabaseInterface(NoahCloudCfgDatabaseAccesslayer cfgDatabaseAccesslayer)
         {
             this._NoahCfgDatabaseAccesslayer = cfgDatabaseAccesslayer;
+        }
+
+        /// <summary>
+        /// A configuration database with a data manager of its own, signed in with the same
+        /// business partner token.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NoahCloudCfgDatabaseInterface(string apiHostname, int apiPort, string bpiToken, string idpServerName, int idpPortNo)
+        {
+            this._ownDataManager = new CloudDataManager(apiHostname, apiPort, bpiToken, idpServerName, idpPortNo);
+            this._NoahCfgDatabaseAccesslayer = new NoahCloudCfgDatabaseAccesslayer(_ownDataManager);
+        }
+
+        private CloudDataManager _ownDataManager;
+
+        private CloudDataManager DataManager => _NoahCfgDatabaseAccesslayer.DataManager;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task ConnectAsync()
+        {
+            await DataManager.ConnectAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task InvalidateAuthentication()
+        {
+            await DataManager.InvalidateAuthentication();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task LogOffOnThisDevice()
+        {
+            await DataManager.LogOffOnThisDevice();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<List<ActionCategory>> GetActionCategories()
+        {
+            return (await DataManager.GetGlobalListAsync("actionCategories")).Select(c => new ActionCategory { Code = (short)c.Code, Name = c.Name }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<List<DataType>> GetDataTypes()
+        {
+            return (await DataManager.GetGlobalListAsync("dataTypes")).Select(c => new DataType { Code = (short)c.Code, Name = c.Name, Formats = (c.Formats ?? new List<int>()).Select(f => (short)f).ToArray() }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<List<Manufacturer>> GetManufacturers()
+        {
+            return await DataManager.GetManufacturersAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<List<ModuleCategory>> GetModuleCategories()
+        {
+            return (await DataManager.GetGlobalListAsync("moduleCategories")).Select(c => new ModuleCategory { Code = (short)c.Code, Name = c.Name }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<List<Protocol>> GetProtocols()
+        {
+            return (await DataManager.GetGlobalListAsync("protocols")).Select(c => new Protocol { Code = (short)c.Code, Name = c.Name }).ToList();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<NoahGlobalFiles> GetLatestNoahGlobalFileAsync(NoahGlobalFilesType fileType)
+        {
+            return await DataManager.GetLatestNoahGlobalFileAsync(fileType);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task HIPAALogAddRecAsync(HIPAALogRec hlr)
+        {
+            await DataManager.HIPAALogAddRecAsync(hlr);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<HIPAALogCapabilities> HIPAALogGetCapabiltiesAsync()
+        {
+            return await DataManager.HIPAALogGetCapabiltiesAsync();
+        }
+
+        /// <summary>
+        /// Disposes the data manager this interface created; one it was given stays with its owner.
+        /// </summary>
+        public void Dispose()
+        {
+            _ownDataManager?.Dispose();
+            _ownDataManager = null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

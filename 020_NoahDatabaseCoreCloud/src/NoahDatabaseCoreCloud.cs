@@ -36,7 +36,7 @@ namespace NoahDatabaseCoreCloud
     /// <summary>
     /// The class is wrapper around the new Noah 4 cloud enabled interfaces.
     /// </summary>
-    public class NoahDatabaseCoreCloud : IDisposable
+    public class NoahDatabaseCoreCloud : MarshalByRefObject, INoahDataManager, IDisposable
     {
        
         private NoahCloudCfgDatabaseInterface m_DataCfgManager = null;
@@ -77,6 +77,15 @@ namespace NoahDatabaseCoreCloud
             m_DataManager = new CloudDataManager(apiHostname, apiPort, bpiToken, idpServerName, idpPortNo, cloudLogSession);
         }
 
+        /// <summary>
+        /// The server hands the manager out over remoting for as long as it runs: no lease expiry.
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private bool SetNoahVersion()
         {
@@ -114,7 +123,7 @@ namespace NoahDatabaseCoreCloud
             Patient p;
             try
             {
-                p = await m_DataManager.GetPatientPrivate(patientID);
+                p = await m_DataManager.GetPatientAsync(patientID);
             }
             catch (Exception e)
             {
@@ -144,7 +153,7 @@ namespace NoahDatabaseCoreCloud
             Patient p;
             try
             {
-                p = await m_DataManager.GetPatientPrivate(patientguid);
+                p = await m_DataManager.GetPatientAsync(patientguid);
             }
             catch (Exception e)
             {
@@ -217,7 +226,7 @@ namespace NoahDatabaseCoreCloud
             byte[] b8;
             try
             {
-                b8 = await m_DataManager.GetPatientSetupAsyncPrivate(patientID, moduleID);
+                b8 = await m_DataManager.GetPatientSetupAsync(patientID, moduleID);
             }
             catch (Exception e)
             {
@@ -243,7 +252,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
             }
 
-            await m_DataManager.DeletePatientSetupAsyncPrivate(patientID, moduleID);
+            await m_DataManager.DeletePatientSetupAsync(patientID, moduleID);
         }
 
 
@@ -269,7 +278,7 @@ namespace NoahDatabaseCoreCloud
 
             try
             {
-                await m_DataManager.PutPatientSetupAsyncPrivate(patientID, moduleID, setupData);
+                await m_DataManager.PutPatientSetupAsync(patientID, moduleID, setupData);
             }
             catch (Exception e)
             {
@@ -329,7 +338,7 @@ namespace NoahDatabaseCoreCloud
             User p;
             try
             {
-                p = await m_DataManager.GetUserAsyncPrivate(id);
+                p = await m_DataManager.GetUserAsync(id);
             }
             catch (Exception e)
             {
@@ -350,7 +359,7 @@ namespace NoahDatabaseCoreCloud
             User p;
             try
             {
-                p = await m_DataManager.GetUserAsyncPrivate(userGuid);
+                p = await m_DataManager.GetUserAsync(userGuid);
             }
             catch (Exception e)
             {
@@ -371,7 +380,7 @@ namespace NoahDatabaseCoreCloud
             User p;
             try
             {
-                p = await m_DataManager.GetUserAsyncPrivate(UserName);
+                p = await m_DataManager.GetUserAsync(UserName);
             }
             catch (Exception e)
             {
@@ -402,7 +411,7 @@ namespace NoahDatabaseCoreCloud
             byte[] b8;
             try
             {
-                b8 = await m_DataManager.GetUserSetupAsyncPrivate(userID, moduleID);
+                b8 = await m_DataManager.GetUserSetupAsync(userID, moduleID);
             }
             catch (Exception e)
             {
@@ -426,7 +435,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
             }
 
-            await m_DataManager.DeleteUserSetupAsyncPrivate(userID, moduleID);
+            await m_DataManager.DeleteUserSetupAsync(userID, moduleID);
         }
 
 
@@ -443,7 +452,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
             }
 
-            await m_DataManager.PutUserSetupAsyncPrivate(userID, moduleID, setupData);
+            await m_DataManager.PutUserSetupAsync(userID, moduleID, setupData);
         }
         #endregion
 
@@ -469,7 +478,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }          
 
-            m_DataManager.PutActionPrivate(action, publicData, privateData, modifyFastView, fastView, modifyActionRefs, actionReferenceIds);
+            m_DataManager.PutAction(ref action, publicData, privateData, modifyFastView, fastView, modifyActionRefs, actionReferenceIds);
         }
 
         /// <summary>
@@ -496,7 +505,7 @@ namespace NoahDatabaseCoreCloud
 
             if (bAllowed)
             {
-                await m_DataManager.DeleteActionAsyncPrivate(actionID);
+                await m_DataManager.DeleteActionAsync(actionID);
             }
         }
         #endregion
@@ -528,7 +537,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }      
 
-            fastView = m_DataManager.GetFastViewAsyncPrivate(actionID).Result;
+            m_DataManager.GetFastView(actionID, out fastView);
         }
 
         public void GetActionData(int actionID, out byte[] publicData, out byte[] privateData)
@@ -538,7 +547,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }      
 
-            m_DataManager.GetActionDataAsyncPrivate(actionID, out publicData, out privateData);
+            m_DataManager.GetActionData(actionID, out publicData, out privateData);
         }
 
 
@@ -576,7 +585,7 @@ namespace NoahDatabaseCoreCloud
 
             try
             {
-                b8 = await m_DataManager.GetSessionAllAsyncPrivate(patientID);
+                b8 = await m_DataManager.GetSessionsForPatientAsync(patientID);
             }
             catch (Exception e)
             {
@@ -602,7 +611,7 @@ namespace NoahDatabaseCoreCloud
             Session b8;
             try
             {
-                b8 = await m_DataManager.GetSessionAsyncPrivate(sessionID);
+                b8 = await m_DataManager.GetSessionAsync(sessionID);
             }
             catch (Exception e)
             {
@@ -623,7 +632,7 @@ namespace NoahDatabaseCoreCloud
             Session b8;
             try
             {
-                b8 = await m_DataManager.GetSessionAsyncPrivate(sessionGuid);
+                b8 = await m_DataManager.GetSessionAsync(sessionGuid);
             }
             catch (Exception e)
             {
@@ -649,7 +658,7 @@ namespace NoahDatabaseCoreCloud
             var bAllowed = bIsRootOrTestPatient || bIsAllowedDeleteOtherUsersPatient;
             if (bAllowed)
             {
-                await m_DataManager.DeleteSessionAsyncPrivate(sessionID);
+                await m_DataManager.DeleteSessionAsync(sessionID);
             }
         }
         
@@ -679,7 +688,7 @@ namespace NoahDatabaseCoreCloud
 
             try
             {
-                actions = await m_DataManager.GetActionsAsyncPrivate(sessionID);
+                actions = await m_DataManager.GetActionsForSessionAsync(sessionID);
             }
             catch (Exception e)
             {
@@ -707,7 +716,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
             }
 
-            return await m_DataManager.GetActionReferencesAsyncPrivate(actionId);
+            return await m_DataManager.GetActionReferencesAsync(actionId);
         }
 
         private async Task DeleteActionReferencesAsync(int actionID)
@@ -717,7 +726,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }
 
-            await m_DataManager.DeleteActionReferencesAsyncPrivate(actionID);
+            await m_DataManager.DeleteActionReferencesAsync(actionID);
         }
 
         public async Task PutActionReferencesAsync(int actionID, int[] actionReferences)
@@ -727,7 +736,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }
 
-            await m_DataManager.PutActionReferencesAsyncPrivate(actionID, actionReferences);
+            await m_DataManager.PutActionReferencesAsync(actionID, actionReferences);
         }
 
 
@@ -746,7 +755,7 @@ namespace NoahDatabaseCoreCloud
 
             try
             {
-                actions = await m_DataManager.GetActionsAsyncPrivate(moduleID);
+                actions = await m_DataManager.GetActionCollectionAsync(moduleID);
             }
             catch (Exception e)
             {
@@ -973,7 +982,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_MANID);
             }
 
-            await m_DataManager.DeletePatientIdentificationAsyncPrivate(patientID, manufactureID, identification);
+            await m_DataManager.DeletePatientIdentificationAsync(patientID, manufactureID, identification);
         }
 
         public async Task<int[]> GetPatientFromIdentificationAsync(string identification, int manufactureID)
@@ -981,7 +990,7 @@ namespace NoahDatabaseCoreCloud
             bool bIsAllowedToReadOtherUsersPatients = PermissionsHelper.IsAllowedToReadOtherPatientsAsync(m_DataManager).Result;
             int[] patientList;
 
-            patientList = await m_DataManager.GetPatientFromIdentificationAsyncPrivate(identification, manufactureID);
+            patientList = await m_DataManager.GetPatientFromIdentificationAsync(identification, manufactureID);
 
             int[] allowedPatientsList;
             try
@@ -1018,7 +1027,7 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_MANID);
             }
 
-            await m_DataManager.PutPatientIdentificationAsyncPrivate(patientID, manufactureID, identification);            
+            await m_DataManager.PutPatientIdentificationAsync(patientID, manufactureID, identification);            
         }
 
         public async Task<ManufacturerSetup[]> GetManufacturerSetupAsync(int manufacturerid, string[] keys)
@@ -1109,7 +1118,7 @@ namespace NoahDatabaseCoreCloud
         public async Task<Patient> PutPatientAsync(Patient patient)
         {
             bool bIsAllowedToWriteOtherUsersPatients = PermissionsHelper.IsAllowedToWriteOtherUsersPatientsAsync(m_DataManager).Result;
-            bool bHasAccessToPatientID = PatientHelpersCloud.HasAccessToPatientAsync(m_DataManager, patient.m_intD_PatientID, bIsAllowedToWriteOtherUsersPatients, true).Result;
+            bool bHasAccessToPatientID = PatientHelpersCloud.HasAccessToPatientAsync(m_DataManager, patient.m_intN_PatientID, bIsAllowedToWriteOtherUsersPatients, true).Result;
             if (false == bHasAccessToPatientID)
             {
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
@@ -1160,26 +1169,26 @@ namespace NoahDatabaseCoreCloud
 
         public async Task<int[]> GetUnBoundActionIDsAsync(DateTime startDate, DateTime endDate)
         {
-            return await m_DataManager.GetUnBoundActionIDsAsync(startDate, endDate);
+            return await m_DataManager.GetUnboundActionIDsAsync(startDate, endDate);
         }
 
         public async Task<UnBoundAction> GetUnBoundActionAsync(int ActionID)
         {
-            return await m_DataManager.GetUnBoundActionAsyncPrivate(ActionID);
+            return await m_DataManager.GetUnboundActionAsync(ActionID);
         }
 
         public void PutUnBoundAction(ref UnBoundAction action, byte[] publicData, byte[] privateData)
         {
-            m_DataManager.PutUnBoundActionPrivate(action, publicData, privateData);
+            m_DataManager.PutUnBoundAction(ref action, publicData, privateData);
         }
         public void GetUnBoundActionData(int actionID, out byte[] publicData, out byte[] privateData)
         {
-            m_DataManager.GetUnBoundActionDataAsyncPrivate(actionID, out publicData, out privateData);
+            m_DataManager.GetUnBoundActionData(actionID, out publicData, out privateData);
         }
 
         public async Task<int[]> GetUnBoundActionReferencesAsync(int actionID)
         {
-            return await m_DataManager.GetUnBoundActionReferencesAsyncPrivate(actionID);
+            return await m_DataManager.GetUnBoundActionReferencesAsync(actionID);
         }
 
 
@@ -1190,7 +1199,7 @@ namespace NoahDatabaseCoreCloud
         {
             try
             {
-                await m_DataManager.DeleteUnBoundActionAsyncPrivate(actionID);
+                await m_DataManager.DeleteUnBoundActionAsync(actionID);
             }
             catch (Exception e)
             {
@@ -1198,29 +1207,29 @@ namespace NoahDatabaseCoreCloud
                 bool bIsAdmin = (this.m_DataManager.CheckLogin()).Item3.IsAdmin != 0;
                 if (bIsAdmin)
                 {
-                    await m_DataManager.DeleteUnBoundActionAsyncPrivate(actionID);
+                    await m_DataManager.DeleteUnBoundActionAsync(actionID);
                 }
             }
         }
 
         public async Task DeleteUnBoundActionReferencesAsync(int actionID)
         {
-            await m_DataManager.DeleteUnBoundActionReferencesAsyncPrivate(actionID);
+            await m_DataManager.DeleteUnBoundActionReferencesAsync(actionID);
         }
 
         public async Task PutUnBoundActionReferencesAsync(int actionID, int[] actionReferences)
         {
-            await m_DataManager.PutUnBoundActionReferencesAsyncPrivate(actionID, actionReferences);
+            await m_DataManager.PutUnBoundActionReferencesAsync(actionID, actionReferences);
         }
 
         public async Task SetPreferenceAsync(int id, byte[] preference, bool bAllowUpdate)
         {
-            await m_DataManager.SetPreferencesAsyncPrivate(id, preference, bAllowUpdate);
+            await m_DataManager.SetPreferenceAsync(id, preference, bAllowUpdate);
         }
 
         public async Task<byte[]> GetPreferenceAsync(int id)
         {
-            return await m_DataManager.GetPreferencesAsyncPrivate(id);
+            return await m_DataManager.GetPreferenceAsync(id);
         }
 
         /// <summary>
@@ -1240,12 +1249,12 @@ namespace NoahDatabaseCoreCloud
 
         public async Task<NoahDataObjects.Action> GetActionAsync(int actionid)
         {
-            return await m_DataManager.GetActionAsyncPrivate(actionid);
+            return await m_DataManager.GetActionAsync(actionid);
         }
 
         public async Task<NoahDataObjects.Action> GetActionAsync(Guid actionGuid)
         {
-            return await m_DataManager.GetActionAsyncPrivate(actionGuid);
+            return await m_DataManager.GetActionAsync(actionGuid);
         }
 
 
@@ -1389,7 +1398,7 @@ namespace NoahDatabaseCoreCloud
             return await (m_DataManager.DataCfgManager as NoahCloudCfgDatabaseInterface).GetActionCategories();
         }
 
-        public async Task<List<DataType>> GetDataTypesAsync()
+        public async Task<List<NoahGlobalObjects.DataType>> GetDataTypesAsync()
         {
             return await (m_DataManager.DataCfgManager as NoahCloudCfgDatabaseInterface).GetDataTypes();
         }
@@ -1522,7 +1531,7 @@ namespace NoahDatabaseCoreCloud
         {
             if (null != m_DataManager)
             {
-                (m_DataManager as CloudDataManager).UsersCache.AddExpired(userGuid);
+                (m_DataManager as CloudDataManager).UsersCache.SetExpired(userGuid);
             }
         }
 

@@ -11,6 +11,12 @@ namespace NoahServerCore
     /// </summary>
     public class ConnectionManager : ManagerIF, IConnectionManager
     {
+        /// <summary>
+        /// The event a client gets when it is to select a patient; its parameter is the patient id
+        /// (1 is GlobalObjectsManager.GlobalObjectsUpdatedEvent).
+        /// </summary>
+        public const int SelectPatientEvent = 3;
+
         readonly Dictionary<Guid, KeyValuePair<ConnectedClientInfo, INoahClient>> clients = new Dictionary<Guid, KeyValuePair<ConnectedClientInfo, INoahClient>>();
 
         /// <summary>
@@ -65,6 +71,31 @@ namespace NoahServerCore
             {
                 lock (clients)
                     return clients.Values.Select(client => client.Key).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Tells the client connected under connectionGuid, through its callback, to select a
+        /// patient; false for a connection the server does not know, one that takes no events, or
+        /// one that cannot be reached.
+        /// </summary>
+        public bool SelectPatient(Guid connectionGuid, int patientId)
+        {
+            KeyValuePair<ConnectedClientInfo, INoahClient> client;
+            lock (clients)
+            {
+                if (!clients.TryGetValue(connectionGuid, out client) || client.Value == null)
+                    return false;
+            }
+            try
+            {
+                client.Value.Notify(new NotifyEventArgs(SelectPatientEvent, patientId.ToString()));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                NoahLogger.log.ErrorFormat("ConnectionManager.SelectPatient({0}, {1}): {2}", connectionGuid, patientId, ex.Message);
+                return false;
             }
         }
 

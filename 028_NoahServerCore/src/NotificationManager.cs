@@ -9,6 +9,12 @@ namespace NoahServerCore
     /// </summary>
     public class NotificationManager
     {
+        /// <summary>
+        /// The event the clients get when a client signals that a patient changed; its parameter
+        /// is "patientId;cookie", the cookie of the client that changed it.
+        /// </summary>
+        public const int PatientUpdatedEvent = 2;
+
         readonly ConnectionManager connectionManager;
 
         public NotificationManager(ConnectionManager connectionManager)

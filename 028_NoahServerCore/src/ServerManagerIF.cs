@@ -3,6 +3,7 @@ using System.Runtime.Remoting;
 using System.Runtime.CompilerServices;
 
 using NoahServerLib;
+using CoreUtil;
 using NoahSystemCS_SharedLib;
 using log4net;
 
@@ -24,6 +25,8 @@ namespace NoahServerCore
         private readonly ServerDataManagerIF serverDataManagerIF;
         private readonly NotificationManagerIF notificationManagerIF;
         private readonly CResult startupResult = new CResult();
+        private readonly NoahDatabaseCoreCloud.NoahDatabaseCoreCloud noahDataManager;
+        private NoahServerSideManager noahServerSideManager;
         private ServerIsClosingHandler serverIsClosing;
 
         /// <summary>
@@ -44,9 +47,51 @@ namespace NoahServerCore
                 startupResult.Succeeded = false;
                 startupResult.Message = "Global objects storage: " + ex.Message;
             }
+            noahDataManager = CreateNoahDataManager();
+            HIPAALogManager = new HIPAALogManager(noahDataManager);
             globalObjectsManagerIF = new GlobalObjectsManagerIF(null, globalObjectsManager);
             serverDataManagerIF = new ServerDataManagerIF(null, serverDataManager);
             notificationManagerIF = new NotificationManagerIF(null, notificationManager);
+        }
+
+        /// <summary>
+        /// The cloud database the server's settings name: the API at ResourceServerBaseAddress and
+        /// the identity server at AuthorizeServerBaseAddress ("scheme://host:port"), signed in with
+        /// the secret LocalAuthorizeServerKey. Without both addresses the server has no data manager;
+        /// a failed sign-in is kept for GetStartupResult.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private NoahDatabaseCoreCloud.NoahDatabaseCoreCloud CreateNoahDataManager()
+        {
+            ServerSettings settings = ServerSettings.Instance;
+            if (string.IsNullOrEmpty(settings.ResourceServerBaseAddres) || string.IsNullOrEmpty(settings.AuthorizeServerBaseAddress))
+            {
+                log.Info("ServerManagerIF(): no cloud database in the settings, no data manager");
+                return null;
+            }
+            NoahDatabaseCoreCloud.NoahDatabaseCoreCloud dataManager;
+            try
+            {
+                Uri api = new Uri(settings.ResourceServerBaseAddres);
+                Uri idp = new Uri(settings.AuthorizeServerBaseAddress);
+                dataManager = new NoahDatabaseCoreCloud.NoahDatabaseCoreCloud(api.GetLeftPart(UriPartial.Scheme) + api.Host, api.Port, settings.LocalAuthorizeServerKey ?? "", idp.GetLeftPart(UriPartial.Scheme) + idp.Host, idp.Port);
+            }
+            catch (Exception ex)
+            {
+                log.Error("ServerManagerIF(): the data manager could not be created", ex);
+                StartupFailed("Data manager: " + ex.Message);
+                return null;
+            }
+            try
+            {
+                dataManager.ConnectAsync().GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                log.Error("ServerManagerIF(): the data manager could not sign in", ex);
+                StartupFailed("Data manager: " + ex.Message);
+            }
+            return dataManager;
         }
 
         /// <summary>
@@ -70,8 +115,13 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { return (noahDataManager); }
         }
+
+        /// <summary>
+        /// The server's HIPAA log (the REST routes' only; not on IServerManager).
+        /// </summary>
+        public HIPAALogManager HIPAALogManager { get; private set; }
 
         public IGlobalObjectsManager GlobalObjectsManager
         {
@@ -119,7 +169,7 @@ namespace NoahServerCore
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
-            { return (null); }
+            { lock (this) return (noahServerSideManager ?? (noahServerSideManager = new NoahServerSideManager(noahDataManager, connectionManager, notificationManager))); }
         }
 
         /// <summary>
@@ -172,8 +222,10 @@ namespace NoahServerCore
                 }
             }
 
-            foreach (MarshalByRefObject obj in new MarshalByRefObject[] { globalObjectsManagerIF, serverDataManagerIF, notificationManagerIF, connectionManager, lockPatientManager, licenseManager, this })
-                DisconnectObject(obj);
+            foreach (MarshalByRefObject obj in new MarshalByRefObject[] { globalObjectsManagerIF, serverDataManagerIF, notificationManagerIF, connectionManager, lockPatientManager, licenseManager, noahDataManager, this })
+                if (obj != null)
+                    DisconnectObject(obj);
+            noahDataManager?.Dispose();
             globalObjectsManagerIF.Dispose();
             globalObjectsManager.Dispose();
             serverDataManager.Dispose();

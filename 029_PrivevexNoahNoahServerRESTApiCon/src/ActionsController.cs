@@ -6,6 +6,9 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
+using NoahServerLib;
+using Privevex.Noah.NoahServerRESTApi.Infrastructure;
+using Privevex.Noah.NoahServerRESTApi.Mappers;
 using Privevex.Noah.NoahServerRESTApi.Model;
 using Privevex.Noah.NoahServerRESTModel;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
@@ -29,6 +32,24 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
     public class ActionsController : BaseController
     {
         /// <summary>
+        /// The data manager of the server core that the server started.
+        /// </summary>
+        private static INoahDataManager NoahDataManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+                if (core == null)
+                    throw new InvalidOperationException("The server core is not initialized.");
+                INoahDataManager dataManager = core.ServerManager.NoahDataManager;
+                if (dataManager == null)
+                    throw new InvalidOperationException("The server has no data manager.");
+                return dataManager;
+            }
+        }
+
+        /// <summary>
         /// NoInlining stops the JIT from folding this method into its caller, so it keeps its own
         /// frame in stack traces. The same attribute is on every action here.
         /// </summary>
@@ -40,7 +61,17 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage PutAction([FromUri] int actionId, [FromBody] PutActionRequest putActionRequest,
             Guid connectionGuid)
         {
-            return null;
+            // The action of the route, stored with its data; the answer is its id (a new one when
+            // actionId is 0).
+            return TryHandle(() =>
+            {
+                NoahDataObjects.Action action = ModelMapper.Map<Action, NoahDataObjects.Action>(putActionRequest.Action ?? new Action());
+                action.ActionID = actionId;
+                NoahDataObjects.FastView fastView = putActionRequest.FastView == null ? null : ModelMapper.Map<FastView, NoahDataObjects.FastView>(putActionRequest.FastView);
+                NoahDataManager.PutAction(ref action, putActionRequest.PublicData, putActionRequest.PrivateData, putActionRequest.ModifyFastView,
+                    fastView, putActionRequest.ModifyActionRefs, putActionRequest.ActionReferences);
+                return Request.CreateResponse(HttpStatusCode.OK, action.ActionID.ToString());
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -60,7 +91,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(Action))]
         public HttpResponseMessage GetAction([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.Action, Action>(NoahDataManager.GetActionAsync(actionId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -73,7 +105,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(int))]
         public HttpResponseMessage GetActionsCountByModuleId([FromUri]int moduleId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                NoahDataManager.GetActionCollectionAsync(moduleId).GetAwaiter().GetResult().Length));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -82,7 +115,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(Action[]))]
         public HttpResponseMessage GetActionsByModuleId([FromUri] int moduleId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.Action[], Action[]>(NoahDataManager.GetActionCollectionAsync(moduleId).GetAwaiter().GetResult())));
         }
 
      
@@ -126,7 +160,14 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(string))]
         public HttpResponseMessage PutUnboundAction(int actionId, int cookie, [FromBody] PutUnboundAction putUnboundActionRequest)
         {
-            return null;
+            // The data of the unbound action of the route; the answer is its id (a new one when
+            // actionId is 0).
+            return TryHandle(() =>
+            {
+                var action = new NoahDataObjects.UnBoundAction { ActionID = actionId };
+                NoahDataManager.PutUnBoundAction(ref action, putUnboundActionRequest.PublicData, putUnboundActionRequest.PrivateData);
+                return Request.CreateResponse(HttpStatusCode.OK, action.ActionID.ToString());
+            });
         }
 
         /// <summary>
@@ -140,7 +181,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(int[]))]
         public HttpResponseMessage GetUnboundActionIds(DateTime startDate, DateTime endDate)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                NoahDataManager.GetUnBoundActionIDsAsync(startDate, endDate).GetAwaiter().GetResult()));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -149,7 +191,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(UnBoundAction))]
         public HttpResponseMessage GetUnboundAction(int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.UnBoundAction, UnBoundAction>(NoahDataManager.GetUnBoundActionAsync(actionId).GetAwaiter().GetResult())));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -158,7 +201,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(UnBoundAction[]))]
         public HttpResponseMessage GetUnboundActions([FromUri] int[] actionIds)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.UnBoundAction[], UnBoundAction[]>(NoahDataManager.GetUnBoundActionsAsync(actionIds).GetAwaiter().GetResult())));
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -167,7 +211,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelUnboundAction([FromUri] int actionId, int cookie, int dataTypeCode)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteUnBoundActionAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -194,7 +242,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(GetActionDataResult))]
         public HttpResponseMessage GetActionData([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                byte[] publicData, privateData;
+                NoahDataManager.GetActionData(actionId, out publicData, out privateData);
+                return Request.CreateResponse(HttpStatusCode.OK, new GetActionDataResult { PublicData = publicData, PrivateData = privateData });
+            });
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -203,7 +256,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(GetUnBoundActionDataResult))]
         public HttpResponseMessage GetUnboundActionData([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                byte[] publicData, privateData;
+                NoahDataManager.GetUnBoundActionData(actionId, out publicData, out privateData);
+                return Request.CreateResponse(HttpStatusCode.OK, new GetUnBoundActionDataResult { PublicData = publicData, PrivateData = privateData });
+            });
         }
 
         /// <summary>
@@ -216,7 +274,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutUnboundActionReferences([FromUri] int actionId, int cookie, [FromBody] int[] actionReferences)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.PutUnBoundActionReferencesAsync(actionId, actionReferences).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -225,7 +287,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(List<int>))]
         public HttpResponseMessage GetUnboundActionReferences([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                NoahDataManager.GetUnBoundActionReferencesAsync(actionId).GetAwaiter().GetResult()));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -234,7 +297,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelUnboundActionReferences([FromUri] int actionId, int cookie)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteUnBoundActionReferencesAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -243,7 +310,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutActionReferences([FromUri] int actionId, int cookie, [FromBody] int[] actionReferences)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.PutActionReferencesAsync(actionId, actionReferences).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -252,7 +323,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(List<int>))]
         public HttpResponseMessage GetActionReferences([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                NoahDataManager.GetActionReferencesAsync(actionId).GetAwaiter().GetResult()));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -261,7 +333,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelAction([FromUri] int actionId, int cookie, int dataTypeCode, Guid connectionGuid)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteActionAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -270,7 +346,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelActionReferences([FromUri] int actionId, int cookie, Guid connectionGuid)
         {
-            return null;
+            // The data manager removes references by putting none.
+            return TryHandle(() =>
+            {
+                NoahDataManager.PutActionReferencesAsync(actionId, new int[0]).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -289,7 +370,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(FastView))]
         public HttpResponseMessage GetFastView([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataObjects.FastView fastView;
+                NoahDataManager.GetFastView(actionId, out fastView);
+                return Request.CreateResponse(HttpStatusCode.OK, ModelMapper.Map<NoahDataObjects.FastView, FastView>(fastView));
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -298,7 +384,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelFastView([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteFastViewAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -310,7 +400,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(ValidateXMLFormatResponse))]
         public HttpResponseMessage ValidateXMLAudiogramFormat([FromBody] string data)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, new XmlFormatValidator().ValidateAudiogram(data)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -319,7 +409,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(ValidateXMLFormatResponse))]
         public HttpResponseMessage ValidateXMLFormat(short dataTypeCode, short dataFmtStd, [FromBody] string data)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, new XmlFormatValidator().Validate(dataTypeCode, dataFmtStd, data)));
         }
     }
 }

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
 using Privevex.Noah.NoahServerRESTModel;
+using Privevex.Noah.NoahServerRESTModel.Exceptions;
 using Privevex.Noah.NoahServerRESTModel.Infrastructure;
 using Swashbuckle.Swagger.Annotations;
 
@@ -18,13 +21,44 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
     [SwaggerResponse(HttpStatusCode.InternalServerError, Type = typeof(ExceptionResponce))]
     public class FilesController : BaseController
     {
+        /// <summary>
+        /// The files opened by fileopen, by the handle it answered; shared by all requests until
+        /// fileclose.
+        /// </summary>
+        private static readonly Dictionary<Guid, FileStream> openFiles = new Dictionary<Guid, FileStream>();
+
+        /// <summary>
+        /// The open file of a handle; a handle that is not open is a NoahException.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static FileStream GetOpenFile(Guid fileHandle)
+        {
+            FileStream file;
+            lock (openFiles)
+            {
+                if (!openFiles.TryGetValue(fileHandle, out file))
+                    throw new NoahException("The file handle " + fileHandle + " is not open.");
+            }
+            return file;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         [Route("fileopen")]
         [HttpGet]
         [ResponseType(typeof(Guid))]
         public HttpResponseMessage GetFileOpen([FromUri]string path, string mode, string access)
         {
-            return null;
+            // mode and access are the names of FileMode and FileAccess members, e.g. OpenOrCreate
+            // and ReadWrite.
+            return TryHandle(() =>
+            {
+                var file = new FileStream(path, (FileMode)Enum.Parse(typeof(FileMode), mode, true),
+                    (FileAccess)Enum.Parse(typeof(FileAccess), access, true));
+                Guid fileHandle = Guid.NewGuid();
+                lock (openFiles)
+                    openFiles[fileHandle] = file;
+                return Request.CreateResponse(HttpStatusCode.OK, fileHandle);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -33,7 +67,14 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutFileClose([FromUri]Guid fileHandle)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                FileStream file = GetOpenFile(fileHandle);
+                lock (openFiles)
+                    openFiles.Remove(fileHandle);
+                file.Dispose();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -42,7 +83,17 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutFileWrite(Guid fileHandle, [FromBody]byte[] data)
         {
-            return null;
+            // Writes at the file's position, which moves on past the data.
+            return TryHandle(() =>
+            {
+                FileStream file = GetOpenFile(fileHandle);
+                lock (file)
+                {
+                    file.Write(data, 0, data.Length);
+                    file.Flush();
+                }
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -51,7 +102,21 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(byte[]))]
         public HttpResponseMessage GetFileRead(Guid fileHandle, int count)
         {
-            return null;
+            // Reads up to count bytes from the file's position; fewer at the end of the file.
+            return TryHandle(() =>
+            {
+                FileStream file = GetOpenFile(fileHandle);
+                var buffer = new byte[count];
+                int read = 0;
+                lock (file)
+                {
+                    int n;
+                    while (read < count && (n = file.Read(buffer, read, count - read)) > 0)
+                        read += n;
+                }
+                Array.Resize(ref buffer, read);
+                return Request.CreateResponse(HttpStatusCode.OK, buffer);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -60,7 +125,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutFileDelete(string path)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                File.Delete(path);
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -69,7 +138,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutFileCopy(string sourcePath, string destinationPath)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                File.Copy(sourcePath, destinationPath);
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -78,7 +151,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PutFileMove(string sourcePath, string destinationPath)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                File.Move(sourcePath, destinationPath);
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
     }
 }

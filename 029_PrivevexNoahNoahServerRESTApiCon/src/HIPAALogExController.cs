@@ -24,7 +24,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage PostRecord(HIPAALogRecord record)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                HIPAALogController.HIPAALogManager.AddRecord(HIPAALogController.mapper.Map<NoahDataInterfaces.HIPAALogRec>(record))));
         }
     }
 }

@@ -14,6 +14,9 @@ using System.Web;
 using System.Web.Http;
 using System.Web.Http.Description;
 using System.Web.UI.WebControls;
+using Newtonsoft.Json;
+using Privevex.Noah.NoahServerRESTApi.Mappers;
+using Privevex.Noah.NoahServerRESTModel.Exceptions;
 using Patient = Privevex.Noah.NoahServerRESTModel.Patient;
 using _Session = Privevex.Noah.NoahServerRESTModel.Session;
 
@@ -30,6 +33,72 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
     public class PatientsController : BaseController
     {
         /// <summary>
+        /// The managers of the server core that the server started.
+        /// </summary>
+        private static NoahServerLib.IServerManager ServerManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+                if (core == null)
+                    throw new InvalidOperationException("The server core is not initialized.");
+                return core.ServerManager;
+            }
+        }
+
+        /// <summary>
+        /// The server's data manager; a server whose settings name no cloud database has none.
+        /// </summary>
+        private static NoahServerLib.INoahDataManager DataManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerLib.INoahDataManager dataManager = ServerManager.NoahDataManager;
+                if (dataManager == null)
+                    throw new InvalidOperationException("The server has no data manager.");
+                return dataManager;
+            }
+        }
+
+        /// <summary>
+        /// The server core's own lock and connection managers: the patient locks and the select
+        /// are theirs, not their remoting interfaces'.
+        /// </summary>
+        private static NoahServerCore.LockPatientManager PatientLocks
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return (NoahServerCore.LockPatientManager)ServerManager.LockPatientManager; }
+        }
+
+        private static NoahServerCore.ConnectionManager Connections
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return (NoahServerCore.ConnectionManager)ServerManager.ConnectionManager; }
+        }
+
+        /// <summary>
+        /// The 400 reply of a request whose model failed its checks.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private HttpResponseMessage InvalidModel(object model, string message)
+        {
+            return Request.CreateResponse(HttpStatusCode.BadRequest, new ResourceErrorResponse<ModelValidationError> { Error = new ModelValidationError(model, message) });
+        }
+
+        /// <summary>
+        /// The patient as the REST model carries it, or the 400 reply when no patient has the id.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private HttpResponseMessage PatientResponse(NoahDataObjects.Patient patient, object id)
+        {
+            if (patient == null)
+                return InvalidModel(id, "No patient has this id.");
+            return Request.CreateResponse(HttpStatusCode.OK, ModelMapper.Map<NoahDataObjects.Patient, Patient>(patient));
+        }
+
+        /// <summary>
         /// Get patient by id
         /// </summary>
         [Route("{patientId:int}")]
@@ -43,7 +112,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             // The int constraint keeps non-numeric ids from matching this route, so "byguid/..."
             // and "setups/..." are never read as a patient id. The NoInlining attribute, repeated
             // on every action, keeps each action as its own stack frame.
-            return null;
+            return TryHandle(() => PatientResponse(DataManager.GetPatientAsync(patientId).GetAwaiter().GetResult(), patientId));
         }
         
         /// <summary>
@@ -59,7 +128,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The Guid constraint means a malformed guid fails route matching instead of reaching
             // the action.
-            return null;
+            return TryHandle(() => PatientResponse(DataManager.GetPatientAsync(patientGuid).GetAwaiter().GetResult(), patientGuid));
         }
 
         /// <summary>
@@ -75,7 +144,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetPatientsByIdentification(string identification, int manufacturerId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                DataManager.GetPatientFromIdentificationAsync(identification, manufacturerId).GetAwaiter().GetResult()));
         }
 
         /// <summary>
@@ -90,7 +160,14 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutSelectPatient([FromUri] int patientId, Guid connectionGuid)
         {
-            return null;
+            // The client connected under connectionGuid selects the patient: false when the
+            // connection is unknown or takes no events.
+            return TryHandle(() =>
+            {
+                if (DataManager.GetPatientAsync(patientId).GetAwaiter().GetResult() == null)
+                    return InvalidModel(patientId, "No patient has this id.");
+                return Request.CreateResponse(HttpStatusCode.OK, Connections.SelectPatient(connectionGuid, patientId));
+            });
         }
 
         /// <summary>
@@ -105,7 +182,13 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PostPatient([FromBody] Privevex.Noah.NoahServerRESTModel.Patient patient)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                if (patient == null)
+                    return InvalidModel(patient, "The body holds no patient.");
+                NoahDataObjects.Patient stored = DataManager.PutPatientAsync(ModelMapper.Map<Patient, NoahDataObjects.Patient>(patient)).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, ModelMapper.Map<NoahDataObjects.Patient, Patient>(stored));
+            });
         }
 
         /// <summary>
@@ -117,7 +200,13 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutPatientIdentification([FromUri] int patientId, [FromBody] UpdatePatientIdentification patientIdentification)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                if (patientIdentification == null)
+                    throw new ArgumentNullException("patientIdentification");
+                DataManager.PutPatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
         
         /// <summary>
@@ -130,7 +219,13 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage DeletePatientIdentification([FromUri] int patientId, [FromBody] DeletePatientIdentification patientIdentification)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                if (patientIdentification == null)
+                    throw new ArgumentNullException("patientIdentification");
+                DataManager.DeletePatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -143,7 +238,17 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PostSession([FromUri] int patientId, [FromBody] string session, Guid connectionGuid)
         {
-            return null;
+            // The string is a session as JSON; the stored session (its id and guid) comes back the
+            // same way. A patient that another connection has locked takes no session.
+            return TryHandle(() =>
+            {
+                if (PatientLocks.IsPatientLockedByOther(patientId, connectionGuid))
+                    throw new NoahException("The patient is locked by another connection.");
+                NoahDataObjects.Session stored = ModelMapper.Map<_Session, NoahDataObjects.Session>(JsonConvert.DeserializeObject<_Session>(session));
+                stored.m_intN_PatientID = patientId;
+                DataManager.PutSession(ref stored);
+                return Request.CreateResponse(HttpStatusCode.OK, JsonConvert.SerializeObject(ModelMapper.Map<NoahDataObjects.Session, _Session>(stored)));
+            });
         }
 
         /// <summary>
@@ -158,7 +263,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetPatientSessions([FromUri] int patientId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.Session[], List<_Session>>(DataManager.GetSessionsAsync(patientId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -173,7 +279,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetPatientSetup([FromUri] int patientId, int moduleId)
         {
-            return null;
+            // The module's setup data in base64; null when the patient has none.
+            return TryHandle(() =>
+            {
+                byte[] setupData = DataManager.GetPatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, setupData == null ? null : Convert.ToBase64String(setupData));
+            });
         }
 
         /// <summary>
@@ -186,7 +297,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetPatientSetupsByModuleId([FromUri] int moduleId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(DataManager.GetPatientSetupForCompanyModulesAsync(moduleId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -199,7 +311,13 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [HttpPut]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutPatientSetup([FromUri] int patientId, int moduleId, [FromBody] UpdatePatientSetup setupRequest) {
-            return null;
+            return TryHandle(() =>
+            {
+                if (setupRequest == null || setupRequest.SetupData == null)
+                    return InvalidModel(setupRequest, "The body holds no setup data.");
+                DataManager.PutPatientSetupAsync(patientId, moduleId, setupRequest.SetupData).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -213,7 +331,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage DeletePatientSetup([FromUri] int patientId, int moduleId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                DataManager.DeletePatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -228,7 +350,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage GetPatientSetups([FromUri] int patientId, int moduleId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(DataManager.GetPatientsSetupAsync(patientId, moduleId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -241,7 +364,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutLock([FromUri]int patientId, int userId, Guid connectionGuid)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                bool locked = PatientLocks.LockPatient(patientId, userId, connectionGuid, out int lockedByUserId, out Guid lockedByConnectionGuid);
+                return Request.CreateResponse(HttpStatusCode.OK, new PutLockPatientResponse { Locked = locked, LockedByUserID = lockedByUserId, LockedByConnectionGuid = lockedByConnectionGuid });
+            });
         }
 
         /// <summary>
@@ -253,7 +380,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutUnlock([FromUri] int patientId, Guid connectionGuid)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, PatientLocks.UnlockPatient(patientId, connectionGuid)));
         }
 
         /// <summary>
@@ -266,7 +393,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PutUnlockLock([FromUri]int patientId, Guid oldConnectionGuid, int userId, Guid connectionGuid)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                bool locked = PatientLocks.UnlockLockPatient(patientId, oldConnectionGuid, userId, connectionGuid, out int lockedByUserId, out Guid lockedByConnectionGuid);
+                return Request.CreateResponse(HttpStatusCode.OK, new PutLockPatientResponse { Locked = locked, LockedByUserID = lockedByUserId, LockedByConnectionGuid = lockedByConnectionGuid });
+            });
         }
 
         /// <summary>
@@ -279,7 +410,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage UnlockAll()
         {
-            return null;
+            return TryHandle(() =>
+            {
+                PatientLocks.UnlockAllPatients();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         /// <summary>
@@ -291,7 +426,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpResponseMessage PostPatientUpdatedEvent([FromUri] int patientId, int cookie)
         {
-            return null;
+            // Every client connected with a callback gets the event.
+            return TryHandle(() =>
+            {
+                ServerManager.NotificationManager.Notify(new NoahServerLib.NotifyEventArgs(NoahServerCore.NotificationManager.PatientUpdatedEvent, patientId + ";" + cookie));
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
     }
 }

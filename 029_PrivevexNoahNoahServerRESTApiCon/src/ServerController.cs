@@ -8,12 +8,16 @@ using Privevex.Noah.NoahServerRESTModel.Infrastructure;
 using Privevex.Noah.NoahServerRESTModel.Responses;
 using Swashbuckle.Swagger.Annotations;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.Http;
 using System.Web.Http.Description;
@@ -35,6 +39,14 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         /// </summary>
         private string rootCertFilename;
         private string folderPath;
+
+        /// <summary>
+        /// The callbacks of the clients connected over REST, by connection guid: each keeps the
+        /// server's events until its EventThread hands them on.
+        /// </summary>
+        private static readonly Dictionary<Guid, RestClient> restClients = new Dictionary<Guid, RestClient>();
+
+        private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(ServerController));
 
         /// <summary>
         /// The server's global objects and clients as the REST models carry them.
@@ -195,7 +207,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetVersion(string clientVersion)
         {
-            return null;
+            string noahVersion;
+            List<string> webAPIVersions, supportedWebAPIVersions;
+            PRIVEVEX.Noah.CommonUtil.Util.GetNoahAndWebAPIVersions(out noahVersion, out webAPIVersions, out supportedWebAPIVersions);
+            if (clientVersion != noahVersion)
+                log.InfoFormat("GetVersion(): client version {0}, server version {1}", clientVersion, noahVersion);
+            return noahVersion;
         }
 
         /// <summary>
@@ -211,6 +228,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             return TryHandle(() =>
             {
+                GetVersion(clientVersion);
+                var noahClient = new RestClient();
                 bool connected = ServerManager.ConnectionManager.Connect(new NoahServerLib.ConnectedClientInfo
                 {
                     ConnectionGuid = connectionGuid,
@@ -220,11 +239,20 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
                     UserName = userName,
                     RemoteProcessId = remoteProcessId,
                     ClientVersion = clientVersion
-                }, null);
+                }, noahClient);
                 if (connected)
                 {
+                    var clientData = noahClient.Data = new ClientData { ConnectionGuid = connectionGuid, ClientIP = GetClientIP() };
                     lock (Clients)
-                        Clients[connectionGuid] = new ClientData { ConnectionGuid = connectionGuid, ClientIP = GetClientIP() };
+                        Clients[connectionGuid] = clientData;
+                    RestClient replaced;
+                    lock (restClients)
+                    {
+                        restClients.TryGetValue(connectionGuid, out replaced);
+                        restClients[connectionGuid] = noahClient;
+                    }
+                    replaced?.Events.CompleteAdding();
+                    new Thread(() => EventThread(clientData)) { IsBackground = true, Name = "EventThread " + connectionGuid }.Start();
                 }
                 return Request.CreateResponse(HttpStatusCode.OK, connected);
             });
@@ -250,20 +278,111 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
                     {
                         disconnected |= ServerManager.ConnectionManager.Disconnect(clientData.ConnectionGuid);
                         Clients.Remove(clientData.ConnectionGuid);
+                        RestClient noahClient;
+                        lock (restClients)
+                        {
+                            if (restClients.TryGetValue(clientData.ConnectionGuid, out noahClient))
+                                restClients.Remove(clientData.ConnectionGuid);
+                        }
+                        noahClient?.Events.CompleteAdding();
                     }
                 }
                 return Request.CreateResponse(HttpStatusCode.OK, disconnected);
             });
         }
 
+        /// <summary>
+        /// Hands the server's events to a client connected over REST, in order, until it
+        /// disconnects (or connects again).
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EventThread(ClientData clientData)
         {
+            RestClient noahClient;
+            lock (restClients)
+                restClients.TryGetValue(clientData.ConnectionGuid, out noahClient);
+            if (noahClient == null || noahClient.Data != clientData)
+                return;
+            try
+            {
+                foreach (NotifyEventArgs args in noahClient.Events.GetConsumingEnumerable())
+                    Notify(args, noahClient);
+            }
+            finally
+            {
+                noahClient.Close();
+            }
         }
 
+        /// <summary>
+        /// Sends one event to the client: a line of JSON ({"EventType":..,"Param4":..}) over TCP to
+        /// the client's address, on the port of the settings' SignalRTCPPort. The connection is
+        /// kept for the next events; an event the client cannot take is logged and dropped.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Notify(NotifyEventArgs args, INoahClient noahClient)
         {
+            var client = (RestClient)noahClient;
+            try
+            {
+                if (client.Writer == null)
+                {
+                    client.Connection = new TcpClient();
+                    client.Connection.Connect(client.Data.ClientIP, CoreUtil.ServerSettings.Instance.SignalRTCPPort);
+                    client.Writer = new StreamWriter(client.Connection.GetStream()) { AutoFlush = true };
+                }
+                client.Writer.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new { args.EventType, args.Param4 }));
+            }
+            catch (Exception ex)
+            {
+                log.ErrorFormat("Notify({0}) to {1}: {2}", args.EventType, client.Data.ClientIP, ex.Message);
+                client.Close();
+            }
+        }
+
+        /// <summary>
+        /// The callback a client connected over REST is known by to the connection manager.
+        /// </summary>
+        private class RestClient : INoahClient
+        {
+            internal readonly BlockingCollection<NotifyEventArgs> Events = new BlockingCollection<NotifyEventArgs>();
+            internal ClientData Data;
+            internal TcpClient Connection;
+            internal StreamWriter Writer;
+
+            public void Notify(NotifyEventArgs args)
+            {
+                if (!Events.IsAddingCompleted)
+                    Events.Add(args);
+            }
+
+            internal void Close()
+            {
+                Writer = null;
+                Connection?.Close();
+                Connection = null;
+            }
+        }
+
+        /// <summary>
+        /// The wire form of the data objects: the binary formatter's bytes in Base64; a null answer
+        /// is the JSON null.
+        /// </summary>
+        private static object StringToObject(string base64String)
+        {
+            using (var stream = new MemoryStream(Convert.FromBase64String(base64String)))
+                return new BinaryFormatter().Deserialize(stream);
+        }
+
+        private static string ObjectToString(object obj)
+        {
+            if (obj == null)
+                return null;
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, obj);
+                return Convert.ToBase64String(stream.ToArray());
+            }
         }
 
         [Route("version")]
@@ -336,7 +455,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage HandleNoahEngineDataObject([FromBody] String noahEngineDataObject)
         {
             // The data object arrives as a raw string body.
-            return null;
+            return TryHandle(() =>
+            {
+                object o = StringToObject(noahEngineDataObject);
+                ServerManager.NoahServerSideManager.HandleNoahEngineDataObject(ref o);
+                return Request.CreateResponse(HttpStatusCode.OK, ObjectToString(o));
+            });
         }
 
         /// <summary>
@@ -346,10 +470,15 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(string))]
         [HttpPost]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public HttpResponseMessage HandleNoahDataObjectWrapper([FromBody] String noahDataObjectWrapper, Guid? connectionGuid)
+        public HttpResponseMessage HandleNoahDataObjectWrapper([FromBody] String noahDataObjectWrapper, Guid? connectionGuid = null)
         {
             // connectionGuid is nullable, so it is optional for action selection.
-            return null;
+            return TryHandle(() =>
+            {
+                object o = StringToObject(noahDataObjectWrapper);
+                ServerManager.NoahServerSideManager.HandleNoahDataWrapper(ref o, connectionGuid ?? Guid.Empty);
+                return Request.CreateResponse(HttpStatusCode.OK, ObjectToString(o));
+            });
         }
 
         /// <summary>
@@ -364,7 +493,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             // This action has no FromBody, so the string is bound from the query string as a
             // simple type, unlike the sibling handler above. Large payloads are then limited by
             // URL length.
-            return null;
+            return TryHandle(() =>
+            {
+                object o = StringToObject(noahDataObjectWrapper);
+                ServerManager.NoahServerSideManager.HandleNoahDataObjectWrapperInDb(ref o, connectionGuid ?? Guid.Empty);
+                return Request.CreateResponse(HttpStatusCode.OK, ObjectToString(o));
+            });
         }
 
         [Route("action-categories")]
@@ -492,8 +626,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage PutSchemaValidationFiles(string zipFile)
         {
             // zipFile has no FromBody, so it is bound from the query string, which limits its size
-            // to what fits in a URL.
-            return null;
+            // to what fits in a URL. It is the zip of the schema files in base64.
+            return TryHandle(() =>
+            {
+                ServerManager.NoahServerSideManager.UpdateSchemaValidationFiles(Convert.FromBase64String(zipFile));
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [Route("database-interface-path")]
@@ -513,7 +651,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage DataAccessNoLogin([FromBody] string obj)
         {
             // The object arrives as a raw string body on this POST.
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, ObjectToString(ServerManager.NoahServerSideManager.DataAccessNoLogin(StringToObject(obj)))));
         }
 
         [Route("restcommenabled")]

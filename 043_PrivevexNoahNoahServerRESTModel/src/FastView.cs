@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,13 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class FastView
     {
+        public DateTime CreateDate { get; set; }
+        public byte[] Data { get; set; }
+        /// <summary>
+        /// 0 unknown, 1 pdf, 2 rtf, 3 jpg.
+        /// </summary>
+        public int Format { get; set; }
+        public DateTime LastModifiedDate { get; set; }
+        public int Version { get; set; }
     }
 }

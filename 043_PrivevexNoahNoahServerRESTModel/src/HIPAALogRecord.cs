@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class HIPAALogRecord
     {
+        public DateTime Time { get; set; }
+
+        public int UserId { get; set; }
+
+        public int PatientId { get; set; }
+
+        public string Event { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,25 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class Patient
     {
+        public int PatientID { get; set; }
+
+        public Guid PatientGuid { get; set; }
+
+        public string PatientNo { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public DateTime? DateOfBirth { get; set; }
+
+        public int Sex { get; set; }
+
+        public DateTime CreateDate { get; set; }
+
+        /// <summary>
+        /// Not 0 for a test patient.
+        /// </summary>
+        public int TestPatient { get; set; }
     }
 }

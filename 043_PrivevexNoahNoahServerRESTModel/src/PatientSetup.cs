@@ -5,5 +5,10 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class PatientSetup
     {
+        public int PatientID { get; set; }
+
+        public int ModuleID { get; set; }
+
+        public byte[] Data { get; set; }
     }
 }

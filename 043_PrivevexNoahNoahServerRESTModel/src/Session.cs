@@ -1,3 +1,5 @@
+using System;
+
 namespace Privevex.Noah.NoahServerRESTModel
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class Session
     {
+        public int SessionID { get; set; }
+
+        public int PatientID { get; set; }
+
+        public Guid SessionGuid { get; set; }
+
+        public DateTime CreateDate { get; set; }
     }
 }

@@ -5,5 +5,6 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class UnBoundAction
     {
+        public int ActionID { get; set; }
     }
 }

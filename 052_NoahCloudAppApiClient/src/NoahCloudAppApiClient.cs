@@ -90,6 +90,9 @@ namespace Noah.Cloud.App.ApiClient
         public Task<PatientIdentification> PatientIdentificationsPostCreateAsync(Guid patientId, CreatePatientIdentificationRequest data, string x_Correlation_ID) => PostAsync<PatientIdentification>($"patients/{patientId}/identifications", data, x_Correlation_ID);
         public Task<PagedCollectionOfPatientIdentification> PatientIdentificationsLegacyGetPagedAsync(int legacyId, int skip, int take) => GetAsync<PagedCollectionOfPatientIdentification>($"patients/legacy/{legacyId}/identifications?skip={skip}&take={take}");
         public Task PatientIdentificationsDeleteByLegacyIdAndManufacturerCodeAsync(int legacyPatientId, int manufacturerCode, string identification, string x_Correlation_ID) => DeleteAsync($"patients/legacy/{legacyPatientId}/identifications/{manufacturerCode}?identification={Esc(identification)}", x_Correlation_ID);
+        public Task<PatientMetadata> PatientMetadatasLegacyGetByContextAndNameAsync(int legacyId, string context, string name) => GetAsync<PatientMetadata>($"patients/legacy/{legacyId}/metadata/{Esc(context)}/{Esc(name)}");
+        public Task<PatientMetadata> PatientMetadatasPostCreateAsync(Guid patientId, CreatePatientMetadataRequest data, string x_Correlation_ID) => PostAsync<PatientMetadata>($"patients/{patientId}/metadata", data, x_Correlation_ID);
+        public Task<PatientMetadata> PatientMetadatasPutUpdateAsync(Guid patientId, Guid id, UpdatePatientMetadataRequest data, string x_Correlation_ID) => PutAsync<PatientMetadata>($"patients/{patientId}/metadata/{id}", data, x_Correlation_ID);
         public Task<PatientComment> PatientCommentsPutUpdateLegacyAsync(int legacyPatientId, PatientCommentLegacyRequest request, string x_Correlation_ID) => PutAsync<PatientComment>($"patients/legacy/{legacyPatientId}/comments", request, x_Correlation_ID);
         public Task PatientCommentDeleteByLegacyIdAndFormatAsync(int legacyPatientId, int format, string x_Correlation_ID) => DeleteAsync($"patients/legacy/{legacyPatientId}/comments/{format}", x_Correlation_ID);
 
@@ -112,6 +115,7 @@ namespace Noah.Cloud.App.ApiClient
         public Task<Session> PatientSessionsGetByLegacySessionIdOnlyAsync(int legacySessionId) => GetAsync<Session>($"sessions/legacy/{legacySessionId}");
         public Task<PagedCollectionOfSession> PatientSessionsLegacyGetPagedAsync(int legacyPatientId, int skip, int take) => GetAsync<PagedCollectionOfSession>($"patients/legacy/{legacyPatientId}/sessions?skip={skip}&take={take}");
         public Task<Session> PatientSessionsLegacyPostCreateAsync(int legacyPatientId, CreateSessionLegacyRequest createSession, string x_Correlation_ID) => PostAsync<Session>($"patients/legacy/{legacyPatientId}/sessions", createSession, x_Correlation_ID);
+        public Task<Session> PatientSessionsGetByIdOnlyAsync(Guid sessionId) => GetAsync<Session>($"sessions/{sessionId}");
         public Task PatientSessionsDeleteByLegacyIdAsync(int legacySessionId, string x_Correlation_ID) => DeleteAsync($"sessions/legacy/{legacySessionId}", x_Correlation_ID);
 
         #endregion
@@ -119,6 +123,7 @@ namespace Noah.Cloud.App.ApiClient
         #region actions
 
         public Task<Action> ActionGetByLegacyActionIdAsync(int legacyActionId) => GetAsync<Action>($"actions/legacy/{legacyActionId}");
+        public Task<Action> ActionGetByIdOnlyAsync(Guid actionId) => GetAsync<Action>($"actions/{actionId}");
         public Task<Action> ActionsPostCreateLegacyAsync(CreateActionLegacyRequest request, string x_Correlation_ID) => PostAsync<Action>("actions/legacy", request, x_Correlation_ID);
         public Task<Action> ActionPutUpdateLegacyAsync(int legacyActionId, UpdateActionLegacyRequest request, string eTag, string x_Correlation_ID) => PutAsync<Action>($"actions/legacy/{legacyActionId}", request, x_Correlation_ID, eTag);
         public Task ActionDeleteByLegacyIdAsync(int legacyActionId, string x_Correlation_ID) => DeleteAsync($"actions/legacy/{legacyActionId}", x_Correlation_ID);
@@ -177,6 +182,27 @@ namespace Noah.Cloud.App.ApiClient
         public Task<Manufacturer> ManufacturersGetByCodeAsync(int code) => GetAsync<Manufacturer>($"manufacturers/code/{code}");
         public Task<Manufacturer> ManufacturersGetByIdAsync(Guid manufacturerGuid) => GetAsync<Manufacturer>($"manufacturers/id/{manufacturerGuid}");
         public Task ExternalEventPostCreateAsync(ExternalEventRequest request, string x_Correlation_ID) => PostAsync<object>("externalEvents", request, x_Correlation_ID);
+        public Task<Metadata> MetadataGetByIdAsync(Guid id) => GetAsync<Metadata>($"metadata/{id}");
+        public Task<int> NoahGlobalSettingsVersionGetAsync() => GetAsync<int>("noahGlobalSettings/version");
+        public Task<PagedCollectionOfGlobalListItem> GlobalListGetPagedAsync(string list, int skip, int take) => GetAsync<PagedCollectionOfGlobalListItem>($"noahGlobalSettings/{list}?skip={skip}&take={take}");
+        public Task<NoahGlobalFile> NoahGlobalFileGetLatestAsync(int fileType) => GetAsync<NoahGlobalFile>($"noahGlobalFiles/{fileType}/latest");
+        public Task<VersionInfo> VersionGetAsync() => GetAsync<VersionInfo>("version");
+        public Task<NoahBlobSizeLimits> NoahBlobSizeLimitsGetAsync() => GetAsync<NoahBlobSizeLimits>("configuration/blobSizeLimits");
+        public Task<List<Portal>> PortalsGetAsync() => GetAsync<List<Portal>>("portals");
+        public Task<ActivityLogRecord> ActivityLogsPostCreateAsync(ActivityLogRecord record, string x_Correlation_ID) => PostAsync<ActivityLogRecord>("activityLogs", record, x_Correlation_ID);
+        public Task<int> ActivityLogCapabilitiesGetAsync() => GetAsync<int>("activityLogs/capabilities");
+        public Task LogOffOnThisDeviceAsync() => PostAsync<object>("connect/logoff", null, null);
+        public Task<bool> UserAccountsPostValidateLoginAsync(ValidateLoginRequest request, string x_Correlation_ID) => PostAsync<bool>("users/validateLogin", request, x_Correlation_ID);
+        public Task<PagedCollectionOfConfigurationEntry> ConfigurationsGetPagedAsync(string search, int skip, int take) => GetAsync<PagedCollectionOfConfigurationEntry>($"configurations?search={Esc(search)}&skip={skip}&take={take}");
+        public Task<ConfigurationEntry> ConfigurationsPostCreateAsync(CreateConfigurationRequest request, string x_Correlation_ID) => PostAsync<ConfigurationEntry>("configurations", request, x_Correlation_ID);
+        public Task ConfigurationsDeleteByKeyAsync(string key, string x_Correlation_ID) => DeleteAsync($"configurations?key={Esc(key)}", x_Correlation_ID);
+        public Task<PagedCollectionOfManufacturerSetup> ManufacturerSetupsGetPagedAsync(int code, IEnumerable<string> keys, int skip, int take) => GetAsync<PagedCollectionOfManufacturerSetup>($"manufacturers/code/{code}/setups?skip={skip}&take={take}&" + string.Join("&", (keys ?? Enumerable.Empty<string>()).Select(k => "keys=" + Esc(k))));
+        public Task<ManufacturerSetup> ManufacturerSetupsPutAsync(int code, CreateManufacturerSetupRequest request, string x_Correlation_ID) => PutAsync<ManufacturerSetup>($"manufacturers/code/{code}/setups", request, x_Correlation_ID);
+        public Task<PagedCollectionOfAppPermission> AppPermissionsGetPagedAsync(int skip, int take) => GetAsync<PagedCollectionOfAppPermission>($"appPermissions?skip={skip}&take={take}");
+        public Task<AppPermission> AppPermissionsPutLegacyAsync(int legacyId, AppPermission permission, string x_Correlation_ID) => PutAsync<AppPermission>($"appPermissions/legacy/{legacyId}", permission, x_Correlation_ID);
+        public Task AppPermissionDeleteByLegacyIdAsync(int legacyId, string x_Correlation_ID) => DeleteAsync($"appPermissions/legacy/{legacyId}", x_Correlation_ID);
+        public Task<List<Noah.Cloud.App.Public.Model.Events.EventSubscription>> EventSubscriptionsGetAsync() => GetAsync<List<Noah.Cloud.App.Public.Model.Events.EventSubscription>>("eventSubscriptions");
+        public Task<Noah.Cloud.App.Public.Model.Events.EventSubscription> EventSubscriptionsPostCreateAsync(Noah.Cloud.App.Public.Model.Events.CreateEventSubscriptionRequest request, string x_Correlation_ID) => PostAsync<Noah.Cloud.App.Public.Model.Events.EventSubscription>("eventSubscriptions", request, x_Correlation_ID);
         public Task<BesQueryReponse> WsiPostBesQueryRequestAsync(BesQueryRequest data, string x_Correlation_ID) => PostAsync<BesQueryReponse>("wsi/besQuery", data, x_Correlation_ID);
 
         #endregion

@@ -71,6 +71,27 @@ namespace Noah.Cloud.App.Public.Model
     {
     }
 
+    public class PatientMetadata
+    {
+        public Guid Id { get; set; }
+        public Guid PatientGuid { get; set; }
+        public string Context { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class CreatePatientMetadataRequest
+    {
+        public string Context { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class UpdatePatientMetadataRequest
+    {
+        public string Value { get; set; }
+    }
+
     public class PatientComment
     {
         public int PatientLegacyId { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for the maker's cloud app REST API and its identity provider: an HttpListener that
 // signs clients in (OAuth2 client credentials / refresh token) and keeps patients, sessions,
-// actions, fast views, unbound actions, setups and users in memory. Only the routes the cloud
+// actions, fast views, unbound actions, setups, users and their metadata in memory. Only the routes the cloud
 // database layer (020) calls are served.
 using System;
 using System.Collections.Generic;
@@ -41,6 +41,9 @@ namespace NoahCloudAppApi
         readonly SortedDictionary<int, JObject> unbound = new SortedDictionary<int, JObject>();
         readonly List<JObject> setups = new List<JObject>();
         readonly List<JObject> identifications = new List<JObject>();
+        readonly List<JObject> userMetadata = new List<JObject>();
+        readonly List<JObject> patientMetadata = new List<JObject>();
+        readonly Dictionary<int, int> moduleGroups = new Dictionary<int, int>();
         int nextId = 1000;
         HttpListener listener;
         Thread thread;
@@ -50,11 +53,14 @@ namespace NoahCloudAppApi
         /// </summary>
         public List<string> Requests { get; } = new List<string>();
 
-        public void AddClient(string clientId, string secret, string userName)
+        /// <summary>
+        /// A client and the user it signs in as; role 0 is a user, 1 an administrator (the default).
+        /// </summary>
+        public void AddClient(string clientId, string secret, string userName, int role = 1)
         {
             lock (sync)
             {
-                JObject user = NewUser(userName, userName.Substring(0, Math.Min(3, userName.Length)).ToUpperInvariant(), 1);
+                JObject user = NewUser(userName, userName.Substring(0, Math.Min(3, userName.Length)).ToUpperInvariant(), role);
                 clients[clientId] = new Client { Secret = secret, UserGuid = (Guid)user["Guid"] };
             }
         }
@@ -70,6 +76,14 @@ namespace NoahCloudAppApi
         public void AddManufacturer(int code, string name)
         {
             lock (sync) { manufacturers.Add(new JObject { ["Guid"] = Guid.NewGuid(), ["Code"] = code, ["Name"] = name }); }
+        }
+
+        /// <summary>
+        /// The module group (company) a module belongs to; a module not named is its own group.
+        /// </summary>
+        public void SetModuleGroup(int moduleId, int moduleGroup)
+        {
+            lock (sync) { moduleGroups[moduleId] = moduleGroup; }
         }
 
         public void SetFastView(int typeId, bool enabled)
@@ -162,6 +176,15 @@ namespace NoahCloudAppApi
             JObject input = body.StartsWith("{") ? JObject.Parse(body) : null;
             int skip = int.Parse(q["skip"] ?? "0"), take = int.Parse(q["take"] ?? "100");
             string route = string.Join("/", p.Select(s => int.TryParse(s, out _) ? "#" : Guid.TryParse(s, out _) ? "@" : s));
+            if (method == "GET" && p.Length == 6 && p[0] == "users" && p[1] == "legacy" && p[3] == "metadata")
+            {
+                return Found(UserMetadata(u => (int)u["LegacyId"] == int.Parse(p[2]), Uri.UnescapeDataString(p[4]), Uri.UnescapeDataString(p[5])));
+            }
+            if (method == "GET" && p.Length == 6 && p[0] == "patients" && p[1] == "legacy" && p[3] == "metadata")
+            {
+                JObject ofPatient = Get(patients, p[2]);
+                return Found(ofPatient == null ? null : patientMetadata.FirstOrDefault(m => (Guid)m["PatientGuid"] == (Guid)ofPatient["Guid"] && (string)m["Context"] == Uri.UnescapeDataString(p[4]) && (string)m["Name"] == Uri.UnescapeDataString(p[5])));
+            }
             switch (method + " " + route)
             {
                 case "GET users/self": return Found(users.FirstOrDefault(u => (Guid)u["Guid"] == userGuid));
@@ -172,8 +195,22 @@ namespace NoahCloudAppApi
                     return Found(roleOf == null ? null : new JObject { ["Guid"] = Guid.Empty, ["LegacyId"] = roleOf["NoahRoleId"], ["Name"] = ((NoahRole)(int)roleOf["NoahRoleId"]).ToString(), ["NoahRoleId"] = roleOf["NoahRoleId"] });
                 case "POST users":
                     return new Reply(200, NewUser((string)input["UserName"], (string)input["Initials"], (int?)input["NoahRoleId"] ?? 0, input));
+                case "GET userRoles/#":
+                    int roleId = int.Parse(p[1]);
+                    return Found(Enum.IsDefined(typeof(NoahRole), roleId) ? new JObject { ["Guid"] = Guid.Empty, ["LegacyId"] = roleId, ["Name"] = ((NoahRole)roleId).ToString(), ["NoahRoleId"] = roleId } : null);
                 case "PUT users/@":
                     return Update(users.FirstOrDefault(u => (Guid)u["Guid"] == Guid.Parse(p[1])), input);
+                case "POST users/@/metadata":
+                    if (!users.Any(u => (Guid)u["Guid"] == Guid.Parse(p[1]))) return new Reply(404);
+                    if (UserMetadata(u => (Guid)u["Guid"] == Guid.Parse(p[1]), (string)input["Context"], (string)input["Name"]) != null) return new Reply(409);
+                    input["Id"] = Guid.NewGuid();
+                    input["UserGuid"] = Guid.Parse(p[1]);
+                    userMetadata.Add(input);
+                    return new Reply(200, input);
+                case "PUT users/@/metadata/@":
+                    return Update(userMetadata.FirstOrDefault(m => (Guid)m["UserGuid"] == Guid.Parse(p[1]) && (Guid)m["Id"] == Guid.Parse(p[3])), input);
+                case "DELETE users/@/metadata/@":
+                    return new Reply(userMetadata.RemoveAll(m => (Guid)m["UserGuid"] == Guid.Parse(p[1]) && (Guid)m["Id"] == Guid.Parse(p[3])) == 0 ? 404 : 204);
 
                 case "POST patients":
                     int patientId = NewId((int?)input["LegacyId"], patients);
@@ -190,6 +227,13 @@ namespace NoahCloudAppApi
                     if (!patients.Remove(int.Parse(p[2]))) return new Reply(404);
                     foreach (int s in sessions.Where(x => (int)x.Value["PatientLegacyId"] == int.Parse(p[2])).Select(x => x.Key).ToList()) DeleteSession(s);
                     return new Reply(204);
+                case "POST patients/search":
+                    // The body is the DataTables query as a JSON string: its text in any of its columns.
+                    JObject search = JObject.Parse((string)JToken.Parse(body));
+                    string text = (string)search["search"]?["value"] ?? "";
+                    var searched = search["columns"].Select(c => (string)c["name"]).ToList();
+                    var found = patients.Values.Where(x => text.Length == 0 || searched.Any(c => ((string)x[c] ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
+                    return Page(found, (int?)search["start"] ?? 0, (int?)search["length"] ?? take);
                 case "POST patients/advancedSearch":
                     return Page(patients.Values.Where(x => Matches(x, input, "FirstName") && Matches(x, input, "LastName") && Matches(x, input, "PatientNo")), skip, take);
                 case "GET patients":
@@ -205,6 +249,15 @@ namespace NoahCloudAppApi
                     int removed = patientOf == null ? 0 : identifications.RemoveAll(i => (Guid)i["PatientGuid"] == (Guid)patientOf["Guid"] && (int)i["ManufacturerCode"] == int.Parse(p[4]) && (string)i["Identification"] == q["identification"]);
                     return new Reply(removed == 0 ? 404 : 204);
 
+                case "POST patients/@/metadata":
+                    if (!patients.Values.Any(x => (Guid)x["Guid"] == Guid.Parse(p[1]))) return new Reply(404);
+                    input["Id"] = Guid.NewGuid();
+                    input["PatientGuid"] = Guid.Parse(p[1]);
+                    patientMetadata.Add(input);
+                    return new Reply(200, input);
+                case "PUT patients/@/metadata/@":
+                    return Update(patientMetadata.FirstOrDefault(m => (Guid)m["PatientGuid"] == Guid.Parse(p[1]) && (Guid)m["Id"] == Guid.Parse(p[3])), input);
+
                 case "GET patients/legacy/#/sessions": return Page(sessions.Values.Where(x => (int)x["PatientLegacyId"] == int.Parse(p[2])), skip, take);
                 case "POST patients/legacy/#/sessions":
                     JObject owner = Get(patients, p[2]);
@@ -214,6 +267,7 @@ namespace NoahCloudAppApi
                     sessions[sessionId] = session;
                     return new Reply(200, session);
                 case "GET sessions/legacy/#": return Found(Get(sessions, p[2]));
+                case "GET sessions/@": return Found(sessions.Values.FirstOrDefault(x => (Guid)x["Guid"] == Guid.Parse(p[1])));
                 case "DELETE sessions/legacy/#": return new Reply(DeleteSession(int.Parse(p[2])) ? 204 : 404);
 
                 case "POST actions/legacy":
@@ -230,6 +284,11 @@ namespace NoahCloudAppApi
                     actions[actionId] = input;
                     return new Reply(200, input);
                 case "GET actions/legacy/#": return Found(Get(actions, p[2]));
+                case "GET actions/@": return Found(actions.Values.FirstOrDefault(x => (Guid)x["Guid"] == Guid.Parse(p[1])));
+                case "GET actions": return Page(actions.Values.Where(x => (int)x["ModuleId"] == int.Parse(q["moduleId"])), skip, take);
+                case "GET patients/legacy/#/actions":
+                    var dataTypes = (q.GetValues("dataTypes") ?? new string[0]).Select(int.Parse).ToList();
+                    return Page(actions.Values.Where(x => (int)x["PatientLegacyId"] == int.Parse(p[2]) && (dataTypes.Count == 0 || dataTypes.Contains((int)x["DataTypeCode"]))), skip, take);
                 case "PUT actions/legacy/#":
                     JObject current = Get(actions, p[2]);
                     if (current != null && HttpContextETag != null && HttpContextETag != (string)current["ETag"]) return new Reply(412);
@@ -250,6 +309,11 @@ namespace NoahCloudAppApi
                     input["CreateDate"] = input["LastModifiedDate"] = DateTime.Now;
                     previews[(int)previewOf["LegacyId"]] = input;
                     return new Reply(200, input);
+                case "PUT actions/legacy/#/actionPreview":
+                    if (!previews.TryGetValue(int.Parse(p[2]), out JObject previewToUpdate)) return new Reply(404);
+                    Reply updatedPreview = Update(previewToUpdate, input);
+                    previewToUpdate["LastModifiedDate"] = DateTime.Now;
+                    return updatedPreview;
                 case "DELETE actions/legacy/#/actionPreview": return new Reply(previews.Remove(int.Parse(p[2])) ? 204 : 404);
                 case "GET actions/actionPreviews":
                     var wanted = (q.GetValues("legacyIds") ?? new string[0]).Select(int.Parse).ToList();
@@ -269,10 +333,13 @@ namespace NoahCloudAppApi
                 case "DELETE actions/unbound/legacy/#": return new Reply(unbound.Remove(int.Parse(p[3])) ? 204 : 404);
 
                 case "GET patients/legacy/#/setups/#": return Found(Setup(p[2], p[4]));
+                case "GET patients/legacy/#/setups": return Page(setups.Where(x => (int)x["PatientLegacyId"] == int.Parse(p[2]) && (q["moduleGroup"] == null || (int)x["ModuleGroup"] == int.Parse(q["moduleGroup"]))), skip, take);
+                case "GET setups": return Page(setups.Where(x => (int)x["ModuleGroup"] == int.Parse(q["moduleGroup"])), skip, take);
                 case "POST patients/legacy/#/setups":
                     if (Get(patients, p[2]) == null) return new Reply(404);
                     if (Setup(p[2], (string)input["ModuleId"]) != null) return new Reply(409);
                     input["PatientLegacyId"] = int.Parse(p[2]);
+                    input["ModuleGroup"] = moduleGroups.TryGetValue((int)input["ModuleId"], out int group) ? group : (int)input["ModuleId"];
                     setups.Add(input);
                     return new Reply(200, input);
                 case "PUT patients/legacy/#/setups/#": return Update(Setup(p[2], p[4]), input);
@@ -312,6 +379,12 @@ namespace NoahCloudAppApi
         }
 
         static JObject Get(SortedDictionary<int, JObject> table, string id) => table.TryGetValue(int.Parse(id), out JObject o) ? o : null;
+
+        JObject UserMetadata(Func<JObject, bool> user, string context, string name)
+        {
+            JObject owner = users.FirstOrDefault(user);
+            return owner == null ? null : userMetadata.FirstOrDefault(m => (Guid)m["UserGuid"] == (Guid)owner["Guid"] && (string)m["Context"] == context && (string)m["Name"] == name);
+        }
 
         JObject Setup(string patientId, string moduleId) => setups.FirstOrDefault(s => (int)s["PatientLegacyId"] == int.Parse(patientId) && (int)s["ModuleId"] == int.Parse(moduleId));
 

@@ -1,6 +1,6 @@
 // Stand-in for the maker's cloud app REST API: the console that runs it.
-// Usage: NoahCloudAppApi.exe [--prefix http://127.0.0.1:18443/] [--client id:secret:userName]...
-//        [--manufacturer code:name]... [--fastview typeId:true|false]...
+// Usage: NoahCloudAppApi.exe [--prefix http://127.0.0.1:18443/] [--client id:secret:userName[:role]]...
+//        [--manufacturer code:name]... [--fastview typeId:true|false]... [--modulegroup moduleId:group]...
 using System;
 
 namespace NoahCloudAppApi
@@ -17,9 +17,10 @@ namespace NoahCloudAppApi
                 switch (args[i])
                 {
                     case "--prefix": prefix = args[i + 1]; break;
-                    case "--client": server.AddClient(v[0], v[1], v.Length > 2 ? v[2] : v[0]); break;
+                    case "--client": server.AddClient(v[0], v[1], v.Length > 2 ? v[2] : v[0], v.Length > 3 ? int.Parse(v[3]) : 1); break;
                     case "--manufacturer": server.AddManufacturer(int.Parse(v[0]), v[1]); break;
                     case "--fastview": server.SetFastView(int.Parse(v[0]), bool.Parse(v[1])); break;
+                    case "--modulegroup": server.SetModuleGroup(int.Parse(v[0]), int.Parse(v[1])); break;
                     default: Console.WriteLine("Unknown option " + args[i]); return 1;
                 }
             }

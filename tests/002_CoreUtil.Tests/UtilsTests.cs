@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
 using CoreHelper;
@@ -13,6 +14,14 @@ namespace CoreUtil.Tests
     /// </summary>
     public class TestHIPAALogConnector : INoah4HIPAALog
     {
+        public void HIPAALogAddRec(HIPAALogRec hlr) { }
+        public HIPAALogCapabilities HIPAALogGetCapabilties() => HIPAALogCapabilities.HIPAALOG_NONE;
+        public List<HIPAALogRec> HIPAALogGetRecords() => null;
+        public int HIPAALogDeleteRecords(DateTime priorToDate) => 0;
+        public string[] HIPAALogGetArchivedFiles() => null;
+        public List<HIPAALogRec> HIPAALogGetArchivedRecords(string archivedFile) => null;
+        public string HIPAALogBackup(string path) => null;
+        public string HIPAALogRestoreFromBackup(string path) => null;
     }
 
     public class UtilsTests

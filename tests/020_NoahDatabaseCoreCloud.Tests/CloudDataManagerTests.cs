@@ -146,6 +146,45 @@ namespace NoahDatabaseCoreCloud.Tests
         }
 
         [Fact]
+        public async Task UserRolesAreTheCloudsNoahRoles()
+        {
+            CloudDataManager manager = cloud.NewManager();
+
+            Assert.Equal(new[] { "User", "Administrator", "SuperUser" }, (await manager.GetNoah4UserRolesAsync()).Select(r => r.Name));
+            Assert.Equal(1, (await manager.GetNoah4UserRoleAsync(1)).Rights);
+            Assert.Null(await manager.GetNoah4UserRoleAsync(9));
+        }
+
+        [Fact]
+        public async Task PatientsAreSearchedInTheNamedColumnsAndCounted()
+        {
+            CloudDataManager manager = cloud.NewManager();
+            await NewPatientAsync("Q-1", "Quist", "Quist");
+            await NewPatientAsync("Q-2", "Eva", "Quist");
+
+            int? total = null;
+            var all = manager.GetNoah4Patients(new NoahSystemCS_SharedLib.Noah4GetPatients { SearchText = "quist" }, ref total);
+            Assert.Equal(2, total);
+            Assert.Equal(2, all.Length);
+            var byFirstName = manager.GetNoah4Patients(new NoahSystemCS_SharedLib.Noah4GetPatients { SearchText = "quist", SearchColumns = new[] { NoahDataObjects.Patient.colFIRST_NAME } }, ref total);
+            Assert.Equal("Q-1", byFirstName.Single().PatientNo);
+            Assert.Equal(2, await manager.GetNoah4PatientsCountAsync(new NoahSystemCS_SharedLib.Noah4GetPatients { SearchText = "Quist" }));
+            Assert.True(await manager.GetNoah4PatientsCountAsync(null) >= 2);
+        }
+
+        [Fact]
+        public async Task TheBusinessSystemsPatientIdIsSetOnlyForAPatientThatExists()
+        {
+            CloudDataManager manager = cloud.NewManager();
+            Patient patient = await NewPatientAsync("B-1", "Bo", "Bes");
+
+            Assert.Equal(patient.LegacyId, await manager.UpdatePatientIdBackEndSystemPatientIdAsync(patient.LegacyId, "BES-1"));
+            Assert.Equal(patient.LegacyId, await manager.UpdatePatientIdBackEndSystemPatientIdAsync(patient.LegacyId, "BES-2"));
+            Assert.Equal("BES-2", (await cloud.NewWrapper().ApiClient.PatientMetadatasLegacyGetByContextAndNameAsync(patient.LegacyId, "WSI", "BackEndSystemPatientId")).Value);
+            Assert.Equal(0, await manager.UpdatePatientIdBackEndSystemPatientIdAsync(99999, "BES-3"));
+        }
+
+        [Fact]
         public async Task FastViewsEnabledIsAskedOnceUntilCleared()
         {
             CloudDataManager manager = cloud.NewManager();

@@ -45,6 +45,38 @@ namespace NoahServerCore.Tests
         }
 
         [Fact]
+        public void TheDataManagerComesFromTheCloudSettingsAndAFailedSignInIsTheStartupResult()
+        {
+            using( new StorageFolder() )
+            using( var cloud = new NoahCloudAppApi.CloudApiServer() )
+            {
+                cloud.AddClient( "NoahDatabaseCoreCloud", "right-secret", "server" );
+                cloud.Start( "http://127.0.0.1:18445/" );
+                var settings = CoreUtil.ServerSettings.Instance;
+                var withoutCloud = new ServerManagerIF();
+                Assert.Null( withoutCloud.NoahDataManager );
+                withoutCloud.Dispose();
+
+                settings.ResourceServerBaseAddres = settings.AuthorizeServerBaseAddress = "http://127.0.0.1:18445";
+                settings.LocalAuthorizeServerKey = "wrong-secret";
+                try
+                {
+                    var serverManager = new ServerManagerIF();
+                    CResult result;
+                    serverManager.GetStartupResult( out result );
+                    Assert.False( result.Succeeded );
+                    Assert.StartsWith( "Data manager:", result.Message );
+                    Assert.IsType<NoahDatabaseCoreCloud.NoahDatabaseCoreCloud>( serverManager.NoahDataManager );
+                    serverManager.Dispose();
+                }
+                finally
+                {
+                    settings.ResourceServerBaseAddres = settings.AuthorizeServerBaseAddress = settings.LocalAuthorizeServerKey = null;
+                }
+            }
+        }
+
+        [Fact]
         public void MissingStorageIsTheStartupResultAndClosingIsAnnounced()
         {
             using( new StorageFolder( withShippedStorage: false ) )

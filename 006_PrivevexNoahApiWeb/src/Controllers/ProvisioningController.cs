@@ -2,6 +2,8 @@ using Privevex.Noah.Common;
 using Privevex.Noah.Interface;
 using Privevex.Noah.Public.Model;
 using System;
+using System.Net;
+using Privevex.Noah.Api.Web.Business;
 using System.Net.Http;
 using System.Web.Http;
 
@@ -22,6 +24,18 @@ namespace Privevex.Noah.Api.Web.Controllers
         /// </summary>
         public ProvisioningController(IBusinessManager businessManager)
         {
+            _businessManager = businessManager;
+        }
+
+        private IRemoteHostProvisioning Provisioning
+        {
+            get
+            {
+                var provisioning = _businessManager as IRemoteHostProvisioning;
+                if (provisioning == null)
+                    throw new NoahException("The business manager provisions no remote hosts.");
+                return provisioning;
+            }
         }
 
         /// <summary>
@@ -31,7 +45,10 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public RemoteHostConfig Get(System.Guid id)
         {
-            return null;
+            RemoteHostConfig config = Provisioning.GetRemoteHostConfig(id);
+            if (config == null)
+                throw new HttpResponseException(HttpStatusCode.NotFound);
+            return config;
         }
 
         /// <summary>
@@ -41,7 +58,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public HttpResponseMessage Post(NewRemoteHostRequest request)
         {
-            return null;
+            RemoteHostConfiguration config = Provisioning.NewRemoteHostConfig(request);
+            return Request.CreateResponse(HttpStatusCode.Created, new RemoteHostConfig { RemoteHostID = config.RemoteHostID, Name = config.Name });
         }
 
         /// <summary>
@@ -51,6 +69,8 @@ namespace Privevex.Noah.Api.Web.Controllers
         [FctVersion(Version = "1.0")]
         public void Delete(string idG)
         {
+            if (!Provisioning.DeleteRemoteHostConfig(Guid.Parse(idG)))
+                throw new HttpResponseException(HttpStatusCode.NotFound);
         }
     }
 }

@@ -13,6 +13,8 @@ namespace Privevex.Noah.Api.Web.Helper
     {
         private static void AddAPIVersionHeader(HttpRequestMessage request, string remoteHostAPIVersion)
         {
+            if (!request.Headers.Contains(VersionHeader))
+                request.Headers.Add(VersionHeader, remoteHostAPIVersion);
         }
 
         public static IdentityContext CheckVersionGetContext(HttpRequestMessage request, string userName, string callingFct)

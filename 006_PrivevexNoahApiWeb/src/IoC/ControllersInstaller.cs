@@ -1,16 +1,18 @@
 using System.Web.Http.Controllers;
+using System.IO;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
+using Privevex.Noah.Api.Web.Business;
 using Privevex.Noah.Api.Web.Models;
 
 namespace Privevex.Noah.Api.Web.IoC
 {
     /// <summary>
-    /// The controllers, one per request, and the user manager sign-in uses. The business manager
-    /// (IBusinessManager) comes from an installer of the assembly that holds the data.
+    /// The controllers, one per request, and the user manager sign-in uses (the app's own users,
+    /// ApplicationUserStore). The business manager (IBusinessManager) comes from BusinessManagerInstaller.
     /// </summary>
     public class ControllersInstaller : IWindsorInstaller
     {
@@ -19,7 +21,7 @@ namespace Privevex.Noah.Api.Web.IoC
             container.Register(Classes.FromThisAssembly().BasedOn<IHttpController>().LifestyleTransient());
 
             container.Register(Component.For<UserManager<ApplicationUser>>()
-                .UsingFactoryMethod(() => new UserManager<ApplicationUser>(new UserStore<ApplicationUser>()))
+                .UsingFactoryMethod(() => new UserManager<ApplicationUser>(new ApplicationUserStore(Path.Combine(BusinessManager.AppDataFolder, "Users.json"))))
                 .Named("DefaultUserManager")
                 .LifestyleSingleton()
                 .IsFallback());

@@ -11,14 +11,14 @@ namespace NoahDatabaseCoreCloud.Helpers
         #region ToBase64
         internal static string ConvertToBase64String(byte[] bytes)
         {
-            return null;
+            return System.Convert.ToBase64String(bytes);
         }
         #endregion
 
         #region FromBase64
         internal static byte[] ConvertFromBase64String(string base64String)
         {
-           return null;
+           return System.Convert.FromBase64String(base64String);
         }
         #endregion
 
@@ -28,14 +28,21 @@ namespace NoahDatabaseCoreCloud.Helpers
         /// </summary>
         internal static object StringToObject(string base64String)
         {
-            return null;
+            using (var stream = new System.IO.MemoryStream(ConvertFromBase64String(base64String)))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
         }
         #endregion
 
         #region ToBase64_Serialize
         internal static string ObjectToString(object obj)
         {
-            return null;
+            using (var stream = new System.IO.MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, obj);
+                return ConvertToBase64String(stream.ToArray());
+            }
         }
         #endregion
 
@@ -44,7 +51,10 @@ namespace NoahDatabaseCoreCloud.Helpers
         /// </summary>
         internal static XDocument ConvertBytesToXML(byte[] data)
         {
-            return null;
+            using (var stream = new System.IO.MemoryStream(data))
+            {
+                return XDocument.Load(stream);
+            }
         }
     }
 }

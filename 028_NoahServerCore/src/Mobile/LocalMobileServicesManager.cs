@@ -28,6 +28,7 @@ namespace NoahServerCore.Mobile
 		/// </summary>
 		internal const string ServerManagerKey = "NoahServerCore.ServerManager";
 		private const string HostKey = "NoahServerCore.MobileServicesHost";
+		internal const string InvokerKey = "NoahServerCore.DataManagerInvoker";
 
 		/// <summary>
 		/// The host's assembly (this one) with the server's configuration file, in a child domain
@@ -69,6 +70,7 @@ namespace NoahServerCore.Mobile
 			}
 			ServerCore core = ServerCore.Current;
 			childDomain.SetData(ServerManagerKey, core != null ? core.ServerManager : null);
+			childDomain.SetData(InvokerKey, new DataManagerInvoker());
 			childDomain.DoCallBack(DoStart);
 		}
 

@@ -50,6 +50,12 @@ namespace NoahServerCore.Mobile
     public const string PROVISIONINGSERVICEADDRESS = "ProvisioningServiceAddress";
 
     /// <summary>
+    /// The settings' keys of the user this server signs in as at the provisioning service.
+    /// </summary>
+    public const string PROVISIONINGSERVICEUSERNAME = "ProvisioningServiceUserName";
+    public const string PROVISIONINGSERVICEPASSWORD = "ProvisioningServicePassword";
+
+    /// <summary>
     /// A message of the queue: its Label says what it asks (a connect, diagnostics, or a member of
     /// the server's data manager to invoke), its properties name the remote host, the member and
     /// the diagnostics; the arguments are its body (a JSON array). The answer goes to the queue
@@ -425,8 +431,27 @@ namespace NoahServerCore.Mobile
 
     private void InvokeMember(Assembly assembly, string typeName, string memberName, object[] arguments)
     {
+      string error;
+      // in the host's child domain the data manager is a proxy, and its Task members and data
+      // objects do not cross the domain: the server's domain invokes and answers with JSON
+      var invoker = AppDomain.CurrentDomain.GetData(LocalMobileServicesManager.InvokerKey) as DataManagerInvoker;
+      if (ServerCore.Current == null && invoker != null)
+      {
+        string json = invoker.Invoke(typeName, memberName, JsonConvert.SerializeObject(arguments), out error);
+        SendAnswer(_request, json == null ? null : JToken.Parse(json), error);
+        return;
+      }
+      object result = InvokeOnDataManager(assembly, typeName, memberName, arguments, out error);
+      SendAnswer(_request, result, error);
+    }
+
+    /// <summary>
+    /// The member's result as data contracts, or null and the error.
+    /// </summary>
+    internal static object InvokeOnDataManager(Assembly assembly, string typeName, string memberName, object[] arguments, out string error)
+    {
       object result = null;
-      string error = null;
+      error = null;
       try
       {
         Type type = assembly.GetType(typeName, true);
@@ -435,17 +460,34 @@ namespace NoahServerCore.Mobile
         object target = serverManager != null ? serverManager.NoahDataManager : null;
         if (target == null)
           throw new InvalidOperationException("The server has no data manager.");
-        MethodInfo method = type.GetMethods().FirstOrDefault(m => m.Name == memberName && m.GetParameters().Length == arguments.Length);
+        // of the overloads with as many parameters, the first that the arguments convert to
+        MethodInfo method = null;
+        ParameterInfo[] parameters = null;
+        object[] values = null;
+        foreach (MethodInfo candidate in type.GetMethods().Where(m => m.Name == memberName && m.GetParameters().Length == arguments.Length))
+        {
+          method = candidate;
+          parameters = candidate.GetParameters();
+          values = new object[parameters.Length];
+          try
+          {
+            for (int i = 0; i < parameters.Length; i++)
+            {
+              Type parameterType = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
+              var token = arguments[i] as JToken;
+              values[i] = token != null ? token.ToObject(parameterType) : arguments[i];
+            }
+            break;
+          }
+          catch (Exception ex) when (ex is JsonException || ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
+          {
+            values = null;
+          }
+        }
         if (method == null)
           throw new MissingMethodException(typeName, memberName);
-        ParameterInfo[] parameters = method.GetParameters();
-        var values = new object[parameters.Length];
-        for (int i = 0; i < parameters.Length; i++)
-        {
-          Type parameterType = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
-          var token = arguments[i] as JToken;
-          values[i] = token != null ? token.ToObject(parameterType) : arguments[i];
-        }
+        if (values == null)
+          throw new ArgumentException("The arguments do not fit " + memberName + ".");
         result = method.Invoke(target, values);
         var task = result as System.Threading.Tasks.Task;
         if (task != null)
@@ -456,7 +498,7 @@ namespace NoahServerCore.Mobile
         else if (method.ReturnType == typeof(void))
         {
           // a member that answers through its out parameters: their values
-          result = parameters.Where(pi => pi.IsOut).Select(pi => ToDataContract(values[pi.Position])).ToList();
+          result = parameters.Where(pi => pi.IsOut || pi.ParameterType.IsByRef).Select(pi => ToDataContract(values[pi.Position])).ToList();
         }
         result = ToDataContract(result);
       }
@@ -472,7 +514,7 @@ namespace NoahServerCore.Mobile
       {
         error = ex.Message;
       }
-      SendAnswer(_request, result, error);
+      return result;
     }
     
     private List<HealthInfo> RunProbes()
@@ -593,12 +635,14 @@ namespace NoahServerCore.Mobile
 
     static ProvisioningClient NewProvisioningClient()
     {
-      string address = null;
+      string address = null, userName = null, password = null;
       try
       {
         var settings = new Privevex.Utility.SettingsCollection();
         settings.Load(Path.Combine(CoreUtil.ServerSettings.Instance.SettingsPath, CoreUtil.ServerSettings.Instance.SettingsFileName));
         address = settings.Read(PROVISIONINGSERVICEADDRESS, null) as string;
+        userName = settings.Read(PROVISIONINGSERVICEUSERNAME, null) as string;
+        password = settings.Read(PROVISIONINGSERVICEPASSWORD, null) as string;
       }
       catch (Exception ex)
       {
@@ -606,7 +650,7 @@ namespace NoahServerCore.Mobile
       }
       if (string.IsNullOrEmpty(address))
         return null;
-	    return new ProvisioningClient(new Uri(address.EndsWith("/") ? address : address + "/"));
+	    return new ProvisioningClient(new Uri(address.EndsWith("/") ? address : address + "/"), userName, password);
     }
 
     private static void RemoveQueueAtServiceBus(ConnectionKeys keys, Guid remoteId)

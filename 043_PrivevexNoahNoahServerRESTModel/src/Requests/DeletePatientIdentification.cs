@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTModel.Requests
     /// </summary>
     public class DeletePatientIdentification
     {
+        public int ManufacturerID { get; set; }
+
+        public string Identification { get; set; }
     }
 }

@@ -5,5 +5,7 @@ namespace Privevex.Noah.NoahServerRESTModel.Requests
     /// </summary>
     public class PutUnboundAction
     {
+        public byte[] PublicData { get; set; }
+        public byte[] PrivateData { get; set; }
     }
 }

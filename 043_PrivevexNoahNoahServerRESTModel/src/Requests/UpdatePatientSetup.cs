@@ -5,5 +5,6 @@ namespace Privevex.Noah.NoahServerRESTModel.Requests
     /// </summary>
     public class UpdatePatientSetup
     {
+        public byte[] SetupData { get; set; }
     }
 }

@@ -5,5 +5,7 @@ namespace Privevex.Noah.NoahServerRESTModel.Responses
     /// </summary>
     public class GetActionDataResult
     {
+        public byte[] PublicData { get; set; }
+        public byte[] PrivateData { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Privevex.Noah.NoahServerRESTModel.Responses
 {
     /// <summary>
@@ -5,5 +7,14 @@ namespace Privevex.Noah.NoahServerRESTModel.Responses
     /// </summary>
     public class GetHIPAALogsResponse
     {
+        /// <summary>
+        /// The records of the page asked for.
+        /// </summary>
+        public List<HIPAALogRecord> Records { get; set; }
+
+        /// <summary>
+        /// How many records the filter matches, on all pages.
+        /// </summary>
+        public int TotalCount { get; set; }
     }
 }

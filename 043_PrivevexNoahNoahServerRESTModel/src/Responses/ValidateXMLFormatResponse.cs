@@ -5,5 +5,7 @@ namespace Privevex.Noah.NoahServerRESTModel.Responses
     /// </summary>
     public class ValidateXMLFormatResponse
     {
+        public bool IsValid { get; set; }
+        public string[] Errors { get; set; }
     }
 }

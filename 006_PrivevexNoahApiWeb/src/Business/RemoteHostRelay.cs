@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Concurrent;
+using Microsoft.ServiceBus;
+using Microsoft.ServiceBus.Messaging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Privevex.Noah.Common;
+using log4net;
+
+namespace Privevex.Noah.Api.Web.Business
+{
+    /// <summary>
+    /// Asks a remote host (a Noah server's mobile services host) through its queue at the Service Bus:
+    /// a message labelled Invoke names a member of the server's data manager (property Member) and
+    /// carries its arguments as a JSON array; the answer comes to a queue of our own (ReplyTo),
+    /// correlated by the message id, with an Error property when it failed. A remote host serves
+    /// only after a Connect.
+    /// </summary>
+    public class RemoteHostRelay
+    {
+        private static readonly ILog log = LogManager.GetLogger(typeof(RemoteHostRelay));
+
+        public const string ConnectLabel = "Connect";
+        public const string InvokeLabel = "Invoke";
+        public const string RemoteHostIdProperty = "RemoteHostId";
+        public const string MemberProperty = "Member";
+        public const string ErrorProperty = "Error";
+
+        private readonly TimeSpan _answerTimeout;
+        private readonly ConcurrentDictionary<Guid, bool> _connected = new ConcurrentDictionary<Guid, bool>();
+
+        public RemoteHostRelay(TimeSpan answerTimeout)
+        {
+            _answerTimeout = answerTimeout;
+        }
+
+        /// <summary>
+        /// The member's result (JSON), or a NoahException with the remote host's error.
+        /// </summary>
+        public JToken Invoke(RemoteHostConfiguration host, string member, params object[] arguments)
+        {
+            if (!_connected.ContainsKey(host.RemoteHostID))
+            {
+                Send(host, ConnectLabel, null, null);
+                _connected[host.RemoteHostID] = true;
+            }
+            return Send(host, InvokeLabel, member, JsonConvert.SerializeObject(arguments));
+        }
+
+        private JToken Send(RemoteHostConfiguration host, string label, string member, string body)
+        {
+            Uri address = ServiceBusEnvironment.CreateServiceUri("sb", host.SbName, string.Empty);
+            TokenProvider tokenProvider = TokenProvider.CreateSharedAccessSignatureTokenProvider(host.SbQueueName, host.QueueKey);
+            var namespaceManager = new NamespaceManager(address, tokenProvider);
+            string replyTo = "reply-" + Guid.NewGuid().ToString("N");
+            namespaceManager.CreateQueue(new QueueDescription(replyTo));
+            try
+            {
+                MessagingFactory factory = MessagingFactory.Create(address, tokenProvider);
+                var request = new BrokeredMessage(body) { Label = label, ReplyTo = replyTo };
+                request.Properties[RemoteHostIdProperty] = host.RemoteHostID.ToString();
+                if (member != null)
+                    request.Properties[MemberProperty] = member;
+                try
+                {
+                    factory.CreateQueueClient(host.QueueName).Send(request);
+                }
+                catch (MessagingEntityNotFoundException)
+                {
+                    _connected.TryRemove(host.RemoteHostID, out bool _);
+                    throw new NoahException("The remote host " + host.RemoteHostID + " is not online.");
+                }
+                QueueClient answers = factory.CreateQueueClient(replyTo);
+                DateTime until = DateTime.UtcNow + _answerTimeout;
+                while (DateTime.UtcNow < until)
+                {
+                    BrokeredMessage answer = answers.Receive(until - DateTime.UtcNow);
+                    if (answer == null || answer.CorrelationId != request.MessageId)
+                        continue;
+                    object error;
+                    if (answer.Properties.TryGetValue(ErrorProperty, out error))
+                        throw new NoahException(member + ": " + error);
+                    string json = answer.GetBody<string>();
+                    return string.IsNullOrEmpty(json) ? null : JToken.Parse(json);
+                }
+                log.WarnFormat("RemoteHostRelay: no answer from remote host {0} to {1} {2}", host.RemoteHostID, label, member);
+                _connected.TryRemove(host.RemoteHostID, out bool _);
+                throw new NoahException("The remote host " + host.RemoteHostID + " did not answer.");
+            }
+            finally
+            {
+                namespaceManager.DeleteQueue(replyTo);
+            }
+        }
+    }
+}
