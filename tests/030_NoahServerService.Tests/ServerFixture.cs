@@ -39,6 +39,8 @@ namespace NoahServerService.Tests
             CopyStorage( Dir );
             Environment.CurrentDirectory = Dir;
             ServerPrefs.ServerPortNumber = Port;
+            // The server settings are read once a process: each fixture's server reads its own.
+            typeof( CoreUtil.ServerSettings ).GetField( "instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static ).SetValue( null, null );
 
             host = new ServerHost( IntPtr.Zero );
             Client = new HttpClient { BaseAddress = new Uri( "http://localhost:" + Port + "/" ) };

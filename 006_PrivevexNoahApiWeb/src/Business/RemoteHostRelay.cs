@@ -14,7 +14,8 @@ namespace Privevex.Noah.Api.Web.Business
     /// a message labelled Invoke names a member of the server's data manager (property Member) and
     /// carries its arguments as a JSON array; the answer comes to a queue of our own (ReplyTo),
     /// correlated by the message id, with an Error property when it failed. A remote host serves
-    /// only after a Connect.
+    /// only a connected user, who stays connected for its time to live (whole minutes) after each
+    /// call: after a minute without an exchange the relay connects again.
     /// </summary>
     public class RemoteHostRelay
     {
@@ -27,7 +28,8 @@ namespace Privevex.Noah.Api.Web.Business
         public const string ErrorProperty = "Error";
 
         private readonly TimeSpan _answerTimeout;
-        private readonly ConcurrentDictionary<Guid, bool> _connected = new ConcurrentDictionary<Guid, bool>();
+        private static readonly TimeSpan ConnectAgainAfter = TimeSpan.FromMinutes(1);
+        private readonly ConcurrentDictionary<Guid, DateTime> _lastExchange = new ConcurrentDictionary<Guid, DateTime>();
 
         public RemoteHostRelay(TimeSpan answerTimeout)
         {
@@ -39,11 +41,9 @@ namespace Privevex.Noah.Api.Web.Business
         /// </summary>
         public JToken Invoke(RemoteHostConfiguration host, string member, params object[] arguments)
         {
-            if (!_connected.ContainsKey(host.RemoteHostID))
-            {
+            DateTime last;
+            if (!_lastExchange.TryGetValue(host.RemoteHostID, out last) || DateTime.UtcNow - last > ConnectAgainAfter)
                 Send(host, ConnectLabel, null, null);
-                _connected[host.RemoteHostID] = true;
-            }
             return Send(host, InvokeLabel, member, JsonConvert.SerializeObject(arguments));
         }
 
@@ -67,7 +67,6 @@ namespace Privevex.Noah.Api.Web.Business
                 }
                 catch (MessagingEntityNotFoundException)
                 {
-                    _connected.TryRemove(host.RemoteHostID, out bool _);
                     throw new NoahException("The remote host " + host.RemoteHostID + " is not online.");
                 }
                 QueueClient answers = factory.CreateQueueClient(replyTo);
@@ -77,6 +76,7 @@ namespace Privevex.Noah.Api.Web.Business
                     BrokeredMessage answer = answers.Receive(until - DateTime.UtcNow);
                     if (answer == null || answer.CorrelationId != request.MessageId)
                         continue;
+                    _lastExchange[host.RemoteHostID] = DateTime.UtcNow;
                     object error;
                     if (answer.Properties.TryGetValue(ErrorProperty, out error))
                         throw new NoahException(member + ": " + error);
@@ -84,7 +84,6 @@ namespace Privevex.Noah.Api.Web.Business
                     return string.IsNullOrEmpty(json) ? null : JToken.Parse(json);
                 }
                 log.WarnFormat("RemoteHostRelay: no answer from remote host {0} to {1} {2}", host.RemoteHostID, label, member);
-                _connected.TryRemove(host.RemoteHostID, out bool _);
                 throw new NoahException("The remote host " + host.RemoteHostID + " did not answer.");
             }
             finally
