@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 using Privevex.Noah;
@@ -167,7 +168,31 @@ namespace MigrateToNoah4_4PrintCfg
         private static void Migrate()
         {
             ServicesRunning();
+            Server = CreateServer();
             Migrate(new BusinessAPI(Server));
+        }
+
+        /// <summary>
+        /// The business server is stopped, so its handler of the business API's requests runs in
+        /// this process, over the database interface that the server's settings (in the working
+        /// directory) name: the assembly ManagedDatabaseInterface, its data manager signed in at
+        /// the settings' cloud addresses as the server signs in.
+        /// </summary>
+        internal static NoahDataWrapperHandler CreateServer()
+        {
+            CoreUtil.ServerSettings settings = CoreUtil.ServerSettings.Instance;
+            Assembly dbInterface = Assembly.LoadFrom(settings.ManagedDatabaseInterface);
+            Type dataManagerType = dbInterface.GetType(typeof(NoahDatabaseCoreCloud.NoahDatabaseCoreCloud).FullName, true);
+            Uri api = new Uri(settings.ResourceServerBaseAddres);
+            Uri idp = new Uri(settings.AuthorizeServerBaseAddress);
+            NoahDatabaseCoreCloud.NoahDatabaseCoreCloud dataManager = (NoahDatabaseCoreCloud.NoahDatabaseCoreCloud)Activator.CreateInstance(dataManagerType,
+                api.GetLeftPart(UriPartial.Scheme) + api.Host, api.Port, settings.LocalAuthorizeServerKey ?? "", idp.GetLeftPart(UriPartial.Scheme) + idp.Host, idp.Port);
+            dataManager.ConnectAsync().GetAwaiter().GetResult();
+            Log("database interface {0}", settings.ManagedDatabaseInterface);
+
+            NoahServerCore.ConnectionManager connections = new NoahServerCore.ConnectionManager();
+            NoahServerCore.NoahServerSideManager handler = new NoahServerCore.NoahServerSideManager(dataManager, connections, new NoahServerCore.NotificationManager(connections));
+            return (ref object noahDataWrapper) => handler.HandleNoahDataWrapper(ref noahDataWrapper, Guid.Empty);
         }
 
         /// <summary>

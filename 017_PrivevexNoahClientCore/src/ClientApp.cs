@@ -24,6 +24,8 @@ namespace Privevex.Noah.ClientCore
                 return false;
 
             Global.g_Root = root;
+            // A server not reached now is connected on a later ping.
+            root.Connect();
             root.PingTimerEnable(true);
 
             ncIF = m_Client;
@@ -36,6 +38,7 @@ namespace Privevex.Noah.ClientCore
         public void Stop()
         {
             if (Global.g_Root != null) Global.g_Root.PingTimerEnable(false);
+            if (Global.g_Root != null) Global.g_Root.Disconnect();
             Global.g_Root = null;
             log4net.l.log.Info("ClientApp.Stop()");
         }

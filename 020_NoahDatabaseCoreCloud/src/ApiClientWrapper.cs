@@ -430,6 +430,54 @@ namespace NoahDatabaseCoreCloud
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<Action> ActionArchivePostCreateLegacyAsync(int legacyActionId, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(ActionArchivePostCreateLegacyAsync));
+
+            return await client.ActionArchivePostCreateLegacyAsync(legacyActionId, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<PagedCollectionOfAction> ActionArchivesGetPagedAsync(int legacyActionId, int skip, int take)
+        {
+            TADProxy.WriteDebugFile(nameof(ActionArchivesGetPagedAsync));
+
+            return await client.ActionArchivesGetPagedAsync(legacyActionId, skip, take);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task ActionArchivesDeleteByLegacyIdAsync(int legacyActionId, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(ActionArchivesDeleteByLegacyIdAsync));
+
+            await client.ActionArchivesDeleteByLegacyIdAsync(legacyActionId, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<UnBoundAction> UnBoundActionArchivePostCreateLegacyAsync(int legacyUnBoundActionId, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(UnBoundActionArchivePostCreateLegacyAsync));
+
+            return await client.UnBoundActionArchivePostCreateLegacyAsync(legacyUnBoundActionId, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<PagedCollectionOfUnBoundAction> UnBoundActionArchivesGetPagedAsync(int legacyUnBoundActionId, int skip, int take)
+        {
+            TADProxy.WriteDebugFile(nameof(UnBoundActionArchivesGetPagedAsync));
+
+            return await client.UnBoundActionArchivesGetPagedAsync(legacyUnBoundActionId, skip, take);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task UnBoundActionArchivesDeleteByLegacyIdAsync(int legacyUnBoundActionId, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(UnBoundActionArchivesDeleteByLegacyIdAsync));
+
+            await client.UnBoundActionArchivesDeleteByLegacyIdAsync(legacyUnBoundActionId, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public async Task PatientIdentificationsDeleteByLegacyIdAndManufacturerCodeAsync(int legacyPatientId, int manufacturerCode, string identification, string x_Correlation_ID = "")
         {
             TADProxy.WriteDebugFile(nameof(PatientIdentificationsDeleteByLegacyIdAndManufacturerCodeAsync));
@@ -647,6 +695,118 @@ namespace NoahDatabaseCoreCloud
             TADProxy.WriteDebugFile(nameof(FastViewConfigurationGetByTypeIdAsync));
 
             return await client.FastViewConfigurationGetByTypeIdAsync(fastViewTypeId);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<PagedCollectionOfManufacturerSetup> ManufacturerSetupsGetPagedByManufacturerCodeAndKeysAsync(int code, IEnumerable<string> keys)
+        {
+            TADProxy.WriteDebugFile(nameof(ManufacturerSetupsGetPagedByManufacturerCodeAndKeysAsync));
+
+            return await client.ManufacturerSetupsGetPagedAsync(code, keys);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<string[]> ManufacturerSetupsKeysGetByCodeAsync(int code)
+        {
+            TADProxy.WriteDebugFile(nameof(ManufacturerSetupsKeysGetByCodeAsync));
+
+            return await client.ManufacturerSetupsKeysGetByCodeAsync(code);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<PagedCollectionOfAppPermission> AppPermissionsGetPagedAsync(int skip, int take)
+        {
+            TADProxy.WriteDebugFile(nameof(AppPermissionsGetPagedAsync));
+
+            return await client.AppPermissionsGetPagedAsync(skip, take);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task AppPermissionDeleteByLegacyIdAsync(int legacyId, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(AppPermissionDeleteByLegacyIdAsync));
+
+            await client.AppPermissionDeleteByLegacyIdAsync(legacyId, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<int> NoahGlobalSettingsVersionGetAsync()
+        {
+            TADProxy.WriteDebugFile(nameof(NoahGlobalSettingsVersionGetAsync));
+
+            return await client.NoahGlobalSettingsVersionGetAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<VersionInfo> GetCloudVersionInfoAsync()
+        {
+            TADProxy.WriteDebugFile(nameof(GetCloudVersionInfoAsync));
+
+            return await client.VersionGetAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<NoahBlobSizeLimits> NoahBlobSizeLimitsGetAsync()
+        {
+            TADProxy.WriteDebugFile(nameof(NoahBlobSizeLimitsGetAsync));
+
+            return await client.NoahBlobSizeLimitsGetAsync();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<Metadata> MetadataGetByIdAsync(Guid id)
+        {
+            TADProxy.WriteDebugFile(nameof(MetadataGetByIdAsync));
+
+            return await client.MetadataGetByIdAsync(id);
+        }
+
+        /// <summary>
+        /// The portals of the cloud; none is an empty collection.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<ICollection<PortalInfo>> PortalInfosGetAsync()
+        {
+            TADProxy.WriteDebugFile(nameof(PortalInfosGetAsync));
+
+            var portals = await client.PortalsGetAsync() ?? new List<Portal>();
+            return portals.ConvertAll(p => new PortalInfo { Name = p.Name, Url = p.Url });
+        }
+
+        /// <summary>
+        /// The latest file of the type (Noah JSON or Noah DTA), or null.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahGlobalFiles> GetLatestNoahGlobalFilesAsync(NoahGlobalFilesType fileType)
+        {
+            TADProxy.WriteDebugFile(nameof(GetLatestNoahGlobalFilesAsync));
+
+            NoahGlobalFile file = await client.NoahGlobalFileGetLatestAsync((int)fileType);
+            return file == null ? null : new NoahGlobalFiles { FileType = fileType, Version = file.Version, Data = file.Data };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<ActivityLogRecord> ActivityLogsPostCreateAsync(ActivityLogRecord logRequest, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(ActivityLogsPostCreateAsync));
+
+            return await client.ActivityLogsPostCreateAsync(logRequest, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task<Noah.Cloud.App.Public.Model.Events.EventSubscription> EventSubscriptionsPostCreateAsync(Noah.Cloud.App.Public.Model.Events.CreateEventSubscriptionRequest data, string x_Correlation_ID = "")
+        {
+            TADProxy.WriteDebugFile(nameof(EventSubscriptionsPostCreateAsync));
+
+            return await client.EventSubscriptionsPostCreateAsync(data, x_Correlation_ID);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public async Task LogOffOnThisDeviceAsync()
+        {
+            TADProxy.WriteDebugFile(nameof(LogOffOnThisDeviceAsync));
+
+            await client.LogOffOnThisDeviceAsync();
         }
 
     }

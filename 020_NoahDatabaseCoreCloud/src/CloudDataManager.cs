@@ -681,14 +681,24 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int> SetPreferenceAsync(int id, byte[] vaPreference, bool bAllowUpdate)
         {
-
-            return 0;
+            // A preference is tenant metadata of its own context; one that is set already is
+            // changed only when the caller allows the update.
+            Metadata existing = await GetTenantSettingAsync(PreferencesContext, id.ToString());
+            if (existing != null && !bAllowUpdate)
+            {
+                throw new interop.NoahErrorDef.NoahDatabaseWriteErrorException();
+            }
+            await PutTenantSettingAsync(PreferencesContext, id.ToString(), Convert.ToBase64String(vaPreference ?? new byte[0]));
+            Metadata stored = await GetTenantSettingAsync(PreferencesContext, id.ToString());
+            cache.EventOriginCache.InsertOrUpdate(existing != null ? EventOriginsCacheKey.PreferenceUpdated : EventOriginsCacheKey.PreferenceCreated, stored.Id);
+            return id;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<byte[]> GetPreferenceAsync(int id)
         {
-            return null;
+            Metadata preference = await GetTenantSettingAsync(PreferencesContext, id.ToString());
+            return preference == null ? null : Convert.FromBase64String(preference.Value ?? "");
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int[]> GetActionIDsWithFastViewAsync(int[] actionIds)
@@ -802,6 +812,62 @@ namespace NoahDatabaseCoreCloud
         internal async Task<int[]> GetUnBoundActionReferencesAsync(int lActionID)
         {
             return (await client.UnBoundActionGetByLegacyIdOnlyAsync(lActionID))?.References?.ToArray();
+        }
+
+        /// <summary>
+        /// Keeps a copy of the action as it is now among its archived actions; answers the copy.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.Action> ArchiveActionAsync(int lActionID)
+        {
+            return ToAction(await client.ActionArchivePostCreateLegacyAsync(lActionID, Guid.NewGuid().ToString()));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.Action[]> GetArchivedActionsAsync(int lActionID)
+        {
+            var actions = new List<Noah.Cloud.App.Public.Model.Action>();
+            PagedCollectionOfAction page;
+            do
+            {
+                page = await client.ActionArchivesGetPagedAsync(lActionID, actions.Count, defaultFetchPerCall);
+                actions.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            return actions.Select(ToAction).ToArray();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task DeleteArchivedActionsAsync(int lActionID)
+        {
+            await client.ActionArchivesDeleteByLegacyIdAsync(lActionID, Guid.NewGuid().ToString());
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.UnBoundAction> ArchiveUnBoundActionAsync(int lActionID)
+        {
+            Noah.Cloud.App.Public.Model.UnBoundAction archived = await client.UnBoundActionArchivePostCreateLegacyAsync(lActionID, Guid.NewGuid().ToString());
+            return new NoahDataObjects.UnBoundAction { ActionID = archived.LegacyId };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task<NoahDataObjects.UnBoundAction[]> GetArchivedUnBoundActionsAsync(int lActionID)
+        {
+            var actions = new List<Noah.Cloud.App.Public.Model.UnBoundAction>();
+            PagedCollectionOfUnBoundAction page;
+            do
+            {
+                page = await client.UnBoundActionArchivesGetPagedAsync(lActionID, actions.Count, defaultFetchPerCall);
+                actions.AddRange(page.Items);
+            }
+            while (page.Items.Count == defaultFetchPerCall);
+            return actions.Select(a => new NoahDataObjects.UnBoundAction { ActionID = a.LegacyId }).ToArray();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal async Task DeleteArchivedUnBoundActionsAsync(int lActionID)
+        {
+            await client.UnBoundActionArchivesDeleteByLegacyIdAsync(lActionID, Guid.NewGuid().ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1431,14 +1497,14 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.ManufacturerSetup[]> GetManufacturerSetupAsyncPrivate(int manufacturerId, string[] keys)
         {
-            var page = await client.ApiClient.ManufacturerSetupsGetPagedAsync(manufacturerId, keys, 0, defaultFetchPerCall);
+            var page = await client.ManufacturerSetupsGetPagedByManufacturerCodeAndKeysAsync(manufacturerId, keys);
             return page.Items.Select(m => new NoahDataObjects.ManufacturerSetup { ManufacturerID = m.ManufacturerCode, Key = m.Key, SetupData = m.Data }).ToArray();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<string[]> GetManufacturerSetupKeysAsyncPrivate(int manufacturerId)
         {
-            return (await GetManufacturerSetupAsyncPrivate(manufacturerId, null)).Select(m => m.Key).ToArray();
+            return await client.ManufacturerSetupsKeysGetByCodeAsync(manufacturerId) ?? new string[0];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1472,7 +1538,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahDataObjects.AppPermission[]> GetAppPermissionsAsyncPrivate()
         {
-            var page = await client.ApiClient.AppPermissionsGetPagedAsync(0, defaultFetchPerCall);
+            var page = await client.AppPermissionsGetPagedAsync(0, defaultFetchPerCall);
             return page.Items.Select(p => NoahDataObjects.AppPermission.MakeAppPermission(p.LegacyId, p.Name, (NoahDataObjects.DataType)p.DataType, p.Required, p.Default, p.ReadOnly, p.MinLength, p.MaxLength)).ToArray();
         }
 
@@ -1481,7 +1547,7 @@ namespace NoahDatabaseCoreCloud
         {
             foreach (var p in appPermissions)
             {
-                await client.ApiClient.AppPermissionDeleteByLegacyIdAsync(p.PermissionID, Guid.NewGuid().ToString());
+                await client.AppPermissionDeleteByLegacyIdAsync(p.PermissionID, Guid.NewGuid().ToString());
             }
         }
 
@@ -1513,7 +1579,7 @@ namespace NoahDatabaseCoreCloud
             {
                 return existing.Id;
             }
-            var created = await client.ApiClient.EventSubscriptionsPostCreateAsync(new Noah.Cloud.App.Public.Model.Events.CreateEventSubscriptionRequest { Name = defaultEventSubscrName }, Guid.NewGuid().ToString());
+            var created = await client.EventSubscriptionsPostCreateAsync(new Noah.Cloud.App.Public.Model.Events.CreateEventSubscriptionRequest { Name = defaultEventSubscrName }, Guid.NewGuid().ToString());
             return created.Id;
         }
 
@@ -1531,7 +1597,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task LogOffOnThisDevice()
         {
-            await client.ApiClient.LogOffOnThisDeviceAsync();
+            await client.LogOffOnThisDeviceAsync();
             await InvalidateAuthentication();
         }
 
@@ -1569,7 +1635,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<Metadata> GetTenantMetadataAsync(Guid metadataGuid)
         {
-            return await client.ApiClient.MetadataGetByIdAsync(metadataGuid);
+            return await client.MetadataGetByIdAsync(metadataGuid);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1606,8 +1672,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<NoahGlobalFiles> GetLatestNoahGlobalFileAsync(NoahGlobalFilesType fileType)
         {
-            var file = await client.ApiClient.NoahGlobalFileGetLatestAsync((int)fileType);
-            return file == null ? null : new NoahGlobalFiles { FileType = fileType, Version = file.Version, Data = file.Data };
+            return await client.GetLatestNoahGlobalFilesAsync(fileType);
         }
 
         /// <summary>
@@ -1660,14 +1725,14 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int> GetGlobobVersionAsync()
         {
-            return await client.ApiClient.NoahGlobalSettingsVersionGetAsync();
+            return await client.NoahGlobalSettingsVersionGetAsync();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<CloudVersionInfo> GetCloudVersionInfoAsync()
         {
             CloudVersionInfo ret = new CloudVersionInfo();
-            var info = await client.ApiClient.VersionGetAsync();
+            var info = await client.GetCloudVersionInfoAsync();
             ret.Name = info.Name;
             ret.SoftwareRevision = info.SoftwareRevision;
             return ret;
@@ -1677,7 +1742,7 @@ namespace NoahDatabaseCoreCloud
         internal async Task<DatabaseBlobs> GetMaxBlobSizesAsync()
         {
             DatabaseBlobs ret = new DatabaseBlobs();
-            var limits = await client.ApiClient.NoahBlobSizeLimitsGetAsync();
+            var limits = await client.NoahBlobSizeLimitsGetAsync();
             // If the service returns no configuration, the caller gets a DatabaseBlobs with its
             // default values rather than null.
             if (null != limits)
@@ -1691,14 +1756,13 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<List<PortalInfo>> GetPortalInfosAsync()
         {
-            var portals = await client.ApiClient.PortalsGetAsync();
-            return (portals ?? new List<Portal>()).Select(p => new PortalInfo { Name = p.Name, Url = p.Url }).ToList();
+            return (await client.PortalInfosGetAsync()).ToList();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task HIPAALogAddRecAsync(NoahDataInterfaces.HIPAALogRec hlr)
         {
-            await client.ApiClient.ActivityLogsPostCreateAsync(new ActivityLogRecord { Time = hlr.Time, UserLegacyId = hlr.UserId, PatientLegacyId = hlr.PatientId, Event = hlr.Event }, Guid.NewGuid().ToString());
+            await client.ActivityLogsPostCreateAsync(new ActivityLogRecord { Time = hlr.Time, UserLegacyId = hlr.UserId, PatientLegacyId = hlr.PatientId, Event = hlr.Event }, Guid.NewGuid().ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1713,7 +1777,7 @@ namespace NoahDatabaseCoreCloud
 
         static Model.DTOs.Entry ToEntry(ConfigurationEntry entry)
         {
-            return entry == null ? null : new Model.DTOs.Entry { id = entry.Id, key = entry.Key, objectType = entry.ObjectType, objectValue = entry.ObjectValue, dateSaved = entry.DateSaved };
+            return entry == null ? null : new Model.DTOs.Entry { id = entry.Id, key = entry.Key, objectType = entry.ObjectType, objectValue = new Model.DTOs.EntryValues(entry.ObjectValue), dateSaved = entry.DateSaved };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

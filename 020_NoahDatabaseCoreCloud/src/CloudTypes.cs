@@ -43,14 +43,17 @@ namespace NoahDatabaseCoreCloud
         public string Url { get; set; }
     }
 
+    /// <summary>
+    /// The global files the cloud keeps: the Noah JSON and the Noah DTA files.
+    /// </summary>
     public enum NoahGlobalFilesType
     {
-        GlobalObjects,
-        SchemaValidation
+        NoahJSON,
+        NoahDTA
     }
 
     /// <summary>
-    /// A file the cloud keeps for all tenants (the global objects storage, the schema files).
+    /// A file the cloud keeps for all tenants in its latest version (Noah JSON or Noah DTA).
     /// </summary>
     [Serializable]
     public class NoahGlobalFiles

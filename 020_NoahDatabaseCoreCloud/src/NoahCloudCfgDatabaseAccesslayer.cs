@@ -565,9 +565,9 @@ namespace NoahDatabaseCoreCloud
             XmlElement parentNode;
             parentNode = doc.CreateElement(XMLTags.CONFIGURATION);
 
-            // Builds the declaration from XMLTags.XMLDECLARATION plus a standalone clause.
-            decl.InnerXml = XMLTags.XMLDECLARATION + "' standalone='yes'?";
-            doc.AppendChild(decl);
+            // The declaration (1.0, UTF-8, standalone) goes before the root: a declaration node takes no inner XML.
+            decl = doc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
+            doc.InsertBefore(decl, doc.DocumentElement);
 
             // Rewraps the existing root's children under a new CONFIGURATION root. The document
             // must already have a root element, or this throws.

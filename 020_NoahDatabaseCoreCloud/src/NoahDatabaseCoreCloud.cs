@@ -1127,6 +1127,35 @@ namespace NoahDatabaseCoreCloud
             return await m_DataManager.PutPatientPrivate(patient);
         }
 
+        public async Task DeletePatientAsync(int patientID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            bool bIsAllowedToDeleteOtherUsersPatients = await PermissionsHelper.IsAllowedToDeleteOtherUsersPatientsAsync(m_DataManager);
+            if (false == await PatientHelpersCloud.HasAccessToPatientAsync(m_DataManager, patientID, bIsAllowedToDeleteOtherUsersPatients, false))
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
+            }
+
+            await m_DataManager.DeletePatientAsync(patientID);
+        }
+
+        /// <summary>
+        /// Creates the user, or updates the one of that id; answers the user's id.
+        /// </summary>
+        public async Task<int> PutUserAsync(NoahSystemCS_SharedLib.Noah4User user)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.PutUserAsync(user);
+        }
+
         public async Task<NoahDataObjects.Action[]> GetActionsAsync(int PatientID, ActionFilter ActionFilter)
         {
             return await m_DataManager.GetActionsAsyncPrivate(PatientID, ActionFilter);
@@ -1165,6 +1194,30 @@ namespace NoahDatabaseCoreCloud
             }
 
             return await m_DataManager.DataAccessNoLogin(obj);
+        }
+
+        /// <summary>
+        /// The patients of a query page (search text, columns, skip, take); the total of the query
+        /// comes back in QueryTotalNoOfPatients.
+        /// </summary>
+        public Noah4Patient[] GetNoah4Patients(Noah4GetPatients noah4getpatients, ref int? QueryTotalNoOfPatients)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return m_DataManager.GetNoah4Patients(noah4getpatients, ref QueryTotalNoOfPatients);
+        }
+
+        public async Task<int> GetNoah4PatientsCountAsync(Noah4GetPatients noah4getpatients)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.GetNoah4PatientsCountAsync(noah4getpatients);
         }
 
         public async Task<int[]> GetUnBoundActionIDsAsync(DateTime startDate, DateTime endDate)
@@ -1221,6 +1274,74 @@ namespace NoahDatabaseCoreCloud
         {
             await m_DataManager.PutUnBoundActionReferencesAsync(actionID, actionReferences);
         }
+
+        #region archived actions
+
+        /// <summary>
+        /// Archives the action as it is now: the copy gets an id of its own and is listed among the
+        /// action's archived actions, not among the actions.
+        /// </summary>
+        public async Task<NoahDataObjects.Action> ArchiveActionAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.ArchiveActionAsync(actionID);
+        }
+
+        public async Task<NoahDataObjects.Action[]> GetArchivedActionsAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.GetArchivedActionsAsync(actionID);
+        }
+
+        public async Task DeleteArchivedActionsAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            await m_DataManager.DeleteArchivedActionsAsync(actionID);
+        }
+
+        public async Task<UnBoundAction> ArchiveUnBoundActionAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.ArchiveUnBoundActionAsync(actionID);
+        }
+
+        public async Task<UnBoundAction[]> GetArchivedUnBoundActionsAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            return await m_DataManager.GetArchivedUnBoundActionsAsync(actionID);
+        }
+
+        public async Task DeleteArchivedUnBoundActionsAsync(int actionID)
+        {
+            if (null == m_DataManager)
+            {
+                throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
+            }
+
+            await m_DataManager.DeleteArchivedUnBoundActionsAsync(actionID);
+        }
+
+        #endregion
 
         public async Task SetPreferenceAsync(int id, byte[] preference, bool bAllowUpdate)
         {

@@ -239,6 +239,10 @@ namespace NoahServerCore
                     updated.LastModifiedDate = DateTime.Now;
                     SendEvent(command, updated.ID);
                     return updated;
+                case Noah4SystemCommandEnum.RemovePatient:
+                    Data.DeletePatientAsync((int)d).GetAwaiter().GetResult();
+                    SendEvent(command, (int)d);
+                    return null;
                 case Noah4SystemCommandEnum.CreateNewSession:
                     Noah4Session noah4Session = (Noah4Session)d;
                     var session = new Session { m_intN_SessionID = noah4Session.ID, m_intN_PatientID = noah4Session.PatientID, CreateDate = noah4Session.CreateDate, SessionGuid = Guid.NewGuid() };
@@ -280,6 +284,8 @@ namespace NoahServerCore
                 case Noah4SystemCommandEnum.GetUser:
                 case Noah4SystemCommandEnum.GetUserByID:
                     return Users().FirstOrDefault(u => u.ID == (int)d);
+                case Noah4SystemCommandEnum.UpdateUser:
+                    return Data.PutUserAsync((Noah4User)d).GetAwaiter().GetResult();
                 case Noah4SystemCommandEnum.SaveModuleSetupData:
                     Noah4PatientModuleSetupData setup = (Noah4PatientModuleSetupData)d;
                     Data.PutPatientSetupAsync(setup.PatientID, setup.ModuleID, setup.SetupData).GetAwaiter().GetResult();

@@ -80,7 +80,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage ArchiveAction([FromUri] int actionId)
         {
-            return null;
+            // A copy of the action as it is now joins its archived actions.
+            return TryHandle(() =>
+            {
+                NoahDataManager.ArchiveActionAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         
@@ -127,7 +132,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(Action[]))]
         public HttpResponseMessage GetArchivedActions([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.Action[], Action[]>(NoahDataManager.GetArchivedActionsAsync(actionId).GetAwaiter().GetResult())));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -136,7 +142,10 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(int))]
         public HttpResponseMessage GetArchivedActionsCount([FromUri] int actionId, bool selectUnBoundActionArchive)
         {
-            return null;
+            // selectUnBoundActionArchive: actionId names an unbound action.
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK, selectUnBoundActionArchive
+                ? NoahDataManager.GetArchivedUnBoundActionsAsync(actionId).GetAwaiter().GetResult().Length
+                : NoahDataManager.GetArchivedActionsAsync(actionId).GetAwaiter().GetResult().Length));
         }
 
         
@@ -151,7 +160,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelArchivedUnboundActions([FromUri] int actionId, int cookie)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteArchivedUnBoundActionsAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -224,7 +237,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage ArchiveUnboundAction([FromUri] int actionId)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.ArchiveUnBoundActionAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -233,7 +250,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(UnBoundAction[]))]
         public HttpResponseMessage GetArchivedUnboundActions(int actionId)
         {
-            return null;
+            return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
+                ModelMapper.Map<NoahDataObjects.UnBoundAction[], UnBoundAction[]>(NoahDataManager.GetArchivedUnBoundActionsAsync(actionId).GetAwaiter().GetResult())));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -360,7 +378,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(bool))]
         public HttpResponseMessage DelArchivedActions([FromUri] int actionId, int cookie)
         {
-            return null;
+            return TryHandle(() =>
+            {
+                NoahDataManager.DeleteArchivedActionsAsync(actionId).GetAwaiter().GetResult();
+                return Request.CreateResponse(HttpStatusCode.OK, true);
+            });
         }
 
 

@@ -63,5 +63,16 @@ namespace NoahServerLib
         Task<NoahDataInterfaces.HIPAALogCapabilities> HIPAALogGetCapabiltiesAsync();
         Task<AppPermission[]> GetAppPermissionsAsync();
         Task<System.Collections.Generic.List<NoahGlobalObjects.Manufacturer>> GetManufacturersAsync();
+        Task<NoahDataObjects.Action> ArchiveActionAsync(int actionID);
+        Task<NoahDataObjects.Action[]> GetArchivedActionsAsync(int actionID);
+        Task DeleteArchivedActionsAsync(int actionID);
+        Task<UnBoundAction> ArchiveUnBoundActionAsync(int actionID);
+        Task<UnBoundAction[]> GetArchivedUnBoundActionsAsync(int actionID);
+        Task DeleteArchivedUnBoundActionsAsync(int actionID);
+        Task<ManufacturerSetup[]> GetManufacturerSetupAsync(int manufacturerid, string[] keys);
+        Task<string[]> GetManufacturerSetupKeysAsync(int manufacturerid);
+        Task PutManufacturerSetupAsync(ManufacturerSetup[] setupdata);
+        Task PutAppPermissionsAsync(AppPermission[] appPermissions);
+        Task DelAppPermissionsAsync(AppPermission[] appPermissions);
     }
 }

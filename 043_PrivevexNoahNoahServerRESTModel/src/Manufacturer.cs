@@ -5,5 +5,8 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class Manufacturer
     {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
     }
 }

@@ -5,5 +5,10 @@ namespace Privevex.Noah.NoahServerRESTModel
     /// </summary>
     public class ManufacturerSetup
     {
+        public int ManufacturerID { get; set; }
+
+        public string Key { get; set; }
+
+        public byte[] SetupData { get; set; }
     }
 }

@@ -144,6 +144,14 @@ namespace Noah.Cloud.App.ApiClient
         public Task<UnBoundAction> UnBoundActionPutUpdateLegacyAsync(int legacyUnboundActionId, UpdateUnBoundActionLegacyRequest request, string x_Correlation_ID) => PutAsync<UnBoundAction>($"actions/unbound/legacy/{legacyUnboundActionId}", request, x_Correlation_ID);
         public Task UnBoundActionsDeleteByLegacyIdAsync(int legacyUnBoundActionId, string x_Correlation_ID) => DeleteAsync($"actions/unbound/legacy/{legacyUnBoundActionId}", x_Correlation_ID);
 
+        // An archive keeps copies of an action (or unbound action) as it was, each under its own legacy id.
+        public Task<Action> ActionArchivePostCreateLegacyAsync(int legacyActionId, string x_Correlation_ID) => PostAsync<Action>($"actions/legacy/{legacyActionId}/archive", null, x_Correlation_ID);
+        public Task<PagedCollectionOfAction> ActionArchivesGetPagedAsync(int legacyActionId, int skip, int take) => GetAsync<PagedCollectionOfAction>($"actions/legacy/{legacyActionId}/archived?skip={skip}&take={take}");
+        public Task ActionArchivesDeleteByLegacyIdAsync(int legacyActionId, string x_Correlation_ID) => DeleteAsync($"actions/legacy/{legacyActionId}/archived", x_Correlation_ID);
+        public Task<UnBoundAction> UnBoundActionArchivePostCreateLegacyAsync(int legacyUnBoundActionId, string x_Correlation_ID) => PostAsync<UnBoundAction>($"actions/unbound/legacy/{legacyUnBoundActionId}/archive", null, x_Correlation_ID);
+        public Task<PagedCollectionOfUnBoundAction> UnBoundActionArchivesGetPagedAsync(int legacyUnBoundActionId, int skip, int take) => GetAsync<PagedCollectionOfUnBoundAction>($"actions/unbound/legacy/{legacyUnBoundActionId}/archived?skip={skip}&take={take}");
+        public Task UnBoundActionArchivesDeleteByLegacyIdAsync(int legacyUnBoundActionId, string x_Correlation_ID) => DeleteAsync($"actions/unbound/legacy/{legacyUnBoundActionId}/archived", x_Correlation_ID);
+
         #endregion
 
         #region users
@@ -196,7 +204,8 @@ namespace Noah.Cloud.App.ApiClient
         public Task<PagedCollectionOfConfigurationEntry> ConfigurationsGetPagedAsync(string search, int skip, int take) => GetAsync<PagedCollectionOfConfigurationEntry>($"configurations?search={Esc(search)}&skip={skip}&take={take}");
         public Task<ConfigurationEntry> ConfigurationsPostCreateAsync(CreateConfigurationRequest request, string x_Correlation_ID) => PostAsync<ConfigurationEntry>("configurations", request, x_Correlation_ID);
         public Task ConfigurationsDeleteByKeyAsync(string key, string x_Correlation_ID) => DeleteAsync($"configurations?key={Esc(key)}", x_Correlation_ID);
-        public Task<PagedCollectionOfManufacturerSetup> ManufacturerSetupsGetPagedAsync(int code, IEnumerable<string> keys, int skip, int take) => GetAsync<PagedCollectionOfManufacturerSetup>($"manufacturers/code/{code}/setups?skip={skip}&take={take}&" + string.Join("&", (keys ?? Enumerable.Empty<string>()).Select(k => "keys=" + Esc(k))));
+        public Task<PagedCollectionOfManufacturerSetup> ManufacturerSetupsGetPagedAsync(int code, IEnumerable<string> keys) => GetAsync<PagedCollectionOfManufacturerSetup>($"manufacturers/code/{code}/setups?" + string.Join("&", (keys ?? Enumerable.Empty<string>()).Select(k => "keys=" + Esc(k))));
+        public Task<string[]> ManufacturerSetupsKeysGetByCodeAsync(int code) => GetAsync<string[]>($"manufacturers/code/{code}/setups/keys");
         public Task<ManufacturerSetup> ManufacturerSetupsPutAsync(int code, CreateManufacturerSetupRequest request, string x_Correlation_ID) => PutAsync<ManufacturerSetup>($"manufacturers/code/{code}/setups", request, x_Correlation_ID);
         public Task<PagedCollectionOfAppPermission> AppPermissionsGetPagedAsync(int skip, int take) => GetAsync<PagedCollectionOfAppPermission>($"appPermissions?skip={skip}&take={take}");
         public Task<AppPermission> AppPermissionsPutLegacyAsync(int legacyId, AppPermission permission, string x_Correlation_ID) => PutAsync<AppPermission>($"appPermissions/legacy/{legacyId}", permission, x_Correlation_ID);

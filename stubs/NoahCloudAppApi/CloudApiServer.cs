@@ -1,6 +1,6 @@
 // Stand-in for the maker's cloud app REST API and its identity provider: an HttpListener that
 // signs clients in (OAuth2 client credentials / refresh token) and keeps patients, sessions,
-// actions, fast views, unbound actions, setups, users and their metadata in memory. Only the routes the cloud
+// actions, fast views, unbound actions, archived copies of both, setups, users and their metadata in memory. Only the routes the cloud
 // database layer (020) calls are served.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace NoahCloudAppApi
 {
-    public class CloudApiServer : IDisposable
+    public partial class CloudApiServer : IDisposable
     {
         class Client { public string Secret; public Guid UserGuid; }
 
@@ -39,6 +39,10 @@ namespace NoahCloudAppApi
         readonly SortedDictionary<int, JObject> actions = new SortedDictionary<int, JObject>();
         readonly Dictionary<int, JObject> previews = new Dictionary<int, JObject>();
         readonly SortedDictionary<int, JObject> unbound = new SortedDictionary<int, JObject>();
+        // Archived copies of actions and unbound actions, each under an id of its own; "ArchivedFrom"
+        // names the action it was archived from.
+        readonly SortedDictionary<int, JObject> archived = new SortedDictionary<int, JObject>();
+        readonly SortedDictionary<int, JObject> archivedUnbound = new SortedDictionary<int, JObject>();
         readonly List<JObject> setups = new List<JObject>();
         readonly List<JObject> identifications = new List<JObject>();
         readonly List<JObject> userMetadata = new List<JObject>();
@@ -75,7 +79,7 @@ namespace NoahCloudAppApi
 
         public void AddManufacturer(int code, string name)
         {
-            lock (sync) { manufacturers.Add(new JObject { ["Guid"] = Guid.NewGuid(), ["Code"] = code, ["Name"] = name }); }
+            lock (sync) { manufacturers.Add(new JObject { ["Guid"] = Guid.NewGuid(), ["Code"] = code, ["Name"] = name }); globalSettingsVersion++; }
         }
 
         /// <summary>
@@ -138,6 +142,7 @@ namespace NoahCloudAppApi
                     {
                         Requests.Add(context.Request.HttpMethod + " " + path);
                         HttpContextETag = context.Request.Headers["If-Match"];
+                        HttpContextToken = (context.Request.Headers["Authorization"] ?? "").Replace("Bearer ", "");
                         reply = Route(context.Request.HttpMethod, path.Split('/'), query, body, userGuid);
                     }
                 }
@@ -299,6 +304,9 @@ namespace NoahCloudAppApi
                     previews.Remove(int.Parse(p[2]));
                     return new Reply(actions.Remove(int.Parse(p[2])) ? 204 : 404);
                 case "GET sessions/legacy/#/actions": return Page(actions.Values.Where(x => (int)x["SessionId"] == int.Parse(p[2])), skip, take);
+                case "POST actions/legacy/#/archive": return Archive(actions, archived, p[2]);
+                case "GET actions/legacy/#/archived": return Page(archived.Values.Where(x => (int)x["ArchivedFrom"] == int.Parse(p[2])), skip, take);
+                case "DELETE actions/legacy/#/archived": return RemoveArchived(archived, p[2]);
 
                 case "GET actions/legacy/#/actionPreview": return Found(previews.TryGetValue(int.Parse(p[2]), out JObject preview) ? preview : null);
                 case "POST actions/@/actionPreview":
@@ -331,6 +339,9 @@ namespace NoahCloudAppApi
                 case "GET actions/unbound/legacy/#": return Found(Get(unbound, p[3]));
                 case "PUT actions/unbound/legacy/#": return Update(Get(unbound, p[3]), input);
                 case "DELETE actions/unbound/legacy/#": return new Reply(unbound.Remove(int.Parse(p[3])) ? 204 : 404);
+                case "POST actions/unbound/legacy/#/archive": return Archive(unbound, archivedUnbound, p[3]);
+                case "GET actions/unbound/legacy/#/archived": return Page(archivedUnbound.Values.Where(x => (int)x["ArchivedFrom"] == int.Parse(p[3])), skip, take);
+                case "DELETE actions/unbound/legacy/#/archived": return RemoveArchived(archivedUnbound, p[3]);
 
                 case "GET patients/legacy/#/setups/#": return Found(Setup(p[2], p[4]));
                 case "GET patients/legacy/#/setups": return Page(setups.Where(x => (int)x["PatientLegacyId"] == int.Parse(p[2]) && (q["moduleGroup"] == null || (int)x["ModuleGroup"] == int.Parse(q["moduleGroup"]))), skip, take);
@@ -348,6 +359,8 @@ namespace NoahCloudAppApi
                 case "GET manufacturers/code/#": return Found(manufacturers.FirstOrDefault(m => (int)m["Code"] == int.Parse(p[2])));
                 case "GET manufacturers/id/@": return Found(manufacturers.FirstOrDefault(m => (Guid)m["Guid"] == Guid.Parse(p[2])));
             }
+            Reply served = RouteTenant(method, p, route, q, input, body, userGuid, skip, take);
+            if (served != null) return served;
             return new Reply(404, "No route " + method + " " + string.Join("/", p));
         }
 
@@ -379,6 +392,27 @@ namespace NoahCloudAppApi
         }
 
         static JObject Get(SortedDictionary<int, JObject> table, string id) => table.TryGetValue(int.Parse(id), out JObject o) ? o : null;
+
+        /// <summary>
+        /// Keeps a copy of the item as it is now in the archive, under a new id.
+        /// </summary>
+        Reply Archive(SortedDictionary<int, JObject> table, SortedDictionary<int, JObject> archive, string id)
+        {
+            JObject current = Get(table, id);
+            if (current == null) return new Reply(404);
+            var copy = (JObject)current.DeepClone();
+            copy["LegacyId"] = NewId(null, archive);
+            copy["Guid"] = Guid.NewGuid();
+            copy["ArchivedFrom"] = current["LegacyId"];
+            archive[(int)copy["LegacyId"]] = copy;
+            return new Reply(200, copy);
+        }
+
+        Reply RemoveArchived(SortedDictionary<int, JObject> archive, string id)
+        {
+            foreach (int a in archive.Where(x => (int)x.Value["ArchivedFrom"] == int.Parse(id)).Select(x => x.Key).ToList()) archive.Remove(a);
+            return new Reply(204);
+        }
 
         JObject UserMetadata(Func<JObject, bool> user, string context, string name)
         {

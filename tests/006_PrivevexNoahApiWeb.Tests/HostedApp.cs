@@ -34,7 +34,7 @@ namespace Privevex.Noah.Api.Web.Tests
                 ushort sb = FreePort(), cloud = FreePort(), app = FreePort(), server = FreePort();
                 Url = "http://127.0.0.1:" + app + "/";
                 Start("stubs/WindowsAzure.ServiceBus/bin/Debug/net48/Microsoft.ServiceBus.exe", "--prefix http://127.0.0.1:" + sb + "/", null, "http://127.0.0.1:" + sb + "/");
-                Start("stubs/NoahCloudAppApi/bin/Debug/net48/NoahCloudAppApi.exe", "--prefix http://127.0.0.1:" + cloud + "/ --client NoahDatabaseCoreCloud:bpi-secret:" + UserName, null, "http://127.0.0.1:" + cloud + "/");
+                Start("stubs/NoahCloudAppApi/bin/Debug/net48/NoahCloudAppApi.exe", "--prefix http://127.0.0.1:" + cloud + "/ --client NoahDatabaseCoreCloud:bpi-secret:" + UserName + " --manufacturer 7:Acme --manufacturer 0:Mobile", null, "http://127.0.0.1:" + cloud + "/");
 
                 Directory.CreateDirectory(AppDir);
                 foreach (string file in new[] { "Global.asax", "Web.config" })
@@ -114,7 +114,7 @@ namespace Privevex.Noah.Api.Web.Tests
 
         static StringContent Json(JToken body)
         {
-            return new StringContent(body.ToString(), Encoding.UTF8, "application/json");
+            return new StringContent(body.ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json");
         }
 
         static void Assert200(HttpResponseMessage response)

@@ -51,22 +51,22 @@ namespace Privevex.Noah.Api.Web.Tests
             Assert.True((int)user["Id"] > 0);
         }
 
-        /// <summary>
-        /// The cloud API stand-in numbers what it stores from 1001: the patient comes first.
-        /// </summary>
         [Fact]
         public void PatientsSessionsAndActionsComeFromTheServersData()
         {
-            HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Ada", ["LastName"] = "Lovelace" }));
-            Assert.NotNull(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/1001")));
+            int id = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Ada", ["LastName"] = "Lovelace" }))["Id"];
+            string patient = "api/patients/" + id;
+            Assert.Equal("Lovelace", (string)HostedApp.Read(app.Send(HttpMethod.Get, patient))["LastName"]);
             Assert.Equal(JTokenType.Null, HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/999")).Type);
-            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/1001/sessions")));
+            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Get, patient + "/sessions")));
 
-            JToken action = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/1001/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 1, ["Description"] = "audiogram", ["Data"] = "AQID" }));
-            Assert.Equal(1001, (int)action["PatientId"]);
-            JToken session = Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/1001/sessions")));
-            Assert.Equal(1001, (int)session["PatientId"]);
-            Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/1001/sessions/" + session["Id"] + "/actions")));
+            JToken action = HostedApp.Read(app.Send(HttpMethod.Post, patient + "/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 1, ["Description"] = "audiogram", ["Data"] = "AQID" }));
+            Assert.Equal(id, (int)action["PatientId"]);
+            JToken session = Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, patient + "/sessions")));
+            Assert.Equal(id, (int)session["PatientId"]);
+            JToken listed = Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, patient + "/sessions/" + session["Id"] + "/actions")));
+            Assert.Equal("audiogram", (string)listed["Description"]);
+            Assert.Equal(action["Id"], listed["Id"]);
         }
 
         [Fact]
@@ -94,6 +94,68 @@ namespace Privevex.Noah.Api.Web.Tests
             HostedApp.Read(app.Send(HttpMethod.Post, "api/RemoteHostInfo", new JObject { ["RemoteHostID"] = app.RemoteHost, ["HostName"] = "old" }));
             HostedApp.Read(app.Send(HttpMethod.Put, "api/RemoteHostInfo", new JObject { ["RemoteHostID"] = app.RemoteHost, ["HostName"] = "clinic", ["Port"] = 18086 }));
             Assert.Equal("clinic", (string)HostedApp.Read(app.Send(HttpMethod.Get, "api/RemoteHostInfo/" + app.RemoteHost))["HostName"]);
+        }
+
+        [Fact]
+        public void PatientsComeWithTheirFieldsListedSearchedAndPaged()
+        {
+            JToken ada = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Grace", ["LastName"] = "Hopper", ["BirthDate"] = "1906-12-09T00:00:00" }));
+            HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Alan", ["LastName"] = "Turing" }));
+            JToken got = HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/" + ada["Id"]));
+            Assert.Equal("Hopper", (string)got["LastName"]);
+            Assert.Equal(new DateTime(1906, 12, 9), (DateTime)got["BirthDate"]);
+            Assert.NotEqual(Guid.Empty, (Guid)got["PatientGuid"]);
+
+            HostedApp.Read(app.Send(HttpMethod.Put, "api/patients", new JObject { ["Id"] = ada["Id"], ["FirstName"] = "Grace B.", ["LastName"] = "Hopper" }));
+            Assert.Equal("Grace B.", (string)HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/" + ada["Id"]))["FirstName"]);
+            Assert.Contains(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients")), p => (string)p["LastName"] == "Turing");
+            Assert.Equal("Hopper", (string)Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients?searchtext=hopp"))["Patients"])["LastName"]);
+            JToken page = HostedApp.Read(app.Send(HttpMethod.Get, "api/patients?searchtext=&page=0&pageSize=1"));
+            Assert.Single(page["Patients"]);
+            Assert.True((int)page["TotalCount"] >= 2);
+        }
+
+        [Fact]
+        public void AnActionsDataComesInItsFormatAndItsFastViewIsUpdated()
+        {
+            int patient = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Fast", ["LastName"] = "View" }))["Id"];
+            JToken action = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/" + patient + "/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 500, ["Description"] = "tone", ["Data"] = "AQID" }));
+            string route = "api/patients/" + patient + "/sessions/" + action["SessionId"] + "/actions/" + action["Id"];
+            JToken stored = HostedApp.Read(app.Send(HttpMethod.Get, route + "?format=500"));
+            Assert.Equal("tone", (string)stored["Description"]);
+            Assert.Equal("AQID", (string)stored["Data"]);
+            Assert.Equal(HttpStatusCode.BadRequest, app.Send(HttpMethod.Get, route + "?format=501").StatusCode);
+
+            Assert.Equal("BAUG", (string)HostedApp.Read(app.Send(HttpMethod.Put, route + "/fastview", new JObject { ["ActionId"] = action["Id"], ["Data"] = "BAUG" }))["Data"]);
+            Assert.Equal("AQID", (string)HostedApp.Read(app.Send(HttpMethod.Get, route + "?format=500"))["Data"]);
+        }
+
+        [Fact]
+        public void ServerSettingsNamesAndConvertersComeFromTheServer()
+        {
+            HostedApp.Read(app.Send(HttpMethod.Put, "api/RemoteHostInfo", new JObject { ["RemoteHostID"] = app.RemoteHost, ["HostName"] = "clinic", ["Port"] = 18086 }));
+            Assert.Equal(18086, (int)HostedApp.Read(app.Send(HttpMethod.Get, "api/noahserversettings"))["ServerPort"]);
+            Assert.True((bool)HostedApp.Read(app.Send(HttpMethod.Post, "api/IsNameAvailable", new JObject { ["Name"] = "clinic-two" }))["NameAvailable"]);
+            Assert.False((bool)HostedApp.Read(app.Send(HttpMethod.Post, "api/IsNameAvailable", new JObject { ["Name"] = "not a host name" }))["NameAvailable"]);
+            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Get, "api/actionconverters")));
+        }
+
+        [Fact]
+        public void IdentificationsAreAddedFoundAndDeleted()
+        {
+            int patient = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Id", ["LastName"] = "Entified" }))["Id"];
+            Assert.Equal("card-1", (string)HostedApp.Read(app.Send(HttpMethod.Put, "api/patients/" + patient + "/identification", "card-1")));
+            Assert.Equal(patient, (int)Assert.Single(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/identification?identification=card-1&page=0&pageSize=5"))["Patients"])["Id"]);
+            HostedApp.Read(app.Send(HttpMethod.Delete, "api/patients/" + patient + "/identification?identification=card-1"));
+            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/identification?identification=card-1&page=0&pageSize=5"))["Patients"]);
+        }
+
+        [Fact]
+        public void ManufacturersAndAppPermissionsComeFromTheServersData()
+        {
+            Assert.Contains(HostedApp.Read(app.Send(HttpMethod.Get, "api/manufacturers")), m => (int)m["Code"] == 7 && (string)m["Name"] == "Acme");
+            Assert.NotNull(HostedApp.Read(app.Send(HttpMethod.Get, "api/apppermissions/1")));
+            Assert.NotNull(HostedApp.Read(app.Send(HttpMethod.Get, "api/requiredfields/1")));
         }
     }
 }

@@ -152,6 +152,31 @@ namespace NoahServerService.Tests
         }
 
         [Fact]
+        public void ActionsAndUnboundActionsAreArchivedAsTheyWereListedCountedAndTheirArchivesDeleted()
+        {
+            int id = PutAction( 402 );
+            Assert.True( (bool)Call( HttpMethod.Post, "api/actions/" + id + "/archive" ) );
+            Call( HttpMethod.Put, "api/actions/" + id + "?connectionGuid=" + Guid.NewGuid(), new { Action = new { SessionID = server.SessionId, ModuleID = 402, DataType = 3, DataFmtStd = 500, Description = "changed" } } );
+            Assert.True( (bool)Call( HttpMethod.Post, "api/actions/" + id + "/archive" ) );
+
+            JToken archived = Call( HttpMethod.Get, "api/actions/" + id + "/archived" );
+            Assert.Equal( new[] { "tone", "changed" }, archived.Select( a => (string)a["Description"] ) );
+            Assert.DoesNotContain( id, archived.Select( a => (int)a["ActionID"] ) );
+            Assert.Equal( 2, (int)Call( HttpMethod.Get, "api/actions/" + id + "/archived/count?selectUnBoundActionArchive=false" ) );
+            Assert.Equal( 1, (int)Call( HttpMethod.Get, "api/actions/modules/402/count" ) );
+            Assert.True( (bool)Call( HttpMethod.Delete, "api/actions/" + id + "/archived?cookie=1" ) );
+            Assert.Equal( 0, (int)Call( HttpMethod.Get, "api/actions/" + id + "/archived/count?selectUnBoundActionArchive=false" ) );
+
+            int unbound = int.Parse( (string)Call( HttpMethod.Put, "api/actions/unbound-actions/0?cookie=1", new { PublicData = new byte[] { 5 } } ) );
+            Assert.True( (bool)Call( HttpMethod.Post, "api/actions/unbound-actions/" + unbound + "/archive" ) );
+            Assert.NotEqual( unbound, (int)Call( HttpMethod.Get, "api/actions/unbound-actions/" + unbound + "/archived" ).Single()["ActionID"] );
+            Assert.Equal( 1, (int)Call( HttpMethod.Get, "api/actions/" + unbound + "/archived/count?selectUnBoundActionArchive=true" ) );
+            Assert.True( (bool)Call( HttpMethod.Delete, "api/actions/unbound-actions/" + unbound + "/archived?cookie=1" ) );
+            Assert.Empty( Call( HttpMethod.Get, "api/actions/unbound-actions/" + unbound + "/archived" ) );
+            Assert.True( (bool)Call( HttpMethod.Delete, "api/actions/unbound-actions/" + unbound + "?cookie=1&dataTypeCode=3" ) );
+        }
+
+        [Fact]
         public void XmlIsValidatedAgainstTheSchemaFileOfItsDataTypeAndFormat()
         {
             string folder = Path.Combine( server.Dir, NoahServerCore.NoahServerSideManager.SchemaFolderName );

@@ -77,8 +77,8 @@ namespace NoahServerService.Tests
         }
 
         /// <summary>
-        /// A request through the server's queue reaches the server's data manager (none yet: issue
-        /// 16), and the diagnostics' probes say so.
+        /// A request through the server's queue reaches the server's data manager (none here) or
+        /// its own data, and the diagnostics' probes say so.
         /// </summary>
         [Fact]
         public void TheServersRelayHostAnswersThroughTheServersData()
@@ -98,6 +98,13 @@ namespace NoahServerService.Tests
                 BrokeredMessage answer = client.CreateQueueClient( "answers" ).Receive( TimeSpan.FromSeconds( 15 ) );
                 Assert.Equal( request.MessageId, answer.CorrelationId );
                 Assert.Equal( "The server has no data manager.", answer.Properties[MobileServicesHost.ErrorProperty] );
+
+                // the server's own data answers without a data manager
+                var named = new BrokeredMessage( "[\"clinic\"]" ) { Label = MobileServicesHost.InvokeLabel, ReplyTo = "answers" };
+                named.Properties[MobileServicesHost.RemoteHostIdProperty] = remoteHost.ToString();
+                named.Properties[MobileServicesHost.MemberProperty] = MobileServicesHost.ServerDataManagerMember + "IsHostNameAvailable";
+                client.CreateQueueClient( cloud.QueueOf( remoteHost ) ).Send( named );
+                Assert.Equal( "true", client.CreateQueueClient( "answers" ).Receive( TimeSpan.FromSeconds( 15 ) ).GetBody<string>() );
 
                 var diagnostics = new BrokeredMessage( (object)null ) { Label = MobileServicesHost.DiagnosticsLabel, ReplyTo = "answers" };
                 diagnostics.Properties[MobileServicesHost.RemoteHostIdProperty] = remoteHost.ToString();

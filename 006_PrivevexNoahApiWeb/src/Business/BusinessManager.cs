@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -35,6 +36,12 @@ namespace Privevex.Noah.Api.Web.Business
         public const string ServiceBusNamespaceSetting = "ServiceBusNamespace";
         public const string RelayTimeoutSecondsSetting = "RelayTimeoutSeconds";
         private const string QueuePolicyName = "RemoteHostQueue";
+
+        /// <summary>
+        /// The mobile API names no manufacturer: its identifications are those of manufacturer 0,
+        /// which the server's data manager accepts where its cloud knows that manufacturer.
+        /// </summary>
+        private const int NoManufacturer = 0;
 
         private readonly object _lock = new object();
         private readonly string _remoteHostsFile;
@@ -154,18 +161,42 @@ namespace Privevex.Noah.Api.Web.Business
             return new NoahException(member + ": the remote host's data manager has no member for it.");
         }
 
+        /// <summary>
+        /// The server's data contracts (NoahPatientModel, NoahActionModel): their dates as strings.
+        /// </summary>
         private static JObject ToNoahPatient(Patient p)
         {
-            return new JObject { ["m_intN_PatientID"] = p.Id, ["PatientGuid"] = p.PatientGuid, ["FirstName"] = p.FirstName, ["LastName"] = p.LastName, ["DateOfBirth"] = p.BirthDate };
+            return new JObject { ["Id"] = p.Id, ["PatientGuid"] = p.PatientGuid, ["FirstName"] = p.FirstName, ["LastName"] = p.LastName, ["BirthDate"] = p.BirthDate == null ? null : p.BirthDate.Value.ToString("o", CultureInfo.InvariantCulture) };
         }
 
         private static JObject ToNoahAction(int patientId, int actionId, Action a, DateTime? createDate)
         {
             return new JObject
             {
-                ["ActionID"] = actionId, ["SessionID"] = a.SessionId, ["DataType"] = a.DataTypeCode, ["DataFmtStd"] = a.DataFormat,
-                ["Description"] = a.Description, ["ActionDate"] = createDate ?? (a.CreateDate == DateTime.MinValue ? DateTime.Now : a.CreateDate)
+                ["PatientId"] = patientId, ["Id"] = actionId, ["SessionId"] = a.SessionId, ["DataTypeCode"] = a.DataTypeCode, ["DataFormat"] = a.DataFormat,
+                ["Description"] = a.Description, ["CreateDate"] = (createDate ?? (a.CreateDate == DateTime.MinValue ? DateTime.Now : a.CreateDate)).ToString("o", CultureInfo.InvariantCulture)
             };
+        }
+
+        /// <summary>
+        /// A patient of the data manager's patient queries (Noah4Patient).
+        /// </summary>
+        private static Patient FromNoah4Patient(JToken p)
+        {
+            DateTime birthDate = (DateTime)p["BirthDate"];
+            return new Patient { Id = (int)p["ID"], PatientGuid = (Guid)p["PatientGUID"], FirstName = (string)p["FirstName"], LastName = (string)p["LastName"], BirthDate = birthDate == DateTime.MinValue ? (DateTime?)null : birthDate };
+        }
+
+        /// <summary>
+        /// A page of the patients whose number or names hold the text (all for none); a page size
+        /// of 0 asks for the data manager's default page, counted as it comes.
+        /// </summary>
+        private PatientSearch FindPatients(IdentityContext context, string searchText, int page, int pageSize)
+        {
+            var query = new JObject { ["SearchText"] = searchText, ["Skip"] = page * pageSize, ["Take"] = pageSize };
+            List<Patient> patients = (Invoke(context.RemoteHostID, "GetNoah4Patients", query, null) as JArray ?? new JArray()).Select(FromNoah4Patient).ToList();
+            int total = pageSize == 0 ? patients.Count : (int)Invoke(context.RemoteHostID, "GetNoah4PatientsCountAsync", query);
+            return new PatientSearch { Patients = patients, Page = page, PageSize = pageSize, TotalCount = total };
         }
 
         private static T As<T>(JToken token)
@@ -186,6 +217,14 @@ namespace Privevex.Noah.Api.Web.Business
         private static Action ToAction(JToken model)
         {
             return As<Action>(model);
+        }
+
+        private static Action ToAction(JToken model, int patientId)
+        {
+            Action action = ToAction(model);
+            if (action != null)
+                action.PatientId = patientId;
+            return action;
         }
 
         private Action PutAction(IdentityContext context, int patientId, int actionId, Action action, DateTime? createDate)
@@ -211,7 +250,14 @@ namespace Privevex.Noah.Api.Web.Business
 
         public List<T> GetObjectList<T>()
         {
-            throw NotServed("GetObjectList<" + typeof(T).Name + ">");
+            if (typeof(T) != typeof(ActionConverter))
+                throw NotServed("GetObjectList<" + typeof(T).Name + ">");
+            // the server's action converters (none before its converters are loaded)
+            var converters = Invoke(RequestRemoteHostID, RemoteHostRelay.ActionConvertMember + "GetActionConverters", true) as JArray ?? new JArray();
+            return converters.Select(c => (T)(object)new ActionConverter
+            {
+                Name = (string)c["AssemblyInstance"], DataTypeCode = (int)c["ItemDataTypeCode"], FromFormat = (int)c["ItemConverterCodeFrom"], ToFormat = (int)c["ItemConverterCodeTo"]
+            }).ToList();
         }
 
         public List<AppPermission> GetMobileAppPermissions(MobileModule module)
@@ -263,7 +309,7 @@ namespace Privevex.Noah.Api.Web.Business
 
         public bool IsNameAvailable(string name, int id, int typeId)
         {
-            throw NotServed(nameof(IsNameAvailable));
+            return (bool)Invoke(RequestRemoteHostID, RemoteHostRelay.ServerDataManagerMember + "IsHostNameAvailable", name);
         }
 
         public List<Manufacturer> GetAllManufacturers()
@@ -272,9 +318,15 @@ namespace Privevex.Noah.Api.Web.Business
             return manufacturers.Select(m => new Manufacturer { Code = (int)m["Id"], Name = (string)m["Name"] }).ToList();
         }
 
+        /// <summary>
+        /// The host name of the server's mobile configuration; its port as its remote host info says.
+        /// </summary>
         public NoahServerSettings GetNoahServerSettings()
         {
-            throw NotServed(nameof(GetNoahServerSettings));
+            Guid remoteHostID = RequestRemoteHostID;
+            JToken mobileCnf = Invoke(remoteHostID, RemoteHostRelay.ServerDataManagerMember + "GetMobileCnf");
+            LocalRemoteHostInfo info = GetLocalRemoteHostInfo(remoteHostID);
+            return new NoahServerSettings { ServerName = mobileCnf == null ? null : (string)mobileCnf["HostName"], ServerPort = info != null ? info.Port : 0 };
         }
 
         public User GetCurrentUser()
@@ -318,17 +370,17 @@ namespace Privevex.Noah.Api.Web.Business
 
         public IEnumerable<Patient> GetPatients(IdentityContext context)
         {
-            throw NotServed(nameof(GetPatients));
+            return FindPatients(context, null, 0, 0).Patients;
         }
 
         public PatientSearch GetPatients(IdentityContext context, string searchText)
         {
-            throw NotServed(nameof(GetPatients));
+            return FindPatients(context, searchText, 0, 0);
         }
 
         public PatientSearch GetPatients(IdentityContext context, string searchText, int page, int pageSize)
         {
-            throw NotServed(nameof(GetPatients));
+            return FindPatients(context, searchText, page, pageSize);
         }
 
         public PatientSearch GetUpdatedPatients(IdentityContext context, UpdatedPatientsSearchFilter filter)
@@ -338,19 +390,19 @@ namespace Privevex.Noah.Api.Web.Business
 
         public string AddPatientIdentification(IdentityContext context, int patientId, string identification)
         {
-            Invoke(context.RemoteHostID, "PutPatientIdentificationAsync", patientId, 0, identification);
+            Invoke(context.RemoteHostID, "PutPatientIdentificationAsync", patientId, NoManufacturer, identification);
             return identification;
         }
 
         public string DeletePatientIdentification(IdentityContext context, int patientId, string identification)
         {
-            Invoke(context.RemoteHostID, "DeletePatientIdentificationAsync", patientId, 0, identification);
+            Invoke(context.RemoteHostID, "DeletePatientIdentificationAsync", patientId, NoManufacturer, identification);
             return identification;
         }
 
         public PatientSearch GetPatientsFromIdentification(IdentityContext context, string identification, int page, int pageSize)
         {
-            int[] ids = As<int[]>(Invoke(context.RemoteHostID, "GetPatientFromIdentificationAsync", identification, 0)) ?? new int[0];
+            int[] ids = As<int[]>(Invoke(context.RemoteHostID, "GetPatientFromIdentificationAsync", identification, NoManufacturer)) ?? new int[0];
             return new PatientSearch
             {
                 Patients = ids.Skip(page * pageSize).Take(pageSize).Select(id => GetPatient(context, id)).ToList(),
@@ -377,14 +429,20 @@ namespace Privevex.Noah.Api.Web.Business
 
         public IEnumerable<Action> GetActions(IdentityContext context, int patientId, int sessionId)
         {
-            return (Invoke(context.RemoteHostID, "GetActionsAsync", sessionId) as JArray ?? new JArray()).Select(ToAction).ToList();
+            return (Invoke(context.RemoteHostID, "GetActionsAsync", sessionId) as JArray ?? new JArray()).Select(a => ToAction(a, patientId)).ToList();
         }
 
         public Action GetAction(IdentityContext context, int patientId, int sessionId, int actionId, int? format)
         {
-            if (format != null)
-                throw NotServed(nameof(GetAction) + " (format " + format + ")");
-            return ToAction(Invoke(context.RemoteHostID, "GetActionAsync", actionId));
+            Action action = ToAction(Invoke(context.RemoteHostID, "GetActionAsync", actionId), patientId);
+            if (format == null || action == null)
+                return action;
+            // with a format: its data, which the server keeps in the action's own format
+            if (format != action.DataFormat)
+                throw new NoahException("The remote host has no converter of the action's data from format " + action.DataFormat + " to " + format + ".");
+            // GetActionData answers with its out public and private data
+            action.Data = (string)(Invoke(context.RemoteHostID, "GetActionData", actionId, null, null) as JArray ?? new JArray()).FirstOrDefault();
+            return action;
         }
 
         public Action NewAction(IdentityContext context, int patientId, Action action, string createDate)
@@ -409,7 +467,7 @@ namespace Privevex.Noah.Api.Web.Business
         public IEnumerable<Action> GetFilteredActions(IdentityContext context, int patientId, ActionFilter filter)
         {
             var noahFilter = new JObject { ["DataTypes"] = new JArray((filter != null && filter.DataTypeCodes != null ? filter.DataTypeCodes : new List<int>()).ToArray()) };
-            return (Invoke(context.RemoteHostID, "GetActionsAsync", patientId, noahFilter) as JArray ?? new JArray()).Select(ToAction).ToList();
+            return (Invoke(context.RemoteHostID, "GetActionsAsync", patientId, noahFilter) as JArray ?? new JArray()).Select(a => ToAction(a, patientId)).ToList();
         }
 
         public IEnumerable<Action> GetActionsForPatient(IdentityContext context, int patientId)
@@ -431,9 +489,18 @@ namespace Privevex.Noah.Api.Web.Business
             return new FastView { ActionId = actionId, Data = (string)fastView["Data"] };
         }
 
+        /// <summary>
+        /// The action is put again with its data as it is and the new fast view.
+        /// </summary>
         public FastView UpdateFastView(IdentityContext context, int patientId, int sessionId, int actionId, FastView fastView)
         {
-            throw NotServed(nameof(UpdateFastView));
+            JToken action = Invoke(context.RemoteHostID, "GetActionAsync", actionId);
+            if (action == null || action.Type == JTokenType.Null)
+                throw new NoahException("No action " + actionId + ".");
+            var data = Invoke(context.RemoteHostID, "GetActionData", actionId, null, null) as JArray ?? new JArray();
+            var noahFastView = new JObject { ["CreateDate"] = DateTime.Now.ToString("o", CultureInfo.InvariantCulture), ["LastModifiedDate"] = DateTime.Now.ToString("o", CultureInfo.InvariantCulture), ["Data"] = fastView.Data };
+            Invoke(context.RemoteHostID, "PutAction", action, data.ElementAtOrDefault(0), data.ElementAtOrDefault(1), true, noahFastView, false, null);
+            return GetFastView(context, patientId, sessionId, actionId);
         }
 
         public NotificationResponse NewNotification(IdentityContext context, Guid patientGuid, Notification notification)

@@ -27,6 +27,13 @@ namespace Privevex.Noah.Api.Web.Business
         public const string MemberProperty = "Member";
         public const string ErrorProperty = "Error";
 
+        /// <summary>
+        /// Member prefixes: the server's own data (its ServerDataManager) and its action converters;
+        /// other members are its data manager's.
+        /// </summary>
+        public const string ServerDataManagerMember = "ServerDataManager.";
+        public const string ActionConvertMember = "ActionConvert.";
+
         private readonly TimeSpan _answerTimeout;
         private static readonly TimeSpan ConnectAgainAfter = TimeSpan.FromMinutes(1);
         private readonly ConcurrentDictionary<Guid, DateTime> _lastExchange = new ConcurrentDictionary<Guid, DateTime>();

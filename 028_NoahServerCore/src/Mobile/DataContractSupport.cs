@@ -19,8 +19,22 @@ namespace NoahServerCore.Mobile
     /// <param name="p">release 4 patient</param>
     internal static NoahPatientModel CreateFromNoah4Patient(NoahDataObjects.Patient p, List<PatientDemographicFielsPermission> fields)
     {
-      // 012's Patient holds no field yet: the fields join here with the server's data manager.
-      return p == null ? null : new NoahPatientModel();
+      if (p == null)
+        return null;
+      var model = new NoahPatientModel { Id = p.m_intN_PatientID, PatientGuid = p.PatientGuid };
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colUSER_DEFINED_ID))
+        model.PatientNo = MobileUtility.HandleEmptyValue(p.PatientNo);
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colFIRST_NAME))
+        model.FirstName = MobileUtility.HandleEmptyValue(p.FirstName);
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colLAST_NAME))
+        model.LastName = MobileUtility.HandleEmptyValue(p.LastName);
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colDATE_OF_BIRTH) && p.DateOfBirth != null)
+        model.BirthDate = MobileUtility.NoahMobileDateTime2String(p.DateOfBirth.Value);
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colSEX))
+        model.Sex = p.Sex;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colCREATION_DATE_TIME))
+        model.CreateDate = MobileUtility.NoahMobileDateTime2String(p.CreateDate);
+      return model;
     }
 
     /// <summary>
@@ -32,7 +46,23 @@ namespace NoahServerCore.Mobile
     {
       if (p == null)
         return null;
-      return updatesrc ?? new NoahDataObjects.Patient();
+      NoahDataObjects.Patient patient = updatesrc ?? new NoahDataObjects.Patient();
+      patient.m_intN_PatientID = p.Id;
+      if (p.PatientGuid != Guid.Empty)
+        patient.PatientGuid = p.PatientGuid;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colUSER_DEFINED_ID))
+        patient.PatientNo = p.PatientNo;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colFIRST_NAME))
+        patient.FirstName = p.FirstName;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colLAST_NAME))
+        patient.LastName = p.LastName;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colDATE_OF_BIRTH))
+        patient.DateOfBirth = MobileUtility.NoahMobileParse2DateTimeNullable(p.BirthDate);
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colSEX))
+        patient.Sex = p.Sex;
+      if (IsFieldInList(fields, NoahDataObjects.Patient.colCREATION_DATE_TIME) && !string.IsNullOrEmpty(p.CreateDate))
+        patient.CreateDate = MobileUtility.NoahMobileParse2DateTimeNullable(p.CreateDate).Value;
+      return patient;
     }
 
     /// <summary>
@@ -52,7 +82,7 @@ namespace NoahServerCore.Mobile
     {
       if (src == null)
         return null;
-      return new NoahSessionModel { Id = src.m_intN_SessionID, PatientId = src.m_intN_PatientID };
+      return new NoahSessionModel { Id = src.m_intN_SessionID, PatientId = src.m_intN_PatientID, CreateDate = MobileUtility.NoahMobileDateTime2String(src.CreateDate) };
     }
 
     /// <summary>
@@ -62,7 +92,16 @@ namespace NoahServerCore.Mobile
     {
       if (src == null)
         return null;
-      var model = new NoahActionModel();
+      var model = new NoahActionModel
+      {
+        Id = src.ActionID,
+        ActionGuid = src.ActionGuid,
+        SessionId = src.SessionID,
+        DataTypeCode = src.DataType,
+        DataFormat = src.DataFmtStd,
+        Description = MobileUtility.HandleEmptyValue(src.Description),
+        CreateDate = MobileUtility.NoahMobileDateTime2String(src.ActionDate)
+      };
       if (pim != null)
       {
         model.PatientId = pim.PatientId;
@@ -93,7 +132,18 @@ namespace NoahServerCore.Mobile
     /// </summary>
     static internal NoahDataObjects.Action CreateFromNoahActionModel(NoahActionModel src)
     {
-      return src == null ? null : new NoahDataObjects.Action();
+      if (src == null)
+        return null;
+      return new NoahDataObjects.Action
+      {
+        ActionID = src.Id,
+        ActionGuid = src.ActionGuid,
+        SessionID = src.SessionId,
+        DataType = src.DataTypeCode,
+        DataFmtStd = src.DataFormat,
+        Description = src.Description,
+        ActionDate = MobileUtility.NoahMobileParse2DateTimeNullable(src.CreateDate) ?? DateTime.Now
+      };
     }
 
     /// <summary>

@@ -71,6 +71,13 @@ namespace NoahServerCore.Mobile
     public const string ErrorProperty = "Error";
 
     /// <summary>
+    /// The Member prefixes of the server's own data and of its action converters; other members
+    /// are the data manager's.
+    /// </summary>
+    public const string ServerDataManagerMember = "ServerDataManager.";
+    public const string ActionConvertMember = "ActionConvert.";
+
+    /// <summary>
     /// The request that InvokeMember answers (the queue's thread parses one at a time), and the
     /// diagnostics requests whose results are still running.
     /// </summary>
@@ -458,13 +465,32 @@ namespace NoahServerCore.Mobile
         // JOIN: the server's data manager (issue 16); null while the server core has none.
         IServerManager serverManager = ServerManager;
         object target = serverManager != null ? serverManager.NoahDataManager : null;
-        if (target == null)
+        // "ServerDataManager.<member>": the server's own data; "ActionConvert.<member>": its action converters
+        if (memberName.StartsWith(ServerDataManagerMember))
+        {
+          memberName = memberName.Substring(ServerDataManagerMember.Length);
+          type = typeof(IServerDataManager);
+          target = serverManager != null ? serverManager.ServerDataManager : null;
+          if (target == null)
+            throw new InvalidOperationException("The server has no server data manager.");
+        }
+        else if (memberName.StartsWith(ActionConvertMember))
+        {
+          memberName = memberName.Substring(ActionConvertMember.Length);
+          type = typeof(PRIVEVEX.Noah.CommonUtil.ActionConvert);
+          target = null;
+        }
+        else if (target == null)
           throw new InvalidOperationException("The server has no data manager.");
-        // of the overloads with as many parameters, the first that the arguments convert to
+        // of the overloads with as many parameters, the first that the arguments convert to; the
+        // data manager's own public members after those of its interface
         MethodInfo method = null;
         ParameterInfo[] parameters = null;
         object[] values = null;
-        foreach (MethodInfo candidate in type.GetMethods().Where(m => m.Name == memberName && m.GetParameters().Length == arguments.Length))
+        IEnumerable<MethodInfo> methods = type.GetMethods();
+        if (target != null)
+          methods = methods.Concat(target.GetType().GetMethods());
+        foreach (MethodInfo candidate in methods.Where(m => m.Name == memberName && m.GetParameters().Length == arguments.Length))
         {
           method = candidate;
           parameters = candidate.GetParameters();
@@ -475,7 +501,7 @@ namespace NoahServerCore.Mobile
             {
               Type parameterType = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
               var token = arguments[i] as JToken;
-              values[i] = token != null ? token.ToObject(parameterType) : arguments[i];
+              values[i] = token != null ? FromDataContract(token, parameterType, target as INoahDataManager) : arguments[i];
             }
             break;
           }
@@ -755,6 +781,27 @@ namespace NoahServerCore.Mobile
       {
         log.Warn("MobileServicesHost: the answer to " + request.MessageId + " was not sent: " + ex.Message);
       }
+    }
+
+    /// <summary>
+    /// The Noah data object of an argument that comes as a data contract (a patient to update
+    /// keeps what the contract does not carry), else the argument as its parameter's type.
+    /// </summary>
+    private static object FromDataContract(JToken token, Type parameterType, INoahDataManager dataManager)
+    {
+      if (token.Type == JTokenType.Null)
+        return null;
+      if (parameterType == typeof(NoahDataObjects.Patient))
+      {
+        var model = token.ToObject<NoahPatientModel>();
+        NoahDataObjects.Patient updatesrc = model.Id != 0 && dataManager != null ? dataManager.GetPatientAsync(model.Id).Result : null;
+        return DataContractSupport.CreateFromNoahPatientModel(model, updatesrc, null);
+      }
+      if (parameterType == typeof(NoahDataObjects.Action))
+        return DataContractSupport.CreateFromNoahActionModel(token.ToObject<NoahActionModel>());
+      if (parameterType == typeof(NoahDataObjects.FastView))
+        return DataContractSupport.CreateFromNoahFastViewModel(token.ToObject<NoahFastViewModel>());
+      return token.ToObject(parameterType);
     }
 
     /// <summary>

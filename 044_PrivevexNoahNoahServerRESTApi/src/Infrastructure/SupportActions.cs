@@ -2,34 +2,62 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using NoahServerLib;
+using Privevex.Noah.NoahServerRESTApi.Mappers;
 using Privevex.Noah.NoahServerRESTApi.Options;
 using Privevex.Noah.NoahServerRESTModel;
 
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
 {
+    // The REST model, not 039's Privevex.Noah.Manufacturer of the enclosing namespace.
+    using Manufacturer = Privevex.Noah.NoahServerRESTModel.Manufacturer;
+
     /// <summary>
     /// Manufacturers, their setups and the micro service rules behind the dashboard alerts.
     /// </summary>
     public class SupportActions
     {
+        /// <summary>
+        /// The data manager of the server core that the server started.
+        /// </summary>
+        private static INoahDataManager DataManager
+        {
+            get
+            {
+                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+                INoahDataManager dataManager = core == null ? null : core.ServerManager.NoahDataManager;
+                if (dataManager == null)
+                    throw new InvalidOperationException("The server has no data manager.");
+                return dataManager;
+            }
+        }
+
         public List<Manufacturer> GetManufactures()
         {
-            throw new NotImplementedException();
+            return ModelMapper.Map<List<NoahGlobalObjects.Manufacturer>, List<Manufacturer>>(DataManager.GetManufacturersAsync().GetAwaiter().GetResult());
         }
 
+        /// <summary>
+        /// The data manager stores the setups for every connection alike.
+        /// </summary>
         public void SetupManufacturers(ManufacturerSetup[] setups, Guid connectionGuid)
         {
-            throw new NotImplementedException();
+            DataManager.PutManufacturerSetupAsync(ModelMapper.Map<ManufacturerSetup[], NoahDataObjects.ManufacturerSetup[]>(setups)).GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// No keys (an empty key counts as none) answer all the manufacturer's setups.
+        /// </summary>
         public List<ManufacturerSetup> GetManufacturerSetup(int manufacturerId, string[] keys)
         {
-            throw new NotImplementedException();
+            keys = keys?.Where(k => !string.IsNullOrEmpty(k)).ToArray();
+            return ModelMapper.Map<NoahDataObjects.ManufacturerSetup[], List<ManufacturerSetup>>(
+                DataManager.GetManufacturerSetupAsync(manufacturerId, keys != null && keys.Length > 0 ? keys : null).GetAwaiter().GetResult());
         }
 
         public string[] GetManufacturerSettingsKeys(int manufacturerId)
         {
-            throw new NotImplementedException();
+            return DataManager.GetManufacturerSetupKeysAsync(manufacturerId).GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -34,6 +34,10 @@ namespace Privevex.Noah.NoahServerRESTApi.Mappers
                 .ForMember(d => d.m_intN_SessionID, o => o.MapFrom(s => s.SessionID))
                 .ForMember(d => d.m_intN_PatientID, o => o.MapFrom(s => s.PatientID));
             cfg.CreateMap<NoahServerLib.PatientSetup, PatientSetup>();
+            // The manufacturers routes and the mobile apps.
+            cfg.CreateMap<NoahGlobalObjects.Manufacturer, NoahServerRESTModel.Manufacturer>();
+            cfg.CreateMap<NoahDataObjects.ManufacturerSetup, ManufacturerSetup>().ReverseMap();
+            cfg.CreateMap<NoahDataObjects.MobileApp, global::Common.MobileApp.MobileApp>();
         }).CreateMapper();
 
         public static TDestination Map<TSource, TDestination>(TSource source)

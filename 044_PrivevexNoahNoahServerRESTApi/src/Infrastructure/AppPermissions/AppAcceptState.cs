@@ -1,3 +1,5 @@
+using NoahDataObjects;
+
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
 {
     /// <summary>
@@ -5,5 +7,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
     /// </summary>
     public class AppAcceptState
     {
+        public int ModuleId { get; set; }
+
+        public AcceptState AcceptState { get; set; }
     }
 }

@@ -5,5 +5,12 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
     /// </summary>
     public class AppPermission
     {
+        public int ModuleId { get; set; }
+
+        public string UserHash { get; set; }
+
+        public int PermissionId { get; set; }
+
+        public int StateId { get; set; }
     }
 }

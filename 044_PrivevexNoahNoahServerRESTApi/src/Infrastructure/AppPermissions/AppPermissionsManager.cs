@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Common.MobileApp;
+using System.Linq;
+using MobileApp = Common.MobileApp.MobileApp;
+using Privevex.Noah.NoahServerRESTApi.Mappers;
 
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
 {
@@ -11,37 +13,65 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
     {
         public List<MobileApp> GetApps()
         {
-            throw new NotImplementedException();
+            return MobileAppsStore.Read(s => s.Apps.OrderBy(a => a.ModuleID)
+                .Select(a => ModelMapper.Map<NoahDataObjects.MobileApp, MobileApp>(a)).ToList());
         }
 
+        /// <summary>
+        /// One state for each app, user and permission: a new one takes the place of the old.
+        /// </summary>
         public void PutAppPermissions(int moduleId, string userHash, int permissionId, int stateId)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(userHash))
+                throw new ArgumentException("The permission's user hash is missing.");
+            MobileAppsStore.Change(s =>
+            {
+                s.UserPermissions.RemoveAll(p => p.ModuleId == moduleId && p.UserHash == userHash && p.PermissionId == permissionId);
+                s.UserPermissions.Add(new AppPermission { ModuleId = moduleId, UserHash = userHash, PermissionId = permissionId, StateId = stateId });
+            });
         }
 
         public List<AppPermission> GetAppPermissions()
         {
-            throw new NotImplementedException();
+            return MobileAppsStore.Read(s => s.UserPermissions);
         }
 
         public void RemoveAppPermissions(int moduleId, string userHash)
         {
-            throw new NotImplementedException();
+            MobileAppsStore.Change(s => s.UserPermissions.RemoveAll(p => p.ModuleId == moduleId && p.UserHash == userHash));
         }
 
+        /// <summary>
+        /// The permissions the app's package asks for (none for an app the server does not hold).
+        /// </summary>
         public int[] GetMobileAppPermissions(int moduleId)
         {
-            throw new NotImplementedException();
+            return MobileAppsStore.Read(s => s.Permissions.Where(p => p.ModuleID == moduleId).Select(p => p.PermissionID).ToArray());
         }
 
+        /// <summary>
+        /// The user's states are kept under the user hash in lower case, as the app permission
+        /// routes give it.
+        /// </summary>
         public void DeleteMobileAppPermissions(int moduleId, string appUserSid)
         {
-            throw new NotImplementedException();
+            RemoveAppPermissions(moduleId, appUserSid?.ToLower());
         }
 
+        /// <summary>
+        /// Sets the accept state of each app; nothing is changed when one names an app the server
+        /// does not hold.
+        /// </summary>
         public void PutAppsAcceptStates(AppAcceptState[] appsAcceptStates)
         {
-            throw new NotImplementedException();
+            MobileAppsStore.Change(s =>
+            {
+                foreach (AppAcceptState state in appsAcceptStates)
+                    if (!s.Apps.Any(a => a.ModuleID == state.ModuleId))
+                        throw new ArgumentException("No app of module " + state.ModuleId + " is on the server.");
+                foreach (AppAcceptState state in appsAcceptStates)
+                    s.Apps.First(a => a.ModuleID == state.ModuleId).AcceptState = state.AcceptState;
+            });
         }
     }
 }
