@@ -174,15 +174,21 @@ namespace NoahServerCore
         }
 
         /// <summary>
-        /// A scope's properties from the configuration database, at level 0.
+        /// A scope's properties from the configuration database's records of the scope (the single
+        /// read answers the table of contents only), at level 0; a later record's value wins.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private NoahConfiguration Configuration(string scope)
         {
             var configuration = new NoahConfiguration();
-            NoahDataInterfacesExt.CfgProperty[] properties = Data.CfgDatabaseInterface.GetConfigurationDataAsync(scope).GetAwaiter().GetResult();
-            if (properties != null)
-                configuration.Properties.AddRange(properties.Select(p => new NoahConfigurationProperty { Name = p.Name, Value = p.Value, Level = 0 }));
+            NoahDataInterfacesExt.CfgScopeValues values;
+            Data.CfgDatabaseInterface.GetAllConfigurationDataByScope(scope, out values);
+            if (values != null)
+                foreach (NoahDataInterfacesExt.CfgProperty p in values.Children.SelectMany(record => record.Properties))
+                {
+                    configuration.Properties.RemoveAll(c => c.Name == p.Name);
+                    configuration.Properties.Add(new NoahConfigurationProperty { Name = p.Name, Value = p.Value, Level = 0 });
+                }
             return configuration;
         }
 

@@ -116,7 +116,7 @@ namespace Privevex.Noah.Api.Web.Tests
         }
 
         [Fact]
-        public void AnActionsDataComesInItsFormatAndItsFastViewIsUpdated()
+        public void AnActionsDataComesInItsFormatItsUpdatesAreFoundAndItsFastViewIsUpdated()
         {
             int patient = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Fast", ["LastName"] = "View" }))["Id"];
             JToken action = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/" + patient + "/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 500, ["Description"] = "tone", ["Data"] = "AQID" }));
@@ -125,6 +125,8 @@ namespace Privevex.Noah.Api.Web.Tests
             Assert.Equal("tone", (string)stored["Description"]);
             Assert.Equal("AQID", (string)stored["Data"]);
             Assert.Equal(HttpStatusCode.BadRequest, app.Send(HttpMethod.Get, route + "?format=501").StatusCode);
+            Assert.Contains(HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/actions/updates", new JObject { ["UpdatedSince"] = DateTime.Now.AddMinutes(-1) }))["Actions"], a => (int)a["Id"] == (int)action["Id"]);
+            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/actions/updates", new JObject { ["UpdatedSince"] = DateTime.Now.AddMinutes(1) }))["Actions"]);
 
             Assert.Equal("BAUG", (string)HostedApp.Read(app.Send(HttpMethod.Put, route + "/fastview", new JObject { ["ActionId"] = action["Id"], ["Data"] = "BAUG" }))["Data"]);
             Assert.Equal("AQID", (string)HostedApp.Read(app.Send(HttpMethod.Get, route + "?format=500"))["Data"]);

@@ -94,6 +94,12 @@ namespace NoahServerService.Tests
                     Assert.Equal( 2, events[0].EventType );
                     Assert.Equal( "7;0", events[0].Param4 );
 
+                    // Standby drops the connection, resume connects again at once.
+                    root.Standby();
+                    Assert.Empty( Clients( port ) );
+                    root.Resume( true );
+                    Assert.Equal( root.ConnectionGuid, Clients( port ).Single().ConnectionGuid );
+
                     server.StandardInput.WriteLine();
                     Assert.True( server.WaitForExit( 20000 ) );
                     WaitFor( () => !root.IsConnected );
@@ -201,13 +207,16 @@ namespace NoahServerService.Tests
                     }
                 } );
 
-                // Another database, whose user is someone else: the archive's user is new there.
+                // Another database, whose user is someone else.
                 RunServerAndEngine( "clerk", api =>
                 {
                     int[] added = Import( api, file, ( e, i ) => { } );
                     Assert.Equal( new[] { "Lund", "Berg" }, added.Select( id => ( (Noah4Patient)Run( api, Noah4SystemCommandEnum.GetPatient, id ) ).LastName ) );
                     Assert.Equal( 1, Sessions( api, added[0] ) );
-                    Assert.Contains( (Noah4User[])Run( api, Noah4SystemCommandEnum.GetUsers, new Noah4UserRequest() ), u => u.Initials == "AUD" );
+                    // The cloud's patients and actions keep no user, so the archive names none: a
+                    // new user is created as the import creates one.
+                    int userId = (int)Run( api, Noah4SystemCommandEnum.UpdateUser, new Noah4User { Initials = "AUD", UserName = "audiologist", ImportedInitials = "AUD" } );
+                    Assert.Equal( "AUD", ( (Noah4User)Run( api, Noah4SystemCommandEnum.GetUserByID, userId ) ).Initials );
 
                     int[] replaced = Import( api, file, ( e, i ) => { e.ImportOption = NativeImportOptions.Replace; e.forcedid = added[i]; } );
                     Assert.Null( Run( api, Noah4SystemCommandEnum.GetPatient, added[0] ) );

@@ -385,7 +385,8 @@ namespace Privevex.Noah.Api.Web.Business
 
         public PatientSearch GetUpdatedPatients(IdentityContext context, UpdatedPatientsSearchFilter filter)
         {
-            throw NotServed(nameof(GetUpdatedPatients));
+            // the server's patients (its cloud's) carry no date of their last change
+            throw new NoahException(nameof(GetUpdatedPatients) + ": the remote host's patients carry no date of their last change.");
         }
 
         public string AddPatientIdentification(IdentityContext context, int patientId, string identification)
@@ -475,9 +476,17 @@ namespace Privevex.Noah.Api.Web.Business
             return GetFilteredActions(context, patientId, null);
         }
 
+        /// <summary>
+        /// The actions of the remote host's patients changed since the filter's time, a page of them.
+        /// </summary>
         public ActionSearch GetUpdatedActions(IdentityContext context, UpdatedActionsSearchFilter filter)
         {
-            throw NotServed(nameof(GetUpdatedActions));
+            var updated = new List<Action>();
+            foreach (Patient patient in FindPatients(context, null, 0, 0).Patients)
+                updated.AddRange((Invoke(context.RemoteHostID, "GetActionsAsync", patient.Id, new JObject { ["DataTypes"] = new JArray() }) as JArray ?? new JArray())
+                    .Where(a => (DateTime)a["LastModifiedDate"] >= filter.UpdatedSince).Select(a => ToAction(a, patient.Id)));
+            int pageSize = filter.PageSize > 0 ? filter.PageSize : updated.Count;
+            return new ActionSearch { Actions = updated.Skip(filter.Page * pageSize).Take(pageSize).ToList(), Page = filter.Page, PageSize = filter.PageSize, TotalCount = updated.Count };
         }
 
         public FastView GetFastView(IdentityContext context, int patientId, int sessionId, int actionId)

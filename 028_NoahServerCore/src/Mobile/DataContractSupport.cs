@@ -100,7 +100,8 @@ namespace NoahServerCore.Mobile
         DataTypeCode = src.DataType,
         DataFormat = src.DataFmtStd,
         Description = MobileUtility.HandleEmptyValue(src.Description),
-        CreateDate = MobileUtility.NoahMobileDateTime2String(src.ActionDate)
+        CreateDate = MobileUtility.NoahMobileDateTime2String(src.ActionDate),
+        LastModifiedDate = MobileUtility.NoahMobileDateTime2String(src.LastModifiedDate)
       };
       if (pim != null)
       {

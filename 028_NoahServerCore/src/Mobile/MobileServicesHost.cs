@@ -790,7 +790,7 @@ namespace NoahServerCore.Mobile
     private static object FromDataContract(JToken token, Type parameterType, INoahDataManager dataManager)
     {
       if (token.Type == JTokenType.Null)
-        return null;
+        return token.ToObject(parameterType);
       if (parameterType == typeof(NoahDataObjects.Patient))
       {
         var model = token.ToObject<NoahPatientModel>();

@@ -25,5 +25,7 @@ namespace NoahServerPublic.Model
     public string Description { get; set; }
 
     public string CreateDate { get; set; }
+
+    public string LastModifiedDate { get; set; }
   }
 }
