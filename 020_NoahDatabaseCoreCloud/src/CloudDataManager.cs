@@ -1271,6 +1271,7 @@ namespace NoahDatabaseCoreCloud
                 Gender = (short)patient.Gender,
                 BirthDate = patient.DateOfBirth ?? DateTime.MinValue,
                 CreateDate = patient.CreateDate,
+                LastModifiedDate = patient.LastModifiedDate,
                 ActivePatient = (short)(patient.Active ? 1 : 0)
             };
         }

@@ -376,6 +376,20 @@ namespace NoahDatabaseCoreCloud
             lastMods = resultLastMods;
         }
 
+        /// <summary>
+        /// The scopes the configuration holds: each scope record's values name its scope
+        /// ("scope":"name"); a scope of several records is named once.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal List<string> GetConfigurationScopes()
+        {
+            return Task.Run(async () =>
+            {
+                var configObjects = await m_DataManager.GetCloudDataConfigurationsByScopeAsync("\"scope\":\"");
+                return configObjects.Where(c => c.objectValue.ContainsKey("scope")).Select(c => c.objectValue["scope"].ToString()).Distinct().ToList();
+            }).GetAwaiter().GetResult();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void UpdateConfigurrationDataByIdAsync(int id, byte[] scopeValues)
         {

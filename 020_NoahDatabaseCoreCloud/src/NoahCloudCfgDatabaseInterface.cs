@@ -220,6 +220,15 @@ namespace NoahDatabaseCoreCloud
             }
         }
 
+        /// <summary>
+        /// The names of the scopes the configuration holds.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public List<string> GetConfigurationScopes()
+        {
+            return _NoahCfgDatabaseAccesslayer.GetConfigurationScopes();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetConfigurationData(string dataType, int key1, int key2, out byte[] data)
         {

@@ -149,6 +149,9 @@ namespace NoahServerCore
                     foreach (NoahConfigurationProperty p in Configuration("config.default").Properties)
                         integration.Properties.Add(new NoahConfigurationProperty { Name = p.Name, Value = p.Value, Level = p.Level + 1 });
                     return integration;
+                case "GetIntegrationNames":
+                    // Every scope but the global one, the table of contents and its signature.
+                    return Data.CfgDatabaseInterface.GetConfigurationScopes().Where(s => s != "config.default" && s != NoahDataInterfacesExt.ConfigurationScopeHelper.CONFIG_TOC_SCOPE && s != NoahDataInterfacesExt.ConfigurationScopeHelper.CONFIG_SIG_SCOPE).ToArray();
                 case "GetUserName":
                     return Connection(connectionGuid)?.UserName;
                 case "GetCurrentUser":

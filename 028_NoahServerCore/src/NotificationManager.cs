@@ -15,6 +15,20 @@ namespace NoahServerCore
         /// </summary>
         public const int PatientUpdatedEvent = 2;
 
+        /// <summary>
+        /// The event the clients get for a notification about a patient (from a mobile app through
+        /// the mobile services); its parameter is "patientId;category;message".
+        /// </summary>
+        public const int PatientNotificationEvent = 5;
+
+        /// <summary>
+        /// The categories a patient notification may have: the server settings' NotificationCategories.
+        /// </summary>
+        public static string[] NotificationCategories
+        {
+            get { return CoreUtil.ServerSettings.Instance.NotificationCategories; }
+        }
+
         readonly ConnectionManager connectionManager;
 
         public NotificationManager(ConnectionManager connectionManager)

@@ -17,6 +17,7 @@ namespace Noah.Cloud.App.Public.Model
         public int Gender { get; set; }
         public bool Active { get; set; } = true;
         public DateTime CreateDate { get; set; }
+        public DateTime LastModifiedDate { get; set; }
         public string ETag { get; set; }
     }
 

@@ -223,11 +223,14 @@ namespace NoahCloudAppApi
                     input["Guid"] = Guid.NewGuid();
                     input["Active"] = true;
                     input["CreateDate"] = DateTime.Now;
+                    input["LastModifiedDate"] = DateTime.Now;
                     patients[patientId] = input;
                     return new Reply(200, input);
                 case "GET patients/legacy/#": return Found(Get(patients, p[2]));
                 case "GET patients/@": return Found(patients.Values.FirstOrDefault(x => (Guid)x["Guid"] == Guid.Parse(p[1])));
-                case "PUT patients/legacy/#": return Update(Get(patients, p[2]), input);
+                case "PUT patients/legacy/#":
+                    input["LastModifiedDate"] = DateTime.Now;
+                    return Update(Get(patients, p[2]), input);
                 case "DELETE patients/legacy/#":
                     if (!patients.Remove(int.Parse(p[2]))) return new Reply(404);
                     foreach (int s in sessions.Where(x => (int)x.Value["PatientLegacyId"] == int.Parse(p[2])).Select(x => x.Key).ToList()) DeleteSession(s);

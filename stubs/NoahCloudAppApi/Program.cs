@@ -25,7 +25,8 @@ namespace NoahCloudAppApi
                     case "--modulegroup": server.SetModuleGroup(int.Parse(v[0]), int.Parse(v[1])); break;
                     case "--globallist": server.AddGlobalListItem(v[0], int.Parse(v[1]), v[2], v.Length > 3 ? Array.ConvertAll(v[3].Split(','), int.Parse) : new int[0]); break;
                     case "--globalfile": server.AddGlobalFile(int.Parse(v[0]), int.Parse(v[1]), System.IO.File.ReadAllBytes(string.Join(":", v, 2, v.Length - 2))); break;
-                    case "--configuration": server.AddConfiguration(v[0], string.Join(":", v, 1, v.Length - 1)); break;
+                    // The key may hold colons ("Configuration Data:5"); the values start at ":{".
+                    case "--configuration": server.AddConfiguration(args[i + 1].Substring(0, args[i + 1].IndexOf(":{")), args[i + 1].Substring(args[i + 1].IndexOf(":{") + 1)); break;
                     case "--portal": server.AddPortal(v[0], string.Join(":", v, 1, v.Length - 1)); break;
                     case "--blobsize": server.SetBlobSizeLimits(long.Parse(v[0]), int.Parse(v[1])); break;
                     case "--password": server.SetPassword(v[0], string.Join(":", v, 1, v.Length - 1)); break;

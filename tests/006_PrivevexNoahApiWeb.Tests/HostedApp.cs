@@ -57,7 +57,7 @@ namespace Privevex.Noah.Api.Web.Tests
                     new[] { "ProvisioningServiceAddress", "System.String", Url }, new[] { "ProvisioningServiceUserName", "System.String", "noahserver" },
                     new[] { "ProvisioningServicePassword", "System.String", "pw-server" }, new[] { "RestartMobileServiceRetryTime", "System.Int32", "2000" },
                     new[] { "ResourceServerBaseAddress", "System.String", "http://127.0.0.1:" + cloud }, new[] { "AuthorizeServerBaseAddress", "System.String", "http://127.0.0.1:" + cloud },
-                    new[] { "LocalAuthorizeServerKey", "System.String", "bpi-secret" }
+                    new[] { "LocalAuthorizeServerKey", "System.String", "bpi-secret" }, new[] { "NotificationCategories", "System.String", "Reminder,Appointment" }
                 })
                     settings.AppendFormat("<Setting Key=\"{0}\" Type=\"{1}\">{2}</Setting>", s[0], s[1], s[2]);
                 File.WriteAllText(Path.Combine(serverDir, "Server_9_100_Settings.config"), settings.Append("</Settings>").ToString());

@@ -139,7 +139,47 @@ namespace Privevex.Noah.Api.Web.Tests
             Assert.Equal(18086, (int)HostedApp.Read(app.Send(HttpMethod.Get, "api/noahserversettings"))["ServerPort"]);
             Assert.True((bool)HostedApp.Read(app.Send(HttpMethod.Post, "api/IsNameAvailable", new JObject { ["Name"] = "clinic-two" }))["NameAvailable"]);
             Assert.False((bool)HostedApp.Read(app.Send(HttpMethod.Post, "api/IsNameAvailable", new JObject { ["Name"] = "not a host name" }))["NameAvailable"]);
-            Assert.Empty(HostedApp.Read(app.Send(HttpMethod.Get, "api/actionconverters")));
+            Assert.Contains(HostedApp.Read(app.Send(HttpMethod.Get, "api/actionconverters")), c => (int)c["DataTypeCode"] == 1 && (int)c["FromFormat"] == 500 && (int)c["ToFormat"] == 502);
+        }
+
+        [Fact]
+        public void AnActionComesConvertedByTheServersConverters()
+        {
+            int patient = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Con", ["LastName"] = "Verted" }))["Id"];
+            string xml = "<Audiogram xmlns=\"http://www.rkb.com/NOAH/Data/5.0.0\" PublicSchemaVersion=\"5.20.1\" />";
+            JToken action = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/" + patient + "/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 500, ["Description"] = "audiogram", ["Data"] = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(xml)) }));
+            JToken converted = HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/" + patient + "/sessions/" + action["SessionId"] + "/actions/" + action["Id"] + "?format=502"));
+            Assert.Equal(502, (int)converted["DataFormat"]);
+            Assert.Contains("http://www.rkb.com/API/Fitting/Noah/Data/1.1.0", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)converted["Data"])));
+        }
+
+        [Fact]
+        public void UpdatedPatientsAreThoseChangedSinceTheDate()
+        {
+            int id = (int)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "Up", ["LastName"] = "Dated" }))["Id"];
+            DateTime since = DateTime.Now.AddSeconds(1);
+            System.Threading.Thread.Sleep(1500);
+            Assert.DoesNotContain(HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/updates", new JObject { ["UpdatedSince"] = since }))["Patients"], p => (int)p["Id"] == id);
+            HostedApp.Read(app.Send(HttpMethod.Put, "api/patients", new JObject { ["Id"] = id, ["FirstName"] = "Up", ["LastName"] = "Dated again" }));
+            Assert.Equal("Dated again", (string)Assert.Single(HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/updates", new JObject { ["UpdatedSince"] = since }))["Patients"], p => (int)p["Id"] == id)["LastName"]);
+        }
+
+        [Fact]
+        public void NotificationsOfTheServersCategoriesGoToItsClients()
+        {
+            Assert.Equal(new[] { "Reminder", "Appointment" }, HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/notifications/categories")).Values<string>());
+            Guid guid = (Guid)HostedApp.Read(app.Send(HttpMethod.Post, "api/patients", new JObject { ["FirstName"] = "No", ["LastName"] = "Tified" }))["PatientGuid"];
+            string route = "api/patients/byguid/" + guid + "/notifications";
+            Assert.True((bool)HostedApp.Read(app.Send(HttpMethod.Post, route, new JObject { ["Category"] = "Reminder", ["Message"] = "see you" }))["Sent"]);
+            Assert.False((bool)HostedApp.Read(app.Send(HttpMethod.Post, route, new JObject { ["Category"] = "Spam", ["Message"] = "buy" }))["Sent"]);
+        }
+
+        [Fact]
+        public void AppsAreRegisteredAtTheServerAndUnregistered()
+        {
+            Assert.Equal(HttpStatusCode.Created, app.Send(HttpMethod.Post, "api/apps", new JObject { ["Id"] = 4711, ["Name"] = "Fitter", ["AppType"] = 1, ["Version"] = "1.0" }).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, app.Send(HttpMethod.Delete, "api/apps/4711").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, app.Send(HttpMethod.Delete, "api/apps/4711").StatusCode);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace MigrateToNoah4_4PrintCfg.Tests
     {
         const string Secret = "migration-secret";
 
-        [Fact(Skip = "The server's handler does not answer GetIntegrationNames: no member of the data manager lists the configuration's scopes")]
+        [Fact]
         public void Migrate_ThroughItsOwnServer_MovesThePrintConfigurationToEveryManufacturer()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

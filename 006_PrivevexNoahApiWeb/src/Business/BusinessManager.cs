@@ -43,6 +43,12 @@ namespace Privevex.Noah.Api.Web.Business
         /// </summary>
         private const int NoManufacturer = 0;
 
+        /// <summary>
+        /// The event the remote host's clients get for a notification about a patient
+        /// (its NotificationManager's PatientNotificationEvent; parameter "patientId;category;message").
+        /// </summary>
+        private const int PatientNotificationEvent = 5;
+
         private readonly object _lock = new object();
         private readonly string _remoteHostsFile;
         private readonly List<RemoteHostConfiguration> _remoteHosts;
@@ -252,8 +258,8 @@ namespace Privevex.Noah.Api.Web.Business
         {
             if (typeof(T) != typeof(ActionConverter))
                 throw NotServed("GetObjectList<" + typeof(T).Name + ">");
-            // the server's action converters (none before its converters are loaded)
-            var converters = Invoke(RequestRemoteHostID, RemoteHostRelay.ActionConvertMember + "GetActionConverters", true) as JArray ?? new JArray();
+            // the converters the server serves (those it can convert both ways)
+            var converters = Invoke(RequestRemoteHostID, RemoteHostRelay.ServerActionConverterMember + "get_Converters") as JArray ?? new JArray();
             return converters.Select(c => (T)(object)new ActionConverter
             {
                 Name = (string)c["AssemblyInstance"], DataTypeCode = (int)c["ItemDataTypeCode"], FromFormat = (int)c["ItemConverterCodeFrom"], ToFormat = (int)c["ItemConverterCodeTo"]
@@ -270,14 +276,18 @@ namespace Privevex.Noah.Api.Web.Business
             return GetMobileAppPermissions(module).Where(p => p.Required).ToList();
         }
 
+        /// <summary>
+        /// The app goes to the remote host's mobile apps under its id (their module id).
+        /// </summary>
         public void RegisterApps(AppRegInfo appsRegistration)
         {
-            throw NotServed(nameof(RegisterApps));
+            var app = new JObject { ["ModuleID"] = appsRegistration.Id, ["Name"] = appsRegistration.Name, ["MobileAppType"] = (int)appsRegistration.AppType, ["Version"] = appsRegistration.Version };
+            Invoke(appsRegistration.RemoteHostID != Guid.Empty ? appsRegistration.RemoteHostID : RequestRemoteHostID, RemoteHostRelay.AppPermissionsManagerMember + "RegisterApp", app);
         }
 
         public void UnRegisterApps(int id)
         {
-            throw NotServed(nameof(UnRegisterApps));
+            Invoke(RequestRemoteHostID, RemoteHostRelay.AppPermissionsManagerMember + "UnRegisterApp", id);
         }
 
         public void AuditLog(string logEntry)
@@ -383,10 +393,15 @@ namespace Privevex.Noah.Api.Web.Business
             return FindPatients(context, searchText, page, pageSize);
         }
 
+        /// <summary>
+        /// The remote host's patients changed since the filter's time, a page of them.
+        /// </summary>
         public PatientSearch GetUpdatedPatients(IdentityContext context, UpdatedPatientsSearchFilter filter)
         {
-            // the server's patients (its cloud's) carry no date of their last change
-            throw new NoahException(nameof(GetUpdatedPatients) + ": the remote host's patients carry no date of their last change.");
+            List<Patient> updated = (Invoke(context.RemoteHostID, "GetNoah4Patients", new JObject(), null) as JArray ?? new JArray())
+                .Where(p => (DateTime)p["LastModifiedDate"] >= filter.UpdatedSince).Select(FromNoah4Patient).ToList();
+            int pageSize = filter.PageSize > 0 ? filter.PageSize : updated.Count;
+            return new PatientSearch { Patients = updated.Skip(filter.Page * pageSize).Take(pageSize).ToList(), Page = filter.Page, PageSize = filter.PageSize, TotalCount = updated.Count };
         }
 
         public string AddPatientIdentification(IdentityContext context, int patientId, string identification)
@@ -438,11 +453,18 @@ namespace Privevex.Noah.Api.Web.Business
             Action action = ToAction(Invoke(context.RemoteHostID, "GetActionAsync", actionId), patientId);
             if (format == null || action == null)
                 return action;
-            // with a format: its data, which the server keeps in the action's own format
-            if (format != action.DataFormat)
-                throw new NoahException("The remote host has no converter of the action's data from format " + action.DataFormat + " to " + format + ".");
+            // with a format: its data, which the server keeps in the action's own format, converted
+            // by the server's converters along its data type's formats
             // GetActionData answers with its out public and private data
             action.Data = (string)(Invoke(context.RemoteHostID, "GetActionData", actionId, null, null) as JArray ?? new JArray()).FirstOrDefault();
+            if (format != action.DataFormat)
+            {
+                JToken converted = Invoke(context.RemoteHostID, RemoteHostRelay.ServerActionConverterMember + "Convert", action.DataTypeCode, action.DataFormat, format, action.Data);
+                if (converted == null || converted.Type == JTokenType.Null)
+                    throw new NoahException("The remote host has no converter of the action's data from format " + action.DataFormat + " to " + format + ".");
+                action.Data = (string)converted;
+                action.DataFormat = format.Value;
+            }
             return action;
         }
 
@@ -512,14 +534,26 @@ namespace Privevex.Noah.Api.Web.Business
             return GetFastView(context, patientId, sessionId, actionId);
         }
 
+        /// <summary>
+        /// The notification goes to the remote host's connected clients as an event about the
+        /// patient; one of a category that the remote host does not have is not sent.
+        /// </summary>
         public NotificationResponse NewNotification(IdentityContext context, Guid patientGuid, Notification notification)
         {
-            throw NotServed(nameof(NewNotification));
+            Patient patient = ToPatient(Invoke(context.RemoteHostID, "GetPatientAsync", patientGuid));
+            if (patient == null)
+                throw new NoahException("No patient " + patientGuid + ".");
+            List<string> categories = As<List<string>>(Invoke(context.RemoteHostID, RemoteHostRelay.NotificationManagerMember + "get_NotificationCategories")) ?? new List<string>();
+            if (!categories.Contains(notification.Category))
+                return new NotificationResponse { Sent = false, Message = "The remote host has no notification category '" + notification.Category + "'." };
+            Invoke(context.RemoteHostID, RemoteHostRelay.NotificationManagerMember + "Notify",
+                new JObject { ["EventType"] = PatientNotificationEvent, ["Param4"] = patient.Id + ";" + notification.Category + ";" + notification.Message });
+            return new NotificationResponse { Sent = true, Message = notification.Message };
         }
 
         public IEnumerable<string> GetNotificationCategories()
         {
-            throw NotServed(nameof(GetNotificationCategories));
+            return As<List<string>>(Invoke(RequestRemoteHostID, RemoteHostRelay.NotificationManagerMember + "get_NotificationCategories")) ?? new List<string>();
         }
 
         #endregion

@@ -34,6 +34,14 @@ namespace Privevex.Noah.Api.Web.Business
         public const string ServerDataManagerMember = "ServerDataManager.";
         public const string ActionConvertMember = "ActionConvert.";
 
+        /// <summary>
+        /// Member prefixes: the server's converting with its data types, the events to its clients
+        /// (and their notification categories), its mobile apps.
+        /// </summary>
+        public const string ServerActionConverterMember = "ServerActionConverter.";
+        public const string NotificationManagerMember = "NotificationManager.";
+        public const string AppPermissionsManagerMember = "AppPermissionsManager.";
+
         private readonly TimeSpan _answerTimeout;
         private static readonly TimeSpan ConnectAgainAfter = TimeSpan.FromMinutes(1);
         private readonly ConcurrentDictionary<Guid, DateTime> _lastExchange = new ConcurrentDictionary<Guid, DateTime>();

@@ -78,6 +78,16 @@ namespace NoahServerCore.Mobile
     public const string ActionConvertMember = "ActionConvert.";
 
     /// <summary>
+    /// The Member prefixes of the server's converting with its data types, of the events to its
+    /// clients (and their notification categories) and of its mobile apps, kept by its REST API's
+    /// AppPermissionsManager (loaded with the server's controllers).
+    /// </summary>
+    public const string ServerActionConverterMember = "ServerActionConverter.";
+    public const string NotificationManagerMember = "NotificationManager.";
+    public const string AppPermissionsManagerMember = "AppPermissionsManager.";
+    private const string AppPermissionsManagerType = "Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions.AppPermissionsManager, Privevex.Noah.NoahServerRESTApi";
+
+    /// <summary>
     /// The request that InvokeMember answers (the queue's thread parses one at a time), and the
     /// diagnostics requests whose results are still running.
     /// </summary>
@@ -479,6 +489,26 @@ namespace NoahServerCore.Mobile
           memberName = memberName.Substring(ActionConvertMember.Length);
           type = typeof(PRIVEVEX.Noah.CommonUtil.ActionConvert);
           target = null;
+        }
+        else if (memberName.StartsWith(ServerActionConverterMember))
+        {
+          memberName = memberName.Substring(ServerActionConverterMember.Length);
+          type = typeof(CoreHelper.ServerActionConverter);
+          target = null;
+        }
+        else if (memberName.StartsWith(NotificationManagerMember))
+        {
+          memberName = memberName.Substring(NotificationManagerMember.Length);
+          type = typeof(NotificationManager);
+          target = serverManager != null ? serverManager.NotificationManager : null;
+          if (target == null)
+            throw new InvalidOperationException("The server has no notification manager.");
+        }
+        else if (memberName.StartsWith(AppPermissionsManagerMember))
+        {
+          memberName = memberName.Substring(AppPermissionsManagerMember.Length);
+          type = Type.GetType(AppPermissionsManagerType, true);
+          target = Activator.CreateInstance(type);
         }
         else if (target == null)
           throw new InvalidOperationException("The server has no data manager.");

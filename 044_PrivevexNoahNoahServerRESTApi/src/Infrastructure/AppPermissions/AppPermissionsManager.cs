@@ -73,5 +73,36 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions
                     s.Apps.First(a => a.ModuleID == state.ModuleId).AcceptState = state.AcceptState;
             });
         }
+
+        /// <summary>
+        /// Registers an app that a remote host's mobile services name: a new app is pending
+        /// acceptance; one the server holds keeps its state and takes the name, type and version.
+        /// </summary>
+        public void RegisterApp(NoahDataObjects.MobileApp app)
+        {
+            MobileAppsStore.Change(s =>
+            {
+                NoahDataObjects.MobileApp stored = s.Apps.FirstOrDefault(a => a.ModuleID == app.ModuleID);
+                if (stored == null)
+                    s.Apps.Add(stored = new NoahDataObjects.MobileApp { ModuleID = app.ModuleID, AcceptState = NoahDataObjects.AcceptState.Pending });
+                stored.Name = app.Name;
+                stored.MobileAppType = app.MobileAppType;
+                stored.Version = app.Version;
+            });
+        }
+
+        /// <summary>
+        /// Removes the app with the permissions its package asks for and its users' states.
+        /// </summary>
+        public void UnRegisterApp(int moduleId)
+        {
+            MobileAppsStore.Change(s =>
+            {
+                if (s.Apps.RemoveAll(a => a.ModuleID == moduleId) == 0)
+                    throw new ArgumentException("No app of module " + moduleId + " is on the server.");
+                s.Permissions.RemoveAll(p => p.ModuleID == moduleId);
+                s.UserPermissions.RemoveAll(p => p.ModuleId == moduleId);
+            });
+        }
     }
 }
