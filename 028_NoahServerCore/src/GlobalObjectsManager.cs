@@ -53,6 +53,8 @@ namespace NoahServerCore
         {
             CoreHelper.ServerActionConverter.SetDataTypes(serverGlobalObjects.DataTypes.ConvertAll(dataType =>
                 new PRIVEVEX.Noah.CommonUtil.CDataType { Code = dataType.Code, Formats = dataType.Formats }));
+            // the converters for them: loaded again from the plug-in folder, handed to the host
+            CommonUtil.ActionConverterHost.Instance.PlugInFolder = CommonUtil.ActionConverterHost.Instance.PlugInFolder;
         }
 
         static string StorageFilePath

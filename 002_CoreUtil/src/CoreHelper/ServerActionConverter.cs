@@ -93,8 +93,6 @@ namespace CoreHelper
         public static void SetDataTypes(System.Collections.Generic.List<global::PRIVEVEX.Noah.CommonUtil.CDataType> dataTypes)
         {
             DataTypes = dataTypes;
-            // the converters for them: loaded again from the host's plug-in folder
-            ActionConvert.ReloadActionConverterInfNET(null, EventArgs.Empty);
         }
 
         /// <summary>
