@@ -1065,7 +1065,7 @@ namespace NoahDatabaseCoreCloud
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal async Task<int> GetNoah4PatientsCountAsync(NoahSystemCS_SharedLib.Noah4GetPatients noah4getpatients)
         {
-            if (noah4getpatients == null || string.IsNullOrEmpty(noah4getpatients.SearchText))
+            if (string.IsNullOrEmpty(noah4getpatients.SearchText))
             {
                 return await GetNoah4PatientsCount();
             }

@@ -40,6 +40,14 @@ namespace NoahServerCore
         /// </summary>
         public const string SchemaFolderName = "Schemas";
 
+        /// <summary>
+        /// The server's schema folder: the system's, else SchemaFolderName beside the settings.
+        /// </summary>
+        public static string SchemaFolder
+        {
+            get { return PRIVEVEX.Noah.CommonUtil.Util.GetSchemaFolderBase() ?? Path.Combine(Path.GetFullPath(ServerSettings.Instance.SettingsPath), SchemaFolderName); }
+        }
+
         private readonly DataManager dataManager;
         private readonly ConnectionManager connectionManager;
         private readonly NotificationManager notificationManager;
@@ -109,8 +117,7 @@ namespace NoahServerCore
         public int UpdateSchemaValidationFiles(byte[] zipFile)
         {
             ServerSettings settings = ServerSettings.Instance;
-            string folder = PRIVEVEX.Noah.CommonUtil.Util.GetSchemaFolderBase() ?? Path.Combine(Path.GetFullPath(settings.SettingsPath), SchemaFolderName);
-            string root = Path.GetFullPath(folder);
+            string root = Path.GetFullPath(SchemaFolder);
             using (var zip = new ZipArchive(new MemoryStream(zipFile), ZipArchiveMode.Read))
             {
                 foreach (ZipArchiveEntry entry in zip.Entries)

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Web.Http;
 using System.Web.Http.Description;
-using NoahServerLib;
 using Privevex.Noah.NoahServerRESTApi.Infrastructure;
 using Privevex.Noah.NoahServerRESTApi.Mappers;
 using Privevex.Noah.NoahServerRESTApi.Model;
@@ -31,24 +30,6 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
     [SwaggerResponse(HttpStatusCode.InternalServerError, Type = typeof(ExceptionResponce))]
     public class ActionsController : BaseController
     {
-        /// <summary>
-        /// The data manager of the server core that the server started.
-        /// </summary>
-        private static INoahDataManager NoahDataManager
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get
-            {
-                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
-                if (core == null)
-                    throw new InvalidOperationException("The server core is not initialized.");
-                INoahDataManager dataManager = core.ServerManager.NoahDataManager;
-                if (dataManager == null)
-                    throw new InvalidOperationException("The server has no data manager.");
-                return dataManager;
-            }
-        }
-
         /// <summary>
         /// NoInlining stops the JIT from folding this method into its caller, so it keeps its own
         /// frame in stack traces. The same attribute is on every action here.

@@ -49,6 +49,36 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             get { return clients; }
         }
 
+        /// <summary>
+        /// The managers of the server core that the server started.
+        /// </summary>
+        protected static NoahServerCore.ServerManagerIF ServerManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
+                if (core == null)
+                    throw new InvalidOperationException("The server core is not initialized.");
+                return core.ServerManager;
+            }
+        }
+
+        /// <summary>
+        /// The server's data manager; a server whose settings name no cloud database has none.
+        /// </summary>
+        protected static NoahServerLib.INoahDataManager NoahDataManager
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                NoahServerLib.INoahDataManager dataManager = ServerManager.NoahDataManager;
+                if (dataManager == null)
+                    throw new InvalidOperationException("The server has no data manager.");
+                return dataManager;
+            }
+        }
+
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         [Route("call-context")]
@@ -125,10 +155,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         protected bool AcceptAgreementAction(Guid agreementId, Guid authorId)
         {
             // Stored by the server data manager of the server core.
-            NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
-            if (core == null)
-                throw new InvalidOperationException("The server core is not initialized.");
-            NoahServerLib.IServerDataManager serverDataManager = core.ServerManager.ServerDataManager;
+            NoahServerLib.IServerDataManager serverDataManager = ServerManager.ServerDataManager;
             bool succeeded = agreementId == Guid.Empty && authorId == Guid.Empty
                 ? serverDataManager.RevokeAgreement()
                 : serverDataManager.AcceptAgreement(new NoahServerLib.AcceptDataProcessingAgreement { AgreementId = agreementId, AuthorId = authorId });

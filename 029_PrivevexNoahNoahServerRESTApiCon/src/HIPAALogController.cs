@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -40,13 +39,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         internal static HIPAALogManager HIPAALogManager
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get
-            {
-                ServerCore core = ServerCore.Current;
-                if (core == null)
-                    throw new InvalidOperationException("The server core is not initialized.");
-                return core.ServerManager.HIPAALogManager;
-            }
+            get { return ServerManager.HIPAALogManager; }
         }
 
         /// <summary>

@@ -33,36 +33,6 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
     public class PatientsController : BaseController
     {
         /// <summary>
-        /// The managers of the server core that the server started.
-        /// </summary>
-        private static NoahServerLib.IServerManager ServerManager
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get
-            {
-                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
-                if (core == null)
-                    throw new InvalidOperationException("The server core is not initialized.");
-                return core.ServerManager;
-            }
-        }
-
-        /// <summary>
-        /// The server's data manager; a server whose settings name no cloud database has none.
-        /// </summary>
-        private static NoahServerLib.INoahDataManager DataManager
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get
-            {
-                NoahServerLib.INoahDataManager dataManager = ServerManager.NoahDataManager;
-                if (dataManager == null)
-                    throw new InvalidOperationException("The server has no data manager.");
-                return dataManager;
-            }
-        }
-
-        /// <summary>
         /// The server core's own lock and connection managers: the patient locks and the select
         /// are theirs, not their remoting interfaces'.
         /// </summary>
@@ -112,7 +82,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             // The int constraint keeps non-numeric ids from matching this route, so "byguid/..."
             // and "setups/..." are never read as a patient id. The NoInlining attribute, repeated
             // on every action, keeps each action as its own stack frame.
-            return TryHandle(() => PatientResponse(DataManager.GetPatientAsync(patientId).GetAwaiter().GetResult(), patientId));
+            return TryHandle(() => PatientResponse(NoahDataManager.GetPatientAsync(patientId).GetAwaiter().GetResult(), patientId));
         }
         
         /// <summary>
@@ -128,7 +98,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             // The Guid constraint means a malformed guid fails route matching instead of reaching
             // the action.
-            return TryHandle(() => PatientResponse(DataManager.GetPatientAsync(patientGuid).GetAwaiter().GetResult(), patientGuid));
+            return TryHandle(() => PatientResponse(NoahDataManager.GetPatientAsync(patientGuid).GetAwaiter().GetResult(), patientGuid));
         }
 
         /// <summary>
@@ -145,7 +115,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetPatientsByIdentification(string identification, int manufacturerId)
         {
             return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
-                DataManager.GetPatientFromIdentificationAsync(identification, manufacturerId).GetAwaiter().GetResult()));
+                NoahDataManager.GetPatientFromIdentificationAsync(identification, manufacturerId).GetAwaiter().GetResult()));
         }
 
         /// <summary>
@@ -164,7 +134,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             // connection is unknown or takes no events.
             return TryHandle(() =>
             {
-                if (DataManager.GetPatientAsync(patientId).GetAwaiter().GetResult() == null)
+                if (NoahDataManager.GetPatientAsync(patientId).GetAwaiter().GetResult() == null)
                     return InvalidModel(patientId, "No patient has this id.");
                 return Request.CreateResponse(HttpStatusCode.OK, Connections.SelectPatient(connectionGuid, patientId));
             });
@@ -186,7 +156,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             {
                 if (patient == null)
                     return InvalidModel(patient, "The body holds no patient.");
-                NoahDataObjects.Patient stored = DataManager.PutPatientAsync(ModelMapper.Map<Patient, NoahDataObjects.Patient>(patient)).GetAwaiter().GetResult();
+                NoahDataObjects.Patient stored = NoahDataManager.PutPatientAsync(ModelMapper.Map<Patient, NoahDataObjects.Patient>(patient)).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, ModelMapper.Map<NoahDataObjects.Patient, Patient>(stored));
             });
         }
@@ -204,7 +174,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             {
                 if (patientIdentification == null)
                     throw new ArgumentNullException("patientIdentification");
-                DataManager.PutPatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
+                NoahDataManager.PutPatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, true);
             });
         }
@@ -223,7 +193,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             {
                 if (patientIdentification == null)
                     throw new ArgumentNullException("patientIdentification");
-                DataManager.DeletePatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
+                NoahDataManager.DeletePatientIdentificationAsync(patientId, patientIdentification.ManufacturerID, patientIdentification.Identification).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, true);
             });
         }
@@ -246,7 +216,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
                     throw new NoahException("The patient is locked by another connection.");
                 NoahDataObjects.Session stored = ModelMapper.Map<_Session, NoahDataObjects.Session>(JsonConvert.DeserializeObject<_Session>(session));
                 stored.m_intN_PatientID = patientId;
-                DataManager.PutSession(ref stored);
+                NoahDataManager.PutSession(ref stored);
                 return Request.CreateResponse(HttpStatusCode.OK, JsonConvert.SerializeObject(ModelMapper.Map<NoahDataObjects.Session, _Session>(stored)));
             });
         }
@@ -264,7 +234,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetPatientSessions([FromUri] int patientId)
         {
             return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
-                ModelMapper.Map<NoahDataObjects.Session[], List<_Session>>(DataManager.GetSessionsAsync(patientId).GetAwaiter().GetResult())));
+                ModelMapper.Map<NoahDataObjects.Session[], List<_Session>>(NoahDataManager.GetSessionsAsync(patientId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -282,7 +252,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             // The module's setup data in base64; null when the patient has none.
             return TryHandle(() =>
             {
-                byte[] setupData = DataManager.GetPatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
+                byte[] setupData = NoahDataManager.GetPatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, setupData == null ? null : Convert.ToBase64String(setupData));
             });
         }
@@ -298,7 +268,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetPatientSetupsByModuleId([FromUri] int moduleId)
         {
             return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
-                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(DataManager.GetPatientSetupForCompanyModulesAsync(moduleId).GetAwaiter().GetResult())));
+                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(NoahDataManager.GetPatientSetupForCompanyModulesAsync(moduleId).GetAwaiter().GetResult())));
         }
 
         /// <summary>
@@ -315,7 +285,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
             {
                 if (setupRequest == null || setupRequest.SetupData == null)
                     return InvalidModel(setupRequest, "The body holds no setup data.");
-                DataManager.PutPatientSetupAsync(patientId, moduleId, setupRequest.SetupData).GetAwaiter().GetResult();
+                NoahDataManager.PutPatientSetupAsync(patientId, moduleId, setupRequest.SetupData).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, true);
             });
         }
@@ -333,7 +303,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         {
             return TryHandle(() =>
             {
-                DataManager.DeletePatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
+                NoahDataManager.DeletePatientSetupAsync(patientId, moduleId).GetAwaiter().GetResult();
                 return Request.CreateResponse(HttpStatusCode.OK, true);
             });
         }
@@ -351,7 +321,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         public HttpResponseMessage GetPatientSetups([FromUri] int patientId, int moduleId)
         {
             return TryHandle(() => Request.CreateResponse(HttpStatusCode.OK,
-                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(DataManager.GetPatientsSetupAsync(patientId, moduleId).GetAwaiter().GetResult())));
+                ModelMapper.Map<NoahServerLib.PatientSetup[], Privevex.Noah.NoahServerRESTModel.PatientSetup[]>(NoahDataManager.GetPatientsSetupAsync(patientId, moduleId).GetAwaiter().GetResult())));
         }
 
         /// <summary>

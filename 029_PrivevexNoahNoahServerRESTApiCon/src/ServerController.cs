@@ -61,21 +61,6 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         }).CreateMapper();
 
         /// <summary>
-        /// The managers of the server core that the server started.
-        /// </summary>
-        private static IServerManager ServerManager
-        {
-            [MethodImpl(MethodImplOptions.NoInlining)]
-            get
-            {
-                NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
-                if (core == null)
-                    throw new InvalidOperationException("The server core is not initialized.");
-                return core.ServerManager;
-            }
-        }
-
-        /// <summary>
         /// Represents SERVER-ROOT-CERTIFICATE-PUBLIC-KEY REST API method which gets the root certificate public key.
         /// </summary>        
         /// <returns>String of base64-encoded root certificate public key.</returns>

@@ -21,10 +21,6 @@ namespace NoahServerCloudProvisioning
     readonly HttpClient client;
     readonly string userName, password;
 
-    public ProvisioningClient(Uri baseAddress) : this(baseAddress, null, null)
-    {
-    }
-
     public ProvisioningClient(Uri baseAddress, string userName, string password)
     {
       client = new HttpClient { BaseAddress = baseAddress, Timeout = TimeSpan.FromSeconds(30) };

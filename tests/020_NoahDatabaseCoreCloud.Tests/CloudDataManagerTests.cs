@@ -169,7 +169,7 @@ namespace NoahDatabaseCoreCloud.Tests
             var byFirstName = manager.GetNoah4Patients(new NoahSystemCS_SharedLib.Noah4GetPatients { SearchText = "quist", SearchColumns = new[] { NoahDataObjects.Patient.colFIRST_NAME } }, ref total);
             Assert.Equal("Q-1", byFirstName.Single().PatientNo);
             Assert.Equal(2, await manager.GetNoah4PatientsCountAsync(new NoahSystemCS_SharedLib.Noah4GetPatients { SearchText = "Quist" }));
-            Assert.True(await manager.GetNoah4PatientsCountAsync(null) >= 2);
+            Assert.True(await manager.GetNoah4PatientsCountAsync(new NoahSystemCS_SharedLib.Noah4GetPatients()) >= 2);
         }
 
         [Fact]

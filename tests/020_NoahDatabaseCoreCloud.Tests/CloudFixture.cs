@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using NoahCloudAppApi;
 using NoahDatabaseCoreCloud;
 
@@ -33,6 +34,16 @@ namespace NoahDatabaseCoreCloud.Tests
         internal CloudDataManager NewManager(string secret = Secret)
         {
             return new CloudDataManager("http://127.0.0.1", Port, secret, "http://127.0.0.1", Port);
+        }
+
+        /// <summary>
+        /// The library's public class, signed in as the fixture's client.
+        /// </summary>
+        internal async Task<NoahDatabaseCoreCloud> ConnectedAsync()
+        {
+            var core = new NoahDatabaseCoreCloud("http://127.0.0.1", Port, Secret, "http://127.0.0.1", Port);
+            await core.ConnectAsync();
+            return core;
         }
 
         /// <summary>

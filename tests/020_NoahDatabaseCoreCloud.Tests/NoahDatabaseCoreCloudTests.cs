@@ -19,13 +19,6 @@ namespace NoahDatabaseCoreCloud.Tests
 
         public NoahDatabaseCoreCloudTests(CloudFixture cloud) { this.cloud = cloud; }
 
-        private async Task<NoahDatabaseCoreCloud> ConnectedAsync()
-        {
-            var core = new NoahDatabaseCoreCloud("http://127.0.0.1", cloud.Port, CloudFixture.Secret, "http://127.0.0.1", cloud.Port);
-            await core.ConnectAsync();
-            return core;
-        }
-
         private static async Task<Patient> NewPatientAsync(NoahDatabaseCoreCloud core, string last)
         {
             return await core.PutPatientAsync(new Patient { PatientNo = "P-" + last, FirstName = "Ann", LastName = last, Sex = 2 });
@@ -34,7 +27,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task ConnectSignsInAndAWrongSecretIsRefused()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Assert.Equal("audiologist", (await core.GetUserAsync(1)).UserName);
 
             var wrong = new NoahDatabaseCoreCloud("http://127.0.0.1", cloud.Port, "not-the-secret", "http://127.0.0.1", cloud.Port);
@@ -44,7 +37,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task PatientsArePutUpdatedFoundAndIdentified()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Lund");
             Assert.True(patient.m_intN_PatientID > 0);
 
@@ -62,7 +55,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task AnIdentificationOfAnUnknownManufacturerIsRefused()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Holm");
 
             var e = await Assert.ThrowsAsync<NoahException>(() => core.PutPatientIdentificationAsync(patient.m_intN_PatientID, 99, "X"));
@@ -72,7 +65,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task UsersAreFoundAndKeepTheirSetups()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             User self = await core.GetUserAsync("audiologist");
             Assert.Equal(self.UserId, (await core.GetUserAsync(self.UserGuid)).UserId);
             Assert.Equal(1, self.IsAdmin);
@@ -87,7 +80,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task SessionsArePutListedFoundAndDeleted()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Berg");
             var session = new Session { m_intN_PatientID = patient.m_intN_PatientID };
             core.PutSession(ref session);
@@ -103,7 +96,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task ActionsKeepTheirDataFastViewAndReferences()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Dahl");
             var session = new Session { m_intN_PatientID = patient.m_intN_PatientID };
             core.PutSession(ref session);
@@ -132,7 +125,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task AnUpdatedActionKeepsItsReferencesUnlessTheyAreModified()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Vik");
             var session = new Session { m_intN_PatientID = patient.m_intN_PatientID };
             core.PutSession(ref session);
@@ -153,7 +146,7 @@ namespace NoahDatabaseCoreCloud.Tests
         {
             cloud.Server.SetModuleGroup(401, 400);
             cloud.Server.SetModuleGroup(402, 400);
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Patient patient = await NewPatientAsync(core, "Sand");
 
             await core.PutPatientSetupAsync(patient.m_intN_PatientID, 401, new byte[] { 1 });

@@ -22,17 +22,10 @@ namespace NoahDatabaseCoreCloud.Tests
 
         public TenantDataTests(CloudFixture cloud) { this.cloud = cloud; }
 
-        private async Task<NoahDatabaseCoreCloud> ConnectedAsync()
-        {
-            var core = new NoahDatabaseCoreCloud("http://127.0.0.1", cloud.Port, CloudFixture.Secret, "http://127.0.0.1", cloud.Port);
-            await core.ConnectAsync();
-            return core;
-        }
-
         [Fact]
         public async Task ManufacturersAndTheGlobalListsAreReadWithTheirVersion()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             int version = await core.GetGlobobVersionAsync();
             cloud.Server.AddGlobalListItem("actionCategories", 1, "Audiometry");
             cloud.Server.AddGlobalListItem("dataTypes", 3, "Audiogram", 1, 2);
@@ -53,7 +46,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task ManufacturerSetupsArePutReplacedAndFoundByKey()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             await core.PutManufacturerSetupAsync(new[]
             {
                 new ManufacturerSetup { ManufacturerID = 17, Key = "fit", SetupData = new byte[] { 1 } },
@@ -69,7 +62,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task AppPermissionsArePutReadAndDeleted()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             AppPermission share = AppPermission.MakeAppPermission(4, "Share", NoahDataObjects.DataType.Boolean, true, true, false, 0, 0);
             AppPermission note = AppPermission.MakeAppPermission(5, "Note", NoahDataObjects.DataType.String, false, false, false, 1, 40);
             await core.PutAppPermissionsAsync(new[] { share, note });
@@ -82,7 +75,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task ConfigurationDataIsPutOnceReadAndDeleted()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             NoahCloudCfgDatabaseInterface cfg = core.CfgDatabaseInterface;
             await cfg.PutConfigurationDataAsync("ModuleCfg", 1, 2, Encoding.UTF8.GetBytes("<a b='1'/>"));
             await cfg.PutConfigurationDataAsync("ModuleCfg", 1, 2, Encoding.UTF8.GetBytes("<a b='2'/>"));
@@ -99,7 +92,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task TheTableOfContentsIsReadWhenItsVersionIsThisOne()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             int toc = cloud.Server.AddConfiguration("TOC", "{\"scope\":\"TOC\"}");
             cloud.Server.AddConfiguration("Configuration Data:" + toc, "{\"TOCVersion\":416,\"FrontBundle\":\"fb\",\"Version\":\"v1\"}");
             int old = cloud.Server.AddConfiguration("TOC-old", "{\"scope\":\"TOC\"}");
@@ -114,7 +107,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task UnboundActionsKeepTheirDataAndReferences()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             var action = new UnBoundAction();
             core.PutUnBoundAction(ref action, new byte[] { 1 }, new byte[] { 2 });
             var other = new UnBoundAction();
@@ -139,7 +132,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task APreferenceIsSetOnceUnlessTheUpdateIsAllowed()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             await core.SetPreferenceAsync(7, new byte[] { 1 }, false);
 
             var e = await Assert.ThrowsAsync<NoahDatabaseWriteErrorException>(() => core.SetPreferenceAsync(7, new byte[] { 2 }, false));
@@ -153,7 +146,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task GlobalClientSettingsAreSetReplacedAndRemoved()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             await core.SetGlobalClientSettingsAsync("colours", new[] { 1, 2 });
             await core.SetGlobalClientSettingsAsync("colours", new[] { 3 });
 
@@ -167,7 +160,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task TheHipaaLogRecordsWhileTheCloudRecords()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Assert.Equal(HIPAALogCapabilities.HIPAALOG_NOAH_RECORDING_IS_ON, await core.HIPAALogGetCapabiltiesAsync());
 
             await core.HIPAALogAddRecAsync(new HIPAALogRec { Time = DateTime.Now, UserId = 1, PatientId = 4, Event = "opened" });
@@ -178,7 +171,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task TheCloudTellsItsFilesVersionLimitsAndPortals()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Assert.Null(await core.GetLatestNoahGlobalFileAsync(NoahGlobalFilesType.NoahDTA));
             Assert.Equal(0, (await core.GetMaxBlobSizesAsync()).MaxSize);
             cloud.Server.AddGlobalFile(1, 2, new byte[] { 2 });
@@ -225,7 +218,7 @@ namespace NoahDatabaseCoreCloud.Tests
         public async Task ALoginIsValidOnlyWithTheRightPasswordAndUsersAreReadWithoutOne()
         {
             cloud.Server.SetPassword("audiologist", "right");
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Guid tenant = (await cloud.NewWrapper().UserAccountsGetSelfAsync()).TenantId;
 
             Assert.True(core.ValidateLogin(tenant, "audiologist", "right", out int userId));
@@ -241,7 +234,7 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task LogOffAndInvalidationNeedANewConnectAndTheSubscriptionIsSetUpOnce()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             Guid subscription = await core.EnsureEventSubscrSetUpAsync();
             Assert.Equal(subscription, await core.EnsureEventSubscrSetUpAsync());
 
@@ -259,10 +252,10 @@ namespace NoahDatabaseCoreCloud.Tests
         [Fact]
         public async Task CachedIdsUsersAndFastViewsAreReadAgainOnlyOnceRemoved()
         {
-            NoahDatabaseCoreCloud core = await ConnectedAsync();
+            NoahDatabaseCoreCloud core = await cloud.ConnectedAsync();
             // A patient id looked up before the patient exists stays unknown until it is removed.
             await Assert.ThrowsAnyAsync<Exception>(() => core.PutPatientIdentificationAsync(7101, 17, "A"));
-            await (await ConnectedAsync()).PutPatientAsync(new Patient { m_intN_PatientID = 7101, FirstName = "Late", LastName = "Comer" });
+            await (await cloud.ConnectedAsync()).PutPatientAsync(new Patient { m_intN_PatientID = 7101, FirstName = "Late", LastName = "Comer" });
             await Assert.ThrowsAnyAsync<Exception>(() => core.PutPatientIdentificationAsync(7101, 17, "A"));
             core.PatientLegacyIdsCacheRemove(7101);
             await core.PutPatientIdentificationAsync(7101, 17, "A");

@@ -470,7 +470,7 @@ namespace Privevex.Noah.Api.Web.Business
 
         public Action NewAction(IdentityContext context, int patientId, Action action, string createDate)
         {
-            return PutAction(context, patientId, 0, action, string.IsNullOrEmpty(createDate) ? (DateTime?)null : DateTime.Parse(createDate, System.Globalization.CultureInfo.InvariantCulture));
+            return PutAction(context, patientId, 0, action, string.IsNullOrEmpty(createDate) ? (DateTime?)null : DateTime.Parse(createDate, CultureInfo.InvariantCulture));
         }
 
         public Action NewAction(IdentityContext context, Guid patientGuid, Action action)

@@ -28,11 +28,10 @@ namespace Privevex.Noah.Api.Web.Business
         public const string ErrorProperty = "Error";
 
         /// <summary>
-        /// Member prefixes: the server's own data (its ServerDataManager) and its action converters;
-        /// other members are its data manager's.
+        /// Member prefix: the server's own data (its ServerDataManager); other members are its data
+        /// manager's.
         /// </summary>
         public const string ServerDataManagerMember = "ServerDataManager.";
-        public const string ActionConvertMember = "ActionConvert.";
 
         /// <summary>
         /// Member prefixes: the server's converting with its data types, the events to its clients

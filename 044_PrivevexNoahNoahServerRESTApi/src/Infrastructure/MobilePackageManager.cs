@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using NoahDataObjects;
-using NoahServerLib;
 using Privevex.Noah.NoahServerRESTApi.Infrastructure.AppPermissions;
 
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
@@ -18,12 +17,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
         /// </summary>
         public static bool PutMobileAppPermissions(int moduleId, int[] permissionIds)
         {
-            NoahServerCore.ServerCore core = NoahServerCore.ServerCore.Current;
-            INoahDataManager dataManager = core == null ? null : core.ServerManager.NoahDataManager;
-            if (dataManager == null)
-                throw new InvalidOperationException("The server has no data manager.");
             int[] ids = permissionIds ?? new int[0];
-            int[] known = dataManager.GetAppPermissionsAsync().GetAwaiter().GetResult().Select(p => p.PermissionID).ToArray();
+            int[] known = SupportActions.DataManager.GetAppPermissionsAsync().GetAwaiter().GetResult().Select(p => p.PermissionID).ToArray();
             if (ids.Except(known).Any())
                 return true;
             MobileAppsStore.Change(s =>

@@ -20,7 +20,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
         /// <summary>
         /// The data manager of the server core that the server started.
         /// </summary>
-        private static INoahDataManager DataManager
+        internal static INoahDataManager DataManager
         {
             get
             {

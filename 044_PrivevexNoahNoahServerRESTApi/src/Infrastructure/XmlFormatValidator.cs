@@ -3,9 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
-using CoreUtil;
 using NoahServerCore;
-using PRIVEVEX.Noah.CommonUtil;
 using Privevex.Noah.NoahServerRESTModel.Responses;
 
 namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
@@ -24,19 +22,11 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
         public const short AudiogramDataTypeCode = 1;
 
         /// <summary>
-        /// The server's schema folder, the one its server side manager unpacks the schema files into.
-        /// </summary>
-        public static string SchemaFolder
-        {
-            get { return Util.GetSchemaFolderBase() ?? Path.Combine(Path.GetFullPath(ServerSettings.Instance.SettingsPath), NoahServerSideManager.SchemaFolderName); }
-        }
-
-        /// <summary>
         /// Valid when the document is valid against the schema of the data type in the format.
         /// </summary>
         public ValidateXMLFormatResponse Validate(short dataTypeCode, short dataFmtStd, string data)
         {
-            string schemaFile = Path.Combine(SchemaFolder, dataTypeCode + "_" + dataFmtStd + ".xsd");
+            string schemaFile = Path.Combine(NoahServerSideManager.SchemaFolder, dataTypeCode + "_" + dataFmtStd + ".xsd");
             if (!File.Exists(schemaFile))
                 return new ValidateXMLFormatResponse { IsValid = false, Errors = new[] { "No schema file for data type " + dataTypeCode + " in format " + dataFmtStd + "." } };
             return Validate(schemaFile, data);
@@ -48,8 +38,8 @@ namespace Privevex.Noah.NoahServerRESTApi.Infrastructure
         /// </summary>
         public ValidateXMLFormatResponse ValidateAudiogram(string data)
         {
-            string[] schemaFiles = Directory.Exists(SchemaFolder)
-                ? Directory.GetFiles(SchemaFolder, AudiogramDataTypeCode + "_*.xsd").OrderByDescending(f => FormatOf(f)).ToArray()
+            string[] schemaFiles = Directory.Exists(NoahServerSideManager.SchemaFolder)
+                ? Directory.GetFiles(NoahServerSideManager.SchemaFolder, AudiogramDataTypeCode + "_*.xsd").OrderByDescending(f => FormatOf(f)).ToArray()
                 : new string[0];
             if (schemaFiles.Length == 0)
                 return new ValidateXMLFormatResponse { IsValid = false, Errors = new[] { "No schema file for audiograms." } };
