@@ -83,9 +83,7 @@ namespace MigrateToNoah4_4PrintCfg
                 }
             }
 
-            // When the first lookup returns null, prop.Level is read on null and throws before the
-            // second lookup runs.
-            prop = NConf.GetPropertyByName(property, prop.Level);
+            prop = prop != null ? NConf.GetPropertyByName(property, prop.Level) : null;
             if (prop != null)
             {
                 return prop.Value;

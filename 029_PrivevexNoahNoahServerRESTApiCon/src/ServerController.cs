@@ -473,7 +473,7 @@ namespace Privevex.Noah.NoahServerRESTApi.Controllers
         [ResponseType(typeof(string))]
         [HttpPost]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public HttpResponseMessage HandleNoahDataObjectWrapperInDb(String noahDataObjectWrapper, Guid? connectionGuid)
+        public HttpResponseMessage HandleNoahDataObjectWrapperInDb(String noahDataObjectWrapper, Guid? connectionGuid = null)
         {
             // This action has no FromBody, so the string is bound from the query string as a
             // simple type, unlike the sibling handler above. Large payloads are then limited by

@@ -151,6 +151,9 @@ namespace Privevex.Noah.Api.Web.Tests
             JToken converted = HostedApp.Read(app.Send(HttpMethod.Get, "api/patients/" + patient + "/sessions/" + action["SessionId"] + "/actions/" + action["Id"] + "?format=502"));
             Assert.Equal(502, (int)converted["DataFormat"]);
             Assert.Contains("http://www.rkb.com/API/Fitting/Noah/Data/1.1.0", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)converted["Data"])));
+
+            JToken later = HostedApp.Read(app.Send(HttpMethod.Post, "api/patients/" + patient + "/actions", new JObject { ["DataTypeCode"] = 1, ["DataFormat"] = 502, ["Description"] = "audiogram", ["Data"] = converted["Data"] }));
+            Assert.Equal(HttpStatusCode.BadRequest, app.Send(HttpMethod.Get, "api/patients/" + patient + "/sessions/" + later["SessionId"] + "/actions/" + later["Id"] + "?format=500").StatusCode);
         }
 
         [Fact]

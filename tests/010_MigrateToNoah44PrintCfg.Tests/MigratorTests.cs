@@ -84,13 +84,18 @@ namespace MigrateToNoah4_4PrintCfg.Tests
         }
 
         [Fact]
-        public void GetConfigurationString_MissingPropertyThrowsBeforeTheLevelLookup()
+        public void Migrate_LeavesAScopeWithoutAValueAndMigratesTheOthers()
         {
             TestServer server = new TestServer();
-            MethodInfo get = typeof(MigrateToNoah4_4PrintCfg).GetMethod("GetConfigurationString", BindingFlags.NonPublic | BindingFlags.Static);
+            server.Integrations["Acme"] = TestServer.Configuration("<acme/>");
+            server.Integrations["ClinicB"] = new NoahConfiguration();
+            server.Manufacturers[7] = new Dictionary<string, byte[]> { { "MDPRINTCONFIG", B("<old/>") } };
 
-            TargetInvocationException e = Assert.Throws<TargetInvocationException>(() => get.Invoke(null, new object[] { server.Api(), "config.default", "MDPRINTCONFIG" }));
-            Assert.IsType<NullReferenceException>(e.InnerException);
+            MigrateToNoah4_4PrintCfg.Migrate(server.Api());
+
+            Assert.Equal("<old/>", S(server.Manufacturers[7]["MDPRINTCONFIG"]));
+            Assert.Equal("<acme/>", S(server.Manufacturers[7]["MDPRINTCONFIG.Acme"]));
+            Assert.Equal(2, server.Manufacturers[7].Count);
         }
 
         [Fact]

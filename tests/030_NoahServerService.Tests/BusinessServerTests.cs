@@ -138,7 +138,7 @@ namespace NoahServerService.Tests
             RunServer( ( http, dir ) =>
             {
                 var wrapper = new NoahDataObjectWrapper { m_NoahDataObjectWrapperType = NoahDataObjectWrapper.NoahDataObjectWrapperTypes.NoahDataObjectWrapperTypeDatabaseNotification0, m_Type = typeof( NoahDataObjects.Patient ), m_objGuid = Guid.NewGuid(), m_intIDList = new[] { 7 } };
-                using( HttpResponseMessage response = http.PostAsync( "handle-noah-data-object-wrapper-in-db?connectionGuid=" + Guid.NewGuid() + "&noahDataObjectWrapper=" + Uri.EscapeDataString( ToWire( wrapper ) ), new StringContent( "" ) ).Result )
+                using( HttpResponseMessage response = http.PostAsync( "handle-noah-data-object-wrapper-in-db?noahDataObjectWrapper=" + Uri.EscapeDataString( ToWire( wrapper ) ), new StringContent( "" ) ).Result )
                 {
                     var notification = (DatabaseNotification)FromWire( response );
                     Assert.Equal( DatabaseNotification.DataObjectTypes.Patients, notification.DataObjectType );

@@ -440,17 +440,23 @@ namespace Privevex.Noah.Api.Web.Business
 
         public Session GetSession(IdentityContext context, int patientId, int sessionId)
         {
-            return ToSession(Invoke(context.RemoteHostID, "GetSessionAsync", sessionId));
+            // a session that is not the route patient's is answered as an unknown one is
+            Session session = ToSession(Invoke(context.RemoteHostID, "GetSessionAsync", sessionId));
+            return session != null && session.PatientId == patientId ? session : null;
         }
 
         public IEnumerable<Action> GetActions(IdentityContext context, int patientId, int sessionId)
         {
+            if (GetSession(context, patientId, sessionId) == null)
+                throw new NoahException("No session " + sessionId + " of patient " + patientId + ".");
             return (Invoke(context.RemoteHostID, "GetActionsAsync", sessionId) as JArray ?? new JArray()).Select(a => ToAction(a, patientId)).ToList();
         }
 
         public Action GetAction(IdentityContext context, int patientId, int sessionId, int actionId, int? format)
         {
             Action action = ToAction(Invoke(context.RemoteHostID, "GetActionAsync", actionId), patientId);
+            if (action != null && (action.SessionId != sessionId || GetSession(context, patientId, sessionId) == null))
+                action = null;
             if (format == null || action == null)
                 return action;
             // with a format: its data, which the server keeps in the action's own format, converted
@@ -460,7 +466,8 @@ namespace Privevex.Noah.Api.Web.Business
             if (format != action.DataFormat)
             {
                 JToken converted = Invoke(context.RemoteHostID, RemoteHostRelay.ServerActionConverterMember + "Convert", action.DataTypeCode, action.DataFormat, format, action.Data);
-                if (converted == null || converted.Type == JTokenType.Null)
+                // data that no converter changed is not relabelled
+                if (converted == null || converted.Type == JTokenType.Null || (string)converted == action.Data)
                     throw new NoahException("The remote host has no converter of the action's data from format " + action.DataFormat + " to " + format + ".");
                 action.Data = (string)converted;
                 action.DataFormat = format.Value;
