@@ -455,7 +455,7 @@ namespace Privevex.Noah.Api.Web.Business
         public Action GetAction(IdentityContext context, int patientId, int sessionId, int actionId, int? format)
         {
             Action action = ToAction(Invoke(context.RemoteHostID, "GetActionAsync", actionId), patientId);
-            if (action != null && (action.SessionId != sessionId || GetSession(context, patientId, sessionId) == null))
+            if (action != null && GetSession(context, patientId, action.SessionId) == null)
                 action = null;
             if (format == null || action == null)
                 return action;
