@@ -130,11 +130,13 @@ namespace CommonUtil
                             // Duplicate names in the properties array make Add throw
                             // ArgumentException.
                             keyValuePairs.Add(objPropertyData.Name, objPropertyData.Value.ToString().Trim());
-                            // The same dictionary is added once per matched property, so an object
-                            // with three matches appears three times in the list.
-                            resultsList.Add(keyValuePairs);
                         }
                     }
+                }
+                // One dictionary is added per object that has at least one matched property.
+                if (keyValuePairs.Count > 0)
+                {
+                    resultsList.Add(keyValuePairs);
                 }
             }
             return resultsList;
