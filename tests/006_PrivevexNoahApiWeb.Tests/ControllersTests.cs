@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -55,7 +57,8 @@ namespace Privevex.Noah.Api.Web.Tests
             host.Data.Chunks[id] = new string('x', 1024 * 1024 + 1);
             var data = host.Get<string>(host.Send(HttpMethod.Get, "api/datachunk/" + id));
             Assert.True(data.Length < 10000);
-            Assert.Equal(0x1f, data[0]);
+            using (var reader = new StreamReader(new GZipStream(new MemoryStream(Convert.FromBase64String(data)), CompressionMode.Decompress)))
+                Assert.Equal(host.Data.Chunks[id], reader.ReadToEnd());
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace Privevex.Noah.Api.Web.Controllers
                     stream.Position = 0;
 
                     byte[] streamAsArray = stream.ToArray();
-                    data = System.Text.Encoding.UTF8.GetString(streamAsArray);
+                    data = Convert.ToBase64String(streamAsArray);
                 }
             }
 
