@@ -61,7 +61,7 @@ namespace NLWUpgrader
         }
 
         /// <summary>
-        /// Returns -1 only when Start reports that no process was started. The child's own exit
+        /// Returns -1 only when no process could be started. The child's own exit
         /// code is not read, so a finished run always gives 0.
         /// </summary>
         static int   RunExeAndWait()
@@ -84,7 +84,17 @@ namespace NLWUpgrader
                 newProc.StartInfo.ErrorDialog = true;
                 newProc.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
             }
-            if (!newProc.Start())
+            bool started;
+            try
+            {
+                started = newProc.Start();
+            }
+            catch (Exception exc)
+            {
+                log.ErrorFormat("NLWUpgrader.RunExeAndWait: Error starting the upgrader. {0}", exc.Message);
+                started = false;
+            }
+            if (!started)
             {                
                 return -1;
             }
