@@ -92,6 +92,7 @@ namespace NoahActionConverters
             private void CalcDistance()
             {
                 MaxDistance = 0;
+                MaxDistancePointIndex = (_polynompoints.Count - 1) / 2;
 
                 // The last point is skipped; the first point is included but always lies on the
                 // line, at distance 0.
@@ -100,12 +101,14 @@ namespace NoahActionConverters
                     var distance = PerpendicularDistance(FirstPoint, LastPoint, _polynompoints[i]);
 
                     // Strict comparison keeps the earliest point when distances tie; when all are
-                    // 0, index 0 is kept.
+                    // 0, the middle point is kept.
                     if (distance <= MaxDistance) continue;
 
                     MaxDistancePointIndex = i;
                     MaxDistance = distance;
                 }
+
+                if (_polynompoints.Count < 3) MaxDistance = -1;
             }
 
             public Polynom SplitAtMaxDistance()
