@@ -797,8 +797,8 @@ namespace NoahActionConverters.Impedance
 				if (complianceTypeValues["BridgeCircuitConductance"] == null &&
 					complianceTypeValues["BridgeCircuitSusceptance"] == null)
 				{
-					complianceTypeValues["BridgeCircuitConductance"] = "Probe_0.221dB_411Hz";
-					complianceTypeValues["BridgeCircuitSusceptance"] = "Probe_0.221dB_411Hz";
+					complianceTypeValues["BridgeCircuitConductanceUnit"] = "Probe_0.221dB_411Hz";
+					complianceTypeValues["BridgeCircuitSusceptanceUnit"] = "Probe_0.221dB_411Hz";
 				}
 
 				// The mannequin type writes conductance and susceptance as a pair with a unit for
