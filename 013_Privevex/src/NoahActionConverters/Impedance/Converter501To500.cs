@@ -94,7 +94,7 @@ namespace NoahActionConverters.Impedance
         {
             if (fragment == null) return false;
             var ns = fragment.GetDefaultNamespace();
-            string unitId = GetFirstOrDefaultValue(fragment.Elements(ns + "TympanometryClassification"));
+            string unitId = GetFirstOrDefaultValue(fragment.Elements(ns + "TympanometryResult"));
 
             return unitId == @"AT" ||
                 unitId == @"GEIT" ||
@@ -639,7 +639,7 @@ namespace NoahActionConverters.Impedance
                                                                   reflexCurveFragment
                                                                       .Descendants(ns501 + "ContainedMeasuredValue")
                                                                       .Descendants(ns501 + "ReflexCurveValueList")
-                                                                      .Descendants(ns501 + "ContralateralCurve")
+                                                                      .Descendants(ns501 + "IpsilateralCurve")
                                                                       .FirstOrDefault());
 
                     // ReSharper disable PossibleMultipleEnumeration
@@ -707,7 +707,7 @@ namespace NoahActionConverters.Impedance
                                             new XElement(ns500 + "AdmittanceMmhoImaginary", t.Item3)) :
                                         new XElement(ns500 + "Calculated",
                                             new XElement(ns500 + "AdmittanceMmhoReal", t.Item2),
-                                            new XElement(ns500 + "AdmittanceMmhoImaginary", "Y1"));
+                                            new XElement(ns500 + "AdmittanceMmhoImaginary", t.Item3));
                             xyPoint.Add(xyPointItem2);
 
                             reflexCurveData.Add(xyPoint);
