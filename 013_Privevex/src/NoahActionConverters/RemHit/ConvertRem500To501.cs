@@ -166,9 +166,9 @@ namespace NoahActionConverters.RemHit
 
 
                     frequency.MeasurementConditions = GetMeasurementConditions(freq.MeasurementConditions);
-                    // Points are taken from the aided response's own points, and only when the
-                    // record has insertion response data; otherwise Points is left unset.
-                    if (insertionResponse != null)
+                    // Points are taken from the aided response's own points whenever it has
+                    // any; otherwise Points is left unset.
+                    if (freq.Point != null)
                     {
                         frequency.Points = GetMeasurementInsertionGain(freq.Point, insertionResponse);
                     }
