@@ -196,6 +196,11 @@ namespace Privevex.Noah.ActionConverters.Tests
             rem.RECoupler.RECDCrv[0].Freq = 2000;
             rem.RECoupler.RECDCrv[0].Input = 100;
             rem.RECoupler.RECDCrv[0].Output = 150;
+            // Harmonic outputs left unset, and a percentage whose scaled value is not exact in binary.
+            rem.HrmDistortion[0].MeasCond.UseRECoupler = 0;
+            rem.HrmDistortion[0].DistCrv[0].Freq = 1000;
+            rem.HrmDistortion[0].DistCrv[0].Input = 600;
+            rem.HrmDistortion[0].DistCrv[0].THDPct = 435;
             return rem;
         }
 
@@ -219,6 +224,9 @@ namespace Privevex.Noah.ActionConverters.Tests
             rem.REAR[0].FreqCrv[0].Freq = 1000;
             rem.REAR[0].FreqCrv[0].Input = 500;
             rem.REAR[0].FreqCrv[0].Output = 800;
+            // An input left unset is written as the marker and read back as it.
+            rem.REAR[0].FreqCrv[1].Freq = 2000;
+            rem.REAR[0].FreqCrv[1].Output = 700;
             rem.Target[0].FittingRule = TFittingRule.DSL;
             rem.Target[0].VentDiam = 20;
             rem.Target[0].SignalLevel = 650;
@@ -251,6 +259,11 @@ namespace Privevex.Noah.ActionConverters.Tests
                 MeasurementConditions = new S500.MeasurementConditions { SignalType = S500.SignalType.Warble, SignalOutput = S500.SignalOutputType.FreeField, MeasurementIdentification = S500.MeasurementIdentification.UnaidedResponse },
                 Point = new[] { new S500.FrequencyMeasurementPoint { Frequency = "1000", Input = 65m, Output = 70.5m } }
             };
+            // An aided response with its target but no insertion response, beside an input-output curve.
+            var conditions = new S500.MeasurementConditions { SignalType = S500.SignalType.Warble, SignalLevel = 65m, SignalLevelSpecified = true, MeasurementIdentification = S500.MeasurementIdentification.AidedResponse };
+            rem.RealEarData.RealEarAidedResponse = new[] { new S500.FrequencyMeasurement { MeasurementConditions = conditions, Point = new[] { new S500.FrequencyMeasurementPoint { Frequency = "2000", Input = 65m, Output = 90m } } } };
+            rem.RealEarData.Targets = new[] { new S500.FullTargetCurve { SignalLevel = 65m, SignalLevelSpecified = true, Target = new[] { new S500.TargetPoint { TargetFrequency = "2000", TargetGain = 20m } } } };
+            rem.RealEarData.InputOutputMeasurement = new[] { new S500.InputOutputMeasurement { MeasurementConditions = conditions, Point = new[] { new S500.InputOutputPoint { Input = 50m, Output = 80m } } } };
             byte[] input;
             using (var ms = new MemoryStream())
             {
@@ -267,6 +280,8 @@ namespace Privevex.Noah.ActionConverters.Tests
             var response = back.RealEarData.RealEarUnaidedResponse;
             Assert.Equal(S500.SignalOutputType.FreeField, response.MeasurementConditions.SignalOutput);
             Assert.Equal(70.5m, response.Point.Single().Output);
+            Assert.Equal(90m, back.RealEarData.RealEarAidedResponse.Single().Point.Single().Output);
+            Assert.Equal("2000", back.RealEarData.Targets.Single().Target.Single().TargetFrequency);
         }
 
         [Fact]

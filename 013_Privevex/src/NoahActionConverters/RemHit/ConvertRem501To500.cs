@@ -63,9 +63,10 @@ namespace NoahActionConverters.RemHit
             remData.Version = "App: RemHit";
             remData.ValidatedByNOAH = remData501.ValidatedByNOAH;
             remData.ValidatedByNOAHSpecified = remData501.ValidatedByNOAHSpecified;
-            // Every mapper below assigns this out variable. Only the value from the last call to
-            // run reaches Targets.
+            // Every mapper below assigns an out variable. Only the aided target curves reach
+            // Targets.
             FullTargetCurve[] targetCurves = null;
+            FullTargetCurve[] aidedTargetCurves = null;
             remData.RealEarData = new PRIVEVEXRemStandardRealEarData();
 
             if (remData501.RealEarData.Unaided != null)
@@ -80,7 +81,7 @@ namespace NoahActionConverters.RemHit
 
             if (remData501.RealEarData.Aided != null)
             {
-                remData.RealEarData.RealEarAidedResponse = GetRealEarAidedResponses(remData501.RealEarData.Aided, out targetCurves);
+                remData.RealEarData.RealEarAidedResponse = GetRealEarAidedResponses(remData501.RealEarData.Aided, out aidedTargetCurves);
             }
 
             if (remData501.RealEarData.InputOutput != null)
@@ -99,9 +100,8 @@ namespace NoahActionConverters.RemHit
             }
 
             // The insertion response needs both the applied unaided curve and the aided curves.
-            // The aided array itself is not null-checked, so Aided.Aided must be present whenever
-            // AppliedUnaided is.
-            if (remData501.RealEarData.Aided != null && remData501.RealEarData.Aided.AppliedUnaided != null)
+            // The aided array must also be present, or no insertion response is built.
+            if (remData501.RealEarData.Aided != null && remData501.RealEarData.Aided.AppliedUnaided != null && remData501.RealEarData.Aided.Aided != null)
             {
                 // The insertion response is computed from the unaided gain and the aided output,
                 // rather than copied, because it is built fresh for 5.00.
@@ -109,7 +109,7 @@ namespace NoahActionConverters.RemHit
             }
             
             //target curves
-            remData.RealEarData.Targets = targetCurves;
+            remData.RealEarData.Targets = aidedTargetCurves;
 
             return remData;
         }
@@ -220,9 +220,9 @@ namespace NoahActionConverters.RemHit
                     retList.Add(interm);
                 }
 
-                // Target curves are built only when there is exactly one aided measurement. With
-                // two or more aided curves, the out value stays null.
-                if (aided.Aided.Count() == 1)
+                // Target curves are built only when there is exactly one aided measurement that
+                // carries targets. Otherwise the out value stays null.
+                if (aided.Aided.Count() == 1 && aided.Aided[0].Targets != null)
                 {
                     targetCurves = GetTargetCurves(aided.Aided);
                 }
