@@ -90,13 +90,13 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit100
             // Input
             Input = NoahXmlReader.getShortElement(n, "Input", nsmgr, -32767, 10);
             // Output1Harm
-            Output1Harm = NoahXmlReader.getShortElement(n, "Output1Harm", nsmgr, 0, 10);
+            Output1Harm = NoahXmlReader.getShortElement(n, "Output1Harm", nsmgr, -32767, 10);
             // Output2Harm
-            Output2Harm = NoahXmlReader.getShortElement(n, "Output2Harm", nsmgr, 0, 10);
+            Output2Harm = NoahXmlReader.getShortElement(n, "Output2Harm", nsmgr, -32767, 10);
             // Output3Harm
-            Output3Harm = NoahXmlReader.getShortElement(n, "Output3Harm", nsmgr, 0, 10);
+            Output3Harm = NoahXmlReader.getShortElement(n, "Output3Harm", nsmgr, -32767, 10);
             // THDPct
-            THDPct = NoahXmlReader.getShortElement(n, "THDPct", nsmgr, 0, 100);
+            THDPct = NoahXmlReader.getShortElement(n, "THDPct", nsmgr, -32767, 100);
         }
     }
 
