@@ -425,7 +425,7 @@ namespace Privevex.Noah.ActionConverters.Utility
                     char[] trimchars = {' ', '\n', '\r'};
                     tmpData = tmpData.Trim(trimchars);
                     if (tmpData.Length > 0)
-                        retval = (short) (double.Parse(tmpData, MyCultureInfo)*Mulfactor);
+                        retval = Convert.ToInt16(double.Parse(tmpData, MyCultureInfo)*Mulfactor);
                 }
             }
             catch (Exception e)
@@ -458,7 +458,7 @@ namespace Privevex.Noah.ActionConverters.Utility
                     char[] trimchars = {' ', '\n', '\r'};
                     tmpData = tmpData.Trim(trimchars);
                     if (tmpData.Length > 0)
-                        retval = (ushort) (double.Parse(tmpData, MyCultureInfo)*Mulfactor);
+                        retval = Convert.ToUInt16(double.Parse(tmpData, MyCultureInfo)*Mulfactor);
                 }
             }
             catch (Exception e)
