@@ -240,13 +240,13 @@ namespace Privevex.Noah.ActionConverters.Utility
             if (!String.IsNullOrEmpty(value))
             {
                 bool bHadInvalid;
-                // Invalid characters become '?', and a comment is written just before the
-                // attribute or element to mark the change.
+                // Invalid characters become '?', and a comment marks the change when no start
+                // tag is open.
                 value = CleanInvalidXmlChars(value, out bHadInvalid);
-                if (bHadInvalid)
+                if (bHadInvalid && output.WriteState != WriteState.Element)
                 {
-                    // WriteComment is written while the current element is still open, so it
-                    // closes the start tag. Any attributes after it would then fail.
+                    // A comment written while the current element is still open would close the
+                    // start tag, so it is only written outside one.
                     output.WriteComment("Invalid characters found and removed");
                 }
                 if (String.IsNullOrWhiteSpace(DefaultNameSpace))
@@ -466,11 +466,15 @@ namespace Privevex.Noah.ActionConverters.Utility
             if (Xml == null) return null;
 
             StringBuilder sb = new StringBuilder();
-            // Keeps tab, CR, LF and characters 0x20-0xD7FF and 0xE000-0xFFFD. Surrogate halves
-            // (0xD800-0xDFFF) fall outside both ranges, so each half of a pair becomes '?' and a
-            // 4-byte character turns into "??".
+            // Keeps tab, CR, LF, characters 0x20-0xD7FF and 0xE000-0xFFFD, and valid surrogate
+            // pairs. A lone surrogate half (0xD800-0xDFFF) becomes '?'.
             for (int i = 0; i < Xml.Length; i++)
-                if ((Xml[i] >= 0x20 && Xml[i] <= 0xD7FF) ||
+                if (char.IsSurrogatePair(Xml, i))
+                {
+                    sb.Append(Xml[i]).Append(Xml[i + 1]);
+                    i++;
+                }
+                else if ((Xml[i] >= 0x20 && Xml[i] <= 0xD7FF) ||
                     (Xml[i] >= 0xE000 && Xml[i] <= 0xFFFD) ||
                     (Xml[i] == '\u0009' || Xml[i] == '\r' || Xml[i] == '\n'))
                     sb.Append(Xml[i]);
