@@ -43,7 +43,7 @@ namespace Privevex.Noah.ActionConverters
 
             // An explicit xmlns attribute would otherwise still declare the old namespace and
             // clash with the renamed element on save.
-            foreach (var e in source.Descendants().Where(x => x.Attributes().Any(y => y.Name == "xmlns")))
+            foreach (var e in source.Descendants().Where(x => x.Attributes().Any(y => y.Name == "xmlns" && y.Value == originalNamespace.NamespaceName)))
             {
                 e.Attribute("xmlns").SetValue(newNamespace);
             }
