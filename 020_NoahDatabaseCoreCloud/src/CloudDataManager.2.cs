@@ -111,9 +111,9 @@ namespace NoahDatabaseCoreCloud
 
             foreach (var reference1 in references)
             {
-                // The patient group Guid is read from PatientGroup.PatientGuid on the mapped
+                // The patient group Guid is read from PatientGroup.Guid on the mapped
                 // model; the patient Guid comes from Patient.Guid.
-                await EventServiceClient.RemovePatientGroupPatient(TenantId, reference1.PatientGroup.PatientGuid, reference1.Patient.Guid);
+                await EventServiceClient.RemovePatientGroupPatient(TenantId, reference1.PatientGroup.Guid, reference1.Patient.Guid);
             }
         }
 
