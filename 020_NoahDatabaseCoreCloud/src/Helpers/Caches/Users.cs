@@ -34,11 +34,15 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 
         internal async Task<UserAccount> GetSrcUserByLegacyIdAsync(int legacyId, AutoMapper.IMapper mapper, ApiClientWrapper client)
         {
-            // Cache reads here and in the other lookups take no lock and ignore Created and
-            // Expired, so an expired entry is still returned.
-            UserAccount srcUser = srcCacheUsers.Where(_ => _.Value.UserAccount.LegacyId == legacyId)
-                                               .Select(_ => _.Value.UserAccount)
-                                               .FirstOrDefault();
+            // Cache reads take the lock that SetValues writes under. All lookups ignore Created
+            // and Expired, so an expired entry is still returned.
+            UserAccount srcUser;
+            lock (srcCacheUsersLock)
+            {
+                srcUser = srcCacheUsers.Where(_ => _.Value.UserAccount.LegacyId == legacyId)
+                                       .Select(_ => _.Value.UserAccount)
+                                       .FirstOrDefault();
+            }
 
             if (srcUser == null)
             {
@@ -62,9 +66,13 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 
         internal async Task<UserAccount> GetSrcUserByGuidAsync(Guid guid, AutoMapper.IMapper mapper, ApiClientWrapper client)
         {
-            UserAccount srcUser = srcCacheUsers.Where(_ => _.Key == guid)
-                                               .Select(_ => _.Value.UserAccount)
-                                               .FirstOrDefault();
+            UserAccount srcUser;
+            lock (srcCacheUsersLock)
+            {
+                srcUser = srcCacheUsers.Where(_ => _.Key == guid)
+                                       .Select(_ => _.Value.UserAccount)
+                                       .FirstOrDefault();
+            }
 
             if (srcUser == null)
             {
@@ -81,9 +89,13 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
             // Distinct is deferred, so it is re-evaluated on every Contains call in both filters
             // below.
             IEnumerable<Guid> distinctGuids = guids.Distinct();
-            List<UserAccount> srcUsers = srcCacheUsers.Where(_ => distinctGuids.Contains(_.Key))
-                                                      .Select(_ => _.Value.UserAccount)
-                                                      .ToList();
+            List<UserAccount> srcUsers;
+            lock (srcCacheUsersLock)
+            {
+                srcUsers = srcCacheUsers.Where(_ => distinctGuids.Contains(_.Key))
+                                        .Select(_ => _.Value.UserAccount)
+                                        .ToList();
+            }
 
             // Every call downloads all users regardless of cache hits; cached entries come first
             // in the result and fetched accounts are appended only when their Guid is not already
@@ -108,9 +120,13 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
         /// </summary>
         internal async Task<UserAccount> GetSrcUserByInitialsAsync(string initials, AutoMapper.IMapper mapper, ApiClientWrapper client)
         {
-            UserAccount srcUser = srcCacheUsers.Where(_ => _.Value.UserAccount.Initials == initials)
-                                               .Select(_ => _.Value.UserAccount)
-                                               .FirstOrDefault();
+            UserAccount srcUser;
+            lock (srcCacheUsersLock)
+            {
+                srcUser = srcCacheUsers.Where(_ => _.Value.UserAccount.Initials == initials)
+                                       .Select(_ => _.Value.UserAccount)
+                                       .FirstOrDefault();
+            }
 
             if (srcUser == null)
             {
