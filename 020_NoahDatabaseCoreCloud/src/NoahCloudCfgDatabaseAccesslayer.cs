@@ -292,12 +292,8 @@ namespace NoahDatabaseCoreCloud
 
                         if (data != null)
                         {
-                            // The id and date are added before the value is known to be usable. A
-                            // TOC version mismatch or a missing Signature adds no value, so the
-                            // three lists can then differ in length and no longer line up by
-                            // index.
-                            resultIds.Add(CFGValuesId);
-                            resultLastMods.Add(data.dateSaved);
+                            // The id and date are added together with each value, so the three
+                            // lists line up by index.
 
                             System.Collections.Generic.List<Dictionary<object, object>> tableofContentsList;
 
@@ -334,6 +330,8 @@ namespace NoahDatabaseCoreCloud
 
                                         tableofContentsList.Add(tableOfContents);
                                         resultValues.Add(XMLDocToByte(Utils.GetPropertiesXMLDocument(tableofContentsList)));
+                                        resultIds.Add(CFGValuesId);
+                                        resultLastMods.Add(data.dateSaved);
                                     }
                                 }
                                 continue;
@@ -358,6 +356,8 @@ namespace NoahDatabaseCoreCloud
                                 if (signatureByteArr != null)
                                 {
                                     resultValues.Add(signatureByteArr);
+                                    resultIds.Add(CFGValuesId);
+                                    resultLastMods.Add(data.dateSaved);
                                 }
                                 continue;
                             }
@@ -366,6 +366,8 @@ namespace NoahDatabaseCoreCloud
                             var xmlDoc = ByteToXMLDoc(System.Text.Encoding.UTF8.GetBytes(data.objectValue.ToString()));
                             tableofContentsList = Utils.GetPropertiesXMLDocument(xmlDoc);
                             resultValues.Add(XMLDocToByte(Utils.GetPropertiesXMLDocument(tableofContentsList)));
+                            resultIds.Add(CFGValuesId);
+                            resultLastMods.Add(data.dateSaved);
                         }
                     }
                 }
@@ -449,9 +451,9 @@ namespace NoahDatabaseCoreCloud
                         Dictionary<string, object> records = new Dictionary<string, object>();
                         string strScopeValue;
 
-                        // Short TOC payloads under 200 bytes are also stored Base64-encoded under
+                        // Short signature payloads under 200 bytes are also stored Base64-encoded under
                         // "Signature". Longer ones go through the JSON insertion path.
-                        if ((scope == ConfigurationScopeHelper.CONFIG_TOC_SCOPE) && (scopeValue.Length < 200))
+                        if ((scope == ConfigurationScopeHelper.CONFIG_SIG_SCOPE) && (scopeValue.Length < 200))
                         {
                             strScopeValue = System.Text.Encoding.UTF8.GetString(scopeValue);
                             records["Signature"] = Convert.ToBase64String(scopeValue);
@@ -553,14 +555,13 @@ namespace NoahDatabaseCoreCloud
                    var keyValue = $"values:{cloudConfigKey.key}";
                    var values = await m_DataManager.GetCloudDataConfigurationByKeyAsync(keyValue);
 
-                   // The stored text is read as UTF-16 bytes here, but ByteToXMLDoc decodes them
-                   // as UTF-8, so the parse can fail. A failure falls back to a document holding
-                   // only a declaration.
-                   var xmlDoc = ByteToXMLDoc(Encoding.Unicode.GetBytes(values.objectValue[scope].ToString()));
+                   // The stored text is read as UTF-8 bytes here, matching ByteToXMLDoc. A parse
+                   // failure falls back to a document holding only a declaration.
+                   var xmlDoc = ByteToXMLDoc(Encoding.UTF8.GetBytes(values.objectValue[scope].ToString()));
                    xmlDoc = AddPropertyToXMLDoc(xmlDoc, scope, property, value);
 
                    var valuesToInsert = new Dictionary<string, object>();
-                   valuesToInsert[scope] = Encoding.Unicode.GetString(XMLDocToByte(xmlDoc));
+                   valuesToInsert[scope] = Encoding.ASCII.GetString(XMLDocToByte(xmlDoc));
 
                    // The whole scope document is written back under the existing key.
                    await m_DataManager.CreateConfigurationRecordAsync(cloudConfigKey.key, valuesToInsert);

@@ -202,9 +202,7 @@ namespace NoahDatabaseCoreCloud
             {
                 scopeValues = new CfgScopeValues(scope);
 
-                // Indexes ids and lastMods by the value index, so it relies on the three lists
-                // having equal length. If some values were skipped, the lists misalign or the
-                // index runs past the end.
+                // Indexes ids and lastMods by the value index; the three lists have equal length.
                 for (int i = 0; i < _scopeValues.Count; i++)
                 {
                     var values = new CfgScopeValues(scope);

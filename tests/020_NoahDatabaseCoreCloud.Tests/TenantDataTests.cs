@@ -102,6 +102,12 @@ namespace NoahDatabaseCoreCloud.Tests
             Assert.Equal("FrontBundle=fb;Version=v1", string.Join(";", properties.Select(p => p.Name + "=" + p.Value)));
             core.CfgDatabaseInterface.GetAllConfigurationDataByScope("TOC", out CfgScopeValues all);
             Assert.Equal(toc, all.Children.Single().Id);
+
+            // A record after the skipped one keeps its own id.
+            int newer = cloud.Server.AddConfiguration("TOC-new", "{\"scope\":\"TOC\"}");
+            cloud.Server.AddConfiguration("Configuration Data:" + newer, "{\"TOCVersion\":416,\"FrontBundle\":\"fb\",\"Version\":\"v2\"}");
+            core.CfgDatabaseInterface.GetAllConfigurationDataByScope("TOC", out all);
+            Assert.Equal(new[] { toc, newer }, all.Children.Select(c => c.Id));
         }
 
         [Fact]
