@@ -6,7 +6,7 @@ namespace Privevex.Noah.ExternalComponents
     /// View model for an audiogram's speech results, with twelve text slots Value1 to Value12, each
     /// shown as a dash when it has no content.
     /// </summary>
-    public class AudiogramModuleSpeechTestDataControlViewModel : ViewModelBase
+    public class AudiogramModuleSpeechTestDataControlViewModel : ViewModelBase, System.ComponentModel.INotifyPropertyChanged
     {
         string _value1;
         string _value2;
@@ -23,6 +23,13 @@ namespace Privevex.Noah.ExternalComponents
         string _value8;
         int _langaugeId;
         public new event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyValueChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
 
         /// <summary>
         /// Maps null or "" to "-" and returns any other string unchanged. Whitespace counts as
@@ -61,6 +68,7 @@ namespace Privevex.Noah.ExternalComponents
                 // empty string once it has been set. Reading the slot back gives "-" rather than
                 // what was assigned.
                 _value1 = DefaultValue(value);
+                NotifyValueChanged("Value1");
             }
         }
         public string Value2
@@ -72,6 +80,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value2 = DefaultValue(value);
+                NotifyValueChanged("Value2");
             }
         }
         public string Value3
@@ -83,6 +92,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value3 = DefaultValue(value);
+                NotifyValueChanged("Value3");
             }
         }
         public string Value4
@@ -94,6 +104,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value4 = DefaultValue(value);
+                NotifyValueChanged("Value4");
             }
         }
         public string Value5
@@ -105,6 +116,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value5 = DefaultValue(value);
+                NotifyValueChanged("Value5");
             }
         }
         public string Value6
@@ -116,6 +128,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value6 = DefaultValue(value);
+                NotifyValueChanged("Value6");
             }
         }
         public string Value7
@@ -127,6 +140,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value7 = DefaultValue(value);
+                NotifyValueChanged("Value7");
             }
         }
         public string Value8
@@ -138,6 +152,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value8 = DefaultValue(value);
+                NotifyValueChanged("Value8");
             }
         }
         public string Value9
@@ -149,6 +164,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value9 = DefaultValue(value);
+                NotifyValueChanged("Value9");
             }
         }
         public string Value10
@@ -160,6 +176,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value10 = DefaultValue(value);
+                NotifyValueChanged("Value10");
             }
         }
         public string Value11
@@ -171,6 +188,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value11 = DefaultValue(value);
+                NotifyValueChanged("Value11");
             }
         }
         public string Value12
@@ -182,6 +200,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value12 = DefaultValue(value);
+                NotifyValueChanged("Value12");
             }
         }
     }
