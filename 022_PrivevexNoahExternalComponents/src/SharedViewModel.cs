@@ -109,8 +109,8 @@ namespace Privevex.Noah.ExternalComponents
             ActiveBasicTestTypeForSpeech = aBasicTestType.btNone;
             ActiveBasicTestTypeForPureTone = aBasicTestType.btNone;
             // Subscribes to its own PropertyChanged so that an IsDataUnsaved notification
-            // reapplies the menu fonts. The IsDataUnsaved setter itself raises no event, so that
-            // refresh happens only when something else raises the event with that name.
+            // reapplies the menu fonts. The IsDataUnsaved setter raises that event on every
+            // assignment.
             this.PropertyChanged += localOnPropertyChanged;
         }
         #endregion
@@ -296,14 +296,14 @@ namespace Privevex.Noah.ExternalComponents
         /// </summary>
 		public bool IsDataUnsaved
         {
-            // The setter does not notify bindings, unlike most properties here. Views bound to it
-            // are not refreshed when it changes.
+            // The setter notifies bindings on every assignment, so views bound to it are refreshed.
             [MethodImpl(MethodImplOptions.NoInlining)]
             get => _isDataUnsaved;
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _isDataUnsaved = value;
+                OnPropertyChanged(this, new PropertyChangedEventArgs("IsDataUnsaved"));
             }
         }
 
@@ -360,15 +360,15 @@ namespace Privevex.Noah.ExternalComponents
         #endregion Properties
 
         /// <summary>
-        /// _viewProperties must be set before an IsDataUnsaved notification arrives, otherwise
-        /// reading AudiometricMenuData throws a NullReferenceException.
+        /// If _viewProperties is not set when an IsDataUnsaved notification arrives, the menu
+        /// fonts are not reapplied.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void localOnPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
             if (args.PropertyName == "IsDataUnsaved")
             {
-                if (_viewProperties.AudiometricMenuData != null)
+                if (_viewProperties?.AudiometricMenuData != null)
                     ApplyFontFamiliesToAudiometricMenuItems(_viewProperties.AudiometricMenuData);
             }
         }
