@@ -69,18 +69,22 @@ namespace Privevex.Noah.ExternalComponents
         }
 
         /// <summary>
-        /// Writes the timestamp and then two record strings, a sign and a time differential. Both
-        /// strings are the constant defaults below, whatever this object holds.
+        /// Writes the timestamp and then, when it is earlier than 1 January 2013, two record strings,
+        /// a sign and a time differential. Both strings are the constant defaults below, whatever
+        /// this object holds.
         /// </summary>
         public override void Encode(BlobWriter bw)
         {
             bw.WriteTimestamp(DateAndTime);
             
+            if (_DateAndTime < Convert.ToDateTime("01/01/2013"))
+            {
             string sign = "+";  // the default value
             bw.WriteRecString(sign);
 
             string timeDifferential = ",205959"; // default
             bw.WriteRecString(timeDifferential); // write to the buffer
+            }
         }
 
         override public void Decode100(BlobReader br)

@@ -98,6 +98,7 @@ namespace Privevex.Noah.ExternalComponents.Tests
                 },
                 () => Cond(new TMeasCond()),
                 () => new TNOAHDateAndTime { DateAndTime = new DateTime(2011, 5, 3, 10, 20, 30), TimeDifferential = "+0100" },
+                () => new TNOAHDateAndTime { DateAndTime = new DateTime(2014, 5, 3, 10, 20, 30) },
                 () => new TMeasurementNotes
                 {
                     MakeModel = "AD629", SerialNo = "12345", TestMethod = "Hughson-Westlake", TestReliability = "good",
