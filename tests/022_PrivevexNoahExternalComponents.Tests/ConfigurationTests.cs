@@ -106,6 +106,9 @@ namespace Privevex.Noah.ExternalComponents.Tests
             var access = new NoahMobileAccessLevelConfigurationViewModel(service) { AccessLevel = AccessLevel.Full };
             access.Commit();
             Assert.Equal(AccessLevel.Full, office.AccessLevel);
+            access.AccessLevel = AccessLevel.Limited;
+            access.Commit();
+            Assert.Equal(AccessLevel.Limited, office.AccessLevel);
 
             var alias = new NoahMobileAliasViewModel(service);
             Assert.Equal("US", alias.LocalizedSelectedDataCenter);

@@ -13,8 +13,8 @@ namespace Privevex.Noah.ExternalComponents.ViewModel
         }
 
         /// <summary>
-        /// Setting AccessLevel only ever sets one flag to true and never clears the other, so Full
-        /// and Limited can both end up true.
+        /// Setting AccessLevel sets the matching flag to true and clears the other, so only one of Full
+        /// and Limited is true.
         /// </summary>
         private AccessLevel accessLevel;
         public AccessLevel AccessLevel
@@ -27,9 +27,11 @@ namespace Privevex.Noah.ExternalComponents.ViewModel
                 {
                     case AccessLevel.Full:
                         Full = true;
+                        Limited = false;
                         break;
                     case AccessLevel.Limited:
                         Limited = true;
+                        Full = false;
                         break;
                 }
 
