@@ -129,6 +129,8 @@ namespace Privevex.Noah.ExternalComponents.Tests
             contact.SupportEmail = "desk@clinic.test";
             contact.Commit();
             Assert.Equal("desk@clinic.test", office.Contact.Email.Value);
+            office.Contact.Email = null;
+            new NoahMobileContactViewModel(service).Commit();
 
             var apps = new NoahMobileAppConfigurationViewModel(service);
             NoahMobileApp original = service.Configuration.Apps[0];

@@ -50,9 +50,10 @@ namespace Privevex.Noah.ExternalComponents.ViewModel
 
         public override void Commit()
         {
-            // Unlike the constructor, this dereferences Email directly, so a missing email entry
-            // throws here.
-            configurationService.Configuration.Office.Contact.Email.Value = this.SupportEmail;
+            // Like the constructor, this tolerates a missing email entry; nothing is stored then.
+            var email = configurationService.Configuration.Office.Contact.Email;
+            if (email != null)
+                email.Value = this.SupportEmail;
         }
     }
 }
