@@ -100,7 +100,7 @@ namespace Privevex.Noah.InternalComponents
 
         /// <summary>
         /// Shows an Information dialog with an empty caption and no owner; the language id 999 is
-        /// dropped by the overload it calls.
+        /// passed on to the dialog by the overload it calls.
         /// </summary>
         public static MessageBoxResult ShowDialog(string message)
         {
@@ -108,17 +108,26 @@ namespace Privevex.Noah.InternalComponents
         }
 
         /// <summary>
-        /// The owner and languageID arguments are dropped, so the dialog has no owner and its
-        /// LanguageID stays 0.
+        /// The owner and languageID arguments are applied to the dialog before it is shown.
         /// </summary>
         public static MessageBoxResult ShowDialog(Window owner, string message, string caption, MessageBoxButton button, MessageBoxImage icon, int languageID)
         {
-            return ShowDialogAlwaysOnTop(message, caption, button, icon);
+            CustomMessageBox dlg = new CustomMessageBox();
+            dlg.Owner = owner;
+            dlg.Message = message;
+            dlg.Caption = caption;
+            dlg.MessageBoxButton = button;
+            dlg.MessageBoxImage = icon;
+            dlg.LanguageID = languageID;
+            dlg.imgIcon.Source = GetSystemImage(icon);
+            dlg.Topmost = true;
+            dlg.ShowDialog();
+            return dlg.MessageBoxResult;
         }
 
         /// <summary>
-        /// languageID is dropped here too; only ShowDialogWithTitle passes a language id to the
-        /// dialog.
+        /// languageID is dropped here; only the overload taking an owner and ShowDialogWithTitle
+        /// pass a language id to the dialog.
         /// </summary>
         public static MessageBoxResult ShowDialog(string message, string caption, MessageBoxButton button, MessageBoxImage icon, int languageID)
         {
@@ -141,7 +150,7 @@ namespace Privevex.Noah.InternalComponents
         }
 
         /// <summary>
-        /// The only entry point that sets Title and LanguageID before the dialog is shown.
+        /// The only entry point that sets Title before the dialog is shown.
         /// </summary>
         public static MessageBoxResult ShowDialogWithTitle(string title, string message, string caption, MessageBoxButton button, MessageBoxImage icon, int languageID)
         {
