@@ -71,9 +71,9 @@ namespace Privevex.Noah.InternalComponents
                 SetValue(ConfigProperty, value);
                 // Each assignment adds another handler to the new value, and nothing here removes
                 // the one on the previous PrintConfig, so the old object keeps notifying this
-                // control. Assigning null throws, because Config reads it back and dereferences
-                // it.
-                Config.PropertyChanged += ConfigOnPropertyChanged;
+                // control. Assigning null stores null and adds no handler.
+                if (Config != null)
+                    Config.PropertyChanged += ConfigOnPropertyChanged;
             }
         }
 
