@@ -78,10 +78,9 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             catch { }
             
             string userRegPath = @"SOFTWARE\PRIVEVEX";
-            // OpenSubKey returns null if the key is missing, and GetSubKeys then throws outside
-            // any try.
+            // OpenSubKey returns null if the key is missing; the registry walk is then skipped.
             RegistryKey userKey = Registry.LocalMachine.OpenSubKey(userRegPath);
-            this.GetSubKeys(userKey);
+            if (userKey != null) this.GetSubKeys(userKey);
             string PRIVEVEXRegLogs = Path.Combine(tempFolder, "RegistryKeys.csv");
             string PRIVEVEXRegHeader = "Key Name,Key Values" + Environment.NewLine;
             File.AppendAllText(PRIVEVEXRegLogs, PRIVEVEXRegHeader); 
@@ -206,6 +205,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
                                                                                       RegistryRights.FullControl,
                                                                                       AccessControlType.Allow),
                                                                out modified);
+            if (g_localMachine.OpenSubKey("SOFTWARE\\PRIVEVEX\\NOAH") == null) return;
             g_localMachine.OpenSubKey("SOFTWARE\\PRIVEVEX\\NOAH")
                           .GetAccessControl()
                           .ModifyAccessRule(AccessControlModification.Set,
