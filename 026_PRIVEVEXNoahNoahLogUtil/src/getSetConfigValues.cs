@@ -90,7 +90,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             XmlNodeList xl = xDoc.GetElementsByTagName("add");
             foreach (XmlNode xn in xl)
             {
-                if (xn.Attributes["key"].Value.Equals("loggerLevel"))
+                if (xn.Attributes["key"] != null && xn.Attributes["key"].Value.Equals("loggerLevel"))
                 {
                     xn.Attributes["value"].Value = debugLevel;
 

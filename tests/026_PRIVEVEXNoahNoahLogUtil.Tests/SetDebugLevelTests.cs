@@ -66,11 +66,12 @@ namespace PRIVEVEX.Noah.NoahLogUtil.Tests
 
             Assert.Empty(Rows().ListObjects);
 
-            // A file without loggerLevel keeps its values; an add without a key fails the write.
+            // A file without loggerLevel keeps its values; an add without a key is passed over.
             getSetConfigValues getSetValues = new getSetConfigValues();
             getSetValues.setConfigValue(_dir + "NoLevel.config", "DEBUG");
             Assert.Equal("test", getSetValues.getConfigValue(_dir + "NoLevel.config"));
-            Assert.Throws<NullReferenceException>(() => getSetValues.setConfigValue(_dir + "NoKey.config", "DEBUG"));
+            getSetValues.setConfigValue(_dir + "NoKey.config", "DEBUG");
+            Assert.Contains("key=\"loggerLevel\" value=\"DEBUG\"", File.ReadAllText(_dir + "NoKey.config"));
         }
     }
 }
