@@ -84,7 +84,7 @@ namespace PRIVEVEX.Noah.NoahLogUtil
 
         private void searchButton_Click(object sender, RoutedEventArgs e)
         {
-            for (int i = 0; i < contentFilePaths.Length; i++)
+            for (int i = 0; contentFilePaths != null && i < contentFilePaths.Length; i++)
             {
 
                 foreach (TabItem tabItem in MainTabControl.Items)
