@@ -53,14 +53,14 @@ namespace PRIVEVEX.Noah.NoahLogUtil
                 // CompareTo is culture-sensitive, so only a result of zero counts as a match.
                 int compare = searchText.CompareTo(searchRange.Text.Substring(offset, searchText.Length));
                 if (compare == 0)
-                    if (searchRange.Text.Substring(offset + searchText.Length, 1) == " " || searchRange.Text.Substring(offset, 1) == " ")
+                    if (searchRange.Text.Substring(offset + searchText.Length, 1) == " " || (offset > 0 && searchRange.Text.Substring(offset - 1, 1) == " "))
                     {
                         // A match is found. 
                         // Convert the text offset into the corresponding text pointer offsets and select the found text. 
-                        TextPointer start = searchRange.Start.GetPositionAtOffset(offset, LogicalDirection.Forward);
-                        // Text offsets are reused as pointer offsets; this is only exact when the
-                        // range has no element boundaries between characters.
-                        TextPointer end = start.GetPositionAtOffset(searchText.Length, LogicalDirection.Forward);
+                        TextPointer start = GetPointerAtTextOffset(searchRange.Start, offset);
+                        // Text offsets are mapped to pointers by measuring the text before each
+                        // insertion position, so element boundaries between characters are allowed.
+                        TextPointer end = GetPointerAtTextOffset(searchRange.Start, offset + searchText.Length);
                         foundTextRange = new TextRange(start, end);
                         break;
 
@@ -69,6 +69,14 @@ namespace PRIVEVEX.Noah.NoahLogUtil
             }
 
             return foundTextRange;
+        }
+
+        private static TextPointer GetPointerAtTextOffset(TextPointer rangeStart, int textOffset)
+        {
+            TextPointer pointer = rangeStart;
+            while (pointer != null && new TextRange(rangeStart, pointer).Text.Length < textOffset)
+                pointer = pointer.GetNextInsertionPosition(LogicalDirection.Forward);
+            return pointer;
         }
     }
 }
