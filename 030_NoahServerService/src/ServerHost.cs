@@ -54,11 +54,13 @@ namespace NoahServerService
             }
             catch( Exception ex )
             {
-                // Exceptions from this block are only logged and written to the console and never
-                // rethrown, so a caller such as OnStart does not see them.
-                NoahLogger.log.DebugFormat( "connector.ListenWS() Exception caught: {0}", ex.ToString() );
+                // Exceptions from this block are logged, written to the console, the host is
+                // released and the exception rethrown, so a caller such as OnStart sees it.
+                NoahLogger.log.ErrorFormat( "connector.ListenWS() Exception caught: {0}", ex.ToString() );
                 Console.WriteLine( "connector.ListenWS() Exception caught:");
                 Console.WriteLine(ex.ToString());
+                Dispose();
+                throw;
             }
         }
 
