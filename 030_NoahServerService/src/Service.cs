@@ -82,10 +82,8 @@ namespace NoahServerService
                 // NOTE: This returns the path to the executable exe
                 string configFile = Assembly.GetExecutingAssembly().Location + Installation.WinServiceConfigExt;
 
-                // Path.Combine drops its first argument when the second starts with a separator,
-                // so this depends on the result of string.Format.
-                string exeConfig = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ), string.Format(
-                    "{0}{1}.config", Path.DirectorySeparatorChar, Path.GetFileName( configFile ) ) );
+                // The same file name in the shared data folder, CommonApplicationData\CompanyName\ProductName.
+                string exeConfig = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.CommonApplicationData ), Installation.CompanyName, Installation.ProductName, Path.GetFileName( configFile ) );
 
                 // check for an installation of ApplicationData first, the actual more used location
                 var exeConfigFileInfo = new FileInfo( exeConfig );
