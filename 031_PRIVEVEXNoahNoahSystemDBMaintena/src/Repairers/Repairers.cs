@@ -81,10 +81,10 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
         private static void CopyFileAndZip(string srcPath, string file, bool includeFastViews, string backupPath)
         {
             // copy
-            File.Copy($@"{srcPath}{file}", $@"{backupPath}{file}");
+            File.Copy($@"{srcPath}{file}", Path.Combine(backupPath, file));
             // zip and delete orig
             string zippedDBBackupPath;
-            ZipBackupFile($@"{backupPath}{file}", out zippedDBBackupPath, includeFastViews);
+            ZipBackupFile(Path.Combine(backupPath, file), out zippedDBBackupPath, includeFastViews);
         }
 
         private static string MakeBackupDir()
@@ -150,8 +150,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
         }
 
         /// <summary>
-        /// WaitForStatus throws on timeout, leaving wasStopped false. Waiting for StopPending first
-        /// can also time out if the service reaches Stopped before the poll sees StopPending.
+        /// WaitForStatus throws on timeout, leaving wasStopped false. Only the Stopped state is
+        /// waited for, so a quick stop is not missed.
         /// </summary>
         public static void StopService(string serviceName, int timeoutMilliseconds, out bool wasStopped)
         {
@@ -161,7 +161,7 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
             {
                 var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
                 service.Stop();
-                service.WaitForStatus(ServiceControllerStatus.StopPending, timeout);
+                service.Refresh();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
                 wasStopped = true;
             }
@@ -343,11 +343,12 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
 
         /// <summary>
         /// Same sequence as Repair, meant to be started off the UI thread; every window access
-        /// other than the checkbox read goes through the dispatcher.
+        /// goes through the dispatcher.
         /// </summary>
         public static void RepairThread(ISQLAccess SQLAccess, ref List<string> Actions, ref List<string> Errors, MainWindow window = null)
         {
             var cursor = Cursors.Wait;
+            var autoStop = false;
             if (window != null)
             {
                 window.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
@@ -355,14 +356,14 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
                 {
                     cursor = window.Cursor;
                     window.Cursor = Cursors.Wait;
+                    autoStop = window.chkAutoStopAndRestartNoah.IsChecked == true;
                 }));
             }
 
             // first stop DBAccessService_PRIVEVEX
             var serviceWasStopped = false;
-            // Reads the checkbox without the dispatcher; from a worker thread WPF throws here when
-            // window is not null.
-            if (window != null && window.chkAutoStopAndRestartNoah.IsChecked == true)
+            // The checkbox state was read on the UI thread above.
+            if (window != null && autoStop)
             {
                 serviceWasStopped = true;
                 UpdateTextBox(window, ">>> Stopping DBAccessService_PRIVEVEX...");
