@@ -64,8 +64,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
 
                 var action = new Models.Action(actionRow);
                 // Users and sessions are cached by GUID so each is fetched only once. A row whose
-                // GUID differs from the action's is still cached, and later lookups fall back to
-                // the first cached entry.
+                // GUID differs from the action's is still cached, and lookups fall back to the
+                // entry fetched for this action, which is the last one cached.
                 if(users.Where(x => x.UserGUID == action.UserGUID).Count() == 0)
                 {
                     // get users
@@ -78,8 +78,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
                     var sessionRow = _sqlAccess.SelectQuery(SessionQueries.SelectSessionBySessionIDQuery(action.SessionID.ToString())).Rows[0];
                     sessions.Add(new Models.Session(sessionRow));
                 }
-                var user = users.Where(x => x.UserGUID == action.UserGUID).Count() > 0 ? users.Where(x => x.UserGUID == action.UserGUID).First() : users.First();
-                var session = sessions.Where(x => x.SessionGUID == action.SessionGUID).Count() > 0 ? sessions.Where(x => x.SessionGUID == action.SessionGUID).First() : sessions.First();    
+                var user = users.Where(x => x.UserGUID == action.UserGUID).Count() > 0 ? users.Where(x => x.UserGUID == action.UserGUID).First() : users.Last();
+                var session = sessions.Where(x => x.SessionGUID == action.SessionGUID).Count() > 0 ? sessions.Where(x => x.SessionGUID == action.SessionGUID).First() : sessions.Last();    
 
                 if(action.UserGUID != user.UserGUID)
                     this._sqlAccess.UpdateQuery(ActionQueries.DefaultActionUserGUID(action.ActionID, user.UserGUID));
@@ -93,10 +93,10 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
                 // get last action with a valid actionguid
                 if (action.ActionGUID == action.ActionID.ToString())
                 {
-                    var values = new Models.Action(this._sqlAccess.SelectQuery(ActionQueries.SelectLastActionByPatientGUIDActionGUIDQuery(action.PatientGUID, $"%{action.PatientGUID}%")).Rows[0]).ActionGUID.Split('#');
+                    var values = new Models.Action(this._sqlAccess.SelectQuery(ActionQueries.SelectLastActionByPatientGUIDActionGUIDQuery(session.PatientGUID, $"%{session.PatientGUID}%")).Rows[0]).ActionGUID.Split('#');
                     // Throws if the last GUID has no '#' or a non-numeric suffix.
                     var num = Int32.Parse(values[1]) + 1;
-                    this._sqlAccess.UpdateQuery(ActionQueries.DefaultActionActionGUID(action.ActionID, $@"{action.PatientGUID}#{num}"));
+                    this._sqlAccess.UpdateQuery(ActionQueries.DefaultActionActionGUID(action.ActionID, $@"{session.PatientGUID}#{num}"));
                 }
 
                 ++rowCounter;
