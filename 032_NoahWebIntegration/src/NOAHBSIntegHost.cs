@@ -180,7 +180,7 @@ namespace NoahWebIntegration
                         foreach (var configBinding in configEndPoint.BindingConfiguration)
                         {
                             var endpoint = GetEndpointObj(configEndPoint, configEndPoint.Binding, configBinding);
-                            if (endpoint.Binding != null)
+                            if (endpoint != null && endpoint.Binding != null)
                             {
                                 localMachineAddress = string.Format(fullyQualifiedAddress, BaseAddressMachine, configEndPoint.Address);
                                 var contractType = typeof(INoahBusinessIntegrationWebInterface);
@@ -203,7 +203,8 @@ namespace NoahWebIntegration
                     // Set through reflection: Mono's MetadataExporter has no PolicyVersion.
                     smd.MetadataExporter.GetType().GetProperty("PolicyVersion")?.SetValue(smd.MetadataExporter, PolicyVersion.Policy15, null);
 
-                    serviceHost.Description.Behaviors.Add(smd);
+                    if (!serviceHost.Description.Behaviors.Contains(typeof(ServiceMetadataBehavior)))
+                        serviceHost.Description.Behaviors.Add(smd);
                     serviceHost.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexHttpBinding(), "mex");
 
                     log4net.l.log.DebugFormat("GetProperties: NoahWebServicePort :{0}", _settings.NoahWebServicePort);
@@ -301,7 +302,7 @@ namespace NoahWebIntegration
                         // message. Only the BasicHttpBinding branch of GetEndpointObj applies this
                         // mode. The other binding types keep their default.
                         var endpoint = GetEndpointObj(configEndPoint, configEndPoint.Binding, configBinding, TransferMode.Streamed);
-                        if (endpoint.Binding != null)
+                        if (endpoint != null && endpoint.Binding != null)
                         {
                             localMachineAddress = string.Format(fullyQualifiedAddress, BaseAddressMachine, configEndPoint.Address);
                             var contractType = typeof(INoahBusinessPatientRecordTransferInteface);
@@ -319,7 +320,8 @@ namespace NoahWebIntegration
                 smd.HttpGetEnabled = true;
                 // Set through reflection: Mono's MetadataExporter has no PolicyVersion.
                 smd.MetadataExporter.GetType().GetProperty("PolicyVersion")?.SetValue(smd.MetadataExporter, PolicyVersion.Policy15, null);
-                patientRecordTransferHost.Description.Behaviors.Add(smd);
+                if (!patientRecordTransferHost.Description.Behaviors.Contains(typeof(ServiceMetadataBehavior)))
+                    patientRecordTransferHost.Description.Behaviors.Add(smd);
                 patientRecordTransferHost.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexHttpBinding(), "mex");
 
                 if (log4net.l.log.IsDebugEnabled)
