@@ -62,7 +62,7 @@ namespace NoahWebIntegration
             if (value != null)
             {
                 output.WriteStartAttribute("", Noah.models.Constants.NOAH_TAG_STR + attributename, "");
-                output.WriteCData(value);
+                output.WriteString(value);
                 output.WriteEndAttribute();
             }
         }
