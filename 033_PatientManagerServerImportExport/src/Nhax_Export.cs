@@ -38,6 +38,7 @@ namespace PatientManagerServer.ImportExport
 		/// </summary>
 		private MemoryStream m_patientdirectory = new MemoryStream();
 		private NoahXmlWriter m_patientdirectorywriter;
+		private bool m_directoryEntryWritten;
 
 		#region ctor & dispose
 
@@ -153,6 +154,7 @@ namespace PatientManagerServer.ImportExport
 						// Captured before the record is serialized, because the directory entry is
 						// written inside ExportPatient, before WriteBlob moves the position
 						// forward.
+						m_directoryEntryWritten = false;
 						startOffset = writer.Position;
 						ExportPatient(patientid, swrapper.Stream, startOffset);
 						writer.WriteBlob(swrapper, 517, true, _password, factory);
@@ -162,6 +164,7 @@ namespace PatientManagerServer.ImportExport
 						Log.log.Info("Exportpatient: OutOfMemoryException. Now trying with FileStream instead of MemoryStream.");
 
 						factory = new StreamWrapperFactory(StreamWrapper.Type.FileStream);
+						writer.Position = startOffset;
 						using (StreamWrapper stream = factory.CreateStreamWrapper(null))
 						{
 							ExportPatient(patientid, stream.Stream, startOffset);
@@ -483,10 +486,14 @@ namespace PatientManagerServer.ImportExport
 				}
 				// Added only after the record has been serialized without error, so a failed
 				// record leaves no directory entry behind.
-				m_patientdirectorywriter.WriteStartElement("Patient");
-				StreamPatientInfo(m_patientdirectorywriter, patient);
-				m_patientdirectorywriter.WriteAttributeString("PatientRecordOffset", offset.ToString());
-				m_patientdirectorywriter.WriteEndElement();
+				if (!m_directoryEntryWritten)
+				{
+					m_patientdirectorywriter.WriteStartElement("Patient");
+					StreamPatientInfo(m_patientdirectorywriter, patient);
+					m_patientdirectorywriter.WriteAttributeString("PatientRecordOffset", offset.ToString());
+					m_patientdirectorywriter.WriteEndElement();
+					m_directoryEntryWritten = true;
+				}
 			}
 			catch (Exception ex)
 			{
