@@ -140,10 +140,10 @@ namespace PatientManagerServer.ImportExport
                                         String.Compare(eu.ImportedInitials, initials, StringComparison.InvariantCultureIgnoreCase) == 0)
                                     {
                                         var u = new OldNewUser();
-                                        // The old side of the mapping is the stored imported
-                                        // initials, so a user who was imported earlier is found
-                                        // again under the name the archive uses.
-                                        u.NewUser(eu.ImportedInitials, eu.UserGUID, eu.ID, eu.Initials, eu.UserGUID);
+                                        // The old side of the mapping is the archive's initials,
+                                        // so the user is found again under the name the archive
+                                        // uses.
+                                        u.NewUser(initials, eu.UserGUID, eu.ID, eu.Initials, eu.UserGUID);
                                         _oldNewUsers.Add(u);
                                         foundUser = true;
                                         break;
@@ -152,7 +152,7 @@ namespace PatientManagerServer.ImportExport
                                 if (userGuid != Guid.Empty && eu.UserGUID == userGuid)
                                 {
                                     var u = new OldNewUser();
-                                    u.NewUser(eu.ImportedInitials, eu.UserGUID, eu.ID, eu.Initials, eu.UserGUID);
+                                    u.NewUser(initials, eu.UserGUID, eu.ID, eu.Initials, eu.UserGUID);
                                     _oldNewUsers.Add(u);
                                     foundUser = true;
                                     break;
@@ -171,7 +171,7 @@ namespace PatientManagerServer.ImportExport
                                 if (userGuid != Guid.Empty && eu.UserGUID == userGuid)
                                 {
                                     var u = new OldNewUser();
-                                    u.IsExistingUser(eu.ID, eu.Initials, eu.UserGUID);
+                                    u.NewUser(initials, eu.UserGUID, eu.ID, eu.Initials, eu.UserGUID);
                                     _oldNewUsers.Add(u);
                                     foundUser = true;
                                     break;

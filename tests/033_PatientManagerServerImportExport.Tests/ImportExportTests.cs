@@ -164,6 +164,7 @@ namespace PatientManagerServer.ImportExport.Tests
             BusinessAPI.GetNoahProperties().ServerType = NoahServerType.NoahES;
             string file = Export(_source, _p1.ID);
             TestDatabase target = new TestDatabase();
+            int targetAb = target.AddUser("AB");
             target.BulkErrors.Add("action rejected");
 
             Import(target, file, e => { });
@@ -175,6 +176,8 @@ namespace PatientManagerServer.ImportExport.Tests
             Assert.Equal(_source.ActionsOf(_p1.ID).Select(a => a.ID), actions.Select(a => a.Noah4Action.ID));
             Assert.Equal(new[] { 1, 1, 2 }, actions.Select(a => a.Noah4Action.SessionID));
             Assert.Equal(new[] { actions[0].Noah4Action.ID, actions[1].Noah4Action.ID }, actions[2].Actionrefs);
+            // AB exists here without imported initials, and keeps its actions.
+            Assert.Equal(targetAb, actions[2].Noah4Action.UserID);
             Assert.Equal("action rejected", _errors.Single().Message);
         }
 
