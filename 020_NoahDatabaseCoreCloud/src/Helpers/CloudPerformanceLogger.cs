@@ -22,7 +22,7 @@ namespace NoahDatabaseCoreCloud.Helpers
             string log4netConfigPath = assemblyLocation + ".log4net.config";
             // A copy in the common application data folder is looked for first and takes priority
             // over the one beside the assembly.
-            FileInfo log4netConfig = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), String.Format("{0}{1}", Path.DirectorySeparatorChar, Path.GetFileName(log4netConfigPath))));
+            FileInfo log4netConfig = new FileInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Path.GetFileName(log4netConfigPath)));
             if (!log4netConfig.Exists)
             {
                 log4netConfig = new FileInfo(log4netConfigPath);
