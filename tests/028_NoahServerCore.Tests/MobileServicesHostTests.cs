@@ -73,7 +73,7 @@ namespace NoahServerCore.Tests
             Start();
             Ask( MobileServicesHost.ConnectLabel, null, null );
             BrokeredMessage answer = Ask( MobileServicesHost.InvokeLabel, MobileServicesHost.MemberProperty, "GetUserAsync", "[3]" );
-            // The member is invoked on the server's data manager, which this server core lacks (issue 16).
+            // The member is invoked on the server's data manager, which this server core lacks.
             Assert.Equal( "The server has no data manager.", answer.Properties[MobileServicesHost.ErrorProperty] );
         }
 

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 namespace NoahServerCore.Tests
 {
     /// <summary>
-    /// What the cloud Web API's provisioning (006's api/Provisioning, issue 25) answers the relay
+    /// What the cloud Web API's provisioning (006's api/Provisioning) answers the relay
     /// host, until 006 serves it: a new remote host for a POST, its keys (the Service Bus
     /// stand-in started here, queue "q-{id}") for a GET. Also starts that stand-in.
     /// </summary>

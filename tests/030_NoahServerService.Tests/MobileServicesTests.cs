@@ -18,7 +18,7 @@ namespace NoahServerService.Tests
     /// <summary>
     /// The console server with its mobile services: the relay host in its child domain, its queue
     /// at the Service Bus stand-in, its keys from TestProvisioning (what 006's provisioning will
-    /// answer, issue 25).
+    /// answer).
     /// </summary>
     public class MobileServicesTests : IDisposable
     {

@@ -472,7 +472,7 @@ namespace NoahServerCore.Mobile
       try
       {
         Type type = assembly.GetType(typeName, true);
-        // JOIN: the server's data manager (issue 16); null while the server core has none.
+        // The server's data manager; null while the server core has none.
         IServerManager serverManager = ServerManager;
         object target = serverManager != null ? serverManager.NoahDataManager : null;
         // "ServerDataManager.<member>": the server's own data; "ActionConvert.<member>": its action converters
