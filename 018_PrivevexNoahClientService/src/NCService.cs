@@ -25,7 +25,7 @@ namespace Privevex.Noah.ClientService
         {
             this.SleepLock = new object();
             InitializeComponent();
-            this.ServiceName = "NoahClient";
+            this.ServiceName = ClientServiceName;
             // Without this flag the service control manager never delivers suspend and resume
             // notifications, so the engine would keep running through sleep.
             this.CanHandlePowerEvent = true;

@@ -89,7 +89,7 @@ namespace NoahDownLoader
                 }
                 // Holds the database lock while the configuration changes are made; it is released
                 // in finally.
-                nServiceLockStatus = modAPI.LockServiceDatabase((int)hSCManager);
+                nServiceLockStatus = modAPI.LockServiceDatabase(hSCManager);
                 if (nServiceLockStatus < 1)
                 {
                     log4net.l.log.ErrorFormat("LockServiceDatabase failed nLockStatus={0}", nServiceLockStatus.ToString());

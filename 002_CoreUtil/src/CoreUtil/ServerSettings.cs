@@ -446,8 +446,7 @@ namespace CoreUtil
         private string getSettings(string key)
         {
             // A missing key gives "" here rather than null.
-            string tmp = getSettings(key, "");
-            return tmp;
+            return getSettings(key, "");
         }
 
         private object getSettingsObj(string key)

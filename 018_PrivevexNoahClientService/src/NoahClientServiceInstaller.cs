@@ -6,7 +6,7 @@ namespace Privevex.Noah.ClientService
     using System.ServiceProcess;
 
     [RunInstaller(true)]
-    public class Installer1 : Installer
+    public class NoahClientServiceInstaller : Installer
     {
         private ServiceInstaller serviceInstaller;
         private ServiceProcessInstaller processInstaller;
@@ -16,7 +16,7 @@ namespace Privevex.Noah.ClientService
         /// </summary>
         private System.ComponentModel.IContainer components;
 
-        public Installer1()
+        public NoahClientServiceInstaller()
         {
             InitializeComponent();
 
@@ -28,7 +28,7 @@ namespace Privevex.Noah.ClientService
 
             // Must equal NCService.ClientServiceName; if they differ, the service control manager
             // cannot match the registered service to the one the process runs.
-            serviceInstaller.ServiceName = "NoahClient";
+            serviceInstaller.ServiceName = NCService.ClientServiceName;
             // Automatic start brings the engine up at boot, before any user logs on.
             serviceInstaller.StartType = ServiceStartMode.Automatic;
 
