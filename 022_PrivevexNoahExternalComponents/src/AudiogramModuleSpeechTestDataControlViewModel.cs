@@ -6,7 +6,7 @@ namespace Privevex.Noah.ExternalComponents
     /// View model for an audiogram's speech results, with twelve text slots Value1 to Value12, each
     /// shown as a dash when it has no content.
     /// </summary>
-    public class AudiogramModuleSpeechTestDataControlViewModel : ViewModelBase, System.ComponentModel.INotifyPropertyChanged
+    public class AudiogramModuleSpeechTestDataControlViewModel : ViewModelBase
     {
         string _value1;
         string _value2;
@@ -23,13 +23,6 @@ namespace Privevex.Noah.ExternalComponents
         string _value8;
         int _langaugeId;
         public new event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyValueChanged(string propertyName)
-        {
-            var handler = PropertyChanged;
-            if (handler != null)
-                handler(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
-        }
 
         /// <summary>
         /// Maps null or "" to "-" and returns any other string unchanged. Whitespace counts as
@@ -68,7 +61,7 @@ namespace Privevex.Noah.ExternalComponents
                 // empty string once it has been set. Reading the slot back gives "-" rather than
                 // what was assigned.
                 _value1 = DefaultValue(value);
-                NotifyValueChanged("Value1");
+                OnPropertyChanged();
             }
         }
         public string Value2
@@ -80,7 +73,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value2 = DefaultValue(value);
-                NotifyValueChanged("Value2");
+                OnPropertyChanged();
             }
         }
         public string Value3
@@ -92,7 +85,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value3 = DefaultValue(value);
-                NotifyValueChanged("Value3");
+                OnPropertyChanged();
             }
         }
         public string Value4
@@ -104,7 +97,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value4 = DefaultValue(value);
-                NotifyValueChanged("Value4");
+                OnPropertyChanged();
             }
         }
         public string Value5
@@ -116,7 +109,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value5 = DefaultValue(value);
-                NotifyValueChanged("Value5");
+                OnPropertyChanged();
             }
         }
         public string Value6
@@ -128,7 +121,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value6 = DefaultValue(value);
-                NotifyValueChanged("Value6");
+                OnPropertyChanged();
             }
         }
         public string Value7
@@ -140,7 +133,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value7 = DefaultValue(value);
-                NotifyValueChanged("Value7");
+                OnPropertyChanged();
             }
         }
         public string Value8
@@ -152,7 +145,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value8 = DefaultValue(value);
-                NotifyValueChanged("Value8");
+                OnPropertyChanged();
             }
         }
         public string Value9
@@ -164,7 +157,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value9 = DefaultValue(value);
-                NotifyValueChanged("Value9");
+                OnPropertyChanged();
             }
         }
         public string Value10
@@ -176,7 +169,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value10 = DefaultValue(value);
-                NotifyValueChanged("Value10");
+                OnPropertyChanged();
             }
         }
         public string Value11
@@ -188,7 +181,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value11 = DefaultValue(value);
-                NotifyValueChanged("Value11");
+                OnPropertyChanged();
             }
         }
         public string Value12
@@ -200,7 +193,7 @@ namespace Privevex.Noah.ExternalComponents
             set
             {
                 _value12 = DefaultValue(value);
-                NotifyValueChanged("Value12");
+                OnPropertyChanged();
             }
         }
     }

@@ -59,18 +59,8 @@ namespace Privevex.Noah.ActionConverters.RemHit
 				// Missing elements decode to -32767; Input and Output are scaled back by 10, so
 				// 65.3 becomes 653.
 				Freq = NoahXmlReader.getShortElement(n, "Freq", nsmgr, -32767, 1);
-				Input = IsUnsetElement(n, "Input") ? (short)-32767 : NoahXmlReader.getShortElement(n, "Input", nsmgr, -32767, 10);
-				Output = IsUnsetElement(n, "Output") ? (short)-32767 : NoahXmlReader.getShortElement(n, "Output", nsmgr, -32767, 10);
-			}
-
-			private static bool IsUnsetElement(XmlNode n, string name)
-			{
-				foreach (XmlNode c in n.ChildNodes)
-				{
-					if (c.LocalName == name)
-						return c.InnerText.Trim() == "-32767";
-				}
-				return false;
+				Input = NoahXmlReader.getElementData(n, "Input", nsmgr).Trim() == "-32767" ? (short)-32767 : NoahXmlReader.getShortElement(n, "Input", nsmgr, -32767, 10);
+				Output = NoahXmlReader.getElementData(n, "Output", nsmgr).Trim() == "-32767" ? (short)-32767 : NoahXmlReader.getShortElement(n, "Output", nsmgr, -32767, 10);
 			}
 
 			public TFreqMeasPoint()
