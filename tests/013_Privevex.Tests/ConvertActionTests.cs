@@ -282,6 +282,16 @@ namespace Privevex.Noah.ActionConverters.Tests
             Assert.Equal(70.5m, response.Point.Single().Output);
             Assert.Equal(90m, back.RealEarData.RealEarAidedResponse.Single().Point.Single().Output);
             Assert.Equal("2000", back.RealEarData.Targets.Single().Target.Single().TargetFrequency);
+
+            // The insertion response of the aided curve gives its points their insertion gain.
+            rem.RealEarData.RealEarInsertionResponse = new[] { new S500.FrequencyMeasurement { MeasurementConditions = conditions, Point = new[] { new S500.FrequencyMeasurementPoint { Frequency = "2000", Input = 65m, Output = 87m } } } };
+            using (var ms = new MemoryStream())
+            {
+                new XmlSerializer(typeof(S500.PRIVEVEXRemStandard)).Serialize(ms, rem);
+                input = ms.ToArray();
+            }
+            var point = Xml(converter.ConvertData(3, 500, 501, input)).Descendants(ns501 + "Points").Single(p => p.Parent.Name == ns501 + "Aided");
+            Assert.Equal(22m, (decimal)point.Element(ns501 + "InsertionGain"));
         }
 
         [Fact]
@@ -303,6 +313,13 @@ namespace Privevex.Noah.ActionConverters.Tests
             hit.Battery[0].BatCrv[0].Current = 12;
             foreach (var thd in hit.HarmDistortion)
                 thd.MeasCond.UseRECoupler = 0;
+            // An entry after an empty one keeps its slot, and an attack curve all its points.
+            hit.SPL90[1].MeasCond.UseRECoupler = 0;
+            hit.SPL90[1].FreqCrv[0].Freq = 1000;
+            hit.SPL90[1].FreqCrv[0].Output = 1100;
+            hit.AttackRecover[1].MeasCond.UseRECoupler = 0;
+            hit.AttackRecover[1].AttackCrv.Curve[0].Output = 100;
+            hit.AttackRecover[1].AttackCrv.Curve[1].Output = 200;
             return hit;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using Privevex.Noah.ActionConverters.RemHit.PRIVEVEXRemStandard501;
@@ -170,7 +171,7 @@ namespace NoahActionConverters.RemHit
                     // any; otherwise Points is left unset.
                     if (freq.Point != null)
                     {
-                        frequency.Points = GetMeasurementInsertionGain(freq.Point, insertionResponse);
+                        frequency.Points = GetMeasurementInsertionGain(freq.Point, insertionResponse?.ElementAtOrDefault(points.Count));
                     }
                     // A target is attached only when the measurement states a signal level.
                     // Without the Specified check, the default level of an unstated condition
@@ -243,11 +244,14 @@ namespace NoahActionConverters.RemHit
 
         /// <summary>
         /// Copies frequency, input and output of each point one to one; the output has the same
-        /// length and order as the input points.
+        /// length and order as the input points. The insertion response of the same aided curve
+        /// (the 500 record has one per aided curve, in the same order) gives each point at its
+        /// position its insertion gain.
         /// </summary>
-        private MeasurementPointInsertionGain[] GetMeasurementInsertionGain(Privevex.Noah.ActionConverters.RemHit.PRIVEVEXRemStandard500.FrequencyMeasurementPoint[] points, Privevex.Noah.ActionConverters.RemHit.PRIVEVEXRemStandard500.FrequencyMeasurement[] insertionResponse)
+        private MeasurementPointInsertionGain[] GetMeasurementInsertionGain(Privevex.Noah.ActionConverters.RemHit.PRIVEVEXRemStandard500.FrequencyMeasurementPoint[] points, Privevex.Noah.ActionConverters.RemHit.PRIVEVEXRemStandard500.FrequencyMeasurement insertionResponse)
         {
 
+            decimal[] insertionGain = insertionResponse?.Point != null ? GetInsertionGain(insertionResponse) : new decimal[0];
             List<MeasurementPointInsertionGain> gainPoints = new List<MeasurementPointInsertionGain>();
             foreach (var point in points)
             {
@@ -255,6 +259,11 @@ namespace NoahActionConverters.RemHit
                 newPoint.Frequency = point.Frequency;
                 newPoint.Input = point.Input;
                 newPoint.Output = point.Output;
+                if (gainPoints.Count < insertionGain.Length)
+                {
+                    newPoint.InsertionGain = insertionGain[gainPoints.Count];
+                    newPoint.InsertionGainSpecified = true;
+                }
                 gainPoints.Add(newPoint);
             }
             return gainPoints.ToArray();

@@ -218,13 +218,17 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
 
         /// <summary>
         /// Each group is wrapped in Begin/EndBegin twice. The inner pair drops an element that has
-        /// no data, and the outer pair drops the whole group when none of its elements had data.
+        /// no data, unless a later element of the group has data: its pair stays open until then,
+        /// so that Decode, which reads the elements by position, finds each in its slot. The outer
+        /// pair drops the whole group when none of its elements had data.
         /// Always returns true, so Measures is always written.
         /// </summary>
         internal bool Encode(NoahXmlWriter stream)
         {
             stream.WriteStartElement("Measures");
             var filled = false;
+            // The inner pairs left open for empty elements.
+            var open = 0;
             // The group scope for the spl90 entries.
             stream.Begin();
             for (int i = 0; i < SPL90.Length; i++)
@@ -238,8 +242,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -255,8 +263,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -272,8 +284,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -291,8 +307,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -308,8 +328,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -325,8 +349,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -342,8 +370,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -359,8 +391,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -376,8 +412,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             filled = false;
@@ -393,8 +433,12 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
                     filled = true;
                 }
                 stream.WriteEndElement();
-                stream.EndBegin(filled2);
+                open++;
+                for (; filled2 && open > 0; open--)
+                    stream.EndBegin(true);
             }
+            for (; open > 0; open--)
+                stream.EndBegin(false);
             stream.EndBegin(filled);
 
             // Closes Measures. extensiondata is written as a sibling after it, and Decode looks

@@ -220,17 +220,18 @@ namespace Privevex.Noah.ActionConverters.RemHit.RemHit200
 			bool dataExists = false;
 			stream.Begin();
 
-			stream.WriteStartElement ("attack_release");
 			for (int i = 0; i < Curve.Length; i++)
 			{
 				// Abbrechen wenn aktueller Messpunkt nicht existiert
 				if (Curve[i].Output == -32767)
 					break;
 
+				// One attack_release element for each point, as Decode reads them.
+				stream.WriteStartElement ("attack_release");
 				if (Curve[i].Encode (stream))
 					dataExists = true;
+				stream.WriteEndElement();	// attack_release
 			}
-			stream.WriteEndElement();	// attack_release
 
 			// These three are written even when the curve is empty, but only dataExists from the
 			// points decides whether the block is kept.
