@@ -406,16 +406,17 @@ namespace NoahDatabaseCoreCloud
                 var tokenScopeIDvalue = GenerateSearchCloudScopeKeyByID(id.ToString());
                 var searchCloudScopeIDvalue = $"scope:{tokenScopeIDvalue}";
                 var entry = await m_DataManager.GetCloudDataConfigurationByKeyAsync(searchCloudScopeIDvalue);
+                // The id is that of the scope record (see GetAllConfigurationDataByScope); it names
+                // the scope, the values record found above does not.
+                var scopeEntry = await m_DataManager.GetCloudDataConfigurationByIdAsync(id.ToString());
 
-                if (entry != null)
+                if (entry != null && scopeEntry != null)
                 {
-                    // The update is a delete followed by a fresh put under the same scope. If the
-                    // put then finds an existing values record, or none at all, nothing is
-                    // written, and the old entry is already gone.
+                    // The update is a delete of the values followed by a fresh put under the same
+                    // scope, which writes them again for the scope's first record. If that is
+                    // another record whose values exist, nothing is written.
                     await m_DataManager.DeleteConfigurationByKeyAsync(searchCloudScopeIDvalue);
-                    // The scope name is read from the deleted entry's values, so that entry must
-                    // hold a "scope" key.
-                    PutConfigurationdataByScopeAsync(entry.objectValue["scope"].ToString(), scopeValues);
+                    PutConfigurationdataByScopeAsync(scopeEntry.objectValue["scope"].ToString(), scopeValues);
                 }
             }).GetAwaiter().GetResult();
         }

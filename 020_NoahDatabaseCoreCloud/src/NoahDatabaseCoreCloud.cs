@@ -429,8 +429,8 @@ namespace NoahDatabaseCoreCloud
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NOT_CONNECTED);
             }
 
-            bool bIsAllowedToDeleteOtherUsers = await PermissionsHelper.IsAllowedToDeleteOtherUsersPatientsAsync(m_DataManager);
-            if (false == bIsAllowedToDeleteOtherUsers && userID != (m_DataManager.CheckLogin()).Item3.UserId)
+            bool bIsAllowedToWriteSetupsOfOtherUsers = await PermissionsHelper.IsAllowedToWriteSetupsOfOtherUsersAsync(m_DataManager);
+            if (false == bIsAllowedToWriteSetupsOfOtherUsers && userID != (m_DataManager.CheckLogin()).Item3.UserId)
             {
                 throw new NoahException(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER);
             }
@@ -1261,6 +1261,10 @@ namespace NoahDatabaseCoreCloud
                 if (bIsAdmin)
                 {
                     await m_DataManager.DeleteUnBoundActionAsync(actionID);
+                }
+                else
+                {
+                    throw;
                 }
             }
         }

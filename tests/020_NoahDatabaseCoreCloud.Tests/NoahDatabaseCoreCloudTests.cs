@@ -177,6 +177,8 @@ namespace NoahDatabaseCoreCloud.Tests
                 Assert.Equal(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER, e.ErrorCode);
                 e = await Assert.ThrowsAsync<NoahException>(() => core.PutPatientSetupAsync(77, 5, new byte[] { 1 }));
                 Assert.Equal(ENOAHErrorCode.NOAH_ERROR_NO_ACCESSRIGHTS_FOR_USER, e.ErrorCode);
+                // A delete the cloud refuses is not taken for done.
+                await Assert.ThrowsAnyAsync<Exception>(() => core.DeleteUnBoundActionAsync(987654));
                 Patient own = await core.PutPatientAsync(new Patient { FirstName = "New", LastName = "Patient" });
                 await core.PutPatientSetupAsync(own.m_intN_PatientID, 5, new byte[] { 1 });
                 Assert.Equal(new byte[] { 1 }, await core.GetPatientSetupAsync(own.m_intN_PatientID, 5));

@@ -87,6 +87,13 @@ namespace NoahDatabaseCoreCloud.Tests
             await cfg.DeleteConfigurationDataAsync("ModuleCfg", 1, 2);
             cfg.GetConfigurationData("ModuleCfg", 1, 2, out data);
             Assert.Null(data);
+
+            // The values of a scope record are updated by its id.
+            int notes = cloud.Server.AddConfiguration("Notes", "{\"scope\":\"Notes\"}");
+            await cfg.PutConfigurationdataByScopeAsync("Notes", Encoding.UTF8.GetBytes("{\"a\":\"1\"}"));
+            await cfg.UpdateConfigurrationDataByIdAsync(notes, Encoding.UTF8.GetBytes("{\"a\":\"2\"}"));
+            var values = (await cloud.NewWrapper().ApiClient.ConfigurationsGetPagedAsync("values:Configuration Data:" + notes, 0, 1)).Items.Single();
+            Assert.Contains("\"a\":\"2\"", values.ObjectValue["Notes"].ToString());
         }
 
         [Fact]

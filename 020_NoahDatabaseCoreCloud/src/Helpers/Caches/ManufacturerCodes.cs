@@ -26,7 +26,7 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
 
             // A miss is stored too, so a code the service does not know maps to
             // ExportHelper.EmptyGuid and is not fetched again until Clear.
-            Manufacturer manufacturer = await client?.ManufacturersGetByCodeAsync(code);
+            Manufacturer manufacturer = client is null ? null : await client.ManufacturersGetByCodeAsync(code);
             guid = manufacturer is null ? ExportHelper.EmptyGuid : manufacturer.Guid;
 
             SetValues(guid, code);
@@ -37,7 +37,7 @@ namespace NoahDatabaseCoreCloud.Helpers.Caches
         {
             if (codes.TryGetValue(guid, out int code)) { return code; }
 
-            Manufacturer manufacturer = await client?.ManufacturersGetByIdAsync(guid);
+            Manufacturer manufacturer = client is null ? null : await client.ManufacturersGetByIdAsync(guid);
             // An unknown guid is cached as code -1, so later lookups return -1 without asking the
             // service.
             code = manufacturer is null ? -1 : manufacturer.Code;
