@@ -686,12 +686,12 @@ namespace Privevex.Noah.ExternalComponents
 
                     // Lvl comes from the status list, not from the displayed text. A frequency
                     // that was never entered through AddStatusToList therefore gets
-                    // short.MinValue.
+                    // short.MinValue. A value that was never set reads as not tested.
                     tonePoints.Add(new TTonePoint
                     {
                         Intensity1 = GetValueFromStatusList($"Value{freq}"),
                         Freq1 = Convert.ToInt16(freq),
-                        Status = GetPointStatus(property.GetValue(this, null).ToString())
+                        Status = GetPointStatus(property.GetValue(this, null)?.ToString() ?? NoMeasure)
                     });
 
                     // For Right_ThreshNoMask, each frequency overwrites slot 0, so only the last
@@ -734,7 +734,7 @@ namespace Privevex.Noah.ExternalComponents
                     {
                         Intensity1 = GetValueFromStatusList($"Value{freq}"),
                         Freq1 = Convert.ToInt16(freq),
-                        Status = GetPointStatus(property.GetValue(this, null).ToString())
+                        Status = GetPointStatus(property.GetValue(this, null)?.ToString() ?? NoMeasure)
                     });
 
                     switch (testDataType)

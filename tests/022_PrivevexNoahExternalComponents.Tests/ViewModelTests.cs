@@ -51,6 +51,10 @@ namespace Privevex.Noah.ExternalComponents.Tests
             row.Value2000 = "35";
 
             Assert.Equal("35", row.Value2000);
+            // The values never set come back as not tested.
+            TTonePoint[] points = row.GetPropertiesAsTTonePoints(TestDataTypeEnum.StimulusLeft);
+            Assert.Equal(TPointStatus.Normal, points.Single(p => p.Freq1 == 2000).Status);
+            Assert.Equal(TPointStatus.DidNotTest, points.Single(p => p.Freq1 == 125).Status);
         }
 
         [Fact]
