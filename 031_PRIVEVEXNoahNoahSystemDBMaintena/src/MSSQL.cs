@@ -136,7 +136,10 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance
             }
             catch (SqlException ex)
             {
-                // The SqlException branch does not roll back and rethrows after logging.
+                // Rolled back like any other failure, so the connection takes the next
+                // transaction; rethrown after logging.
+                if (transaction != null)
+                    transaction.Rollback();
                 new AppException("ExecuteNonQuery (SqlException): " + ex.Message + "\r\nSql: >>>" + sql + "<<<");
                 throw ex;
             }

@@ -70,6 +70,7 @@ namespace NoahSystemDBMaintenance.Tests
             using (var db = new TestDatabase())
             {
                 db.Exec("INSERT INTO BaseUserTable (ID, CreateDate, Initials) VALUES (1, '2020-01-01 00:00:00.000', 'AB')");
+                Assert.Null(Helper.GetAllUsers(db.Sql)[0].UserGuid);
 
                 new UserRepairer(db.Sql).Repair(ref db.Actions, ref db.Errors);
 

@@ -223,11 +223,11 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
                 Models.User User = new Models.User();
 
                 User.ID = Convert.ToInt32(dr["ID"]);
-                // Convert.ToDateTime throws on DBNull, and new Guid throws on an empty or
+                // A NULL CreateDate or UserGuid stays null; new Guid throws on an empty or
                 // malformed UserGuid.
-                User.CreateDate = Convert.ToDateTime(dr["CreateDate"]);
+                User.CreateDate = dr["CreateDate"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(dr["CreateDate"]);
                 User.Initials = Convert.ToString(dr["Initials"]);
-                User.UserGuid = new Guid(Convert.ToString(dr["UserGuid"]));
+                User.UserGuid = dr["UserGuid"] == DBNull.Value ? (Guid?)null : new Guid(Convert.ToString(dr["UserGuid"]));
                 
                 list.Add(User);
             }

@@ -228,8 +228,8 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
 
         /// <summary>
         /// Stops the service (if requested), backs up, repairs users, then sessions and actions,
-        /// then patients, then restarts the service and shows the results. Backup failures are only
-        /// logged, and the repairs still run.
+        /// then patients, then restarts the service and shows the results. A failed backup is shown
+        /// among the errors, and no repair runs.
         /// </summary>
         public static void Repair(ISQLAccess SQLAccess, ref List<string> Actions, ref List<string> Errors, MainWindow window = null)
         {
@@ -266,13 +266,16 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
             UpdateTextBox(window, ">>> Backing up Files (copy, zip and text-DB dump)...");
 
             // Do File Backups
+            var backedUp = false;
             try
             {
                 Repairers.BackupFiles(window);
+                backedUp = true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine($@"    File Backup error: {ex.Message}");
+                Errors.Add($@"File Backup error: {ex.Message} - no repairs were made.");
             }
             finally
             {
@@ -287,6 +290,9 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
             // skips the later ones, and only the exception text is shown.
             try
             {
+                // Without a backup nothing is repaired; the service is restarted and the error shown.
+                if (!backedUp)
+                    return;
                 UpdateTextBox(window, ">>> Repairing User table");
                 userRepairer.Repair(ref Actions, ref Errors);
                 UpdateTextBox(window, ">>> Repairing Session and Action tables");
@@ -378,13 +384,16 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
             UpdateTextBox(window, ">>> Backing up Files (copy, zip and text-DB dump)...");
 
             // Do File Backups
+            var backedUp = false;
             try
             {
                 Repairers.BackupFiles(window);
+                backedUp = true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine($@"    File Backup error: {ex.Message}");
+                Errors.Add($@"File Backup error: {ex.Message} - no repairs were made.");
             }
             finally
             {
@@ -397,6 +406,9 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
             var userRepairer = new UserRepairer(SQLAccess);
             try
             {
+                // Without a backup nothing is repaired; the service is restarted and the error shown.
+                if (!backedUp)
+                    return;
                 UpdateTextBox(window, ">>> Repairing User table");
                 userRepairer.Repair(ref Actions, ref Errors);
                 UpdateTextBox(window, ">>> Repairing Session and Action tables");

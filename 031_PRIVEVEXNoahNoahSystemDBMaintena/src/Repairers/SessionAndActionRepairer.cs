@@ -93,9 +93,10 @@ namespace PRIVEVEX.Noah.NoahSystemDBMaintenance.Repairers
                 // get last action with a valid actionguid
                 if (action.ActionGUID == action.ActionID.ToString())
                 {
-                    var values = new Models.Action(this._sqlAccess.SelectQuery(ActionQueries.SelectLastActionByPatientGUIDActionGUIDQuery(session.PatientGUID, $"%{session.PatientGUID}%")).Rows[0]).ActionGUID.Split('#');
-                    // Throws if the last GUID has no '#' or a non-numeric suffix.
-                    var num = Int32.Parse(values[1]) + 1;
+                    var lastRows = this._sqlAccess.SelectQuery(ActionQueries.SelectLastActionByPatientGUIDActionGUIDQuery(session.PatientGUID, $"%{session.PatientGUID}%")).Rows;
+                    var values = lastRows.Count > 0 ? new Models.Action(lastRows[0]).ActionGUID.Split('#') : new string[0];
+                    // Without an earlier patient-based GUID, or a numbered one, the count starts at 1.
+                    var num = (values.Length > 1 && Int32.TryParse(values[1], out int last) ? last : 0) + 1;
                     this._sqlAccess.UpdateQuery(ActionQueries.DefaultActionActionGUID(action.ActionID, $@"{session.PatientGUID}#{num}"));
                 }
 
