@@ -286,7 +286,7 @@ namespace NoahWebIntegration
                 readersettings.DtdProcessing = DtdProcessing.Parse;
                 readersettings.ValidationEventHandler += handlerOfXsdValidationEvents;
 
-                xmlDocumentReceived.DocumentType.RemoveAll();
+                xmlDocumentReceived.RemoveChild(xmlDocumentReceived.DocumentType);
 
                 // make sure XmlSchema Dir is configured
                 if (WebIntegrationSettings.WebExportSettings.XMLSchemaDirectory == null)
@@ -305,7 +305,7 @@ namespace NoahWebIntegration
                             + Constants.NOAH_NAMESPACE_DTD_V3
                             + "\">";
                     else
-                        documentType = Noah.web.Config.Instance.ExportSettings.NoahDxDTDVersion + "/" + Noah.web.Config.Instance.ExportSettings.XMLExportNamespace + "\">";
+                        documentType = "<!DOCTYPE noah:patients SYSTEM \"" + Noah.web.Config.Instance.ExportSettings.NoahDxDTDVersion + "/" + Noah.web.Config.Instance.ExportSettings.XMLExportNamespace + "\">";
 
                     LogUtility.logINFO(methodInParams + "DataReceived is of DTD Type. To be Validated against <"
                         + documentType + ">");
@@ -330,7 +330,7 @@ namespace NoahWebIntegration
                     }
 
                     // Create the XmlNodeReader object. XmlSchemaSet ss was created as well.
-                    readersettings.ConformanceLevel = ConformanceLevel.Fragment;
+                    readersettings.ConformanceLevel = ConformanceLevel.Document;
                     readersettings.ValidationType = ValidationType.Schema;
                     readersettings.DtdProcessing = DtdProcessing.Ignore;
                     readersettings.Schemas.Add(set1);
@@ -341,6 +341,11 @@ namespace NoahWebIntegration
                     {
                         // Parse and validate the XML data in the file.
                         while (validatingReader.Read()) { }
+                    }
+                    if (!this.isValidationSuccessful)
+                    {
+                        LogUtility.logINFO(methodInParams + "Reader Validation Error");
+                        return false;
                     }
                 }
                 catch (Exception e)

@@ -32,7 +32,9 @@ namespace NoahWebIntegration.Tests
             string folder = Path.Combine(Path.GetTempPath(), "wi-" + Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "NoahNotes_Level1.xsd"),
-                "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"" + Ns + "\" elementFormDefault=\"qualified\">" +
+                "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:noah=\"" + Ns + "\" targetNamespace=\"" + Ns + "\" elementFormDefault=\"qualified\">" +
+                "<xs:element name=\"patients\"><xs:complexType><xs:sequence><xs:element ref=\"noah:patient\" maxOccurs=\"unbounded\"/>" +
+                "</xs:sequence></xs:complexType></xs:element>" +
                 "<xs:element name=\"patient\"><xs:complexType><xs:sequence><xs:element name=\"lastname\" type=\"xs:string\"/>" +
                 "</xs:sequence></xs:complexType></xs:element></xs:schema>");
 

@@ -19,6 +19,22 @@ namespace NoahWebIntegration.Tests
             Assert.Equal(Setup.Patients("lastname", "lastname"), result);
             // Only the last of three patients is wrong.
             Assert.False(WebEngine.Instance.ValidateImportData(Setup.Patients("lastname", "lastname", "firstname"), ref result));
+
+            // Data declared with a DTD is validated against the schemas of its namespace.
+            var settings = Noah.web.Config.Instance.ExportSettings;
+            settings.NoahDxDTDVersion = "http://schemas.noah.ch";
+            settings.XMLExportNamespace = "ExportV3.dtd";
+            settings.ExportNamespaceName = Setup.Ns;
+            try
+            {
+                const string doctype = "<!DOCTYPE noah:patients SYSTEM \"http://schemas.noah.ch/ExportV3.dtd\">";
+                Assert.True(WebEngine.Instance.ValidateImportData(doctype + Setup.Patients("lastname"), ref result));
+                Assert.False(WebEngine.Instance.ValidateImportData(doctype + Setup.Patients("firstname"), ref result));
+            }
+            finally
+            {
+                settings.NoahDxDTDVersion = "xsd";
+            }
         }
 
         [Fact]
