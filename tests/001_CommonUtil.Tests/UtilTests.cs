@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml.Serialization;
 using PRIVEVEX.Noah.CommonUtil;
 using Xunit;
 
@@ -24,6 +25,18 @@ namespace CommonUtil.Tests
             {
                 Directory.Delete(logDir, true);
             }
+        }
+
+        [Fact]
+        public void NoahVersionIsWrittenToXmlAndReadBack()
+        {
+            var serializer = new XmlSerializer(typeof(Util.NoahVersion));
+            var xml = new StringWriter();
+            serializer.Serialize(xml, new Util.NoahVersion(4, 14, 2, 7, "p1"));
+
+            var version = (Util.NoahVersion)serializer.Deserialize(new StringReader(xml.ToString()));
+            Assert.Equal("4.14.2.7", version.ToString());
+            Assert.Equal("p1", version.PatchVersion);
         }
     }
 }

@@ -64,6 +64,7 @@ namespace CoreUtil.Tests
             Assert.Equal("Token", s.TokenPath);
             Assert.Equal(SettingsCollection.SERVER_REMOTING_DEFAULT_SETTINGS_PORT, s.TCPPort);
             Assert.Equal(5, s.LoginSystemInf.LockAccountAfterBadAtempts);
+            Assert.Empty(s.NotificationCategories);
         }
 
         [Fact]

@@ -1080,13 +1080,13 @@ namespace CoreUtil
 
         /// <summary>
         /// Stored as one comma-joined string. For example, {"a","b"} becomes "a,b". An item that
-        /// itself contains a comma comes back as two items.
+        /// itself contains a comma comes back as two items. Without a stored value there are none.
         /// </summary>
         public string[] NotificationCategories
         {
             get
             {
-                return _NotificationCategories.Split(',');
+                return _NotificationCategories?.Split(',') ?? new string[0];
             }
             set
             {

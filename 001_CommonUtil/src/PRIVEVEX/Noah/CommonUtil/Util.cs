@@ -400,13 +400,13 @@ namespace PRIVEVEX.Noah.CommonUtil
 
             /// <summary>
             /// XmlSerializer writes only properties with public getters and setters, so these
-            /// private-set properties are not written to XML.
+            /// have public setters.
             /// </summary>
-            public int FileMajorPart { get; private set; }
-            public int FileMinorPart { get; private set; }
-            public int FileBuildPart { get; private set; }
-            public int FilePrivatePart { get; private set; }
-            public string PatchVersion { get; private set; }
+            public int FileMajorPart { get; set; }
+            public int FileMinorPart { get; set; }
+            public int FileBuildPart { get; set; }
+            public int FilePrivatePart { get; set; }
+            public string PatchVersion { get; set; }
         }
         #endregion
 
